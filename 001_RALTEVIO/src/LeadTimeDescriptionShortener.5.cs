@@ -1,0 +1,257 @@
+using System;
+using System.Windows.Forms;
+using System.Net;
+using System.Collections.Generic;
+using System.Web.Script.Serialization;
+using System.Net.Http;
+using System.Net.Http.Headers;
+namespace RALTEVIO
+{
+	public partial class LeadTimeDescriptionShortener
+	{
+		/// <summary>
+		/// These reads throw if the key is missing or the stored value is not of the cast type.
+		/// </summary>
+		private static double ReadConsolidation(ref PricingInput O)=>( (double)O.InputParams ["consolidation"] );
+		private static string ReadJobId(ref PricingInput O)=>( (string)O.InputParams ["jobid"] );
+		private static double ReadExtraDays(ref PricingInput O)=>( (double)O.InputParams ["ExtraDays"] );
+		public class DormeNexIncompatException:System.Exception
+		{
+			public DormeNexIncompatException(string Reason) : base(Reason){}
+		}
+		public class DormeNexOptionNotAvailableException:System.Exception
+		{
+			public DormeNexOptionNotAvailableException(string Reason) : base(Reason){}
+		}
+		public class DormeNexPendingResultException:System.Exception
+		{
+			public string job_id;
+			public DormeNexPendingResultException(string job_id) : base("Pending price calc result")
+			{
+				this.job_id=job_id;
+			}
+		}
+		private class DormeNexWebClient:WebClient
+		{			
+			public int Timeout { get; set; }	
+			/// <summary>
+			/// Timeout applies to both connecting and each read or write, in milliseconds; the cast
+			/// assumes an HTTP or HTTPS address.
+			/// </summary>
+			protected override WebRequest GetWebRequest(Uri uri)
+			{
+				WebRequest tempWebRequest = base.GetWebRequest(uri);
+				tempWebRequest.Timeout = Timeout;
+				((HttpWebRequest)tempWebRequest).ReadWriteTimeout = Timeout;
+				return tempWebRequest;
+			}
+		}
+		public class PriceTimeCombo
+		{
+			public double FabRawLeadTime=0;
+			public double FabLeadTime=0;//Days
+			public int ShipOptionID=0;
+			public bool apifailure=false;
+			public int Quantity 						= 0;
+			public int QuantitySingleAdjusted 			= 0;
+			public double FabCost						= 0;
+			public double RawFabCost					= 0;
+			public double DeclaredFabCost				= 0;
+			public double BankFee 						= 0;//Bank Fee
+			public double CustomsAddUp					= 0;
+			public double ShipTotal						= 0;
+			public double ShipTotalNonConsolidated		= 0;
+			public double ShipConsolidation				= 1;
+			public double ShipDays						= 0;//Days
+			public int 	  AccumulationDays				= 0;//Days
+			public int    Prototype						= 0;
+			public bool IsValid=true;
+			public string Type="Normal";
+			public string InvalidityReason="";
+			public string Desc="";
+		}
+		public class DormeNexResult
+		{
+			public string Error="";
+			public string Incompat="";
+			public string WebJobID="";
+			public bool PendingResult=false;
+			public int UnavailableOption=0;
+			public int AttemptsToConnect=0;
+			public int Time_sec=0;
+			public bool FromInternalCache=false;
+			public List<PriceTimeCombo> Combos=new List<PriceTimeCombo>();
+		}
+		public class DormeNexOrderResult
+		{
+			public bool Success=false;
+			public string Message="";
+			public string Url="";
+		}
+		public class ResponseCache
+		{
+			public class CacheItem
+			{
+				public string InputData="";
+				public DormeNexResult Result=null;
+				public DateTime TTL=DateTime.Now;
+			}
+			public List<CacheItem> Cache=new List<CacheItem>();
+			private int ErrorsCount=0;
+			/// <summary>
+			/// Errors get a one-minute lifetime only while fewer than four come in a row; the
+			/// fourth and later consecutive errors are kept the full 24 hours. Any success resets
+			/// the run.
+			/// </summary>
+			private DateTime FigureOutTTL(CacheItem item)
+			{
+				DateTime T=DateTime.Now.AddHours(24);
+				if (item.Result.Error.Trim()!="")
+				{
+					ErrorsCount++;
+					if (ErrorsCount<4) T=DateTime.Now.AddMinutes(1);
+				}
+				else
+				{
+					ErrorsCount=0;
+				}
+			    return T;
+			}
+			public void DeleteOldItems() 
+			{
+			    var D=DateTime.Now;
+				// Walks backwards so RemoveAt does not shift items that have not been checked yet.
+				for (int i=Cache.Count-1;i>=0;i--)
+				{
+					if (Cache[i].TTL<D) Cache.RemoveAt(i);
+				}
+			}
+			public DormeNexResult Retrieve(string InputData)
+			{
+				// Linear scan returning the first match; expiry is not checked here, so
+				// DeleteOldItems must run first to avoid stale results.
+				foreach (var item in Cache)
+				{
+					if (item.InputData==InputData) return item.Result;
+				}
+				return null;
+			}
+			public void Add(string InputData, DormeNexResult Result)
+			{
+				// An empty key is never cached, so Retrieve can only match non-empty input.
+				if (InputData=="") return;
+				CacheItem item=new CacheItem();
+				item.InputData=InputData;
+				item.Result=Result;
+				// Must run after Result is set, since FigureOutTTL reads Result.Error; a null
+				// Result or Error would throw here.
+				item.TTL=FigureOutTTL(item);
+				Cache.Add(item);
+			}
+		}
+
+		public class CancelProcess : Exception
+		{
+			public CancelProcess() {}
+			public CancelProcess(string message) : base(message) {}
+			public CancelProcess(string message, System.Exception inner) : base(message, inner) {}
+		}
+		public partial class DormeNexBoardData
+		{
+			dynamic Board=null;
+			IntValueMap SolderMaskColorMap=new IntValueMap();
+			IntValueMap SilkColorMap=new IntValueMap();
+			IntValueMap FinishMap=new IntValueMap();
+			IntValueMap FinishThickMap=new IntValueMap();
+			IntValueMap FingersMap=new IntValueMap();
+			PossibleFloatValuesList PossibleMinTraceGap=new PossibleFloatValuesList();
+			PossibleFloatValuesList PossibleMinHole=new PossibleFloatValuesList();
+			PossibleFloatValuesList PossibleThicknesses=new PossibleFloatValuesList();
+			public double DecreaseLeadTime_days=0;
+			/// <summary>
+			/// Materials 16 and 22 give the same aluminium grade; any unlisted material stops the
+			/// quote with an incompatibility exception.
+			/// </summary>
+			private string TranslateMaterial(int P2PMaterial)
+			{
+				switch (P2PMaterial)
+				{
+					case 0: return "0";
+					case 16: return "Aluminum — 1.0W/(m*k)";
+					case 22: return "Aluminum — 1.0W/(m*k)";
+					case 10: return "RO4003";
+					case 9: return "RO4350";
+					case 8: return "18";
+					default: throw new DormeNexIncompatException("@foruser: Instant quotation is not available for the material selected.");
+				}
+			}
+			public DormeNexBoardData(dynamic DrasaVoBoardData, dynamic Params)
+			{
+				Board=DrasaVoBoardData;
+				char[] SplitChars={',',';'};
+				// Keys are the tool's colour indexes and values are the maker's codes; the order
+				// differs, so 3 maps to "1" and 1 to "2".
+				SolderMaskColorMap.Add(0, "0");
+				SolderMaskColorMap.Add(3, "1");
+				SolderMaskColorMap.Add(1, "2");
+				SolderMaskColorMap.Add(2, "3");
+				SolderMaskColorMap.Add(6, "4");
+				SolderMaskColorMap.Add(5, "5");
+				SolderMaskColorMap.Add(4, "6");
+				#region SilkColors//silk screen color
+				SilkColorMap.Add(0, "0");
+				SilkColorMap.Add(2, "2");
+				#endregion
+				FinishMap.Add(0, "Tin-Lead HASL");
+				FinishMap.Add(1, "ROHS HASL");
+				FinishMap.Add(2, "ENIG");
+				FinishMap.Add(6, "ENIG");
+				FinishMap.Add(7, "ENIG");
+				FinishMap.Add(5, "OSP");
+				FinishMap.Add(4, "Immersion");
+				FinishMap.Add(FINISH_NONE, "None");
+				// Only the three ENIG variants carry a thickness code, matching FinishMap entries
+				// 2, 6 and 7.
+				FinishThickMap.Add(2, "1");
+				FinishThickMap.Add(6, "2");
+				FinishThickMap.Add(7, "3");
+				FingersMap.Add(0, "None");
+				FingersMap.Add(1, "Flat");
+				FingersMap.Add(2, "Bevel30");							
+				FingersMap.Add(3, "Bevel20");							
+				FingersMap.Add(4, "Bevel45");							
+				string S;
+				S=(string)Params["PossibleMinTraceGap"];
+				// Trace and gap values are parsed as integers, so a decimal entry here throws
+				// FormatException, unlike the hole and thickness lists.
+				foreach (var V in S.Split(SplitChars)) PossibleMinTraceGap.Add(int.Parse(V));
+				S=(string)Params["PossibleMinHole"];
+				// A missing key, an empty entry such as a trailing separator, or non-numeric text
+				// makes the constructor throw.
+				foreach (var V in S.Split(SplitChars)) PossibleMinHole.Add(double.Parse(V));
+				S=(string)Params["PossibleThicknesses"];
+				foreach (var V in S.Split(SplitChars)) PossibleThicknesses.Add(double.Parse(V));
+				S=""; 
+				// DecreaseLeadTime is optional; a missing or unreadable value falls through to
+				// zero.
+				try
+				{
+					S=(string)Params["DecreaseLeadTime"];
+				}
+				catch
+				{
+					S="";
+				}
+				// Parsing uses the current culture, so the decimal separator depends on the
+				// machine's settings.
+				if (!double.TryParse(S, out DecreaseLeadTime_days)) DecreaseLeadTime_days=0;
+			}
+			/// <summary>
+			/// Dimensions are sent in inches with three decimals, for example 2.5 becomes "2.500".
+			/// </summary>
+			public string getWidth_inch()=>( string.Format("{0:0.000}", FGLOBAL.native.to_inch((double)Board["width"])) );
+			public string getLength_inch()=>( string.Format("{0:0.000}", FGLOBAL.native.to_inch((double)Board["length"])) );
+			public string getLayers()=>( ((int)Board["layers"]).ToString() );
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System.Windows.Forms;
+using System.Web.Script.Serialization;
+
+namespace CYREDEX
+{
+    public partial class OrderBillingInfo : Form
+    {
+        public int Do(string jsonData, ref string jsonResult)
+        {
+            var serializer = new JavaScriptSerializer();
+            Data = serializer.DeserializeObject(jsonData);
+            DialogResult dlgResult = ShowDialog();
+            // Success is 1 only when the dialog closed with OK; any other close (Cancel, the close
+            // box) yields 0, but the edited values are still collected below.
+            Output.Success = (dlgResult == DialogResult.OK) ? 1 : 0;
+            // Output must be filled before the comparison, since AddressChanged compares the
+            // original Data values against Output.
+            SetDataFromControls();
+            string address = Data["Address"];
+            string city = Data["City"];
+            string state = Data[StatePlaceholder];
+            string zip = Data["Zip"];
+            string country = Data[CountryPlaceholder];
+            // AddressChanged is true if any one of the five address fields differs under
+            // IsEqualAddrItem.
+            Output.AddressChanged = !IsEqualAddrItem(Data[CountryPlaceholder], Output.Country) || !IsEqualAddrItem(Data["Address"], Output.Address) || !IsEqualAddrItem(Data["City"], Output.City) || !IsEqualAddrItem(Data[StatePlaceholder], Output.State) || !IsEqualAddrItem(Data["Zip"], Output.Zip);
+            jsonResult = serializer.Serialize(Output);
+            return 0;
+        }
+    }
+}

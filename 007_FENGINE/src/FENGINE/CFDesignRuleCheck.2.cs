@@ -1,0 +1,8 @@
+using LOGGER;
+using FGLOBAL;
+using FKERNEL;
+using FSPACE;
+
+namespace FENGINE
+{
+}

@@ -1,0 +1,9 @@
+using LOGGER;
+using FGLOBAL;
+using FKERNEL;
+using FSPACE;
+
+
+namespace FENGINE
+{
+}

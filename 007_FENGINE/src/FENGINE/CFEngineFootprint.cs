@@ -1,0 +1,14 @@
+using FGLOBAL;
+using System;
+
+namespace FENGINE;
+
+[Serializable]
+public class CFEngineFootprint : CFEngineGroup
+{
+    /// <summary>
+    /// Bit flags kept separate from the GroupFlags inherited from the group.
+    /// </summary>
+    internal int FootprintFlags;
+
+}

@@ -1,0 +1,257 @@
+using Footprints;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using System;
+using System.Threading;
+
+namespace FENGINE
+{
+    [Serializable]
+    [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
+    public class CFEngineFootprintPCB : CFEngineFootprint
+    {
+        internal IntPtr m_GetPadsFunc;
+
+        internal EngineFootprint_GetPadsDelegate m_GetPads;
+
+        internal IntPtr m_IsOnTopFunc;
+
+        internal EngineFootprint_IsOnTopDelegate m_IsOnTop;
+
+        internal IntPtr m_GetObjectsFunc;
+
+        internal EngineFootprint_GetObjectsDelegate m_GetObjects;
+
+        internal IntPtr m_GetRefPointFunc;
+
+        internal EngineFootprint_GetRefPointDelegate m_GetRefPoint;
+
+        internal FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> IsSimmetricRows;
+
+        internal FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> IsSimmetricCols;
+
+        internal int InitState;
+
+        /// <summary>
+        /// Each public member calls this first. It fails while InitState is still below 1, so the
+        /// members cannot be used before the object is fully set up.
+        /// </summary>
+        private void EnsureInitialized()
+        {
+            if (Volatile.Read(ref InitState) < 1)
+            {
+                LanguagePrimitives.IntrinsicFunctions.FailInit();
+            }
+        }
+
+        public CFEngineObject[] GetPads
+        {
+            get
+            {
+                EnsureInitialized();
+                // The pads, top-side flag, objects and reference point all come through stored
+                // delegates. Each call passes nthis and the matching function pointer.
+                return m_GetPads(nthis, m_GetPadsFunc);
+            }
+        }
+
+        public bool IsOnTop
+        {
+            get
+            {
+                EnsureInitialized();
+                return m_IsOnTop(nthis, m_IsOnTopFunc);
+            }
+        }
+
+        public CFEngineObject[] GetSilkObjects
+        {
+            get
+            {
+                EnsureInitialized();
+                // GetSilkObjects and GetObjects share one delegate. The last argument picks
+                // silkscreen objects (true) or all the other objects (false).
+                return m_GetObjects(nthis, m_GetObjectsFunc, true);
+            }
+        }
+
+        public CFEngineObject[] GetObjects
+        {
+            get
+            {
+                EnsureInitialized();
+                return m_GetObjects(nthis, m_GetObjectsFunc, false);
+            }
+        }
+
+        public Tuple<double, double> GetRefPoint
+        {
+            get
+            {
+                EnsureInitialized();
+                FGLOBAL.FPOINTD point = new FGLOBAL.FPOINTD();
+                // The delegate fills the passed point in place, and its value is read back after
+                // the call.
+                m_GetRefPoint(nthis, m_GetRefPointFunc, point);
+                return point.value;
+            }
+        }
+
+        public Tuple<FootprintType, FSharpOption<double>> GuessPolarFootprintTypeAndOrientation
+        {
+            get
+            {
+                CFEngineFootprintPCB cfEngineFootprintPCB = this;
+                EnsureInitialized();
+                bool isOnTop = cfEngineFootprintPCB.IsOnTop;
+                FSharpFunc<CFEngineObject[], double> fSharpFunc = FootprintHelpers.PadDistance.Instance;
+                FSharpFunc<CFEngineObject[], FootprintType> build_footprint_type = new FootprintHelpers.FootprintTypeResolver(this, isOnTop, fSharpFunc);
+                FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpFunc<int, Tuple<CFEngineObject, CFEngineObject, CFEngineObject, CFEngineObject>>> orientation_mapper = FootprintHelpers.CornerPadsFinder.Instance;
+                FSharpFunc<string, FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpOption<double>>> rc_with_orientation = new FootprintHelpers.FindRotationByName(isOnTop, orientation_mapper);
+                FSharpFunc<string, FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpOption<double>>> c_with_orientation = FootprintHelpers.RotationByEdge.Instance;
+                CFEngineObject[] pads = cfEngineFootprintPCB.GetPads;
+                Tuple<FSharpList<FSharpList<CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>> tuple = cfEngineFootprintPCB.BuildPadRowsAndCols(pads);
+                FSharpList<FSharpList<CFEngineObject>> item = tuple.Item1;
+                FSharpList<FSharpList<CFEngineObject>> item2 = tuple.Item2;
+                _ = ArrayModule.Length(pads);
+                int num = ListModule.Length(item);
+                int num2 = ListModule.Length(item2);
+                // Rows and columns are ordered so the first value is always the smaller count. For
+                // example, 2 rows and 8 columns gives (2, 8), and so does 8 rows and 2 columns.
+                Tuple<int, int> tuple2 = ((num <= num2) ? new Tuple<int, int>(num, num2) : new Tuple<int, int>(num2, num));
+                Tuple<int, int> tuple3 = tuple2;
+                int item3 = tuple3.Item1;
+                int item4 = tuple3.Item2;
+                // Type and orientation are guessed only when the rows and the columns are both
+                // symmetric. Any other footprint falls through to the empty result at the end.
+                bool flag = IsSimmetricRows.Invoke(item) && IsSimmetricCols.Invoke(item2);
+                FSharpTypeFunc thro = FootprintHelpers.EmptyFootprintTuple.Instance;
+                if (flag)
+                {
+                    bool isSMD = cfEngineFootprintPCB.IsSMD(pads);
+                    // Two or more lines on the shorter side make it an IC or a DIP. The rotation
+                    // is taken from where the pad named "1" sits in the rows.
+                    if (item3 > 1)
+                    {
+                        FSharpOption<double> Item5 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(rc_with_orientation, "1", item);
+                        // An equal number of rows and columns makes it an IC, otherwise it is a
+                        // DIP. The IC takes the smaller count integer-divided by 20, so a 4 by 4
+                        // grid gives 0.
+                        if (item3 == item4)
+                        {
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewIC(item3 / 20, isOnTop, isSMD), Item5);
+                        }
+                        return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewDIP(item3, isOnTop, isSMD), Item5);
+                    }
+                    // A single line of pads is tested by pad name in a fixed order: "A" means a
+                    // diode, "E" a transistor and "+" an electrolytic capacitor. The first name
+                    // that gives a rotation wins, so a footprint with both "A" and "E" becomes a
+                    // diode.
+                    if (item3 == 1)
+                    {
+                        FSharpOption<double> fSharpOption = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "A", item);
+                        FSharpOption<double> fSharpOption2 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "E", item);
+                        FSharpOption<double> item6 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "+", item);
+                        // The pad distance is cast to int, so the fraction is dropped. For
+                        // example, 2.54 becomes 2.
+                        int item7 = (int)fSharpFunc.Invoke(pads);
+                        FSharpOption<double> fSharpOption3 = fSharpOption;
+                        FSharpOption<double> fSharpOption4 = null;
+                        if (fSharpOption3 != fSharpOption4)
+                        {
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewDIODE(item7, isOnTop, isSMD), fSharpOption);
+                        }
+                        FSharpOption<double> fSharpOption5 = fSharpOption2;
+                        FSharpOption<double> fSharpOption6 = null;
+                        if (fSharpOption5 != fSharpOption6)
+                        {
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewTRANSISTOR(item7, isOnTop, isSMD), fSharpOption2);
+                        }
+                        FSharpOption<double> fSharpOption7 = item6;
+                        FSharpOption<double> fSharpOption8 = null;
+                        if (fSharpOption7 != fSharpOption8)
+                        {
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewECAP(item7, isOnTop, isSMD), item6);
+                        }
+                        // If none of those names gives a rotation, the type comes from the pads
+                        // themselves and the rotation from pad "1".
+                        FSharpOption<double> Item6 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "1", item);
+                        return new Tuple<FootprintType, FSharpOption<double>>(build_footprint_type.Invoke(pads), Item6);
+                    }
+                    // A shorter side of zero, meaning no rows, gives the empty footprint tuple.
+                    return (Tuple<FootprintType, FSharpOption<double>>)thro.Specialize<double>();
+                }
+                return (Tuple<FootprintType, FSharpOption<double>>)thro.Specialize<double>();
+            }
+        }
+
+        public override bool IsFootprintPCB
+        {
+            get
+            {
+                EnsureInitialized();
+                return true;
+            }
+        }
+
+        public override bool IsFootprint
+        {
+            get
+            {
+                EnsureInitialized();
+                return true;
+            }
+        }
+
+        internal Tuple<int, int> GetNumPads(CFEngineObject[] pads)
+        {
+            CFEngineObject[] array = pads;
+            // The pads are folded into a pair of counts that starts at (0, 0). With no pads the
+            // result stays (0, 0).
+            return ArrayModule.Fold<CFEngineObject, Tuple<int, int>>(FootprintHelpers.PadCounterFactory.Instance, new Tuple<int, int>(0, 0), array);
+        }
+
+        internal bool IsSMD(CFEngineObject[] pads)
+        {
+            CFEngineFootprintPCB cfEngineFootprintPCB = this;
+            Tuple<int, int> numPads = cfEngineFootprintPCB.GetNumPads(pads);
+            int item = numPads.Item1;
+            int item2 = numPads.Item2;
+            // The footprint counts as surface-mount only when the first count is strictly larger
+            // than the second. A tie, including no pads at all, is treated as not surface-mount.
+            return item > item2;
+        }
+
+        [CompilationArgumentCounts(new int[] { 1, 1 })]
+        internal bool IsSimmetric(bool is_cols, FSharpList<FSharpList<CFEngineObject>> rows)
+        {
+            FSharpFunc<CFEngineObject, Tuple<double, double>> get_center = new FootprintHelpers.XYSelector(is_cols);
+            FSharpList<FSharpList<CFEngineObject>> fSharpList = rows;
+            FSharpList<FSharpList<CFEngineObject>> x = FSharpList<FSharpList<CFEngineObject>>.Empty;
+            if (fSharpList.Equals(x, LanguagePrimitives.GenericEqualityComparer))
+            {
+                return false;
+            }
+            FSharpList<CFEngineObject> fSharpList2 = rows[0];
+            FSharpList<CFEngineObject> fSharpList3 = fSharpList2;
+            FSharpList<CFEngineObject> y = FSharpList<CFEngineObject>.Empty;
+            if (fSharpList3.Equals(y, LanguagePrimitives.GenericEqualityComparer))
+            {
+                return false;
+            }
+            // The reference center is the midpoint between the first and last pad of the first
+            // row, on the axis picked by is_cols. For example, pads at 0 and 10 give 5. Every row
+            // is then checked against that midpoint.
+            int num = ListModule.Length(fSharpList2) - 1;
+            Tuple<double, double> tuple = get_center.Invoke(fSharpList2[0]);
+            double item2 = tuple.Item2;
+            double item = tuple.Item1;
+            Tuple<double, double> tuple2 = get_center.Invoke(fSharpList2[num]);
+            double item3 = tuple2.Item2;
+            double item4 = tuple2.Item1;
+            double avg = (item + item4) / 2.0;
+            FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> check_symmetricity = new FootprintHelpers.RowsCenterSymmetry(get_center, avg);
+            return check_symmetricity.Invoke(rows);
+        }
+    }
+}

@@ -1,0 +1,3161 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.Linq;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Core.CompilerServices;
+using NativeBridge;
+using FSHARP;
+
+namespace EagleImport
+{
+    internal static partial class EagleConverters
+    {
+        /// <summary>
+        /// Binds one marker at construction. Invoke passes the marker, the replacement value and
+        /// the target string to Replace. Taking the value before the target lets DeviceFolder fix
+        /// the value first and then apply it to the running pattern text.
+        /// </summary>
+        [Serializable]
+        internal sealed class ReplacerForDevsetName : OptimizedClosures.FSharpFunc<string, string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter Importer;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public string marker;
+
+            [DebuggerNonUserCode]
+            internal ReplacerForDevsetName(CEagleImporter importer, string marker)
+            {
+                this.Importer = importer;
+                this.marker = marker;
+            }
+            public override string Invoke(string replacer, string str)
+            {
+                return this.Importer.Replace(this.marker, replacer, str);
+            }
+        }
+        /// <summary>
+        /// Same shape as ReplacerForDevsetName. Which marker it replaces depends only on the marker
+        /// it is built with.
+        /// </summary>
+        [Serializable]
+        internal sealed class ReplacerForDevsetDescr : OptimizedClosures.FSharpFunc<string, string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter Importer;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public string marker;
+
+            [DebuggerNonUserCode]
+            internal ReplacerForDevsetDescr(CEagleImporter importer, string marker)
+            {
+                this.Importer = importer;
+                this.marker = marker;
+            }
+
+            public override string Invoke(string replacer, string str)
+            {
+                return this.Importer.Replace(this.marker, replacer, str);
+            }
+        }
+        /// <summary>
+        /// Same shape as ReplacerForDevsetName; the marker comes from the constructor.
+        /// </summary>
+        [Serializable]
+        internal sealed class ReplacerForDeviceName : OptimizedClosures.FSharpFunc<string, string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter Importer;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public string marker;
+
+            [DebuggerNonUserCode]
+            internal ReplacerForDeviceName(CEagleImporter importer, string marker)
+            {
+                this.Importer = importer;
+                this.marker = marker;
+            }
+            public override string Invoke(string replacer, string str)
+            {
+                return this.Importer.Replace(this.marker, replacer, str);
+            }
+        }
+        /// <summary>
+        /// Same shape as ReplacerForDevsetName; the marker comes from the constructor.
+        /// </summary>
+        [Serializable]
+        internal sealed class ReplacerForPackageName : OptimizedClosures.FSharpFunc<string, string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter Importer;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public string marker;
+
+            [DebuggerNonUserCode]
+            internal ReplacerForPackageName(CEagleImporter importer, string marker)
+            {
+                this.Importer = importer;
+                this.marker = marker;
+            }
+            public override string Invoke(string replacer, string str)
+            {
+                return this.Importer.Replace(this.marker, replacer, str);
+            }
+        }
+        /// <summary>
+        /// Same shape as ReplacerForDevsetName; the marker comes from the constructor.
+        /// </summary>
+        [Serializable]
+        internal sealed class ReplacerForPackageDescr : OptimizedClosures.FSharpFunc<string, string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter Importer;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public string marker;
+
+            [DebuggerNonUserCode]
+            internal ReplacerForPackageDescr(CEagleImporter importer, string marker)
+            {
+                this.Importer = importer;
+                this.marker = marker;
+            }
+            public override string Invoke(string replacer, string str)
+            {
+                return this.Importer.Replace(this.marker, replacer, str);
+            }
+        }
+        /// <summary>
+        /// Same shape as ReplacerForDevsetName; the marker comes from the constructor.
+        /// </summary>
+        [Serializable]
+        internal sealed class ReplacerForItemDescr : OptimizedClosures.FSharpFunc<string, string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter Importer;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public string marker;
+
+            [DebuggerNonUserCode]
+            internal ReplacerForItemDescr(CEagleImporter importer, string marker)
+            {
+                this.Importer = importer;
+                this.marker = marker;
+            }
+            public override string Invoke(string replacer, string str)
+            {
+                return this.Importer.Replace(this.marker, replacer, str);
+            }
+        }
+        /// <summary>
+        /// Flags a description longer than MAX_ITEM_DESCRIPTION_LEN by appending a marker; it does
+        /// not truncate. For example, with a limit of 5, "abcdef" becomes "abcdef***ERROR: too
+        /// long". A text exactly at the limit passes unchanged. F# String.length treats null as
+        /// length 0, so null passes through.
+        /// </summary>
+        [Serializable]
+        internal sealed class DescriptionLengthGuard : FSharpFunc<string, string>
+        {
+            public CEagleImporter x;
+
+            [DebuggerNonUserCode]
+            internal DescriptionLengthGuard(CEagleImporter x)
+            {
+                this.x = x;
+            }
+            public override string Invoke(string desc)
+            {
+                if (StringModule.Length(desc) > this.x.MAX_ITEM_DESCRIPTION_LEN)
+                {
+                    return desc + "***ERROR: too long";
+                }
+                return desc;
+            }
+        }
+        /// <summary>
+        /// The innermost level only forwards the last string argument.
+        /// </summary>
+        [Serializable]
+        internal sealed class ForwardFunc1 : FSharpFunc<string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal ForwardFunc1(FSharpFunc<string, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(string arg40)
+            {
+                return this.Inner.Invoke(arg40);
+            }
+        }
+        [Serializable]
+        internal sealed class ForwardFunc2 : FSharpFunc<string, FSharpFunc<string, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<string, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal ForwardFunc2(FSharpFunc<string, FSharpFunc<string, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, string> Invoke(string arg30)
+            {
+                FSharpFunc<string, string> clo = this.Inner.Invoke(arg30);
+                return new EagleConverters.ForwardFunc1(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class ForwardFunc3 : FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal ForwardFunc3(FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg20)
+            {
+                FSharpFunc<string, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.ForwardFunc2(clo);
+            }
+        }
+        /// <summary>
+        /// The four-string printf function is curried. Each wrapper level peels one string argument
+        /// and wraps the remainder, so InvokeFast can supply id, description, designator and
+        /// footprint id in that order.
+        /// </summary>
+        [Serializable]
+        internal sealed class ForwardFunc4 : FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal ForwardFunc4(FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> Invoke(string arg10)
+            {
+                FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.ForwardFunc3(clo);
+            }
+        }
+        /// <summary>
+        /// Folds over the packaged devices of one device set. The state is (device lines so far,
+        /// running device count, referenced package names), and each device appends one line.
+        /// </summary>
+        [Serializable]
+        internal sealed class DeviceFolder : OptimizedClosures.FSharpFunc<Tuple<string, int, FSharpList<string>>, XElement, Tuple<string, int, FSharpList<string>>>
+        {
+            public CEagleImporter x;
+
+            public int files_count;
+
+            public XElement PackagesSection;
+
+            public string DevicesSetName;
+
+            public string Designator;
+
+            public int DevicesCount;
+
+            public string DeviceSetDescrItem;
+
+            public string DevicesSetNameItem;
+
+            [DebuggerNonUserCode]
+            internal DeviceFolder(CEagleImporter x, int files_count, XElement PackagesSection, string DevicesSetName, string Designator, int DevicesCount, string DeviceSetDescrItem, string DevicesSetNameItem)
+            {
+                this.x = x;
+                this.files_count = files_count;
+                this.PackagesSection = PackagesSection;
+                this.DevicesSetName = DevicesSetName;
+                this.Designator = Designator;
+                this.DevicesCount = DevicesCount;
+                this.DeviceSetDescrItem = DeviceSetDescrItem;
+                this.DevicesSetNameItem = DevicesSetNameItem;
+            }
+            public override Tuple<string, int, FSharpList<string>> Invoke(Tuple<string, int, FSharpList<string>> tupledArg, XElement device)
+            {
+                string devicesText = tupledArg.Item1;
+                int devicesNum = tupledArg.Item2;
+                FSharpList<string> items = tupledArg.Item3;
+                // The device's package attribute names a package element in the packages section.
+                // That element is found by its name attribute.
+                string packageName = this.x.GetAttr("package", device);
+                XElement chldNodeByAttr = this.x.GetChldNodeByAttr("name", packageName, this.PackagesSection);
+                string footprintId = this.x.MakeFootprintID(packageName, this.files_count);
+                // Any exception while fetching the package's description child leaves packageDescr
+                // empty instead of stopping the set.
+                string packageDescr;
+                try
+                {
+                    XElement chldNode = this.x.GetChldNode("description", chldNodeByAttr);
+                    packageDescr = chldNode.Value.ToString();
+                }
+                catch (Exception)
+                {
+                    packageDescr = "";
+                }
+                string deviceName = this.x.GetAttr("name", device);
+                string fullDeviceName;
+                // A set with exactly one device uses the set name alone. Otherwise the device name
+                // is appended, or the package name when the device name is empty. For example, set
+                // "ABC" with devices "-1" and "" on package "P" gives "ABC-1" and "ABCP".
+                // DevicesCount counts every child of devices, including ones DeviceSequence drops
+                // for having no package. A set with one packaged and one unpackaged device
+                // therefore still gets suffixes.
+                if (this.DevicesCount == 1)
+                {
+                    fullDeviceName = this.DevicesSetName;
+                }
+                else if (string.Equals(deviceName, ""))
+                {
+                    fullDeviceName = this.DevicesSetName + packageName;
+                }
+                else
+                {
+                    fullDeviceName = this.DevicesSetName + deviceName;
+                }
+                string deviceId = this.x.MakeDeviceID(fullDeviceName);
+                string item_desc = this.x.PrepareDescriptionItem(packageDescr);
+                string item_name = this.x.PrepareDescriptionItem(packageName);
+                FSharpFunc<string, string> clo = new EagleConverters.DescriptionLengthGuard(this.x);
+                string dev_desc = this.x.PrepareDescriptionItem(deviceName);
+                string pattern = this.x.m_ItemDescriptionPattern;
+                // The markers are substituted in a fixed order: set name, set description, device
+                // name, package name, package description. Each step works on the output of the
+                // previous one. Every replacer takes the value first and the target string second.
+                string withDevsetName = this.x.ReplaceDevsetNameMarker.Invoke(this.DevicesSetNameItem).Invoke(pattern);
+                string withDevsetDescr = this.x.ReplaceDevsetDescrMarker.Invoke(this.DeviceSetDescrItem).Invoke(withDevsetName);
+                string withDeviceName = this.x.ReplaceDeviceNameMarker.Invoke(dev_desc).Invoke(withDevsetDescr);
+                string withPackageName = this.x.ReplacePackageNameMarker.Invoke(item_name).Invoke(withDeviceName);
+                string withPackageDescr = this.x.ReplacePackageDescrMarker.Invoke(item_desc).Invoke(withPackageName);
+                // Underscores are collapsed before spaces. The length guard then runs on this
+                // final form, so the limit applies to the text that is actually written.
+                string str2 = this.x.UndoubleSpaces(this.x.UndoubleUnderscores(withPackageDescr));
+                string description = clo.Invoke(str2);
+                // The line carries, in order, the device id as the tag, the description, the set's
+                // designator as dname, and the footprint id as package.
+                FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>> clo2 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>>, Unit, string, string, Tuple<string, string, string, string>>("<%s desc=\"%s\" dname=\"%s\" package=\"%s\"/>\n"));
+                string deviceLine = FSharpFunc<string, string>.InvokeFast<string, string, string>(new EagleConverters.ForwardFunc4(clo2), deviceId, description, this.Designator, footprintId);
+                // Package names are prepended, so the list is in reverse order and can hold
+                // duplicates. It is only ever searched for membership.
+                return new Tuple<string, int, FSharpList<string>>(devicesText + deviceLine, devicesNum + 1, FSharpList<string>.Cons(packageName, items));
+            }
+        }
+        /// <summary>
+        /// A lazy sequence over the children of devices that yields only those whose package
+        /// attribute reads as non-empty. The states are 0 (not started), 1 (enumerating), 2 (just
+        /// yielded) and 3 (finished).
+        /// </summary>
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed class DeviceSequence : GeneratedSequenceBase<XElement>
+        {
+            public CEagleImporter Importer;
+
+            public XElement Devices;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<XElement> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public XElement current;
+
+            public DeviceSequence(CEagleImporter importer, XElement Devices, IEnumerator<XElement> @enum, int stateIndex, XElement current)
+            {
+                this.Importer = importer;
+                this.Devices = Devices;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
+
+            public override int GenerateNext(ref IEnumerable<XElement> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            // The child enumerator is created only on the first call, from state
+                            // 0. States 1 and 2 resume the existing one.
+                            this.@enum = this.Devices.Elements().GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        while (this.@enum.MoveNext())
+                        {
+                            XElement device = this.@enum.Current;
+                            string attr = this.Importer.GetAttr("package", device);
+                            if (!string.Equals(attr, ""))
+                            {
+                                this.StateIndex = 2;
+                                this.current = device;
+                                return 1;
+                            }
+                        }
+                    }
+                    // Once the children run out, the enumerator is disposed exactly once. Any
+                    // later call returns 0 straight away from state 3.
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<XElement>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = null;
+                return 0;
+            }
+
+            /// <summary>
+            /// The state is set to 3 before Dispose, so a Dispose that throws is not retried on the
+            /// next pass of the loop. The caught error is rethrown after the loop ends.
+            /// </summary>
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<XElement>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = null;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            /// <summary>
+            /// True only in states 1 and 2, while an enumerator is open and Close still has
+            /// something to release.
+            /// </summary>
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override XElement LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<XElement> GetFreshEnumerator()
+            {
+                return new EagleConverters.DeviceSequence(this.Importer, this.Devices, null, 0, null);
+            }
+        }
+        [Serializable]
+        internal sealed class ForwardIntFunc1 : FSharpFunc<int, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal ForwardIntFunc1(FSharpFunc<int, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(int arg30)
+            {
+                return this.Inner.Invoke(arg30);
+            }
+        }
+        [Serializable]
+        internal sealed class ForwardIntFunc2 : FSharpFunc<int, FSharpFunc<int, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, FSharpFunc<int, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal ForwardIntFunc2(FSharpFunc<int, FSharpFunc<int, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, string> Invoke(int arg20)
+            {
+                FSharpFunc<int, string> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.ForwardIntFunc1(clo);
+            }
+        }
+        /// <summary>
+        /// Peels the file label and then the two integers for the "deviceset %d of %d" status text.
+        /// </summary>
+        [Serializable]
+        internal sealed class ForwardIntFunc3 : FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal ForwardIntFunc3(FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string arg10)
+            {
+                FSharpFunc<int, FSharpFunc<int, string>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.ForwardIntFunc2(clo);
+            }
+        }
+        /// <summary>
+        /// Folds over the device sets of one file. The state is (running device count, 0-based set
+        /// index, referenced package names). All device lines of one set go out in a single Write
+        /// after that set's fold.
+        /// </summary>
+        [Serializable]
+        internal sealed class DeviceSetFolder : OptimizedClosures.FSharpFunc<Tuple<int, int, FSharpList<string>>, XElement, Tuple<int, int, FSharpList<string>>>
+        {
+            public CEagleImporter x;
+
+            public StreamWriter file_devices;
+
+            public int files_count;
+
+            public XElement PackagesSection;
+
+            public int DeviceSetsNum;
+
+            public string InputFile;
+
+            [DebuggerNonUserCode]
+            internal DeviceSetFolder(CEagleImporter x, StreamWriter file_devices, int files_count, XElement PackagesSection, int DeviceSetsNum, string InputFile)
+            {
+                this.x = x;
+                this.file_devices = file_devices;
+                this.files_count = files_count;
+                this.PackagesSection = PackagesSection;
+                this.DeviceSetsNum = DeviceSetsNum;
+                this.InputFile = InputFile;
+            }
+            public override Tuple<int, int, FSharpList<string>> Invoke(Tuple<int, int, FSharpList<string>> tupledArg, XElement device_set)
+            {
+                int devicesNum = tupledArg.Item1;
+                int m = tupledArg.Item2;
+                FSharpList<string> fSharpList = tupledArg.Item3;
+                // The name attribute is required. XElement.Attribute returns null when it is
+                // absent, and .Value then throws NullReferenceException outside any try.
+                string text = device_set.Attribute(this.x.xns("name")).Value.ToString();
+                string designator;
+                try
+                {
+                    designator = device_set.Attribute(this.x.xns("prefix")).Value.ToString();
+                }
+                catch (Exception)
+                {
+                    // A missing prefix attribute makes "U" the designator of every device in the
+                    // set.
+                    designator = "U";
+                }
+                XElement chldNode = this.x.GetChldNode("devices", device_set);
+                string text2;
+                try
+                {
+                    XElement chldNode2 = this.x.GetChldNode("description", device_set);
+                    text2 = chldNode2.Value.ToString();
+                }
+                catch (Exception)
+                {
+                    text2 = "";
+                }
+                // This counts all children of devices, before DeviceSequence filters out the ones
+                // without a package.
+                int length = SeqModule.Length<XElement>(chldNode.Elements());
+                string item_desc = this.x.PrepareDescriptionItem(text2);
+                string item_name = this.x.PrepareDescriptionItem(text);
+                FSharpFunc<Tuple<string, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<string, int, FSharpList<string>>>> clo = new EagleConverters.DeviceFolder(this.x, this.files_count, this.PackagesSection, text, designator, length, item_desc, item_name);
+                // The filtered devices are materialised into a list before the fold, so
+                // DeviceSequence is enumerated exactly once here.
+                FSharpList<XElement> devices = SeqModule.ToList<XElement>(new EagleConverters.DeviceSequence(this.x, chldNode, null, 0, null));
+                // The text accumulator restarts empty for each set. The device count and the
+                // package-name list carry across sets within the file.
+                Tuple<string, int, FSharpList<string>> tupledArg2 = ListModule.Fold<XElement, Tuple<string, int, FSharpList<string>>>(clo, new Tuple<string, int, FSharpList<string>>("", devicesNum, fSharpList), devices);
+                FSharpList<string> item = tupledArg2.Item3;
+                string item1 = tupledArg2.Item1;
+                int item2 = tupledArg2.Item2;
+                StatusWindow staticStatus = this.x.m_staticStatus;
+                FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, deviceset %d of %d"));
+                // m is 0-based, so the first set reports "deviceset 0 of N". N counts every child
+                // of devicesets.
+                staticStatus.MSetWindowText(FSharpFunc<string, int>.InvokeFast<int, string>(new EagleConverters.ForwardIntFunc3(format1), this.InputFile, m, this.DeviceSetsNum));
+                this.file_devices.Write(item1);
+                return new Tuple<int, int, FSharpList<string>>(item2, m + 1, item);
+            }
+        }
+        /// <summary>
+        /// Every layer element scanned before the match must have a name attribute; a nameless one
+        /// throws NullReferenceException. The comparison is exact and case-sensitive.
+        /// </summary>
+        [Serializable]
+        internal sealed class LayerNameMatcher : FSharpFunc<XElement, bool>
+        {
+            public CEagleImporter x;
+
+            public string eagle_layer;
+
+            [DebuggerNonUserCode]
+            internal LayerNameMatcher(CEagleImporter x, string eagle_layer)
+            {
+                this.x = x;
+                this.eagle_layer = eagle_layer;
+            }
+            public override bool Invoke(XElement l)
+            {
+                return string.Equals(l.Attribute(this.x.xns("name")).Value.ToString(), this.eagle_layer);
+            }
+        }
+        /// <summary>
+        /// Turns one LAYER_MAP entry "NAME:DEST" into (number of the Eagle layer named NAME in this
+        /// file, DEST). The text before the colon is the Eagle layer name that gets looked up. The
+        /// text after it is returned unchanged as the destination layer.
+        /// </summary>
+        [Serializable]
+        internal sealed class LayerMapParser : FSharpFunc<string, Tuple<int, string>>
+        {
+            public CEagleImporter x;
+
+            public XElement LayersSection;
+
+            [DebuggerNonUserCode]
+            internal LayerMapParser(CEagleImporter x, XElement LayersSection)
+            {
+                this.x = x;
+                this.LayersSection = LayersSection;
+            }
+            public override Tuple<int, string> Invoke(string layer_map)
+            {
+                // The first group is greedy, so it takes everything up to the last colon. For
+                // example, "a:b:c" gives ("a:b", "c"). An entry with no colon, or with nothing on
+                // one side of it such as "a:" or ":b", fails the match and raises the parsing
+                // failure.
+                Match match = Regex.Match(layer_map, "(.+):(.+)");
+                Tuple<string, string> tuple;
+                if (match.Success)
+                {
+                    tuple = new Tuple<string, string>(match.Groups[1].ToString(), match.Groups[2].ToString());
+                }
+                else
+                {
+                    string messageText = "Error parsing layer mapping";
+                    throw Operators.Failure(messageText);
+                }
+                string item = tuple.Item2;
+                string dest_layer = tuple.Item1;
+                // Find throws KeyNotFoundException when no layer carries this exact,
+                // case-sensitive name. It stops at the first layer that matches.
+                XElement arg_thd = SeqModule.Find<XElement>(new EagleConverters.LayerNameMatcher(this.x, dest_layer), this.LayersSection.Elements());
+                // The number attribute must be integer text. int.Parse throws FormatException
+                // otherwise and parses with the current culture.
+                int layerNumber = int.Parse(arg_thd.Attribute(this.x.xns("number")).Value.ToString());
+                return new Tuple<int, string>(layerNumber, item);
+            }
+        }
+        /// <summary>
+        /// Tests the same condition as LayerNumberEquals: the map entry's Eagle layer number equals
+        /// the one captured.
+        /// </summary>
+        [Serializable]
+        internal sealed class LayerNumberMatcher : FSharpFunc<Tuple<int, string>, bool>
+        {
+            public int eagle_layer;
+
+            [DebuggerNonUserCode]
+            internal LayerNumberMatcher(int eagle_layer)
+            {
+                this.eagle_layer = eagle_layer;
+            }
+            public override bool Invoke(Tuple<int, string> l)
+            {
+                return (l.Item1 == this.eagle_layer);
+            }
+        }
+        /// <summary>
+        /// Maps an Eagle layer number to its destination layer name. If two map entries share a
+        /// number, the earlier one wins. An unmapped number makes ListModule.Find throw
+        /// KeyNotFoundException.
+        /// </summary>
+        [Serializable]
+        internal sealed class LayerNameLookup : FSharpFunc<int, string>
+        {
+            public FSharpList<Tuple<int, string>> NumberLayerMap;
+
+            [DebuggerNonUserCode]
+            internal LayerNameLookup(FSharpList<Tuple<int, string>> NumberLayerMap)
+            {
+                this.NumberLayerMap = NumberLayerMap;
+            }
+            public override string Invoke(int eagle_layer)
+            {
+                return ListModule.Find<Tuple<int, string>>(new EagleConverters.LayerNumberMatcher(eagle_layer), this.NumberLayerMap).Item2;
+            }
+        }
+        /// <summary>
+        /// Produces the layer attribute text only when the mapped layer equals P2P_ATTRIBUTE_LAYER.
+        /// Every other destination layer gives an empty string, so the attribute, when present,
+        /// always carries that one value.
+        /// </summary>
+        [Serializable]
+        internal sealed class P2PLayerAttr : FSharpFunc<string, string>
+        {
+            public CEagleImporter x;
+
+            [DebuggerNonUserCode]
+            internal P2PLayerAttr(CEagleImporter x)
+            {
+                this.x = x;
+            }
+            public override string Invoke(string p2p_layer)
+            {
+                if (string.Equals(p2p_layer, this.x.P2P_ATTRIBUTE_LAYER))
+                {
+                    return ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>(" layer=\"%s\"")).Invoke(this.x.P2P_ATTRIBUTE_LAYER);
+                }
+                return "";
+            }
+        }
+        /// <summary>
+        /// Yields the four doubles x1, y1, x2, y2 in that order. RectangleConverter reads them by
+        /// position, so reordering this list changes which corner each index picks.
+        /// </summary>
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed class WireCoordSequence : GeneratedSequenceBase<double>
+        {
+            public CEagleImporter x;
+
+            public XElement elem;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<string> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public double current;
+
+            public WireCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            {
+                this.x = x;
+                this.elem = elem;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
+
+            public override int GenerateNext(ref IEnumerable<double> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x1", "y1", "x2", "y2" });
+                            this.@enum = attrNames.GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        if (this.@enum.MoveNext())
+                        {
+                            string attrName = this.@enum.Current;
+                            this.StateIndex = 2;
+                            this.current = this.x.GetAttrDoubleNative(attrName, this.elem);
+                            return 1;
+                        }
+                    }
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = 0.0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = 0.0;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override double LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<double> GetFreshEnumerator()
+            {
+                return new EagleConverters.WireCoordSequence(this.x, this.elem, null, 0, 0.0);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage1 : FSharpFunc<string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage1(FSharpFunc<string, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(string arg60)
+            {
+                return this.Inner.Invoke(arg60);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage2 : FSharpFunc<double, FSharpFunc<string, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<string, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage2(FSharpFunc<double, FSharpFunc<string, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, string> Invoke(double arg50)
+            {
+                FSharpFunc<string, string> clo = this.Inner.Invoke(arg50);
+                return new EagleConverters.CurriedStage1(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage3 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage3(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg40)
+            {
+                FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg40);
+                return new EagleConverters.CurriedStage2(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage4 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage4(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg30)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg30);
+                return new EagleConverters.CurriedStage3(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg20)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage4(clo);
+            }
+        }
+        /// <summary>
+        /// Peels the five doubles of the rectangle format, in the order startX, startY, endX, endY,
+        /// width, before the layer attribute string.
+        /// </summary>
+        [Serializable]
+        internal sealed class CurriedStage6 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage6(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg10)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage5(clo);
+            }
+        }
+        /// <summary>
+        /// Emits a rectangle as a moveto to the first corner followed by a rectto to the opposite
+        /// corner, with Y negated. For example, x1=0, y1=1, x2=2, y2=3 gives moveto x="0.000"
+        /// y="-1.000" and rectto x="2.000" y="-3.000". No width attribute is read; AdjustLineWidth
+        /// receives 0.0. NoPoint is always returned, so a rectangle never supplies the designator
+        /// anchor.
+        /// </summary>
+        [Serializable]
+        internal sealed class RectangleConverter : FSharpFunc<XElement, Tuple<string, Point>>
+        {
+            public CEagleImporter x;
+
+            public int SomeAllowedLayer;
+
+            public FSharpFunc<int, string> GetPad2PadLayer;
+
+            public FSharpFunc<string, string> MakeLayerAttr;
+
+            [DebuggerNonUserCode]
+            internal RectangleConverter(CEagleImporter x, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
+            {
+                this.x = x;
+                this.SomeAllowedLayer = SomeAllowedLayer;
+                this.GetPad2PadLayer = GetPad2PadLayer;
+                this.MakeLayerAttr = MakeLayerAttr;
+            }
+            public override Tuple<string, Point> Invoke(XElement elem)
+            {
+                string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string arg_thd = this.MakeLayerAttr.Invoke(eagle_layer);
+                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence(this.x, elem, null, 0, 0.0));
+                // The indices follow WireCoordSequence's order x1, y1, x2, y2, which differs from
+                // the order used for wires.
+                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(0.0, eagle_layer));
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><rectto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
+                EagleConverters.CurriedStage6 format2 = new EagleConverters.CurriedStage6(clo);
+                FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(format2, tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, tuple.Item5);
+                return new Tuple<string, Point>(clo2.Invoke(arg_thd), this.x.NoPoint);
+            }
+        }
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed class CircleCoordSequence : GeneratedSequenceBase<double>
+        {
+            public CEagleImporter x;
+
+            public XElement elem;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<string> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public double current;
+
+            public CircleCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            {
+                this.x = x;
+                this.elem = elem;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
+
+            public override int GenerateNext(ref IEnumerable<double> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            // Yields x, y, radius, width in that order. CircleConverter reads
+                            // index 3 as the width passed to AdjustLineWidth.
+                            IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x", "y", "radius", "width" });
+                            this.@enum = attrNames.GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        if (this.@enum.MoveNext())
+                        {
+                            string attrName = this.@enum.Current;
+                            this.StateIndex = 2;
+                            this.current = this.x.GetAttrDoubleNative(attrName, this.elem);
+                            return 1;
+                        }
+                    }
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = 0.0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = 0.0;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override double LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<double> GetFreshEnumerator()
+            {
+                return new EagleConverters.CircleCoordSequence(this.x, this.elem, null, 0, 0.0);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage7 : FSharpFunc<string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage7(FSharpFunc<string, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(string arg50)
+            {
+                return this.Inner.Invoke(arg50);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage8 : FSharpFunc<double, FSharpFunc<string, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<string, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage8(FSharpFunc<double, FSharpFunc<string, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, string> Invoke(double arg40)
+            {
+                FSharpFunc<string, string> clo = this.Inner.Invoke(arg40);
+                return new EagleConverters.CurriedStage7(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage9 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage9(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg30)
+            {
+                FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg30);
+                return new EagleConverters.CurriedStage8(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage10 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage10(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg20)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage9(clo);
+            }
+        }
+        /// <summary>
+        /// Peels the circle format's four doubles, x, y, radius and width, before the layer
+        /// attribute string.
+        /// </summary>
+        [Serializable]
+        internal sealed class CurriedStage11 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage11(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg10)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage10(clo);
+            }
+        }
+        /// <summary>
+        /// Emits a circle as a moveto to the centre followed by a circle with radius and width.
+        /// Only Y is negated, and the radius is printed unchanged. For example, y=2.5 becomes
+        /// y="-2.500". The width goes through AdjustLineWidth with the mapped layer.
+        /// </summary>
+        [Serializable]
+        internal sealed class CircleConverter : FSharpFunc<XElement, Tuple<string, Point>>
+        {
+            public CEagleImporter x;
+
+            public int SomeAllowedLayer;
+
+            public FSharpFunc<int, string> GetPad2PadLayer;
+
+            public FSharpFunc<string, string> MakeLayerAttr;
+
+            [DebuggerNonUserCode]
+            internal CircleConverter(CEagleImporter x, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
+            {
+                this.x = x;
+                this.SomeAllowedLayer = SomeAllowedLayer;
+                this.GetPad2PadLayer = GetPad2PadLayer;
+                this.MakeLayerAttr = MakeLayerAttr;
+            }
+            public override Tuple<string, Point> Invoke(XElement elem)
+            {
+                string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string arg_fth = this.MakeLayerAttr.Invoke(eagle_layer);
+                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.CircleCoordSequence(this.x, elem, null, 0, 0.0));
+                Tuple<double, double, double, double> tuple = new Tuple<double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], this.x.AdjustLineWidth(fSharpList[3], eagle_layer));
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>, Unit, string, string, Tuple<double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><circle r=\"%.2f\" width=\"%.2f\"%s/>"));
+                return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<double, double, string, string>(new EagleConverters.CurriedStage11(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, arg_fth), this.x.NoPoint);
+            }
+        }
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed class LineCoordSequence : GeneratedSequenceBase<double>
+        {
+            public CEagleImporter x;
+
+            public XElement elem;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<string> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public double current;
+
+            public LineCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            {
+                this.x = x;
+                this.elem = elem;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
+
+            public override int GenerateNext(ref IEnumerable<double> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            // Yields x1, x2, y1, y2. This order is not the one WireCoordSequence
+                            // uses, and WireArcConverter's indices depend on it.
+                            IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x1", "x2", "y1", "y2", "width" });
+                            this.@enum = attrNames.GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        if (this.@enum.MoveNext())
+                        {
+                            string attrName = this.@enum.Current;
+                            this.StateIndex = 2;
+                            this.current = this.x.GetAttrDoubleNative(attrName, this.elem);
+                            return 1;
+                        }
+                    }
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = 0.0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = 0.0;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override double LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<double> GetFreshEnumerator()
+            {
+                return new EagleConverters.LineCoordSequence(this.x, this.elem, null, 0, 0.0);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage12 : FSharpFunc<string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage12(FSharpFunc<string, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(string arg70)
+            {
+                return this.Inner.Invoke(arg70);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage13 : FSharpFunc<double, FSharpFunc<string, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<string, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage13(FSharpFunc<double, FSharpFunc<string, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, string> Invoke(double arg60)
+            {
+                FSharpFunc<string, string> clo = this.Inner.Invoke(arg60);
+                return new EagleConverters.CurriedStage12(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage14 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage14(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg50)
+            {
+                FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg50);
+                return new EagleConverters.CurriedStage13(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage15 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage15(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg40)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg40);
+                return new EagleConverters.CurriedStage14(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage16 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage16(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg30)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg30);
+                return new EagleConverters.CurriedStage15(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage17 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage17(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg20)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage16(clo);
+            }
+        }
+        /// <summary>
+        /// Peels the arc format's six doubles. The sixth is curve, which WireArcConverter supplies
+        /// together with the layer attribute in a second InvokeFast call.
+        /// </summary>
+        [Serializable]
+        internal sealed class CurriedStage18 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage18(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Invoke(double arg10)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage17(clo);
+            }
+        }
+        /// <summary>
+        /// Emits a curved wire as a moveto to (x1, -y1) followed by an arcto to (x2, -y2), with
+        /// width and curve. curve is read separately and printed as read.
+        /// </summary>
+        [Serializable]
+        internal sealed class WireArcConverter : FSharpFunc<XElement, Tuple<string, Point>>
+        {
+            public CEagleImporter x;
+
+            public int SomeAllowedLayer;
+
+            public FSharpFunc<int, string> GetPad2PadLayer;
+
+            public FSharpFunc<string, string> MakeLayerAttr;
+
+            [DebuggerNonUserCode]
+            internal WireArcConverter(CEagleImporter x, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
+            {
+                this.x = x;
+                this.SomeAllowedLayer = SomeAllowedLayer;
+                this.GetPad2PadLayer = GetPad2PadLayer;
+                this.MakeLayerAttr = MakeLayerAttr;
+            }
+            public override Tuple<string, Point> Invoke(XElement elem)
+            {
+                string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string layerAttr = this.MakeLayerAttr.Invoke(eagle_layer);
+                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.LineCoordSequence(this.x, elem, null, 0, 0.0));
+                // LineCoordSequence yields x1, x2, y1, y2, so indices 0 and 1 are the X values and
+                // 2 and 3 are the Y values. The format below is fed startX, startY, endX, endY to
+                // put each pair back together.
+                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(fSharpList[4], eagle_layer));
+                double startX = tuple.Item1;
+                double endX = tuple.Item2;
+                double startY = tuple.Item3;
+                double endY = tuple.Item4;
+                double width = tuple.Item5;
+                double curve = this.x.GetAttrDouble("curve", elem);
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><arcto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\" curve=\"%.2f\"%s/>"));
+                EagleConverters.CurriedStage18 format2 = new EagleConverters.CurriedStage18(clo);
+                FSharpFunc<double, FSharpFunc<string, string>> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<double, FSharpFunc<string, string>>>(format2, startX, startY, endX, endY, width);
+                return new Tuple<string, Point>(FSharpFunc<double, string>.InvokeFast<string>(clo2, curve, layerAttr), this.x.NoPoint);
+            }
+        }
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed class WireCoordSequence2 : GeneratedSequenceBase<double>
+        {
+            public CEagleImporter x;
+
+            public XElement elem;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<string> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public double current;
+
+            public WireCoordSequence2(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            {
+                this.x = x;
+                this.elem = elem;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
+
+            public override int GenerateNext(ref IEnumerable<double> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            // Uses the same x1, x2, y1, y2 order as LineCoordSequence, because
+                            // WireConverter indexes it the same way.
+                            IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x1", "x2", "y1", "y2", "width" });
+                            this.@enum = attrNames.GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        if (this.@enum.MoveNext())
+                        {
+                            string attrName = this.@enum.Current;
+                            this.StateIndex = 2;
+                            this.current = this.x.GetAttrDoubleNative(attrName, this.elem);
+                            return 1;
+                        }
+                    }
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = 0.0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = 0.0;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override double LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<double> GetFreshEnumerator()
+            {
+                return new EagleConverters.WireCoordSequence2(this.x, this.elem, null, 0, 0.0);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage19 : FSharpFunc<string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage19(FSharpFunc<string, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(string arg60)
+            {
+                return this.Inner.Invoke(arg60);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage20 : FSharpFunc<double, FSharpFunc<string, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<string, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage20(FSharpFunc<double, FSharpFunc<string, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, string> Invoke(double arg50)
+            {
+                FSharpFunc<string, string> clo = this.Inner.Invoke(arg50);
+                return new EagleConverters.CurriedStage19(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage21 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage21(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg40)
+            {
+                FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg40);
+                return new EagleConverters.CurriedStage20(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage22 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage22(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg30)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg30);
+                return new EagleConverters.CurriedStage21(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage23 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage23(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg20)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage22(clo);
+            }
+        }
+        /// <summary>
+        /// Peels the straight-wire format's five doubles before the layer attribute string.
+        /// </summary>
+        [Serializable]
+        internal sealed class CurriedStage24 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage24(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg10)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage23(clo);
+            }
+        }
+        /// <summary>
+        /// Sends a wire without a curve straight to a lineto and hands every other wire to the arc
+        /// converter.
+        /// </summary>
+        [Serializable]
+        internal sealed class WireConverter : FSharpFunc<XElement, Tuple<string, Point>>
+        {
+            public CEagleImporter x;
+
+            public int SomeAllowedLayer;
+
+            public FSharpFunc<int, string> GetPad2PadLayer;
+
+            public FSharpFunc<string, string> MakeLayerAttr;
+
+            public FSharpFunc<XElement, Tuple<string, Point>> ConvertWireArc;
+
+            [DebuggerNonUserCode]
+            internal WireConverter(CEagleImporter x, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr, FSharpFunc<XElement, Tuple<string, Point>> ConvertWireArc)
+            {
+                this.x = x;
+                this.SomeAllowedLayer = SomeAllowedLayer;
+                this.GetPad2PadLayer = GetPad2PadLayer;
+                this.MakeLayerAttr = MakeLayerAttr;
+                this.ConvertWireArc = ConvertWireArc;
+            }
+            public override Tuple<string, Point> Invoke(XElement elem)
+            {
+                string text;
+                try
+                {
+                    // A missing curve attribute makes Attribute return null. The resulting
+                    // NullReferenceException is caught and treated as empty, and a curve=""
+                    // attribute is treated the same way.
+                    text = elem.Attribute(this.x.xns("curve")).Value.ToString();
+                }
+                catch (Exception)
+                {
+                    text = "";
+                }
+                if (string.Equals(text, ""))
+                {
+                    string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                    string layerAttr = this.MakeLayerAttr.Invoke(eagle_layer);
+                    FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence2(this.x, elem, null, 0, 0.0));
+                    // This uses the same x1, x2, y1, y2 order as the arc path. For example, x1=1,
+                    // y1=2, x2=3, y2=4 gives moveto x="1.000" y="-2.000" and lineto x="3.000"
+                    // y="-4.000".
+                    Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(fSharpList[4], eagle_layer));
+                    double startX = tuple.Item1;
+                    double endX = tuple.Item2;
+                    double startY = tuple.Item3;
+                    double endY = tuple.Item4;
+                    double width = tuple.Item5;
+                    FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><lineto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
+                    EagleConverters.CurriedStage24 format2 = new EagleConverters.CurriedStage24(clo);
+                    FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(format2, startX, startY, endX, endY, width);
+                    return new Tuple<string, Point>(clo2.Invoke(layerAttr), this.x.NoPoint);
+                }
+                return this.ConvertWireArc.Invoke(elem);
+            }
+        }
+        [Serializable]
+        internal sealed class LayerNumberEquals : FSharpFunc<Tuple<int, string>, bool>
+        {
+            public int Layer;
+
+            [DebuggerNonUserCode]
+            internal LayerNumberEquals(int Layer)
+            {
+                this.Layer = Layer;
+            }
+            public override bool Invoke(Tuple<int, string> l)
+            {
+                return (l.Item1 == this.Layer);
+            }
+        }
+        /// <summary>
+        /// Folds the children of one package element into (draw text, SMD count, PAD count, anchor
+        /// point). Elements whose layer number has no LAYER_MAP entry are skipped whole. That
+        /// includes element kinds the switch below would otherwise reject as unknown.
+        /// </summary>
+        [Serializable]
+        internal sealed class DrawCommandFolder : OptimizedClosures.FSharpFunc<Tuple<string, int, int, Point>, XElement, Tuple<string, int, int, Point>>
+        {
+            public CEagleImporter x;
+
+            public FSharpList<Tuple<int, string>> NumberLayerMap;
+
+            public int SomeAllowedLayer;
+
+            public FSharpFunc<XElement, Tuple<string, Point>> ConvertRectangle;
+
+            public FSharpFunc<XElement, Tuple<string, Point>> ConvertCircle;
+
+            public FSharpFunc<XElement, Tuple<string, Point>> ConvertWire;
+
+            [DebuggerNonUserCode]
+            internal DrawCommandFolder(CEagleImporter x, FSharpList<Tuple<int, string>> NumberLayerMap, int SomeAllowedLayer, FSharpFunc<XElement, Tuple<string, Point>> ConvertRectangle, FSharpFunc<XElement, Tuple<string, Point>> ConvertCircle, FSharpFunc<XElement, Tuple<string, Point>> ConvertWire)
+            {
+                this.x = x;
+                this.NumberLayerMap = NumberLayerMap;
+                this.SomeAllowedLayer = SomeAllowedLayer;
+                this.ConvertRectangle = ConvertRectangle;
+                this.ConvertCircle = ConvertCircle;
+                this.ConvertWire = ConvertWire;
+            }
+            public override Tuple<string, int, int, Point> Invoke(Tuple<string, int, int, Point> tupledArg, XElement elem)
+            {
+                string text = tupledArg.Item1;
+                int num = tupledArg.Item2;
+                int num2 = tupledArg.Item3;
+                Point point = tupledArg.Item4;
+                Tuple<string, int, int, Point> result = new Tuple<string, int, int, Point>(text, num, num2, point);
+                string dev_set_name = elem.Name.ToString();
+                // This repeats the exact call the rectangle, circle and wire converters make. A
+                // layer that passes the Exists check here is therefore always found by
+                // LayerNameLookup inside those converters.
+                int eagle_layer = this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem);
+                FSharpFunc<Tuple<int, string>, bool> clo = new EagleConverters.LayerNumberEquals(eagle_layer);
+                if (ListModule.Exists<Tuple<int, string>>(clo, this.NumberLayerMap))
+                {
+                    Tuple<Tuple<string, Point>, int, int> tupleFound;
+                    string key = dev_set_name;
+                    // The switch is on the result of dr(key), not on the raw element name.
+                    // Anything it does not list throws, and the message carries the raw element
+                    // name from key.
+                    switch (this.x.dr(key))
+                    {
+                        case "SMD":
+                            // Only SMD adds 1 to the second counter and only PAD adds 1 to the
+                            // third; every other kind adds 0. PackageWriter compares these two
+                            // counts to choose SMT or PTH.
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.x.ConvertSmd(elem), 1, 0);
+                            break;
+                        case "WIRE":
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertWire.Invoke(elem), 0, 0);
+                            break;
+                        case "PAD":
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.x.ConvertPad(elem), 0, 1);
+                            break;
+                        case "TEXT":
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.x.ConvertText(elem), 0, 0);
+                            break;
+                        case "CIRCLE":
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertCircle.Invoke(elem), 0, 0);
+                            break;
+                        case "RECTANGLE":
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertRectangle.Invoke(elem), 0, 0);
+                            break;
+                        case "HOLE":
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.x.ConvertHole(elem), 0, 0);
+                            break;
+                        // DESCRIPTION and POLYGON are accepted so they do not hit the
+                        // unknown-command throw, but they contribute no text.
+                        case "DESCRIPTION":
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.x.NoPoint), 0, 0);
+                            break;
+                        case "POLYGON":
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.x.NoPoint), 0, 0);
+                            break;
+                        default:
+                            throw new Exception(ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("Unknown draw command %s")).Invoke(key));
+                    }
+                    string item = tupleFound.Item1.Item1;
+                    int item2 = tupleFound.Item2;
+                    int item3 = tupleFound.Item3;
+                    Point item4 = tupleFound.Item1.Item2;
+                    string newText;
+                    // Empty converter output appends nothing, not even the newline, so skipped
+                    // kinds leave no blank lines inside draw.
+                    if (string.Equals(item, ""))
+                    {
+                        newText = text;
+                    }
+                    else
+                    {
+                        newText = text + item + "\n";
+                    }
+                    Point point2;
+                    // The first element in document order that returns an initialized point fixes
+                    // the anchor. Points from later elements are ignored even when they are
+                    // initialized.
+                    if (point.InitializedFlag)
+                    {
+                        point2 = point;
+                    }
+                    else
+                    {
+                        point2 = item4;
+                    }
+                    return new Tuple<string, int, int, Point>(newText, num + item2, num2 + item3, point2);
+                }
+                // For an unmapped layer the state comes back unchanged, so the element leaves no
+                // trace in the text, the counts or the anchor.
+                return result;
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage25 : FSharpFunc<double, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage25(FSharpFunc<double, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(double arg20)
+            {
+                return this.Inner.Invoke(arg20);
+            }
+        }
+        /// <summary>
+        /// Peels the designator's x and y, both printed with two decimals.
+        /// </summary>
+        [Serializable]
+        internal sealed class CurriedStage26 : FSharpFunc<double, FSharpFunc<double, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage26(FSharpFunc<double, FSharpFunc<double, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, string> Invoke(double arg10)
+            {
+                FSharpFunc<double, string> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage25(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage27 : FSharpFunc<int, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage27(FSharpFunc<int, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(int arg30)
+            {
+                return this.Inner.Invoke(arg30);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage28 : FSharpFunc<int, FSharpFunc<int, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, FSharpFunc<int, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage28(FSharpFunc<int, FSharpFunc<int, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, string> Invoke(int arg20)
+            {
+                FSharpFunc<int, string> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage27(clo);
+            }
+        }
+        /// <summary>
+        /// Peels the file label and the two integers for the "footprint %d of %d" status text.
+        /// </summary>
+        [Serializable]
+        internal sealed class CurriedStage29 : FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage29(FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string arg10)
+            {
+                FSharpFunc<int, FSharpFunc<int, string>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage28(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class FootprintNameMatcher : FSharpFunc<string, bool>
+        {
+            public string FootprintName;
+
+            [DebuggerNonUserCode]
+            internal FootprintNameMatcher(string FootprintName)
+            {
+                this.FootprintName = FootprintName;
+            }
+            public override bool Invoke(string p)
+            {
+                return string.Equals(p, this.FootprintName);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage30 : FSharpFunc<string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage30(FSharpFunc<string, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(string arg30)
+            {
+                return this.Inner.Invoke(arg30);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage31 : FSharpFunc<string, FSharpFunc<string, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<string, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage31(FSharpFunc<string, FSharpFunc<string, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, string> Invoke(string arg20)
+            {
+                FSharpFunc<string, string> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage30(clo);
+            }
+        }
+        /// <summary>
+        /// Peels the three strings of the package-only device line: tag, description and package.
+        /// </summary>
+        [Serializable]
+        internal sealed class CurriedStage32 : FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage32(FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg10)
+            {
+                FSharpFunc<string, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage31(clo);
+            }
+        }
+        /// <summary>
+        /// Writes one footprint element per package element and returns the next footprint index. A
+        /// package that no device referenced also gets a device line of its own, so every footprint
+        /// can be reached from the devices file.
+        /// </summary>
+        [Serializable]
+        internal sealed class PackageWriter : OptimizedClosures.FSharpFunc<int, XElement, int>
+        {
+            public CEagleImporter x;
+
+            public StreamWriter file_devices;
+
+            public StreamWriter file_packages;
+
+            public int files_count;
+
+            public int NumPackages;
+
+            public string InputFile;
+
+            public FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> ConvertOneEagleItem;
+
+            public FSharpList<string> PackageRefs;
+
+            [DebuggerNonUserCode]
+            internal PackageWriter(CEagleImporter x, StreamWriter file_devices, StreamWriter file_packages, int files_count, int NumPackages, string InputFile, FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> ConvertOneEagleItem, FSharpList<string> PackageRefs)
+            {
+                this.x = x;
+                this.file_devices = file_devices;
+                this.file_packages = file_packages;
+                this.files_count = files_count;
+                this.NumPackages = NumPackages;
+                this.InputFile = InputFile;
+                this.ConvertOneEagleItem = ConvertOneEagleItem;
+                this.PackageRefs = PackageRefs;
+            }
+            public override int Invoke(int num_footprints, XElement elem)
+            {
+                // Children are converted in document order, so draw commands keep the order of the
+                // source package. The fold starts from NoPoint with zero counts and empty text.
+                Tuple<string, int, int, Point> converted = SeqModule.Fold<XElement, Tuple<string, int, int, Point>>(this.ConvertOneEagleItem, new Tuple<string, int, int, Point>("", 0, 0, this.x.NoPoint), elem.Elements());
+                int smdCount = converted.Item2;
+                int padCount = converted.Item3;
+                string text = converted.Item1;
+                Point item2 = converted.Item4;
+                // The package name attribute is read only after the fold. A package without one
+                // still has its children converted before the NullReferenceException from .Value.
+                string text2 = elem.Attribute(this.x.xns("name")).Value.ToString();
+                string fp_id = this.x.MakeFootprintID(text2, this.files_count);
+                string string_designator;
+                // A designator is written only when some child gave an initialized anchor. It sits
+                // half the text length right of the anchor and one shift below it. For example,
+                // anchor (1.00, 3.00) with DesignatoTextLen 2.0 and DesignatorVerticalShift 0.5
+                // gives x="2.00" y="2.50".
+                if (item2.InitializedFlag)
+                {
+                    double designatorX = item2.CoordX + (this.x.DesignatoTextLen / 2.0);
+                    double designatorY = item2.CoordY - this.x.DesignatorVerticalShift;
+                    FSharpFunc<double, FSharpFunc<double, string>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, string>>, Unit, string, string, Tuple<double, double>>("<designator x=\"%.2f\" y=\"%.2f\" />\n"));
+                    string_designator = FSharpFunc<double, double>.InvokeFast<string>(new EagleConverters.CurriedStage26(clo), designatorX, designatorY);
+                }
+                else
+                {
+                    string_designator = "";
+                }
+                StatusWindow staticStatus = this.x.m_staticStatus;
+                FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, footprint %d of %d"));
+                // num_footprints starts at 0, so the first package reports "footprint 0 of N",
+                // where N counts every child of packages.
+                staticStatus.MSetWindowText(FSharpFunc<string, int>.InvokeFast<int, string>(new EagleConverters.CurriedStage29(format1), this.InputFile, num_footprints, this.NumPackages));
+                string string_smd_or_pth;
+                // Strictly more SMD than PAD elements gives SMT. A tie gives PTH, and that
+                // includes a package with neither. For example, 2 SMD and 2 PAD give PTH.
+                if (smdCount > padCount)
+                {
+                    string_smd_or_pth = "SMT";
+                }
+                else
+                {
+                    string_smd_or_pth = "PTH";
+                }
+                // The footprint id itself is the element name. The opening and closing tags both
+                // come from fp_id, so they always match.
+                this.file_packages.Write(string.Concat(new string[]
+                {
+                    "<",
+                    fp_id,
+                    " smtype=\"",
+                    string_smd_or_pth,
+                    "\"",
+                    ">\n<draw>\n",
+                    text,
+                    "</draw>\n",
+                    string_designator,
+                    "</",
+                    fp_id
+                }) + ">\n");
+                FSharpFunc<string, bool> clo2 = new EagleConverters.FootprintNameMatcher(text2);
+                // PackageRefs holds the package attribute values of every device that
+                // DeviceSequence kept, compared exactly and case-sensitively. The standalone line
+                // uses dname "U" and fp_id both as the tag and as the package. Its desc is the
+                // package name with underscores and spaces undoubled and then trimmed.
+                if (!ListModule.Exists<string>(clo2, this.PackageRefs))
+                {
+                    string package_name = this.x.TrimStr(this.x.UndoubleSpaces(this.x.UndoubleUnderscores(text2)));
+                    FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> clo4 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>, Unit, string, string, Tuple<string, string, string>>("<%s desc=\"%s\" dname=\"U\" package=\"%s\"/>\n"));
+                    this.file_devices.Write(FSharpFunc<string, string>.InvokeFast<string, string>(new EagleConverters.CurriedStage32(clo4), fp_id, package_name, fp_id));
+                }
+                return num_footprints + 1;
+            }
+        }
+        [Serializable]
+        internal sealed class LibraryFileProcessor : OptimizedClosures.FSharpFunc<Tuple<int, int, int>, string, Tuple<int, int, int>>
+        {
+            public CEagleImporter x;
+
+            public StreamWriter file_devices;
+
+            public StreamWriter file_packages;
+
+            [DebuggerNonUserCode]
+            internal LibraryFileProcessor(CEagleImporter x, StreamWriter file_devices, StreamWriter file_packages)
+            {
+                this.x = x;
+                this.file_devices = file_devices;
+                this.file_packages = file_packages;
+            }
+            public override Tuple<int, int, int> Invoke(Tuple<int, int, int> tupledArg, string eagle_library_filename)
+            {
+                int filesCount = tupledArg.Item1;
+                int num = tupledArg.Item2;
+                int num2 = tupledArg.Item3;
+                // With DtdProcessing.Ignore and no XmlResolver, a DOCTYPE is skipped and no
+                // external DTD or entity is fetched. IgnoreWhitespace drops whitespace-only text
+                // nodes while loading.
+                XmlReaderSettings readerSettings = new XmlReaderSettings
+                {
+                    DtdProcessing = DtdProcessing.Ignore,
+                    XmlResolver = null,
+                    IgnoreWhitespace = true
+                };
+                XDocument xdocument;
+                // The reader is disposed as soon as the document is loaded. The whole file is then
+                // held as an XDocument for the rest of this call.
+                using (XmlReader reader = XmlReader.Create(eagle_library_filename, readerSettings))
+                {
+                    xdocument = XDocument.Load(reader);
+                }
+                // The file is expected to contain drawing, with layers and library below it, and
+                // packages and devicesets below library.
+                XElement chldNode = this.x.GetChldNode("drawing", xdocument.Root);
+                XElement chldNode2 = this.x.GetChldNode("layers", chldNode);
+                XElement chldNode3 = this.x.GetChldNode("library", chldNode);
+                XElement chldNode4 = this.x.GetChldNode("packages", chldNode3);
+                int num3 = SeqModule.Length<XElement>(chldNode4.Elements());
+                XElement chldNode5 = this.x.GetChldNode("devicesets", chldNode3);
+                int num4 = SeqModule.Length<XElement>(chldNode5.Elements());
+                Tuple<string, string> fileDirAndName = this.x.GetFileDirAndName(eagle_library_filename);
+                string item = fileDirAndName.Item2;
+
+                // The same file index reaches both DeviceSetFolder and PackageWriter. A device's
+                // package reference and the footprint element it names are therefore built by
+                // MakeFootprintID from the same (package name, file index) pair.
+                FSharpFunc<Tuple<int, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<int, int, FSharpList<string>>>> convertOneDeviceSet = new EagleConverters.DeviceSetFolder(this.x, this.file_devices, filesCount, chldNode4, num4, item);
+                FSharpFunc<string, Tuple<int, string>> map_layer = new EagleConverters.LayerMapParser(this.x, chldNode2);
+                // Each LAYER_MAP entry is resolved against this file's own layers section, so the
+                // same map can give different layer numbers in different files. Map runs eagerly.
+                // Any entry whose Eagle layer name is missing from this file throws here, before
+                // either fold starts.
+                FSharpList<Tuple<int, string>> numberLayerMap = ListModule.Map<string, Tuple<int, string>>(map_layer, this.x.LAYER_MAP);
+                // The Eagle layer number of the first LAYER_MAP entry is passed into every
+                // GetAttrInt("layer", ...) call made by the converters and the folder. An empty
+                // LAYER_MAP makes this index throw, and nothing has been written for this file at
+                // that point.
+                Tuple<int, string> tuple = numberLayerMap[0];
+                int param_1_item = tuple.Item1;
+                FSharpFunc<int, string> getPad2PadLayer = new EagleConverters.LayerNameLookup(numberLayerMap);
+                FSharpFunc<string, string> MakeLayerAttr = new EagleConverters.P2PLayerAttr(this.x);
+                FSharpFunc<XElement, Tuple<string, Point>> convertRectangle = new EagleConverters.RectangleConverter(this.x, param_1_item, getPad2PadLayer, MakeLayerAttr);
+                FSharpFunc<XElement, Tuple<string, Point>> convertCircle = new EagleConverters.CircleConverter(this.x, param_1_item, getPad2PadLayer, MakeLayerAttr);
+                // The names run opposite to the types here. convertWire holds the
+                // WireArcConverter, and convertWireArc holds the WireConverter that wraps it. Only
+                // convertWireArc is passed to DrawCommandFolder, where it is stored as
+                // ConvertWire. So every WIRE element first goes through the curve check, and only
+                // elements with a non-empty curve attribute reach the arc converter.
+                FSharpFunc<XElement, Tuple<string, Point>> convertWire = new EagleConverters.WireArcConverter(this.x, param_1_item, getPad2PadLayer, MakeLayerAttr);
+                FSharpFunc<XElement, Tuple<string, Point>> convertWireArc = new EagleConverters.WireConverter(this.x, param_1_item, getPad2PadLayer, MakeLayerAttr, convertWire);
+                FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> convertOneEagleItem = new EagleConverters.DrawCommandFolder(this.x, numberLayerMap, param_1_item, convertRectangle, convertCircle, convertWireArc);
+                // The device sets must be folded before any package is written. The package-name
+                // list this fold returns (item4) is what PackageWriter checks to decide whether a
+                // package still needs a device line of its own. All device lines for this file
+                // therefore land in file_devices before the package-only lines.
+                Tuple<int, int, FSharpList<string>> tupledArg2 = SeqModule.Fold<XElement, Tuple<int, int, FSharpList<string>>>(convertOneDeviceSet, new Tuple<int, int, FSharpList<string>>(0, 0, FSharpList<string>.Empty), chldNode5.Elements());
+                FSharpList<string> item4 = tupledArg2.Item3;
+                int item5 = tupledArg2.Item1;
+                FSharpFunc<int, FSharpFunc<XElement, int>> packageWriter = new EagleConverters.PackageWriter(this.x, this.file_devices, this.file_packages, filesCount, num3, item, convertOneEagleItem, item4);
+                int footprintsCount = SeqModule.Fold<XElement, int>(packageWriter, 0, chldNode4.Elements());
+                // This returns (files processed, footprints so far, devices so far). The device
+                // count includes only devices that DeviceSequence kept, not the package-only lines
+                // PackageWriter adds.
+                return new Tuple<int, int, int>(filesCount + 1, num + footprintsCount, num2 + item5);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage33 : FSharpFunc<int, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage33(FSharpFunc<int, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(int arg30)
+            {
+                return this.Inner.Invoke(arg30);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage34 : FSharpFunc<int, FSharpFunc<int, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, FSharpFunc<int, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage34(FSharpFunc<int, FSharpFunc<int, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, string> Invoke(int arg20)
+            {
+                FSharpFunc<int, string> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage33(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage35 : FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage35(FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(int arg10)
+            {
+                FSharpFunc<int, FSharpFunc<int, string>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage34(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage36 : FSharpFunc<string, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage36(FSharpFunc<string, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(string arg30)
+            {
+                return this.Inner.Invoke(arg30);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage37 : FSharpFunc<string, FSharpFunc<string, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<string, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage37(FSharpFunc<string, FSharpFunc<string, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, string> Invoke(string arg20)
+            {
+                FSharpFunc<string, string> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage36(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage38 : FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage38(FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg10)
+            {
+                FSharpFunc<string, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage37(clo);
+            }
+        }
+        /// <summary>
+        /// expr is a regular expression, not literal text, so its metacharacters take effect. For
+        /// example, expr "\s+" turns "a b" into "ab". The shared Instance holds no state.
+        /// </summary>
+        [Serializable]
+        internal sealed class RegexRemover : OptimizedClosures.FSharpFunc<string, string, string>
+        {
+            [DebuggerNonUserCode]
+            internal RegexRemover()
+            {
+            }
+            public override string Invoke(string expr, string text)
+            {
+                return Regex.Replace(text, expr, "");
+            }
+
+            internal static readonly EagleConverters.RegexRemover Instance = new EagleConverters.RegexRemover();
+        }
+        /// <summary>
+        /// XName.ToString yields "{namespace}local" for a namespaced element. A bare name therefore
+        /// matches only elements with no namespace.
+        /// </summary>
+        [Serializable]
+        internal sealed class ElementNameMatcher : FSharpFunc<XElement, bool>
+        {
+            public string name;
+
+            [DebuggerNonUserCode]
+            internal ElementNameMatcher(string name)
+            {
+                this.name = name;
+            }
+            public override bool Invoke(XElement elem)
+            {
+                return string.Equals(elem.Name.ToString(), this.name);
+            }
+        }
+        /// <summary>
+        /// An element without the named attribute throws NullReferenceException here instead of
+        /// simply not matching. The value comparison is exact and case-sensitive.
+        /// </summary>
+        [Serializable]
+        internal sealed class AttrValueMatcher : FSharpFunc<XElement, bool>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter @this;
+
+            public string attr_name;
+
+            public string attr_value;
+            public override bool Invoke(XElement elem)
+            {
+                return string.Equals(elem.Attribute(this.@this.xns(this.attr_name)).Value.ToString(), this.attr_value);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage39 : FSharpFunc<string, Unit>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, Unit> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage39(FSharpFunc<string, Unit> inner)
+            {
+                this.Inner = inner;
+            }
+            public override Unit Invoke(string arg20)
+            {
+                return this.Inner.Invoke(arg20);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage40 : FSharpFunc<string, FSharpFunc<string, Unit>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<string, Unit>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage40(FSharpFunc<string, FSharpFunc<string, Unit>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<string, Unit> Invoke(string arg10)
+            {
+                FSharpFunc<string, Unit> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage39(clo);
+            }
+        }
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed partial class DesignatorCoordSequence : GeneratedSequenceBase<double>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter @this;
+
+            public XElement elem;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<string> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public double current;
+
+            public override int GenerateNext(ref IEnumerable<double> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            // Yields x, y, dx, dy in that order. Consumers read the values by
+                            // position.
+                            IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x", "y", "dx", "dy" });
+                            this.@enum = attrNames.GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        if (this.@enum.MoveNext())
+                        {
+                            string attrName = this.@enum.Current;
+                            this.StateIndex = 2;
+                            this.current = this.@this.GetAttrDoubleNative(attrName, this.elem);
+                            return 1;
+                        }
+                    }
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = 0.0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = 0.0;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override double LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<double> GetFreshEnumerator()
+            {
+                return new EagleConverters.DesignatorCoordSequence(this.@this, this.elem, null, 0, 0.0);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage41 : FSharpFunc<double, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage41(FSharpFunc<double, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(double arg60)
+            {
+                return this.Inner.Invoke(arg60);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage42 : FSharpFunc<double, FSharpFunc<double, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage42(FSharpFunc<double, FSharpFunc<double, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, string> Invoke(double arg50)
+            {
+                FSharpFunc<double, string> clo = this.Inner.Invoke(arg50);
+                return new EagleConverters.CurriedStage41(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage43 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage43(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg40)
+            {
+                FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg40);
+                return new EagleConverters.CurriedStage42(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage44 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage44(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg30)
+            {
+                FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg30);
+                return new EagleConverters.CurriedStage43(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage45 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage45(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg20)
+            {
+                FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage44(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage46 : FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage46(FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string arg10)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage45(clo);
+            }
+        }
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed partial class HoleCoordSequence : GeneratedSequenceBase<double>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter @this;
+
+            public XElement elem;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<string> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public double current;
+
+            public override int GenerateNext(ref IEnumerable<double> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            // Yields x, y, drill in that order.
+                            IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x", "y", "drill" });
+                            this.@enum = attrNames.GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        if (this.@enum.MoveNext())
+                        {
+                            string attrName = this.@enum.Current;
+                            this.StateIndex = 2;
+                            this.current = this.@this.GetAttrDoubleNative(attrName, this.elem);
+                            return 1;
+                        }
+                    }
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = 0.0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = 0.0;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override double LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<double> GetFreshEnumerator()
+            {
+                return new EagleConverters.HoleCoordSequence(this.@this, this.elem, null, 0, 0.0);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage47 : FSharpFunc<double, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage47(FSharpFunc<double, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(double arg60)
+            {
+                return this.Inner.Invoke(arg60);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage48 : FSharpFunc<double, FSharpFunc<double, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage48(FSharpFunc<double, FSharpFunc<double, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, string> Invoke(double arg50)
+            {
+                FSharpFunc<double, string> clo = this.Inner.Invoke(arg50);
+                return new EagleConverters.CurriedStage47(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage49 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage49(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg40)
+            {
+                FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg40);
+                return new EagleConverters.CurriedStage48(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage50 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage50(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg30)
+            {
+                FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg30);
+                return new EagleConverters.CurriedStage49(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage51 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage51(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg20)
+            {
+                FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage50(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage52 : FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage52(FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string arg10)
+            {
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage51(clo);
+            }
+        }
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed partial class PadDrillCoordSequence : GeneratedSequenceBase<double>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter @this;
+
+            public XElement elem;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<string> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public double current;
+
+            public override int GenerateNext(ref IEnumerable<double> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            // Yields x, y, drill in that order, the same list as
+                            // HoleCoordSequence.
+                            IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x", "y", "drill" });
+                            this.@enum = attrNames.GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        if (this.@enum.MoveNext())
+                        {
+                            string attrName = this.@enum.Current;
+                            this.StateIndex = 2;
+                            this.current = this.@this.GetAttrDoubleNative(attrName, this.elem);
+                            return 1;
+                        }
+                    }
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = 0.0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = 0.0;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override double LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<double> GetFreshEnumerator()
+            {
+                return new EagleConverters.PadDrillCoordSequence(this.@this, this.elem, null, 0, 0.0);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage53 : FSharpFunc<double, string>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, string> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage53(FSharpFunc<double, string> inner)
+            {
+                this.Inner = inner;
+            }
+            public override string Invoke(double arg50)
+            {
+                return this.Inner.Invoke(arg50);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage54 : FSharpFunc<double, FSharpFunc<double, string>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, string>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage54(FSharpFunc<double, FSharpFunc<double, string>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, string> Invoke(double arg40)
+            {
+                FSharpFunc<double, string> clo = this.Inner.Invoke(arg40);
+                return new EagleConverters.CurriedStage53(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage55 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage55(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg30)
+            {
+                FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg30);
+                return new EagleConverters.CurriedStage54(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage56 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage56(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg20)
+            {
+                FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg20);
+                return new EagleConverters.CurriedStage55(clo);
+            }
+        }
+        [Serializable]
+        internal sealed class CurriedStage57 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Inner;
+
+            [DebuggerNonUserCode]
+            internal CurriedStage57(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
+            {
+                this.Inner = inner;
+            }
+            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg10)
+            {
+                FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg10);
+                return new EagleConverters.CurriedStage56(clo);
+            }
+        }
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        internal sealed partial class PointCoordSequence : GeneratedSequenceBase<double>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public CEagleImporter @this;
+
+            public XElement elem;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public IEnumerator<string> @enum;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public int StateIndex;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public double current;
+
+            public override int GenerateNext(ref IEnumerable<double> next)
+            {
+                if (this.StateIndex != 3)
+                {
+                    if (this.StateIndex != 1)
+                    {
+                        if (this.StateIndex != 2)
+                        {
+                            // Yields x then y.
+                            IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x", "y" });
+                            this.@enum = attrNames.GetEnumerator();
+                            this.StateIndex = 1;
+                        }
+                        if (this.@enum.MoveNext())
+                        {
+                            string attrName = this.@enum.Current;
+                            this.StateIndex = 2;
+                            this.current = this.@this.GetAttrDoubleNative(attrName, this.elem);
+                            return 1;
+                        }
+                    }
+                    this.StateIndex = 3;
+                    LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                    this.@enum = null;
+                }
+                this.current = 0.0;
+                return 0;
+            }
+
+            public override void Close()
+            {
+                Exception closeError = null;
+                while (this.StateIndex != 3)
+                {
+                    try
+                    {
+                        if (this.StateIndex != 0)
+                        {
+                            this.StateIndex = 3;
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<string>>(this.@enum);
+                        }
+                        this.StateIndex = 3;
+                        this.current = 0.0;
+                    }
+                    catch (Exception ex)
+                    {
+                        closeError = ex;
+                    }
+                }
+                if (closeError != null)
+                {
+                    throw closeError;
+                }
+            }
+
+            public override bool CheckClose
+            {
+                get
+                {
+                    switch (this.StateIndex)
+                    {
+                        case 0:
+                        case 3:
+                            return false;
+                        default:
+                            return true;
+                    }
+                }
+            }
+            [DebuggerNonUserCode]
+            public override double LastGenerated
+            {
+                get { return this.current; }
+            }
+            [DebuggerNonUserCode]
+            public override IEnumerator<double> GetFreshEnumerator()
+            {
+                return new EagleConverters.PointCoordSequence(this.@this, this.elem, null, 0, 0.0);
+            }
+        }
+    }
+}

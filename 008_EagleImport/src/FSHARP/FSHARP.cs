@@ -1,0 +1,590 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using Microsoft.FSharp.Core;
+
+namespace FSHARP
+{
+    using Microsoft.FSharp.Collections;
+    using Microsoft.FSharp.Core;
+    using System;
+    using System.Diagnostics;
+    using System.Diagnostics.CodeAnalysis;
+
+    /// <summary>
+    /// Immutable record of four edges plus a set/unset flag. The constructor stores values as
+    /// given: nothing checks that left ≤ right or top ≤ bottom, or that the values are finite.
+    /// </summary>
+    [Serializable]
+    [CompilationMapping(SourceConstructFlags.RecordType)]
+    public sealed class Rect : IEquatable<Rect>, IStructuralEquatable, IComparable<Rect>, IComparable, IStructuralComparable
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly double LeftEdge;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly double RightEdge;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly double TopEdge;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly double BottomEdge;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly bool InitializedFlag;
+
+        /// <summary>
+        /// The CompilationMapping index gives the record field order that F# reflection and
+        /// printing follow: left, right, top, bottom, Initialized.
+        /// </summary>
+        [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 0)]
+        public double left
+        {
+            get
+            {
+                return this.LeftEdge;
+            }
+        }
+
+        [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1)]
+        public double right
+        {
+            get
+            {
+                return this.RightEdge;
+            }
+        }
+
+        [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 2)]
+        public double top
+        {
+            get
+            {
+                return this.TopEdge;
+            }
+        }
+
+        [CompilationMapping(SourceConstructFlags.Field, 3), DebuggerNonUserCode]
+        public double bottom
+        {
+            get
+            {
+                return this.BottomEdge;
+            }
+        }
+
+        [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 4)]
+        public bool Initialized
+        {
+            get
+            {
+                return this.InitializedFlag;
+            }
+        }
+
+        /// <summary>
+        /// No validation; the flag is stored independently of the edge values.
+        /// </summary>
+        public Rect(double left, double right, double top, double bottom, bool initialized)
+        {
+            this.LeftEdge = left;
+            this.RightEdge = right;
+            this.TopEdge = top;
+            this.BottomEdge = bottom;
+            this.InitializedFlag = initialized;
+        }
+
+        /// <summary>
+        /// "%+A" produces F# structured text that lists each field by name. A new format object is
+        /// built on every call.
+        /// </summary>
+        public override string ToString()
+        {
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<Rect, string>>(new PrintfFormat<FSharpFunc<Rect, string>, Unit, string, string, Rect>("%+A")).Invoke(this);
+        }
+
+        public int CompareTo(Rect obj)
+        {
+            if (this != null)
+            {
+                if (obj != null)
+                {
+                    int num;
+                    // Lexicographic order: left, then right, top, bottom, and the flag only when
+                    // all four edges tie. For example, (0, 5, …) sorts after (0, 3, …) because
+                    // right decides.
+                    num = LanguagePrimitives.GenericComparer.Compare(this.LeftEdge, obj.LeftEdge);
+                    if (num < 0)
+                    {
+                        return num;
+                    }
+                    if (num > 0)
+                    {
+                        return num;
+                    }
+
+                    int num2;
+                    num2 = LanguagePrimitives.GenericComparer.Compare(this.RightEdge, obj.RightEdge);
+                    if (num2 < 0)
+                    {
+                        return num2;
+                    }
+                    if (num2 > 0)
+                    {
+                        return num2;
+                    }
+                    int num3;
+                    num3 = LanguagePrimitives.GenericComparer.Compare(this.TopEdge, obj.TopEdge);
+                    if (num3 < 0)
+                    {
+                        return num3;
+                    }
+                    if (num3 > 0)
+                    {
+                        return num3;
+                    }
+
+                    int num4;
+                    num4 = LanguagePrimitives.GenericComparer.Compare(this.BottomEdge, obj.BottomEdge);
+                    if (num4 < 0)
+                    {
+                        return num4;
+                    }
+                    if (num4 > 0)
+                    {
+                        return num4;
+                    }
+
+                    // false sorts before true, so an uninitialized Rect orders ahead of an
+                    // otherwise identical initialized one.
+                    return LanguagePrimitives.GenericComparer.Compare(this.InitializedFlag, obj.InitializedFlag);
+                }
+                // A non-null Rect sorts after null; two nulls compare as 0.
+                return 1;
+            }
+            if (obj != null)
+            {
+                return -1;
+            }
+            return 0;
+        }
+
+        public int CompareTo(object obj)
+        {
+            // A non-Rect argument throws InvalidCastException; null passes the cast and takes the
+            // null branch.
+            return this.CompareTo((Rect)obj);
+        }
+
+        public int CompareTo(object obj, IComparer comp)
+        {
+            // Same ordering as CompareTo(Rect), but each field goes through comp, so the caller
+            // decides how doubles and bools order.
+            Rect rect = (Rect)obj;
+            if (this != null)
+            {
+                if ((Rect)obj != null)
+                {
+                    int num;
+                    num = comp.Compare(this.LeftEdge, rect.LeftEdge);
+                    if (num < 0)
+                    {
+                        return num;
+                    }
+                    if (num > 0)
+                    {
+                        return num;
+                    }
+
+                    int num2;
+                    num2 = comp.Compare(this.RightEdge, rect.RightEdge);
+                    if (num2 < 0)
+                    {
+                        return num2;
+                    }
+                    if (num2 > 0)
+                    {
+                        return num2;
+                    }
+                    int num3;
+                    num3 = comp.Compare(this.TopEdge, rect.TopEdge);
+                    if (num3 < 0)
+                    {
+                        return num3;
+                    }
+                    if (num3 > 0)
+                    {
+                        return num3;
+                    }
+
+                    int num4;
+                    num4 = comp.Compare(this.BottomEdge, rect.BottomEdge);
+                    if (num4 < 0)
+                    {
+                        return num4;
+                    }
+                    if (num4 > 0)
+                    {
+                        return num4;
+                    }
+
+                    return comp.Compare(this.InitializedFlag, rect.InitializedFlag);
+                }
+                return 1;
+            }
+            if ((Rect)obj != null)
+            {
+                return -1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Uses the same comparer for every field, so two records that comp reports equal field by
+        /// field always get the same hash.
+        /// </summary>
+        public int GetHashCode(IEqualityComparer comp)
+        {
+            if (this != null)
+            {
+                int num;
+                num = 0;
+                // Fields are folded in reverse declaration order, so LeftEdge is mixed in last.
+                // Each step adds the constant, the field hash and (num << 6) + (num >> 2); with
+                // num = 4 that tail is 256 + 1 = 257. Overflow wraps silently, and >> is an
+                // arithmetic shift, so a negative num stays negative.
+                num = (-1640531527 + comp.GetHashCode(this.InitializedFlag) + ((num << 6) + (num >> 2)));
+
+                num = (-1640531527 + comp.GetHashCode(this.BottomEdge) + ((num << 6) + (num >> 2)));
+
+                num = (-1640531527 + comp.GetHashCode(this.TopEdge) + ((num << 6) + (num >> 2)));
+
+                num = (-1640531527 + comp.GetHashCode(this.RightEdge) + ((num << 6) + (num >> 2)));
+
+                return -1640531527 + comp.GetHashCode(this.LeftEdge) + ((num << 6) + (num >> 2));
+            }
+            return 0;
+        }
+
+        public override int GetHashCode()
+        {
+            // Hashing goes through the F# generic comparer, keeping it in step with structural
+            // equality used by F# collections.
+            return this.GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+        }
+
+        public bool Equals(object obj, IEqualityComparer comp)
+        {
+            if (this != null)
+            {
+                Rect rect;
+                // Any object that is not a Rect, including null, yields false.
+                rect = (obj as Rect);
+                if (rect != null)
+                {
+                    Rect rect2;
+                    rect2 = rect;
+                    if (comp.Equals(this.LeftEdge, rect2.LeftEdge))
+                    {
+                        if (comp.Equals(this.RightEdge, rect2.RightEdge))
+                        {
+                            if (comp.Equals(this.TopEdge, rect2.TopEdge))
+                            {
+                                if (comp.Equals(this.BottomEdge, rect2.BottomEdge))
+                                {
+                                    return comp.Equals(this.InitializedFlag, rect2.InitializedFlag);
+                                }
+                                return false;
+                            }
+                            return false;
+                        }
+                        return false;
+                    }
+                    return false;
+                }
+                return false;
+            }
+            // Reached only when this is null; equal only to another null.
+            return obj == null;
+        }
+
+        public bool Equals(Rect obj)
+        {
+            if (this != null)
+            {
+                if (obj != null)
+                {
+                    // Plain == on doubles means an edge holding NaN never matches, so such a Rect
+                    // is not Equals to itself. -0.0 and 0.0 compare equal here.
+                    if (this.LeftEdge == obj.LeftEdge)
+                    {
+                        if (this.RightEdge == obj.RightEdge)
+                        {
+                            if (this.TopEdge == obj.TopEdge)
+                            {
+                                if (this.BottomEdge == obj.BottomEdge)
+                                {
+                                    return this.InitializedFlag == obj.InitializedFlag;
+                                }
+                                return false;
+                            }
+                            return false;
+                        }
+                        return false;
+                    }
+                    return false;
+                }
+                return false;
+            }
+            // Reached only when this is null; true exactly when obj is null too.
+            return !(obj != null);
+        }
+
+        public override bool Equals(object obj)
+        {
+            Rect rect;
+            rect = (obj as Rect);
+            // Null and other types give false; otherwise this defers to the typed overload and its
+            // == semantics.
+            if (rect != null)
+            {
+                Rect value;
+                value = rect;
+                return this.Equals(value);
+            }
+            return false;
+        }
+    }
+
+
+    /// <summary>
+    /// Immutable record of two coordinates plus a set/unset flag, with the same equality, ordering
+    /// and hashing pattern as Rect.
+    /// </summary>
+    [Serializable]
+    [CompilationMapping(SourceConstructFlags.RecordType)]
+    public sealed class Point : IEquatable<Point>, IStructuralEquatable, IComparable<Point>, IComparable, IStructuralComparable
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly double CoordX;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly double CoordY;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal readonly bool InitializedFlag;
+
+        [CompilationMapping(SourceConstructFlags.Field, 0), DebuggerNonUserCode]
+        public double x
+        {
+            get
+            {
+                return this.CoordX;
+            }
+        }
+
+        [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1)]
+        public double y
+        {
+            get
+            {
+                return this.CoordY;
+            }
+        }
+
+        [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 2)]
+        public bool Initialized
+        {
+            get
+            {
+                return this.InitializedFlag;
+            }
+        }
+
+        /// <summary>
+        /// No validation; x and y are kept even when initialized is false, and they still take part
+        /// in equality and ordering.
+        /// </summary>
+        public Point(double x, double y, bool initialized)
+        {
+            this.CoordX = x;
+            this.CoordY = y;
+            this.InitializedFlag = initialized;
+        }
+
+        public override string ToString()
+        {
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<Point, string>>(new PrintfFormat<FSharpFunc<Point, string>, Unit, string, string, Point>("%+A")).Invoke(this);
+        }
+
+        public int CompareTo(Point obj)
+        {
+            if (this != null)
+            {
+                if (obj != null)
+                {
+                    int num;
+                    // Orders by x, then y, then the flag, where false comes before true. The first
+                    // nonzero result is returned unchanged.
+                    num = LanguagePrimitives.GenericComparer.Compare(this.CoordX, obj.CoordX);
+                    if (num < 0)
+                    {
+                        return num;
+                    }
+                    if (num > 0)
+                    {
+                        return num;
+                    }
+
+                    int num2;
+                    num2 = LanguagePrimitives.GenericComparer.Compare(this.CoordY, obj.CoordY);
+                    if (num2 < 0)
+                    {
+                        return num2;
+                    }
+                    if (num2 > 0)
+                    {
+                        return num2;
+                    }
+
+
+                    return LanguagePrimitives.GenericComparer.Compare(this.InitializedFlag, obj.InitializedFlag);
+                }
+                // A non-null Point sorts after null.
+                return 1;
+            }
+            if (obj != null)
+            {
+                return -1;
+            }
+            return 0;
+        }
+
+        public int CompareTo(object obj)
+        {
+            // Throws InvalidCastException for a non-Point argument; null goes to the null branch.
+            return this.CompareTo((Point)obj);
+        }
+
+        public int CompareTo(object obj, IComparer comp)
+        {
+            // Each field goes through the supplied comparer instead of the F# generic one.
+            Point rect = (Point)obj;
+            if (this != null)
+            {
+                if ((Point)obj != null)
+                {
+                    int num;
+                    num = comp.Compare(this.CoordX, rect.CoordX);
+                    if (num < 0)
+                    {
+                        return num;
+                    }
+                    if (num > 0)
+                    {
+                        return num;
+                    }
+
+                    int num2;
+                    num2 = comp.Compare(this.CoordY, rect.CoordY);
+                    if (num2 < 0)
+                    {
+                        return num2;
+                    }
+                    if (num2 > 0)
+                    {
+                        return num2;
+                    }
+                    return comp.Compare(this.InitializedFlag, rect.InitializedFlag);
+                }
+                return 1;
+            }
+            if ((Point)obj != null)
+            {
+                return -1;
+            }
+            return 0;
+        }
+
+
+
+        public int GetHashCode(IEqualityComparer comp)
+        {
+            if (this != null)
+            {
+                int num;
+                num = 0;
+                // Same fold as Rect: flag first, then y, then x, with wrapping int arithmetic.
+                num = (-1640531527 + comp.GetHashCode(this.InitializedFlag) + ((num << 6) + (num >> 2)));
+
+                num = (-1640531527 + comp.GetHashCode(this.CoordY) + ((num << 6) + (num >> 2)));
+
+                return -1640531527 + comp.GetHashCode(this.CoordX) + ((num << 6) + (num >> 2));
+            }
+            return 0;
+        }
+
+        public override int GetHashCode()
+        {
+            return this.GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+        }
+
+        public bool Equals(object obj, IEqualityComparer comp)
+        {
+            if (this != null)
+            {
+                Point rect;
+                rect = (obj as Point);
+                if (rect != null)
+                {
+                    Point rect2;
+                    rect2 = rect;
+                    if (comp.Equals(this.CoordX, rect2.CoordX))
+                    {
+                        if (comp.Equals(this.CoordY, rect2.CoordY))
+                        {
+                            return comp.Equals(this.InitializedFlag, rect2.InitializedFlag);
+                        }
+                        return false;
+                    }
+                    return false;
+                }
+                return false;
+            }
+            return obj == null;
+        }
+
+        public bool Equals(Point obj)
+        {
+            if (this != null)
+            {
+                if (obj != null)
+                {
+                    // Plain == on doubles: a NaN coordinate makes a Point unequal to itself, while
+                    // -0.0 and 0.0 match.
+                    if (this.CoordX == obj.CoordX)
+                    {
+                        if (this.CoordY == obj.CoordY)
+                        {
+                            return this.InitializedFlag == obj.InitializedFlag;
+                        }
+                        return false;
+                    }
+                    return false;
+                }
+                return false;
+            }
+            return !(obj != null);
+        }
+
+        public override bool Equals(object obj)
+        {
+            Point rect;
+            // Returns false for null or any other type, then defers to the typed Equals.
+            rect = (obj as Point);
+            if (rect != null)
+            {
+                Point value;
+                value = rect;
+                return this.Equals(value);
+            }
+            return false;
+        }
+    }
+}
