@@ -101,13 +101,13 @@ internal class MOrdering
 }
 internal class MJLCPCB
 {
-    public static RALTEVIO.JLCPCB jlcpcb = null;
+    public static RALTEVIO.PcbPricingClient jlcpcb = null;
 
     public static void Init()
     {
         if(jlcpcb == null)
         { 
-            jlcpcb = new RALTEVIO.JLCPCB();
+            jlcpcb = new RALTEVIO.PcbPricingClient();
         }
     }
 
@@ -140,13 +140,13 @@ internal class MJLCPCB
 }
 internal class MPCBWay
 {
-    public static RALTEVIO.DormeNex dormenex = null;
+    public static RALTEVIO.LeadTimeDescriptionShortener dormenex = null;
 
     public static void Init()
     {
         if(dormenex == null)
         { 
-            dormenex = new RALTEVIO.DormeNex();
+            dormenex = new RALTEVIO.LeadTimeDescriptionShortener();
         }
     }
 
