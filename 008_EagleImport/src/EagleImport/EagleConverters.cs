@@ -616,7 +616,7 @@ namespace EagleImport
                 FSharpList<string> item = tupledArg2.Item3;
                 string item1 = tupledArg2.Item1;
                 int item2 = tupledArg2.Item2;
-                StatusWindow staticStatus = this.x.m_staticStatus;
+                CMWnd staticStatus = this.x.m_staticStatus;
                 FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, deviceset %d of %d"));
                 // m is 0-based, so the first set reports "deviceset 0 of N". N counts every child
                 // of devicesets.
@@ -2147,7 +2147,7 @@ namespace EagleImport
                 {
                     string_designator = "";
                 }
-                StatusWindow staticStatus = this.x.m_staticStatus;
+                CMWnd staticStatus = this.x.m_staticStatus;
                 FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, footprint %d of %d"));
                 // num_footprints starts at 0, so the first package reports "footprint 0 of N",
                 // where N counts every child of packages.
@@ -2435,6 +2435,14 @@ namespace EagleImport
             public string attr_name;
 
             public string attr_value;
+
+            [DebuggerNonUserCode]
+            internal AttrValueMatcher(CEagleImporter @this, string attr_name, string attr_value)
+            {
+                this.@this = @this;
+                this.attr_name = attr_name;
+                this.attr_value = attr_value;
+            }
             public override bool Invoke(XElement elem)
             {
                 return string.Equals(elem.Attribute(this.@this.xns(this.attr_name)).Value.ToString(), this.attr_value);
@@ -2491,6 +2499,15 @@ namespace EagleImport
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
+
+            public DesignatorCoordSequence(CEagleImporter @this, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            {
+                this.@this = @this;
+                this.elem = elem;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
 
             public override int GenerateNext(ref IEnumerable<double> next)
             {
@@ -2693,6 +2710,15 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
+            public HoleCoordSequence(CEagleImporter @this, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            {
+                this.@this = @this;
+                this.elem = elem;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
+
             public override int GenerateNext(ref IEnumerable<double> next)
             {
                 if (this.StateIndex != 3)
@@ -2893,6 +2919,15 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
+            public PadDrillCoordSequence(CEagleImporter @this, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            {
+                this.@this = @this;
+                this.elem = elem;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
+
             public override int GenerateNext(ref IEnumerable<double> next)
             {
                 if (this.StateIndex != 3)
@@ -3076,6 +3111,15 @@ namespace EagleImport
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
+
+            public PointCoordSequence(CEagleImporter @this, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            {
+                this.@this = @this;
+                this.elem = elem;
+                this.@enum = @enum;
+                this.StateIndex = stateIndex;
+                this.current = current;
+            }
 
             public override int GenerateNext(ref IEnumerable<double> next)
             {
