@@ -23,7 +23,7 @@ namespace FGLOBAL
 		/// One native unit is 0.01 mm, so 1 mm = 100 native, 1 inch = 2540 native and 1 mil = 2.54
 		/// native.
 		/// </summary>
-		public static double ToMm(double x)
+		public static double to_mm(double x)
 		{
 			return x * 0.01;
 		}
@@ -36,7 +36,7 @@ namespace FGLOBAL
 			return 1 / 2540d * x;
 		}
 
-		public static double ToMil(double x)
+		public static double to_mil(double x)
 		{
 			return 1 / 2.54 * x;
 		}
@@ -46,7 +46,7 @@ namespace FGLOBAL
 	[Serializable]
 	[CompilationMapping(SourceConstructFlags.ObjectType)]
 	[Measure]
-	public class Millimetres
+	public class mm
 	{
 		public static double to_native(double x)
 		{
@@ -58,7 +58,7 @@ namespace FGLOBAL
 	[Serializable]
 	[CompilationMapping(SourceConstructFlags.ObjectType)]
 	[Measure]
-	public class Inches
+	public class inch
 	{
 		public static double to_native(double x)
 		{
@@ -119,6 +119,24 @@ namespace FGLOBAL
 		public double top;
 		public double bottom;
 		internal bool defined;
+
+		/// <summary>An empty rectangle when defined is false: the first UnionWith takes the other rectangle's edges.</summary>
+		public FRECTD(bool defined)
+		{
+			this.defined = defined;
+		}
+
+		/// <summary>Reads left, right, top and bottom (four doubles) from native memory.</summary>
+		public FRECTD(IntPtr rect)
+		{
+			double[] r = new double[4];
+			System.Runtime.InteropServices.Marshal.Copy(rect, r, 0, 4);
+			left = r[0];
+			right = r[1];
+			top = r[2];
+			bottom = r[3];
+			defined = true;
+		}
 
 		/// <summary>UnionWith</summary>
 		/// <param name="other_rect">fglobal.FRECTD</param>
@@ -295,6 +313,34 @@ namespace FGLOBAL
 	public abstract class CFEngineObjectBase
 	{
 		internal System.IntPtr m_nthis;
+
+		protected CFEngineObjectBase(System.IntPtr nthis)
+		{
+			m_nthis = nthis;
+		}
+
+		/// <summary>The native object's handle.</summary>
+		public System.IntPtr nthis
+		{
+			get
+			{
+				return m_nthis;
+			}
+		}
+
+		public virtual bool KernelObjectExists => false;
+		public virtual bool IsCircle => false;
+		public virtual bool IsArc => false;
+		public virtual bool IsPad => false;
+		public virtual bool IsHole => false;
+		public virtual bool IsSelfAttribute => false;
+		public virtual bool IsVia => false;
+		public virtual bool IsTrace => false;
+		public virtual bool IsText => false;
+		public virtual bool IsFootprint => false;
+		public virtual bool IsFootprintOld => false;
+		public virtual bool IsFootprintPCB => false;
+		public virtual bool IsGroup => false;
 
 		public int CombineSetParamFlags(FSharpList<SetParamFlagEnumB> flags)
 		{

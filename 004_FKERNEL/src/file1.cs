@@ -13,6 +13,21 @@ namespace FKERNEL
         public System.IntPtr nthis {
             get { return m_this; }
         }
+        /// <summary>
+        /// this_ptr is the native point, position points to its two coordinates (x, y) and stub is
+        /// the handle the callbacks receive.
+        /// </summary>
+        public CFConnectPoint(System.IntPtr this_ptr, System.IntPtr position, System.IntPtr stub)
+        {
+            m_this = this_ptr;
+            m_position = position;
+            mstub = stub;
+        }
+        public void BindFunctions(ConnectPoint_GetConnectedPadDelegate get_connected_pad, ConnectPoint_GetConnected1DLinesDelegate get_connected_1d_lines)
+        {
+            m_GetConnectedPad = get_connected_pad;
+            m_GetConnected1DLines = get_connected_1d_lines;
+        }
         internal ConnectPoint_GetConnectedPadDelegate m_GetConnectedPad;
         internal ConnectPoint_GetConnected1DLinesDelegate m_GetConnected1DLines;
         public FGLOBAL.CFKernelObjectBase[] GetConnected1DLines()
@@ -41,6 +56,38 @@ namespace FKERNEL
     [Serializable]
     public class CFKernelObject : FGLOBAL.CFKernelObjectBase
     {
+        /// <summary>
+        /// stub is the native kernel object handle given to the callbacks; position and endd point
+        /// to two doubles (x, y) each in native memory (endd may be zero for objects with one point).
+        /// </summary>
+        public CFKernelObject(IntPtr stub, IntPtr position, IntPtr endd)
+        {
+            nstub = stub;
+            m_position = position;
+            m_endd = endd;
+        }
+        public void BindFunctions(KernelObject_GetEngineObjectDelegate get_engine_object, KernelObject_GetConnectedPointDelegate get_connected_point)
+        {
+            m_GetEngineObject = FSharpOption<KernelObject_GetEngineObjectDelegate>.Some(get_engine_object);
+            m_GetConnectedPoint = FSharpOption<KernelObject_GetConnectedPointDelegate>.Some(get_connected_point);
+        }
+        public FGLOBAL.CFEngineObjectBase GetEngineObject()
+        {
+            var res = m_GetEngineObject;
+            if (res == null)
+                throw new Exception("m_GetEngineObject not assigned");
+            return res.Value(nstub);
+        }
+        /// <summary>
+        /// The connect point at position (for a line, its A end).
+        /// </summary>
+        public CFConnectPoint GetConnectedPoint()
+        {
+            var res = m_GetConnectedPoint;
+            if (res == null)
+                throw new Exception("m_GetConnectedPoint not assigned");
+            return res.Value(nstub);
+        }
         public Tuple<double, double> position
         {
             get
@@ -82,12 +129,61 @@ namespace FKERNEL
             }
         }
         internal IntPtr m_width;
-        /// <summary>
-        /// This is a separate field from CFKernelObject.nstub, so code holding a base reference
-        /// reads the other one.
-        /// </summary>
-        internal IntPtr nstub;
         internal KernelObject_GetConnectedPointDelegate get_end_connect_point;
+        /// <summary>
+        /// width points to one double in native memory.
+        /// </summary>
+        public CFKernel1DLine(IntPtr stub, IntPtr position, IntPtr endd, IntPtr width) : base(stub, position, endd)
+        {
+            m_width = width;
+        }
+        /// <summary>
+        /// The connect point at endd (the B end).
+        /// </summary>
+        public void BindEndConnectPoint(KernelObject_GetConnectedPointDelegate get_end_connect_point)
+        {
+            this.get_end_connect_point = get_end_connect_point;
+        }
+        public CFConnectPoint GetEndConnectedPoint()
+        {
+            return get_end_connect_point(nstub);
+        }
+        public double length
+        {
+            get
+            {
+                Tuple<double, double> a = position;
+                Tuple<double, double> b = endd;
+                return FGLOBAL.FPOINTD.Distance(a.Item1, a.Item2, b.Item1, b.Item2);
+            }
+        }
+        /// <summary>
+        /// The connect point at the other end of the line from cp.
+        /// </summary>
+        public CFConnectPoint GetOtherPoint(CFConnectPoint cp)
+        {
+            CFConnectPoint a = GetConnectedPoint();
+            if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<CFConnectPoint>(a, cp))
+                return GetEndConnectedPoint();
+            return a;
+        }
+        /// <summary>
+        /// The end of the line that is not at point.
+        /// </summary>
+        public Tuple<double, double> GetPointNotEqual(Tuple<double, double> point)
+        {
+            Tuple<double, double> a = position;
+            if (FGLOBAL.NumUtils.IsCoorEqual(a.Item1, point.Item1) && FGLOBAL.NumUtils.IsCoorEqual(a.Item2, point.Item2))
+                return endd;
+            return a;
+        }
+        /// <summary>
+        /// The engine object (trace) that owns this line.
+        /// </summary>
+        public FGLOBAL.CFEngineObjectBase net_line
+        {
+            get { return GetEngineObject(); }
+        }
     }
     [Serializable]
     public delegate FGLOBAL.CFEngineObjectBase KernelObject_GetEngineObjectDelegate(System.IntPtr p0);

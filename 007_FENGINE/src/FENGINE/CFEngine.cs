@@ -1,7 +1,6 @@
 using FGLOBAL;
 using Microsoft.FSharp.Core;
 using System;
-using static FGLOBAL.TstExt;
 
 namespace FENGINE;
 
@@ -24,5 +23,54 @@ public class CFEngine
     /// None when no design verificator is attached.
     /// </summary>
     internal FSharpOption<CFDesignVerificator> m_DesignVerificator;
+
+    public CFEngine(IntPtr engine, IntPtr object_context, Engine_GetObjectsDelegate get_objects, Engine_GetNetsDelegate get_nets, Engine_EndOpGeneralDelegate end_op_general, Engine_DeleteObjectDelegate delete_object)
+    {
+        EngineHandle = engine;
+        ObjectContext = object_context;
+        GetObjectsCallback = get_objects;
+        GetNetsCallback = get_nets;
+        EndOpGeneralCallback = end_op_general;
+        DeleteObjectCallback = delete_object;
+    }
+
+    public void SetDesignVerificator(CFDesignVerificator verificator)
+    {
+        m_DesignVerificator = FSharpOption<CFDesignVerificator>.Some(verificator);
+    }
+
+    public CFDesignVerificator DesignVerificator
+    {
+        get
+        {
+            var res = m_DesignVerificator;
+            if (res == null)
+                throw new Exception("Design verificator not attached");
+            return res.Value;
+        }
+    }
+
+    public CFEngineObject[] GetObjects(EngineObjectType type)
+    {
+        return GetObjectsCallback(EngineHandle, (int)type);
+    }
+
+    public CFEngineNet[] GetNets()
+    {
+        return GetNetsCallback(EngineHandle);
+    }
+
+    public void DeleteObject(IntPtr obj)
+    {
+        DeleteObjectCallback(EngineHandle, obj);
+    }
+
+    /// <summary>
+    /// Closes the current editing operation in the native engine (one undo step).
+    /// </summary>
+    public void EndOpGeneral()
+    {
+        EndOpGeneralCallback(EngineHandle);
+    }
 
 }

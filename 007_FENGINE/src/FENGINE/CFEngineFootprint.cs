@@ -11,4 +11,8 @@ public class CFEngineFootprint : CFEngineGroup
     /// </summary>
     internal int FootprintFlags;
 
+    public CFEngineFootprint(IntPtr nthis, IntPtr stub, FKERNEL.CFKernelObject kernel) : base(nthis, stub, kernel)
+    {
+    }
+
 }

@@ -32,6 +32,25 @@ namespace FENGINE
 
         internal int InitState;
 
+        public CFEngineFootprintPCB(IntPtr nthis, IntPtr stub, FKERNEL.CFKernelObject kernel) : base(nthis, stub, kernel)
+        {
+            IsSimmetricRows = new FootprintHelpers.SymmetryPredicate(this, false);
+            IsSimmetricCols = new FootprintHelpers.SymmetryPredicateCopy(this, true);
+            InitState = 1;
+        }
+
+        public void BindFootprintFunctions(IntPtr get_pads_func, EngineFootprint_GetPadsDelegate get_pads, IntPtr is_on_top_func, EngineFootprint_IsOnTopDelegate is_on_top, IntPtr get_objects_func, EngineFootprint_GetObjectsDelegate get_objects, IntPtr get_ref_point_func, EngineFootprint_GetRefPointDelegate get_ref_point)
+        {
+            m_GetPadsFunc = get_pads_func;
+            m_GetPads = get_pads;
+            m_IsOnTopFunc = is_on_top_func;
+            m_IsOnTop = is_on_top;
+            m_GetObjectsFunc = get_objects_func;
+            m_GetObjects = get_objects;
+            m_GetRefPointFunc = get_ref_point_func;
+            m_GetRefPoint = get_ref_point;
+        }
+
         /// <summary>
         /// Each public member calls this first. It fails while InitState is still below 1, so the
         /// members cannot be used before the object is fully set up.
@@ -220,6 +239,34 @@ namespace FENGINE
             // The footprint counts as surface-mount only when the first count is strictly larger
             // than the second. A tie, including no pads at all, is treated as not surface-mount.
             return item > item2;
+        }
+
+        internal Tuple<FSharpList<FSharpList<CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>> BuildPadRowsAndCols(CFEngineObject[] pads)
+        {
+            FSharpTypeFunc comparer = FootprintHelpers.ComparerFactory.Instance;
+            FSharpTypeFunc grouper = FootprintHelpers.PointRowFactory.Instance;
+            // Each entry pairs the pad's x and y with the pad, so sorting and grouping work on
+            // positions while the groups keep the pads.
+            FSharpList<Tuple<double, double, CFEngineObject>> p0 = ListModule.OfArray(ArrayModule.Map(FootprintHelpers.PadPositionSelector.Instance, pads));
+
+            var compare_rows = (FSharpFunc<Tuple<double, double, CFEngineObject>, FSharpFunc<Tuple<double, double, CFEngineObject>, int>>)
+                ((FSharpTypeFunc)comparer.Specialize<CFEngineObject>()).Specialize<CFEngineObject>();
+            var sorted_rows = ListModule.SortWith(compare_rows, p0);
+            var group_rows = (FSharpFunc<FSharpList<Tuple<double, double, CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>>)
+                ((FSharpTypeFunc)grouper.Specialize<double>()).Specialize<CFEngineObject>();
+            var rows = group_rows.Invoke(sorted_rows);
+
+            // Columns reuse the same comparer and grouper as rows, with x and y swapped before
+            // sorting.
+            var p1 = ListModule.Map(FootprintHelpers.SwapXYFunc.Instance, p0);
+            var compare_cols = (FSharpFunc<Tuple<double, double, CFEngineObject>, FSharpFunc<Tuple<double, double, CFEngineObject>, int>>)
+                ((FSharpTypeFunc)comparer.Specialize<CFEngineObject>()).Specialize<CFEngineObject>();
+            var sorted_cols = ListModule.SortWith(compare_cols, p1);
+            var group_cols = (FSharpFunc<FSharpList<Tuple<double, double, CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>>)
+                ((FSharpTypeFunc)grouper.Specialize<double>()).Specialize<CFEngineObject>();
+            var cols = group_cols.Invoke(sorted_cols);
+
+            return Tuple.Create(rows, cols);
         }
 
         [CompilationArgumentCounts(new int[] { 1, 1 })]

@@ -1,7 +1,6 @@
 using FGLOBAL;
 using System;
 
-using static FGLOBAL.TstExt;
 
 namespace FENGINE;
 
@@ -12,5 +11,21 @@ public class CFEngineNet : CFEngineObjectBase
     /// Count of current users of this net.
     /// </summary>
     internal int usage_counter;
+
+    public CFEngineNet(IntPtr nthis) : base(nthis)
+    {
+    }
+
+    public void Inc_usage_counter()
+    {
+        usage_counter = usage_counter + 1;
+    }
+
+    public int Get_usage_counter => usage_counter;
+
+    public void Clear_usage_counter()
+    {
+        usage_counter = 0;
+    }
 
 }

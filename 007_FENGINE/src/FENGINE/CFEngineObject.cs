@@ -40,8 +40,18 @@ namespace FENGINE
     internal FSharpOption <FRECTD>   m_TempBoundRect = null;
     internal FSharpList <int>        m_Cells         = null;
 
+    /// <summary>
+    /// nthis is the native object (the handle the engine callbacks receive), stub the handle given
+    /// to the intersection group callback.
+    /// </summary>
+    protected CFEngineObject(IntPtr nthis, IntPtr stub) : base(nthis)
+    {
+      pnthis = nthis;
+      nstub = stub;
+    }
+
     // External kernel object is needed to create engine object properly because engine and kernel objects related to each other
-    public abstract override CFKernelObject GetKernelObject { get; }
+    public abstract CFKernelObject GetKernelObject { get; }
 
 
 
@@ -411,6 +421,11 @@ namespace FENGINE
     {
       internal CFKernelDistanceMeasurer kernelMeasurer;
 
+      public CFDesignVerificator(CFKernelDistanceMeasurer kernel_measurer)
+      {
+        kernelMeasurer = kernel_measurer;
+      }
+
       public CFKernelDistanceMeasurer KernelDistanceMeasurer
       {
         get
@@ -431,6 +446,45 @@ namespace FENGINE
       internal EngineTrace_CancelDestoryConnPointOnDeleteDelegate CancelDestoryConnPointOnDelete;
       internal IntPtr nullptr;
       internal FSharpOption <CFKernel1DLine> m_line;
+
+      public CFEngineTrace(IntPtr nthis, IntPtr stub, CFKernel1DLine line) : base(nthis, stub)
+      {
+        m_line = FSharpOption<CFKernel1DLine>.Some(line);
+      }
+
+      /// <summary>
+      /// pnstub is the native trace handle that set_param and cancel_destroy receive.
+      /// </summary>
+      public void BindTraceFunctions(IntPtr pnstub, EngineTrace_SetParamDelegate set_param, EngineTrace_CancelDestoryConnPointOnDeleteDelegate cancel_destroy_conn_point_on_delete)
+      {
+        this.pnstub = pnstub;
+        this.set_param = set_param;
+        CancelDestoryConnPointOnDelete = cancel_destroy_conn_point_on_delete;
+      }
+
+      public CFKernel1DLine line
+      {
+        get
+        {
+          var res = m_line;
+          if (res == null)
+            throw new Exception("m_line not assigned");
+          return res.Value;
+        }
+      }
+
+      public override CFKernelObject GetKernelObject => line;
+
+      public override bool IsTrace => true;
+
+      /// <summary>
+      /// Moves the trace ends to p1 and p2 (keeping its width); the flags say which end stays
+      /// connected and whether the change is virtual.
+      /// </summary>
+      public void SetParam(Tuple<double, double> p1, Tuple<double, double> p2, FSharpList<SetParamFlagEnumB> flags)
+      {
+        set_param(pnstub, line.width, p1.Item1, p1.Item2, p2.Item1, p2.Item2, CombineSetParamFlags(flags));
+      }
 
       /// <summary>
       /// Returns the master hole of the pad at the far end of co_trace, so the trace can change

@@ -1,7 +1,6 @@
 using System;
 using FGLOBAL;
 
-using static FGLOBAL.TstExt;
 namespace FENGINE
 {
     /// <summary>
@@ -22,6 +21,9 @@ namespace FENGINE
     public delegate double EngineHole_GetHoleDiameterDelegate(IntPtr p, IntPtr p_obj);
 
     public delegate bool EngineLayer_IsTypeOfDelegate(IntPtr p, IntPtr p_obj);
+
+    public delegate CFEngineObjectBase EnginePad_GetMasterHoleDelegate(IntPtr p, IntPtr p_obj);
+    public delegate double EnginePad_GetDiameterDelegate(IntPtr p, IntPtr p_obj);
 
     public delegate FRECTD EngineObject_GetBoundRectDelegate(IntPtr p, IntPtr p_obj);
     public delegate CFEngineObjectBase[] EngineObject_GetIntersectingObjectsDelegate(IntPtr p, IntPtr p_obj);

@@ -80,6 +80,10 @@ internal sealed class CircleTraceCounter : OptimizedClosures.FSharpFunc<Tuple<in
 internal sealed partial class HasSilkPair : FSharpFunc<Unit, bool> {
     public CFEngineFootprintPCB @this;
 
+    internal HasSilkPair(CFEngineFootprintPCB @this) {
+        this.@this = @this;
+    }
+
     public override bool Invoke(Unit unitVar0) {
         FSharpFunc<Tuple<int, int>, FSharpFunc<CFEngineObject, Tuple<int, int>>> counter = CircleTraceCounter.Instance;
         CFEngineObject[] silk = this.@this.GetSilkObjects;
@@ -99,6 +103,12 @@ internal sealed class FootprintTypeResolver : FSharpFunc<CFEngineObject[], Footp
     public CFEngineFootprintPCB @this;
     public bool is_top;
     public FSharpFunc<CFEngineObject[], double> GetDistanceBetweenPads;
+
+    internal FootprintTypeResolver(CFEngineFootprintPCB @this, bool is_top, FSharpFunc<CFEngineObject[], double> GetDistanceBetweenPads) {
+        this.@this = @this;
+        this.is_top = is_top;
+        this.GetDistanceBetweenPads = GetDistanceBetweenPads;
+    }
 
     public override FootprintType Invoke(CFEngineObject[] pads) {
         FSharpFunc<Unit, bool> hasSilkPair = new HasSilkPair(this.@this);
@@ -512,6 +522,19 @@ internal sealed class PointRowGrouper<TKey, TItem> : FSharpFunc<FSharpList<Tuple
         FSharpFunc<Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>, FSharpList<FSharpList<TItem>>> grouper = (FSharpFunc<Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>, FSharpList<FSharpList<TItem>>>)((FSharpTypeFunc)sortFactory.Specialize<TItem>()).Specialize<TKey>();
         return grouper.Invoke(start);
     }
+}
+
+[Serializable]
+internal sealed class PadPositionSelector : FSharpFunc<CFEngineObject, Tuple<double, double, CFEngineObject>> {
+    internal PadPositionSelector() {
+    }
+
+    public override Tuple<double, double, CFEngineObject> Invoke(CFEngineObject pad) {
+        Tuple<double, double> position = pad.GetKernelObject.position;
+        return new Tuple<double, double, CFEngineObject>(position.Item1, position.Item2, pad);
+    }
+
+    internal static readonly PadPositionSelector Instance = new PadPositionSelector();
 }
 
 [Serializable]
