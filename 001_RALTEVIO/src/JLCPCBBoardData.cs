@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Seamless.Windows.Forms;
 using System.Windows.Forms;
 using DateTime = System.DateTime;
-using SeamlessAPI;
 using CYREDEX;
 using System.Security.Cryptography;
 using FGLOBAL;

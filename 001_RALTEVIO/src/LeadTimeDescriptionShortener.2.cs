@@ -23,7 +23,7 @@ namespace RALTEVIO
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             Request = "";
             DormeNexOrderResult Result = new DormeNexOrderResult();
-            CYREDEX.ShowText st = new CYREDEX.ShowText();
+            CYREDEX.WaitWindow st = new CYREDEX.WaitWindow();
             st.SetText("Uploading order data to DormeNex start...");
             st.SetText("Uploading order data to DormeNex start...");
             st.SetTitle("");
@@ -67,9 +67,6 @@ namespace RALTEVIO
 
                 values.Add("comments", comments);
                 values.Add("panelnotes", panelnotes);
-                // Asks the script to answer right away with status "running" and a jobid instead
-                // of holding the connection until the order is done.
-                values.Add("async", "1");
 
                 var requestContent = new MultipartFormDataContent();
                 foreach (string k in values)

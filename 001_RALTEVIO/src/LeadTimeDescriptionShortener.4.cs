@@ -32,6 +32,7 @@ namespace RALTEVIO
                     throw new Exception("Input JSON error: " + ex.Message + "@foruser: Internal error.");
                 }
                 var InputParams = deserializedInput["params"];
+                PricingInput pricingInput = new PricingInput { InputParams = InputParams };
                 var DormeNexInputData = new DormeNexBoardData(deserializedInput["board"], InputParams);
                 ReadParams(InputParams);
 
@@ -41,8 +42,8 @@ namespace RALTEVIO
                     PostArguments.Add("cache_days", "1");
                 // The consolidation factor is sent with one decimal, e.g. 2 becomes "2.0", so
                 // equal values give equal cache signatures.
-                PostArguments.Add("consolidation", String.Format("{0:0.0}", ReadConsolidation(ref InputParams)));
-                PostArguments.Add("jobid", ReadJobId(ref InputParams));
+                PostArguments.Add("consolidation", String.Format("{0:0.0}", ReadConsolidation(ref pricingInput)));
+                PostArguments.Add("jobid", ReadJobId(ref pricingInput));
 
                 // Build request signature (for the internal cache)
                 foreach (string Key in PostArguments.AllKeys)
@@ -182,7 +183,7 @@ namespace RALTEVIO
                         oneResult.ShipDays = (double)oneShipOption["shipDays"]["use"];
                         oneResult.Desc = ShortenLeadTimeDesc(buildTime + ' ' + oneShipOption["shipper"]);
                         oneResult.apifailure = (bool)deserializedServerResponse["apierror"];
-                        oneResult.FabLeadTime = LeadTimeDays + ReadExtraDays(ref InputParams);
+                        oneResult.FabLeadTime = LeadTimeDays + ReadExtraDays(ref pricingInput);
                         oneResult.ShipOptionID = (int)oneShipOption["comboid"];
                         // The lead time is clamped to at least one day, e.g. a decoded 1 day with
                         // -2 extra days gives 1, not -1.

@@ -25,7 +25,7 @@ namespace RALTEVIO
 			Request = "";
 
 			JLCPCBOrderResult orderResult = new JLCPCBOrderResult();
-			ShowText showLog = new ShowText();
+			WaitWindow showLog = new WaitWindow();
 			showLog.SetText("Uploading order data to JLCPCB start...");
 			showLog.SetTitle("");
 			showLog.Show();
@@ -68,8 +68,6 @@ namespace RALTEVIO
 				formFields.Add("user_pwd", par["user_pwd"]);
 
 				formFields.Add("comments", comments);
-
-				formFields.Add("async", "1");
 
 				var formContent = new MultipartFormDataContent();
 

@@ -284,9 +284,9 @@ namespace RALTEVIO
             R.AttemptsToConnect = i;
             TimeSpan delta = DateTime.Now - start;
             R.Time_sec = (int)Math.Floor(delta.TotalSeconds);
-            // Only successful results and "unavailable" results are cached. Pending, incompatible
-            // and error results are not cached, so the next identical request contacts the server
-            // again.
+            // Successful, incompatible (their Error is empty) and "unavailable" results are cached.
+            // Pending and error results are not cached, so the next identical request contacts the
+            // server again.
             if (R.Error == String.Empty || R.UnavailableOption > 0)
                 Cache.Add(Request, R);
             jsonResult = ser.Serialize(R);

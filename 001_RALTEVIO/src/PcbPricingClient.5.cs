@@ -191,7 +191,7 @@ namespace RALTEVIO
 
         public partial class JLCPCBBoardData
         {
-            object Board = null;
+            dynamic Board = null;
 
             string TranslateMaterial(int P2PMaterial)
             {
