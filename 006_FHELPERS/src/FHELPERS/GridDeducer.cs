@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Resources;
 
 using Microsoft.FSharp.Collections;
@@ -7,6 +8,7 @@ using Microsoft.FSharp.Core;
 using FKERNEL;
 using FENGINE;
 using FGLOBAL;
+using PcbGridDeduction;
 
 namespace FHELPERS
 {
@@ -21,6 +23,14 @@ namespace FHELPERS
         internal double min_nonzero;             // differences not above this value are ignored
         internal double default_step;            // step returned when no divisible value was found
         internal double max_val;                 // initial value of every slot in the list of minimal differences
+
+        public GridDeducer(CFEngine doc, double min_nonzero, double default_step, double max_val)
+        {
+            this.m_Doc = doc;
+            this.min_nonzero = min_nonzero;
+            this.default_step = default_step;
+            this.max_val = max_val;
+        }
 
         /// <summary>
         /// Drop last element of list.
@@ -66,12 +76,12 @@ namespace FHELPERS
                 else               return FSharpList<double>.Cons(head, put_min_if_not_below_zero(value, lst.Tail));
             }
 
-            // Walks over every pair of coordinates.
+            // Walks over every pair of coordinates, one pass of the loop per pair.
             FSharpList<double> min_diff(int i, int j, FSharpList<double> current)
             {
                 // Fewer than two coordinates never enter this branch, so the list of max_val slots
                 // is returned unchanged.
-                if (i < len - 1)
+                while (i < len - 1)
                 {
                     var (ox, oy) = coors[i];
                     var (cx, cy) = coors[j];
@@ -88,15 +98,37 @@ namespace FHELPERS
                     var mins2 = put_min_if_not_below_zero(dx, mins1);
                     var mins3 = put_min_if_not_below_zero(dy, mins2);
 
-                    return min_diff(next_i, next_j, mins3);
+                    (i, j, current) = (next_i, next_j, mins3);
                 }
-                else
-                {
-                    return current;
-                }
+                return current;
             }
 
             return min_diff(0, 1, mins);
+        }
+
+        /// <summary>
+        /// For every candidate step in mindiffs, the number of coordinate differences (x and y of
+        /// every pair) that are whole multiples of it.
+        /// </summary>
+        internal FSharpList<Tuple<double, int>> CountDivisibleCoorDifferences(Tuple<double, double>[] coors, IEnumerable<double> mindiffs)
+        {
+            FSharpList<Tuple<double, int>> counts = SeqModule.ToList(new GridDeducerHelpers.MinDiffCountSequence(mindiffs, 0.0, null, 0, null));
+            return GridDeducerHelpers.BuildCountFolder(this, coors, coors.Length, 0, 1).Invoke(counts);
+        }
+
+        /// <summary>
+        /// Deduces the grid step of the board from the positions of its pads and holes and the
+        /// reference points of its footprints.
+        /// </summary>
+        public double Deduce()
+        {
+            CFEngineObject[] pads = m_Doc.GetObjects(EngineObjectType.EngineObjectType_Pad);
+            CFEngineObject[] holes = m_Doc.GetObjects(EngineObjectType.EngineObjectType_Hole);
+            CFEngineObject[] footprints = m_Doc.GetObjects(EngineObjectType.EngineObjectType_Box);
+            Tuple<double, double>[] coors = SeqModule.ToArray(new GridDeducerHelpers.CoordinateSequence(footprints, holes, pads, null, null, null, null, null, null, null, null, null, null, null, 0, null));
+            FSharpList<double> mindiffs = GetMinCoorDifferences(coors);
+            FSharpList<Tuple<double, int>> counts = GridDeducerHelpers.PartialCountDivisibleDifferences(this, coors).Invoke(mindiffs);
+            return GetValueWithMaxDivisibleCount(counts);
         }
 
         /// <summary>

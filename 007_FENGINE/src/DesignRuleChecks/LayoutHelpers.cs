@@ -86,7 +86,7 @@ namespace DesignRuleChecks
                 {
                     if (this.Position != 2)
                     {
-                        this.@enum = this.other_end_point.GetConnected1DLines().GetEnumerator();
+                        this.@enum = ((IEnumerable<CFKernelObjectBase>)this.other_end_point.GetConnected1DLines()).GetEnumerator();
                         this.Position = 1;
                     }
                     if (this.@enum.MoveNext())
@@ -320,7 +320,7 @@ namespace DesignRuleChecks
                 {
                     if (this.Position != 2)
                     {
-                        this.@enum = this.conn_point.GetConnected1DLines().GetEnumerator();
+                        this.@enum = ((IEnumerable<CFKernelObjectBase>)this.conn_point.GetConnected1DLines()).GetEnumerator();
                         this.Position = 1;
                     }
                     if (this.@enum.MoveNext())
@@ -476,6 +476,12 @@ namespace DesignRuleChecks
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
             public CFLayoutImprover @this;
             public Tuple<double, double> point_b;
+            [System.Diagnostics.DebuggerNonUserCodeAttribute]
+            internal EndpointSelector(CFLayoutImprover @this, Tuple<double, double> point_b)
+            {
+                this.@this = @this;
+                this.point_b = point_b;
+            }
             /// <summary>
             /// Returns the end of the line away from point_b. The start counts as at point_b within
             /// EPSILON_DIST, so small offsets still select the far end.
@@ -725,6 +731,11 @@ namespace DesignRuleChecks
         {
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
             public CFLayoutImprover @this;
+            [System.Diagnostics.DebuggerNonUserCodeAttribute]
+            internal NonNullPicker(CFLayoutImprover @this)
+            {
+                this.@this = @this;
+            }
             /// <summary>
             /// Fold step that keeps the last pointer that is not nullptr. If every pointer is
             /// nullptr, the seed is returned.
@@ -747,6 +758,15 @@ namespace DesignRuleChecks
             public FSharpList<CFKernel1DLine> lines;
             public FSharpList<CFEngineTrace> traces;
             public Tuple<double, double> NewPosition;
+            [System.Diagnostics.DebuggerNonUserCodeAttribute]
+            internal ConnectorTraceUpdater(CFLayoutImprover @this, CFConnectPoint conn_point, FSharpList<CFKernel1DLine> lines, FSharpList<CFEngineTrace> traces, Tuple<double, double> NewPosition)
+            {
+                this.@this = @this;
+                this.conn_point = conn_point;
+                this.lines = lines;
+                this.traces = traces;
+                this.NewPosition = NewPosition;
+            }
             /// <summary>
             /// x indexes lines and traces together, so both lists must line up. When the line's
             /// connected point is conn_point, the A end moves to NewPosition. Otherwise the B end

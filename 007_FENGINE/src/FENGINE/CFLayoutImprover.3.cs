@@ -27,6 +27,72 @@ namespace FENGINE
         internal nint nullptr;
 
         /// <summary>
+        /// The host engine passes its handle (given back to every callback) and its callbacks.
+        /// </summary>
+        public CFLayoutImprover(nint nstub, IsIllegalToSimplifyDelegate is_illegal_to_simplify, IsLineCloseToBoardContourDelegate is_line_close_to_board_contour, IsAddedByRouterDelegate is_added_by_router, IsKeyPointOrPadConnectedDelegate is_key_point_or_pad_connected, AddToInvolvedTracesDelegate add_to_involved_traces, DeleteTraceDelegate delete_trace, GetUndoPosDelegate get_undo_pos, UndoChangesDelegate undo_changes, IsGapOrIntersecViolationDelegate is_gapintersect_violation)
+        {
+            this.nstub = nstub;
+            this.is_illegal_to_simplify = is_illegal_to_simplify;
+            this.is_line_close_to_board_contour = is_line_close_to_board_contour;
+            this.is_added_by_router = is_added_by_router;
+            this.is_key_point_or_pad_connected = is_key_point_or_pad_connected;
+            this.add_to_involved_traces = add_to_involved_traces;
+            this.delete_trace = delete_trace;
+            this.get_undo_pos = get_undo_pos;
+            this.undo_changes = undo_changes;
+            this.is_gapintersect_violation = is_gapintersect_violation;
+            EPSILON_DIST = NumUtils.COOR_TOLERANCE;
+            BOARD_CONTOUR_CLOSENESS = mm.to_native(1.0);
+            NullPoint = new Tuple<double, double>(0.0, 0.0);
+            nullptr = IntPtr.Zero;
+        }
+
+        internal bool IsIllegalToSimplify(CFKernel1DLine line)
+        {
+            return is_illegal_to_simplify(nstub, line.GetEngineObject().nthis);
+        }
+
+        internal bool IsLineCloseToBoardContour(CFKernel1DLine line)
+        {
+            return is_line_close_to_board_contour(nstub, line.GetEngineObject().nthis, BOARD_CONTOUR_CLOSENESS);
+        }
+
+        internal bool IsAddedByRouter(CFKernel1DLine line)
+        {
+            return is_added_by_router(nstub, line.GetEngineObject().nthis);
+        }
+
+        internal bool IsKeyPointOrPadConnected(CFConnectPoint conn_point, bool padsOnly)
+        {
+            return is_key_point_or_pad_connected(nstub, conn_point.nthis, padsOnly);
+        }
+
+        internal void AddToInvolvedTraces(CFEngineTrace trace)
+        {
+            add_to_involved_traces(nstub, trace.nthis);
+        }
+
+        internal void DeleteTrace(CFEngineTrace trace)
+        {
+            delete_trace(nstub, trace.nthis);
+        }
+
+        internal nint GetUndoPos()
+        {
+            return get_undo_pos(nstub);
+        }
+
+        internal void UndoChanges(nint undo_pos)
+        {
+            undo_changes(nstub, undo_pos);
+        }
+
+        internal bool IsGapOrIntersectViolation(CFKernel1DLine line, nint group)
+        {
+            return is_gapintersect_violation(nstub, line.GetEngineObject().nthis, group);
+        }
+
+        /// <summary>
         /// Returns whatever the chain remover reports for this point and line pair.
         /// </summary>
         public bool TryToRemoveHangingTraces(CFConnectPoint conn_point, CFKernel1DLine line)
@@ -85,9 +151,9 @@ namespace FENGINE
             int number_2 = cortege.Item3, number_1 = cortege.Item2, number_0 = cortege.Item1;
             FSharpList<CFKernel1DLine> lines = FSharpList<CFKernel1DLine>.Cons(line_a, FSharpList<CFKernel1DLine>.Cons(line_b, FSharpList<CFKernel1DLine>.Cons(line_c, FSharpList<CFKernel1DLine>.Empty)));
             FSharpList<CFEngineTrace> traces_to_delete = SeqModule.ToList(from tr in lines where tr.net_line != null && tr.net_line is CFEngineTrace select (CFEngineTrace)(tr.net_line));
-            // The new junction is the point nearest to pointC on the straight through pointB and
-            // pointA.
-            Tuple<double, double> bisectors_point = GEOMCALC.GetPointOnStraightNearestToPoint(pointC, pointB, pointA);
+            // The new junction is the point nearest to pointA (the far end of line_c) on the
+            // straight through pointB and pointC, the run of line_b and line_a.
+            Tuple<double, double> bisectors_point = GEOMCALC.GetPointOnStraightNearestToPoint(pointA, pointB, pointC);
             FSharpList<nint> undo_pointers = SeqModule.ToList<nint>(new LayoutHelpers.IntersectionGroupSequence(traces_to_delete, null, 0, default(nint)));
             // Keeps one non-null undo pointer from the intersection groups, or nullptr when none
             // is found.
