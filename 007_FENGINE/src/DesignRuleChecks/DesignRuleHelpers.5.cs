@@ -57,9 +57,9 @@ namespace DesignRuleChecks
 			/// </summary>
 			public override FSharpList<TItem> Invoke(FSharpList<Tuple<FootprintType, FSharpOption<TOrientation>, TItem>> orients)
 			{
-				FSharpTypeFunc leftFunc = DesignRuleHelpers.bx.hs;
-				FSharpTypeFunc rightFunc = DesignRuleHelpers.cb.hw;
-				FSharpTypeFunc folder = new DesignRuleHelpers.ci(leftFunc, rightFunc);
+				FSharpTypeFunc leftFunc = DesignRuleHelpers.GroupFoldStep.Instance;
+				FSharpTypeFunc rightFunc = DesignRuleHelpers.OrientGroupTypeFunc.Instance;
+				FSharpTypeFunc folder = new DesignRuleHelpers.OrientFoldPair(leftFunc, rightFunc);
 				Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TOrientation>, TItem>>> state = new Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TOrientation>, TItem>>>(FootprintType.NONE, FSharpList<TItem>.Empty, FSharpList<Tuple<FSharpOption<TOrientation>, TItem>>.Empty);
 				FSharpFunc<Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TOrientation>, TItem>>>, FSharpFunc<FSharpList<Tuple<FootprintType, FSharpOption<TOrientation>, TItem>>, FSharpList<TItem>>> fold = (FSharpFunc<Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TOrientation>, TItem>>>, FSharpFunc<FSharpList<Tuple<FootprintType, FSharpOption<TOrientation>, TItem>>, FSharpList<TItem>>>)((FSharpTypeFunc)folder.Specialize<TItem>()).Specialize<TOrientation>();
 				return FSharpFunc<Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TOrientation>, TItem>>>, FSharpList<Tuple<FootprintType, FSharpOption<TOrientation>, TItem>>>.InvokeFast<FSharpList<TItem>>(fold, state, orients);

@@ -27,7 +27,7 @@ namespace DesignRuleChecks
       public override FSharpList<Tuple<CFEngineObject, CFEngineObject>> Invoke(CFEngineObject silk_obj)
       {
         IEnumerable<CFEngineObject> silk_copp_objs;
-        IEnumerable<CFEngineObject> source = (IEnumerable<CFEngineObject>) new DesignRuleHelpers.SilkPadCellSequence(this.RuleCheck, silk_obj, null, (DesignRuleHelpers.WideSilkTraceFilter) null, 0, (CFEngineObject) null);
+        IEnumerable<CFEngineObject> source = (IEnumerable<CFEngineObject>) new DesignRuleHelpers.SilkPadCellSequence(this.RuleCheck, silk_obj, null, (IEnumerator<CFEngineObject>) null, 0, (CFEngineObject) null);
         // Distinct relies on the equality of CFEngineObject. If two separate instances stand for
         // the same board item and are unequal, both remain.
         silk_copp_objs = SeqModule.Distinct<CFEngineObject>(source);

@@ -5,6 +5,7 @@ using Microsoft.FSharp.Core;
 using FGLOBAL;
 using FKERNEL;
 using Footprints;
+using DesignRuleChecks;
 
 namespace FENGINE
 {
@@ -37,13 +38,31 @@ namespace FENGINE
 
         internal CFKernelDistanceMeasurer DistanceMeasurer;
 
+        /// <summary>
+        /// this_ptr is the native check handed back to add_error together with add_error_func (the
+        /// error log), as the Bind* methods of the engine objects keep their callbacks. Overlap
+        /// distances come from the engine's design verificator.
+        /// </summary>
+        public CFDesignRuleCheck(IntPtr this_ptr, CFEngine engine, IntPtr add_error_func, DesignRuleCheckAddErrorDelegate add_error)
+        {
+            nthis = this_ptr;
+            Engine = engine;
+            add_error_funcptr = add_error_func;
+            this.add_error = add_error;
+            DELTA = FGLOBAL.mm.to_native(0.01);
+            MIN_SILK_LINE_WIDTH = 0.0;
+            DivideX = 10;
+            DivideY = 10;
+            DistanceMeasurer = engine.DesignVerificator.KernelDistanceMeasurer;
+        }
+
         public void get_RemoveAloneObjectsFarOutOfBoadOutline()
         {
         }
 
         public void DeleteBoardLayerObjectsFarOutOfOutline()
         {
-            FSharpFunc<CFEngineObject, Unit> deleteObject = new RuleCheckClosures.DeleteObjectClosure(this);
+            FSharpFunc<CFEngineObject, Unit> deleteObject = new DesignRuleHelpers.DeleteObjectFunc(this);
             var objectsFarOut = GetObjectFarOutOfOutline();
             // The list is computed before deletion starts, so removing objects does not change the
             // set being walked.
@@ -71,7 +90,7 @@ namespace FENGINE
 
             // Split the outline objects into segments with their end points and all other objects
             FSharpFunc<Tuple<FSharpList<Segment>, FSharpList<CFEngineObject>>, FSharpFunc<CFEngineObject, Tuple<FSharpList<Segment>, FSharpList<CFEngineObject>>>> collectSegments =
-                new RuleCheckClosures.SmallCircleSegmentCollector(maxAllowed);
+                new DesignRuleHelpers.SmallCircleFilter(maxAllowed);
             // The fold starts from two empty lists: segments accumulate in the first, and all
             // other outline objects in the second.
             var collected = ArrayModule.Fold(collectSegments,
@@ -87,12 +106,12 @@ namespace FENGINE
                 return FSharpList<CFEngineObject>.Empty;
 
             // Measure every segment against the others
-            FSharpTypeFunc identity = RuleCheckClosures.IdentityTypeFunc.Instance;
+            FSharpTypeFunc identity = DesignRuleHelpers.NestedSpecializer.Instance;
             FSharpFunc<FSharpList<SegmentDistance>, FSharpFunc<Segment, FSharpList<SegmentDistance>>> measureSegment =
-                new RuleCheckClosures.SegmentAverager(coordinatesList, count, identity);
+                new DesignRuleHelpers.AverageSegmentDistance(coordinatesList, count, identity);
             var distancesUnsorted = ListModule.Fold(measureSegment, FSharpList<SegmentDistance>.Empty, coordinatesList);
 
-            FSharpFunc<SegmentDistance, double> sortKey = RuleCheckClosures.NegateDistance.Instance;
+            FSharpFunc<SegmentDistance, double> sortKey = DesignRuleHelpers.NegateDistance.Instance;
             var sortedDistances = ListModule.SortBy(sortKey, distancesUnsorted);
             int lastIndex = sortedDistances.Length - 1;
             // SortBy runs on the negated distance, so the list is in descending order and its last
@@ -102,7 +121,7 @@ namespace FENGINE
             double thresholdDistance = thresholdData.Item2;
 
             // Split the segments by their distance
-            FSharpTypeFunc splitByDistance = new RuleCheckClosures.AverageDistanceFilterTypeFunc(coefficient, thresholdDistance);
+            FSharpTypeFunc splitByDistance = new DesignRuleHelpers.RemoteFilterFactory(coefficient, thresholdDistance);
             var splitSegments = (FSharpFunc<Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>, FSharpFunc<SegmentDistance, Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>>>)
                 ((FSharpTypeFunc)((FSharpTypeFunc)splitByDistance.Specialize<CFEngineObject>()).Specialize<Tuple<double, double>>()).Specialize<Tuple<double, double>>();
             // The fold seeds the outside list with the non-segment outline objects, so they are
@@ -124,7 +143,7 @@ namespace FENGINE
 
             // Select far-out objects
             FSharpFunc<FSharpList<CFEngineObject>, FSharpFunc<CFEngineObject, FSharpList<CFEngineObject>>> selectFarObjects =
-                new RuleCheckClosures.FarAwaySegmentFilter(insideRect, zoomRange);
+                new DesignRuleHelpers.FarSegmentFilter(insideRect, zoomRange);
             // Only outside objects beyond the zoom range measured from the inside rectangle end up
             // in the result.
             var resultFinal = ListModule.Fold(selectFarObjects, FSharpList<CFEngineObject>.Empty, outsideObjects);
@@ -140,7 +159,7 @@ namespace FENGINE
             double upLimit = FGLOBAL.mm.to_native(min_hole_for_free_gt);
 
             FSharpFunc<Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>, FSharpFunc<CFEngineCircle, Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>>> classifyHole =
-                new RuleCheckClosures.HoleClassifier(this, downLimit, upLimit);
+                new DesignRuleHelpers.CircleHoleClassifier(this, downLimit, upLimit);
 
             var result = ArrayModule.Fold(classifyHole,
                 new Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>(FSharpList<CFEngineObject>.Empty, FSharpList<CFEngineObject>.Empty),
@@ -157,7 +176,7 @@ namespace FENGINE
             double upLimit = FGLOBAL.mm.to_native(min_hole_for_free_gt);
 
             FSharpFunc<Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>, FSharpFunc<CFEngineHole, Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>>> classifyHole =
-                new RuleCheckClosures.HoleClassifierWithDiameter(this, downLimit, upLimit);
+                new DesignRuleHelpers.HoleDiameterClassifier(this, downLimit, upLimit);
 
             var result = ArrayModule.Fold(classifyHole,
                 new Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>(FSharpList<CFEngineObject>.Empty, FSharpList<CFEngineObject>.Empty),
@@ -182,14 +201,14 @@ namespace FENGINE
         public void CheckSilkBoxOnAttrLayer(int nDRCCheckID)
         {
             string message = "The component footprint outline is on the attribute lyaer. The attribute layer lines will not be seen or used in the manufacture of your board. Please use the silk layer instead.";
-            FSharpFunc<int, FSharpFunc<string, FSharpFunc<Tuple<CFEngineObject, CFEngineObject>, Unit>>> reportError = new RuleCheckClosures.DrcErrorReporter2(this);
+            FSharpFunc<int, FSharpFunc<string, FSharpFunc<Tuple<CFEngineObject, CFEngineObject>, Unit>>> reportError = new DesignRuleHelpers.ErrorReporter2(this);
             var addErrorFunc = FSharpFunc<int, string>.InvokeFast<FSharpFunc<Tuple<CFEngineFootprintPCB, CFEngineFootprintPCB>, Unit>>(
-                new RuleCheckClosures.FootprintPairCurriedClosure6(reportError), nDRCCheckID, message);
+                new DesignRuleHelpers.CheckIdAdapter(reportError), nDRCCheckID, message);
 
             var footprints = Engine.GetObjects(EngineObjectType.EngineObjectType_Box);
 
-            FSharpFunc<CFEngineObject, bool> lineCheck = RuleCheckClosures.TraceMinLengthCheck.Instance;
-            FSharpFunc<Tuple<int, int>, FSharpFunc<CFEngineObject, Tuple<int, int>>> countLines = new RuleCheckClosures.SilkBoxLineCounter(lineCheck);
+            FSharpFunc<CFEngineObject, bool> lineCheck = DesignRuleHelpers.LongTraceFilter.Instance;
+            FSharpFunc<Tuple<int, int>, FSharpFunc<CFEngineObject, Tuple<int, int>>> countLines = new DesignRuleHelpers.SilkBoxLineCounter(lineCheck);
 
             foreach (var fp in footprints)
             {
@@ -233,7 +252,7 @@ namespace FENGINE
                 }
             }
 
-            FSharpFunc<FRECTD, FSharpFunc<CFEngineObject, FRECTD>> unionBounds = RuleCheckClosures.UnionWithTempBoundRectClosure.Instance;
+            FSharpFunc<FRECTD, FSharpFunc<CFEngineObject, FRECTD>> unionBounds = DesignRuleHelpers.BoundRectUnion.Instance;
             var silkRect = ArrayModule.Fold(unionBounds, new FRECTD(false), silk_objects);
             var padRect = ArrayModule.Fold(unionBounds, new FRECTD(false), pad_objects);
             // Both grids use the same union rectangle, so a silk cell and a pad cell with the same
@@ -253,9 +272,123 @@ namespace FENGINE
                 obj.CalcBoundRect();
             }
 
-            FSharpFunc<FRECTD, FSharpFunc<CFEngineObject, FRECTD>> unionBounds = RuleCheckClosures.UnionWithTempBoundRectClosure2.Instance;
+            FSharpFunc<FRECTD, FSharpFunc<CFEngineObject, FRECTD>> unionBounds = DesignRuleHelpers.BoundRectUnionCopy.Instance;
             var unionRect = ArrayModule.Fold(unionBounds, new FRECTD(false), copper_objects);
             m_CopperCells = DivideScreen(DivideX, DivideY, copper_objects, unionRect);
+        }
+
+        /// <summary>
+        /// Splits all_bound_rect into num_x by num_y cells (row-major, row 0 at the top) and puts
+        /// each object into every cell its temp bound rect touches; the object keeps its cell
+        /// numbers in Cells.
+        /// </summary>
+        internal FSharpList<CFEngineObject>[] DivideScreen(int num_x, int num_y, CFEngineObject[] objects, FRECTD all_bound_rect)
+        {
+            double cellSizeX = all_bound_rect.width / num_x;
+            double cellSizeY = all_bound_rect.height / num_y;
+            FSharpFunc<Tuple<double, double>, int> getCellIndex = new DesignRuleHelpers.CellIndexer(num_y, num_x, all_bound_rect, cellSizeX, cellSizeY);
+            FSharpFunc<FRECTD, FSharpList<int>> getRectCells = new DesignRuleHelpers.RectCellLister(num_x, getCellIndex);
+            var cells = SeqModule.ToArray(new DesignRuleHelpers.CellIndexSequence(num_y, num_x, null, 0, null));
+            foreach (var obj in objects)
+            {
+                obj.Cells = getRectCells.Invoke(obj.GetTempBoundRect);
+                foreach (int cell in obj.Cells)
+                {
+                    cells[cell] = FSharpList<CFEngineObject>.Cons(obj, cells[cell]);
+                }
+            }
+            return cells;
+        }
+
+        /// <summary>
+        /// Call this before the footprint outline, silk/pad and copper text checks: it keeps the
+        /// objects that have a kernel object (pads: those not of a via) and builds the cell grids.
+        /// </summary>
+        public void PrepareForOverlapChecks(CFEngineObject[] silk_objects, CFEngineObject[] copper_objects)
+        {
+            m_SilkObjects = SeqModule.ToArray(new DesignRuleHelpers.SilkObjectExistsSequence(silk_objects, null, 0, null));
+            DivideScreenForSilkPadOverlapCheks(m_SilkObjects, SeqModule.ToArray(new DesignRuleHelpers.CopperPadNonViaSequence(copper_objects, null, 0, null)));
+            m_TextObjects = SeqModule.ToArray(new DesignRuleHelpers.CopperTextExistsSequence(copper_objects, null, 0, null));
+            DivideScreenForTextTraceOverlapCheks(SeqModule.ToArray(new DesignRuleHelpers.TextOrTraceExistsSequence(copper_objects, null, 0, null)));
+        }
+
+        /// <summary>
+        /// Board-layer traces lying fully under another trace, and zero-length traces; each once.
+        /// Replaces m_BoardCells.
+        /// </summary>
+        public CFEngineObject[] GetHiddenLinesOnBoardLayer(CFEngineObject[] outline_objects)
+        {
+            ArrayModule.Iterate(DesignRuleHelpers.BoundRectCalculator.Instance, outline_objects);
+            var rect = ArrayModule.Fold(new DesignRuleHelpers.UnionRectsFunc(this), new FRECTD(false), outline_objects);
+            var lines = SeqModule.ToArray(new DesignRuleHelpers.OutlineTraceSequence(outline_objects, null, 0, null));
+            m_BoardCells = DivideScreen(DivideX, DivideY, lines, rect);
+            var hidden = new DesignRuleHelpers.ZeroLengthAndHiddenSequence(lines, new DesignRuleHelpers.CollectHiddenLinesFunc(this), null, null, 0, null);
+            return SeqModule.ToArray(new DesignRuleHelpers.HiddenLinesSequence(SeqModule.Distinct(hidden), null, 0, null));
+        }
+
+        public void CheckFootprintNamesForDupes_DRC(int nDRCCheckID)
+        {
+            string message = "The footprints share the same designator name.";
+            var addError = new DesignRuleHelpers.NameReporterCurried(new DesignRuleHelpers.DrcErrorSink(this));
+            var addDupeNamesError = addError.Invoke(nDRCCheckID).Invoke(message);
+
+            var footprints = SeqModule.ToList(new DesignRuleHelpers.FootprintSequence(Engine.GetObjects(EngineObjectType.EngineObjectType_Box), null, 0, null));
+            var dupes = FSharpFunc<FSharpList<CFEngineFootprintPCB>, FSharpList<Tuple<CFEngineFootprintPCB, CFEngineFootprintPCB>>>.InvokeFast(
+                DesignRuleHelpers.DupePairCollector.Instance, footprints, FSharpList<Tuple<CFEngineFootprintPCB, CFEngineFootprintPCB>>.Empty);
+            ListModule.Iterate(new DesignRuleHelpers.DupeNameErrorHandler(addDupeNamesError), dupes);
+        }
+
+        public void CheckFootprintsOrientation_DRC(int nDRCCheckID)
+        {
+            string message = "The orientation of the highlighted footprint differs from similar footprints. For assembly it is recommended to use uniform orientations.";
+            var addError = new DesignRuleHelpers.DupeNameReporterCurried(new DesignRuleHelpers.DrcErrorSinkHandle(this));
+            var addOrientationError = addError.Invoke(nDRCCheckID).Invoke(message);
+
+            // Footprints of one type must be adjacent for the per-type majority, hence the sort.
+            var orients = ListModule.SortBy(DesignRuleHelpers.FootprintTypeSelector.Instance,
+                SeqModule.ToList(new DesignRuleHelpers.PolarFootprintSequence(Engine.GetObjects(EngineObjectType.EngineObjectType_Box), null, 0, null)));
+            var leaveNotUniformlyOriented = (FSharpFunc<FSharpList<Tuple<FootprintType, FSharpOption<double>, CFEngineFootprintPCB>>, FSharpList<CFEngineFootprintPCB>>)
+                ((FSharpTypeFunc)DesignRuleHelpers.SpecializerFactory.Instance.Specialize<double>()).Specialize<CFEngineFootprintPCB>();
+            ListModule.Iterate(new DesignRuleHelpers.SelfPairOrientationAdapter(addOrientationError), leaveNotUniformlyOriented.Invoke(orients));
+        }
+
+        /// <summary>
+        /// Uses the silk cells built by PrepareForOverlapChecks: a footprint's silk object that
+        /// overlaps a silk object of another footprint reports the footprint pair, each pair once.
+        /// </summary>
+        public void CheckFootprintsOutlinesOverlap_DRC(int nDRCCheckID)
+        {
+            string message = "Footprint outlines overlap. This may make assembly difficult or impractical.";
+            FSharpTypeFunc undoublePairs = DesignRuleHelpers.PairListAppenderFactory.Instance;
+            var footprintSilkLines = SeqModule.ToList(new DesignRuleHelpers.ExistingFootprintObjects(this, null, 0, null));
+            var pairs = SeqModule.ToList(new DesignRuleHelpers.OverlappedFootprintPairs(new DesignRuleHelpers.OverlappingFootprintFinder(this, undoublePairs), footprintSilkLines, null, null, 0, null));
+            var undoubled = ListModule.Fold((FSharpFunc<FSharpList<Tuple<CFEngineObject, CFEngineObject>>, FSharpFunc<Tuple<CFEngineObject, CFEngineObject>, FSharpList<Tuple<CFEngineObject, CFEngineObject>>>>)undoublePairs.Specialize<CFEngineObject>(),
+                FSharpList<Tuple<CFEngineObject, CFEngineObject>>.Empty, pairs);
+            ListModule.Iterate(new DesignRuleHelpers.ErrorReporter(this, nDRCCheckID, message), undoubled);
+        }
+
+        /// <summary>
+        /// Uses the copper cells built by PrepareForOverlapChecks: each text paired with every
+        /// copper trace it overlaps. Text processing is on only while this runs.
+        /// </summary>
+        public void CheckCopperTextOveralp(int nDRCCheckID)
+        {
+            string message = "Text on copper layer might create a short circuit. It's recommended to move the text to the silk layer.";
+            DistanceMeasurer.SetProcessTexts(1);
+            var pairs = SeqModule.ToList(new DesignRuleHelpers.OverlappedTraceSequence(m_TextObjects, new DesignRuleHelpers.OverlappedTraceFinder(this), null, null, 0, null));
+            ListModule.Iterate(new DesignRuleHelpers.ReportOverlapError(this, nDRCCheckID, message), pairs);
+            DistanceMeasurer.SetProcessTexts(0);
+        }
+
+        /// <summary>
+        /// Uses the silk and pad cells built by PrepareForOverlapChecks: silk traces at least
+        /// MIN_SILK_LINE_WIDTH wide paired with every pad they overlap.
+        /// </summary>
+        public void CheckSilkOverlapPads_DRC(int nDRCCheckID)
+        {
+            string message = "Thick silk line overlaps pad. This may interfere with soldering.";
+            var pairs = SeqModule.ToList(new DesignRuleHelpers.ThickTraceOverlapSequence(m_SilkObjects, new DesignRuleHelpers.WideSilkTraceFilter(this), new DesignRuleHelpers.SilkOverlapPairer(this), null, null, 0, null));
+            ListModule.Iterate(new DesignRuleHelpers.ErrorTupleReporter(this, nDRCCheckID, message), pairs);
         }
 
         internal void AddError(int drc_check_id, string message, CFEngineObject objects_pair_0, CFEngineObject objects_pair_1)
@@ -295,6 +428,14 @@ namespace FENGINE
     {
         internal IntPtr nthis;
         internal CFEngine Engine;
+
+        public CFImportNetlistManager(IntPtr nthis, CFEngine engine)
+        {
+            this.nthis = nthis;
+            Engine = engine;
+        }
+
+        public CFEngine m_Engine => Engine;
 
         public void SetNetForVias()
         {
