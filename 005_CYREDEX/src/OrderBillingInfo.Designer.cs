@@ -7,7 +7,7 @@ namespace CYREDEX
     {
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(OrderBillingInfo));
+            System.ComponentModel.ComponentResourceManager resources = new BlankImageResources(typeof(OrderBillingInfo));
             this.buttonSubmit = new System.Windows.Forms.Button();
             this.pictureShippings = new System.Windows.Forms.PictureBox();
             this.AgreeToTermsOfUse = new System.Windows.Forms.CheckBox();
@@ -79,7 +79,6 @@ namespace CYREDEX
             // 
             this.buttonSubmit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.buttonSubmit.BackColor = System.Drawing.Color.FromArgb(30, 194, 121);
-            this.buttonSubmit.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.buttonSubmit.FlatAppearance.BorderColor = System.Drawing.SystemColors.Control;
             this.buttonSubmit.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
             this.buttonSubmit.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(204)));

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using CYREDEX;
+using FGLOBAL;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>J21: the order billing dialog, driven as a user would, on the host's sample order.</summary>
+[Collection("dialogs")]
+public class BillingTests
+{
+    static readonly string Sample = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "billing", "billing.json"));
+
+    static JObject Billing(params Func<OrderBillingInfo, bool>[] steps)
+    {
+        string json = "";
+        OrderBillingInfo dlg = null;
+        var play = new List<Func<bool>> { () => (dlg = DialogPlayer.Shown<OrderBillingInfo>()) != null };
+        foreach (var step in steps) play.Add(() => step(dlg));
+        DialogPlayer.Run(() => new OrderBillingInfo().Do(Sample, ref json), play.ToArray());
+        return JObject.Parse(json);
+    }
+
+    static bool Set(Form f, string box, string text)
+    {
+        DialogPlayer.Get<Control>(f, box).Text = text;
+        return true;
+    }
+
+    [Fact]
+    public void SubmitReturnsTheEnteredOrder()
+    {
+        JObject r = Billing(f =>
+            Set(f, "Year", "31") && Set(f, "City", "Newark")
+            && (DialogPlayer.Get<CheckBox>(f, "AgreeToTermsOfUse").Checked = true)
+            && DialogPlayer.Click(f, "buttonSubmit"));
+
+        Assert.Equal(1, (int)r["Success"]);
+        Assert.Equal(1, (int)r["PaymentByCC"]);
+        Assert.Equal("4111 1111 1111 1111", (string)r["CardNumber"]);
+        Assert.Equal("2031", (string)r["Year"]);
+        Assert.Equal("Newark", (string)r["City"]);
+        Assert.Equal("NJ", (string)r["State"]);
+        Assert.Equal(1, (int)r["AgreeToTerms"]);
+        Assert.True((bool)r["AddressChanged"]);
+    }
+
+    [Fact]
+    public void BadEntriesKeepItOpen()
+    {
+        var seen = new List<string>();
+        JObject r = Billing(
+            f => (DialogPlayer.Get<CheckBox>(f, "AgreeToTermsOfUse").Checked = true) && Set(f, "City", "") && DialogPlayer.Click(f, "buttonSubmit"),
+            f => DialogPlayer.CloseMessage(seen),
+            f => DialogPlayer.StillOpen(f),
+            f => Set(f, "City", "Trenton") && Set(f, "CardNumber", "4111 1111 1111 1112") && DialogPlayer.Click(f, "buttonSubmit"),
+            f => DialogPlayer.CloseMessage(seen),
+            f => DialogPlayer.StillOpen(f),
+            f => Set(f, "CardNumber", "4111 1111 1111 1111") && Set(f, "Month", "1") && Set(f, "Year", "2020") && DialogPlayer.Click(f, "buttonSubmit"),
+            f => DialogPlayer.CloseMessage(seen),
+            f => DialogPlayer.StillOpen(f),
+            f => DialogPlayer.Close(f));
+
+        Assert.Equal(new[] { "Plase enter your city", "Plase enter a correct credit card number", "Your credit card has expired" }, seen);
+        Assert.Equal(0, (int)r["Success"]);
+    }
+
+    [Fact]
+    public void CardChecksFollowTheCalendarAndTheCardRules()
+    {
+        DateTime now = DateTime.Now;
+        Assert.False(MiscUtils.IsExpired(now.Month.ToString(), now.Year.ToString()));
+        Assert.False(MiscUtils.IsExpired("12", (now.Year % 100).ToString("00")));
+        Assert.True(MiscUtils.IsExpired(now.AddMonths(-1).Month.ToString(), now.AddMonths(-1).Year.ToString()));
+        Assert.True(MiscUtils.CheckCreditCardNumber("4111-1111-1111-1111"));
+        Assert.False(MiscUtils.CheckCreditCardNumber("4111 1111 1111"));
+        Assert.False(MiscUtils.CheckMonth("13"));
+        Assert.True(MiscUtils.IsUSA("United States of America") && MiscUtils.IsUSA("u.s.a.") && !MiscUtils.IsUSA("Ukraine"));
+    }
+}
