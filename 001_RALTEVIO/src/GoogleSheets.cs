@@ -142,9 +142,8 @@ namespace RALTEVIO
 
                     for (int c = col; c < row.Count; c++)
                     {
-                        // Takes at most ColsNum + 1 cells; a row with more cells filled throws
-                        // below because the count is not ColsNum.
-                        if (c - col > ColsNum)
+                        // Takes at most ColsNum cells; cells beyond them are ignored.
+                        if (c - col >= ColsNum)
                             break;
 
                         one.Add(row[c].ToString().Trim());
@@ -380,7 +379,7 @@ namespace RALTEVIO
                 result.Pcb.JLCPCBExtraDaysToAddToLeadTime = GetSSDoubleParam("^JLCPCB\\s+Extra\\s+Days\\s*.?$", values);
                 result.Pcb.DormeNexExpeditedOption = GetSSDoubleParam("^DormeNex\\s+Expedited\\s+Option\\s*.?$", values);
                 result.Pcb.DormeNexPrototypeMarkup = GetSSDoubleParam("^DormeNex\\s+Prototype\\s+Markup\\s*.?$", values);
-				// Accepts both spellings, "Consolidation" and "Consoldation".
+				// Accepts both spellings, "Consolidation" and "Consolodation".
 				result.Pcb.Fab1Consolidation = GetSSDoubleParam("^Fabricator\\s+1\\s+Consol(i|o)dation\\s*.?$", values);
                 // Read before Prototype Enabled; the promo matrix stops at its first empty row, so
                 // later parameter labels must not sit in the promo code column.

@@ -177,6 +177,7 @@ namespace RALTEVIO
             }
             return tmp;
         }
+        public void Go() { BuildReport(); }
         public void BuildReport()
         {
             // if something went wrong - return the error
