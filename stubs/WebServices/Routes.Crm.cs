@@ -28,11 +28,8 @@ public static partial class WebServices
             Reply(c, 401, "Api-Appid and Api-Key headers required");
             return;
         }
-        // Parsed here rather than with System.Web's HttpUtility: under Mono that swaps in System.Web's
-        // configuration and empties the appSettings of the process the stand-in runs in (the tests).
-        var fields = ReadBody(c).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(new[] { '=' }, 2))
-            .ToDictionary(kv => WebUtility.UrlDecode(kv[0]), kv => kv.Length > 1 ? WebUtility.UrlDecode(kv[1]) : "");
-        string email = (fields.ContainsKey("email") ? fields["email"] : "").Trim();
+        var fields = ReadForm(c);
+        string email = (fields["email"] ?? "").Trim();
         if (email == "")
         {
             Reply(c, 400, "{\"code\":1,\"data\":\"email required\"}", "application/json");
@@ -49,8 +46,8 @@ public static partial class WebServices
                 contact = new JObject { ["id"] = (contacts.Count + 1).ToString() };
                 contacts.Add(contact);
             }
-            foreach (var field in fields.Where(f => f.Key != "id"))
-                contact[field.Key] = field.Value;
+            foreach (var key in fields.AllKeys.Where(k => k != "id"))
+                contact[key] = fields[key];
             contact["date_modified"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
             Directory.CreateDirectory(Path.GetDirectoryName(CrmStore));
             File.WriteAllText(CrmStore, contacts.ToString(Formatting.Indented));

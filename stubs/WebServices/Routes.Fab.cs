@@ -23,7 +23,6 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Web;
 using Newtonsoft.Json.Linq;
 
 public static partial class WebServices
@@ -68,7 +67,7 @@ public static partial class WebServices
 
     private static void FabPrice(HttpListenerContext c, string fab)
     {
-        var form = HttpUtility.ParseQueryString(ReadBody(c));
+        var form = ReadForm(c);
         bool flex = c.Request.Url.Query.Contains("flex");
         Interlocked.Increment(ref FabQuotesServed);
         JObject reply;
@@ -217,7 +216,7 @@ public static partial class WebServices
 
     private static void FabOrder(HttpListenerContext c, string fab)
     {
-        var form = FabMultipart(c);
+        var form = ReadMultipart(c);
         string Text(string k) => form.TryGetValue(k, out var v) ? Encoding.UTF8.GetString(v.Item2) : null;
         JObject reply;
         if (Text("jobid") is string jobid)
@@ -284,28 +283,5 @@ public static partial class WebServices
             sb.Append("file: " + Path.GetFileName(f) + " (" + new FileInfo(f).Length + " bytes)\n");
         sb.Append(File.ReadAllText(Path.Combine(dir, "fields.txt")));
         Reply(c, 200, sb.ToString());
-    }
-
-    /// <summary>The parts of a multipart/form-data request: name -> (file name or "", content).</summary>
-    private static Dictionary<string, Tuple<string, byte[]>> FabMultipart(HttpListenerContext c)
-    {
-        var res = new Dictionary<string, Tuple<string, byte[]>>();
-        var m = Regex.Match(c.Request.ContentType ?? "", "boundary=\"?([^\";]+)\"?", RegexOptions.IgnoreCase);
-        if (!m.Success) return res;
-        // Latin-1 maps bytes to chars one to one, so parts are cut as text and given back as bytes.
-        var latin1 = Encoding.GetEncoding(28591);
-        var mem = new MemoryStream();
-        c.Request.InputStream.CopyTo(mem);
-        foreach (string part in latin1.GetString(mem.ToArray()).Split(new[] { "--" + m.Groups[1].Value }, StringSplitOptions.None))
-        {
-            int headEnd = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-            if (headEnd < 0) continue;
-            string head = part.Substring(0, headEnd), content = part.Substring(headEnd + 4);
-            if (content.EndsWith("\r\n")) content = content.Substring(0, content.Length - 2);
-            var name = Regex.Match(head, "[;\\s]name=\"?([^\";\\r\\n]*)\"?", RegexOptions.IgnoreCase);
-            var file = Regex.Match(head, "[;\\s]filename=\"?([^\";\\r\\n]*)\"?", RegexOptions.IgnoreCase);
-            if (name.Success) res[name.Groups[1].Value.Trim()] = Tuple.Create(file.Success ? file.Groups[1].Value.Trim() : "", latin1.GetBytes(content));
-        }
-        return res;
     }
 }

@@ -27,7 +27,7 @@ public static partial class WebServices
             return;
         }
 
-        var form = UploadForm(c);
+        var form = ReadMultipart(c);
         string type = form.ContainsKey("type") ? Encoding.UTF8.GetString(form["type"].Item2) : "";
         if (Array.IndexOf(UploadTypes, type) < 0) { Reply(c, 400, "unknown upload type '" + type + "'"); return; }
         if (!form.ContainsKey("file") || form["file"].Item2.Length == 0) { Reply(c, 400, "no file"); return; }
@@ -45,39 +45,5 @@ public static partial class WebServices
         File.WriteAllBytes(Path.Combine(dir, "body.txt"), form.ContainsKey("body") ? form["body"].Item2 : new byte[0]);
         File.WriteAllText(Path.Combine(dir, "info.json"), info);
         Reply(c, 200, "!OK! " + id);
-    }
-
-    /// <summary>The parts of a multipart/form-data request: name -> (file name or "", content).</summary>
-    private static Dictionary<string, Tuple<string, byte[]>> UploadForm(HttpListenerContext c)
-    {
-        var res = new Dictionary<string, Tuple<string, byte[]>>();
-        string ct = c.Request.ContentType ?? "";
-        int b = ct.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-        if (b < 0) return res;
-        string boundary = "--" + ct.Substring(b + 9).Split(';')[0].Trim().Trim('"');
-
-        // Latin-1 maps bytes to chars one to one, so the parts can be cut as text and given back as bytes.
-        var latin1 = Encoding.GetEncoding(28591);
-        var mem = new MemoryStream();
-        c.Request.InputStream.CopyTo(mem);
-        string all = latin1.GetString(mem.ToArray());
-
-        foreach (string part in all.Split(new[] { boundary }, StringSplitOptions.None))
-        {
-            int headEnd = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-            if (headEnd < 0) continue;
-            string head = part.Substring(0, headEnd);
-            string content = part.Substring(headEnd + 4);
-            if (content.EndsWith("\r\n")) content = content.Substring(0, content.Length - 2);
-            string name = UploadFormParam(head, "name"), fileName = UploadFormParam(head, "filename") ?? "";
-            if (name != null) res[name] = Tuple.Create(fileName, latin1.GetBytes(content));
-        }
-        return res;
-    }
-
-    private static string UploadFormParam(string head, string param)
-    {
-        var m = System.Text.RegularExpressions.Regex.Match(head, "[;\\s]" + param + "=(\"([^\"]*)\"|([^;\\r\\n]*))", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-        return m.Success ? (m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value.Trim()) : null;
     }
 }
