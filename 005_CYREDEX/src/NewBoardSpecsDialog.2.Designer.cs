@@ -9,7 +9,7 @@ namespace CYREDEX
 			private void InitializeComponent()
 			{
 				this.components = new System.ComponentModel.Container();
-				System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NewBoardSpecsDialog));
+				System.ComponentModel.ComponentResourceManager resources = new BlankImageResources(typeof(NewBoardSpecsDialog));
 				this.Logo = new System.Windows.Forms.PictureBox();
 				this.label1 = new System.Windows.Forms.Label();
 				this.label2 = new System.Windows.Forms.Label();

@@ -1,6 +1,5 @@
 using System;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
-using AAAAAARGH;
 using System.Windows.Forms;
 
 namespace CYREDEX {
@@ -40,7 +39,7 @@ namespace CYREDEX {
           // Cleared before the check so a material without a set leaves no stale thicknesses.
           MaterialThickness.Items.Clear();
           if (ThicknessesSetName != "")
-            DlgUtils.InitComboBoxData<double>(MaterialThickness, Data.BrdThicknesses[ThicknessesSetName]);
+            DlgUtils.InitComboBoxData<double>(MaterialThickness, Data["BrdThicknesses"][ThicknessesSetName]);
           // Enabled only when a set name was found.
           MaterialThickness.Enabled = (ThicknessesSetName != "");
         }

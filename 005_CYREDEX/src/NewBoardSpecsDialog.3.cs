@@ -1,7 +1,6 @@
 using System;
 using System.CodeDom;
 using System.Windows.Forms;
-using CommonControls;
 using FGLOBAL;
 
 namespace CYREDEX
@@ -38,12 +37,12 @@ namespace CYREDEX
             // Needs CurrentUnits and both unit labels, so it has to come after they are assigned.
             SelectUnits();
 
-            DlgUtils.InitComboBoxData(NumberOfLayers, Data["Layers"]);
+            DlgUtils.InitComboBoxData<int>(NumberOfLayers, Data["Layers"]);
             // MaterialType gets an extra entry so the user can enter a material that is not in the
             // list.
             DlgUtils.InitComboBoxData(MaterialType, Data["MaterialTypes"], "(specify below)");
-            DlgUtils.InitComboBoxData(comboCopperWeight, Data["CopperWeights"]);
-            DlgUtils.InitComboBoxData(comboCopperWeightInner, Data["CopperWeightsInner"]);
+            DlgUtils.InitComboBoxData<double>(comboCopperWeight, Data["CopperWeights"]);
+            DlgUtils.InitComboBoxData<double>(comboCopperWeightInner, Data["CopperWeightsInner"]);
             DlgUtils.InitComboBoxData(Routing, Data["RoutingTypes"]);
             DlgUtils.InitComboBoxData(SolderMask, Data["SolderMasks"]);
             DlgUtils.InitComboBoxData(SilkScreen, Data["SilkScreens"]);

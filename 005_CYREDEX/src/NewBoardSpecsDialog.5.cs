@@ -112,15 +112,15 @@ namespace CYREDEX
                 // The native callback converts the value from the current units, and its
                 // "Value_native" entry is stored. Width and height below go through the same
                 // conversion.
-                var imperialString = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", clearance));
+                dynamic imperialString = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", clearance));
                 Result.InnerLayerClearance = (double)imperialString["Value_native"];
             }
             else 
                 Result.InnerLayerClearance = DefaultInnerLayerClearance;
 
-            var imperialStringWidth = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", width));
+            dynamic imperialStringWidth = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", width));
             Result.BoardWidth = (double)imperialStringWidth["Value_native"];
-            var imperialStringHeight = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", height));
+            dynamic imperialStringHeight = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", height));
             Result.BoardHeight = (double)imperialStringHeight["Value_native"];
 
             DlgUtils.ComboBoxItem<int> layers = (DlgUtils.ComboBoxItem<int>)NumberOfLayers.SelectedItem;

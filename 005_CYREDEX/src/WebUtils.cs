@@ -35,7 +35,7 @@ namespace CYREDEX
                 }
 
                 WebClient client = new WebClient();
-                string json = client.DownloadString("http://pro.ip-api.com/json/?key=YOUR_API_KEY");
+                string json = client.DownloadString(System.Configuration.ConfigurationManager.AppSettings["IpInfoProUrl"] ?? "http://pro.ip-api.com/json/?key=YOUR_API_KEY");
 
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 dynamic dataObject = serializer.DeserializeObject(json);
@@ -70,7 +70,7 @@ namespace CYREDEX
             try
             {
                 // Blocks the calling thread until the request ends or the 5-second timeout passes.
-                var response = client.GetStringAsync("http://ip-api.com/json/").GetAwaiter().GetResult();
+                var response = client.GetStringAsync(System.Configuration.ConfigurationManager.AppSettings["IpInfoUrl"] ?? "http://ip-api.com/json/").GetAwaiter().GetResult();
                 return response;
             }
             catch (WebException ex)

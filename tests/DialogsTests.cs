@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+using CYREDEX;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+// The dialogs run on the test's thread with their own message loop and the message boxes they
+// show are answered by a timer: these tests run alone.
+[CollectionDefinition("dialogs", DisableParallelization = true)]
+public class DialogsCollection { }
+
+[CollectionDefinition("web stand-in on 18090", DisableParallelization = true)]
+public class WebStandIn18090 { }
+
+/// <summary>Drives a modal dialog from a WinForms timer while its Do(...) runs; closes and records the message boxes it shows.</summary>
+sealed class DialogDriver : IDisposable
+{
+    public readonly List<string> Messages = new List<string>();
+    readonly System.Windows.Forms.Timer watcher = new System.Windows.Forms.Timer { Interval = 100 };
+
+    public DialogDriver()
+    {
+        watcher.Tick += (s, e) =>
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                if (f.GetType().Name == "MessageBoxForm" && f.Visible && !f.InvokeRequired)
+                {
+                    var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
+                    Messages.Add(f.Text + ": " + text);
+                    f.Close();
+                }
+        };
+        watcher.Start();
+    }
+
+    /// <summary>What the steps threw; rethrown by Rethrow once the dialog has returned.</summary>
+    Exception error;
+
+    public void Rethrow()
+    {
+        if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+    }
+
+    /// <summary>Runs steps once the form is shown.</summary>
+    public void WhenShown(Form form, Action steps)
+    {
+        var timer = new System.Windows.Forms.Timer { Interval = 150 };
+        timer.Tick += (s, e) =>
+        {
+            if (!form.Visible) return;
+            timer.Stop();
+            try { steps(); }
+            catch (Exception x) { error = x; }
+            finally { if (form.Visible) form.Close(); }
+        };
+        timer.Start();
+    }
+
+    /// <summary>The repository's root, from this source file's place.</summary>
+    public static string Root([CallerFilePath] string file = "") => Path.GetDirectoryName(Path.GetDirectoryName(file));
+
+    public static T Find<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+    public void Dispose() => watcher.Dispose();
+}
+
+/// <summary>J20 new board specs dialog with the host's callback, J22 progress window.</summary>
+[Collection("dialogs")]
+public class DialogsTests
+{
+    static readonly string SampleJson = File.ReadAllText(Path.Combine(DialogDriver.Root(), "stubs", "Host", "samples", "board-specs.json"));
+
+    static JObject RunBoardSpecs(Action<NewBoardSpecsDialog, DialogDriver> steps, out BoardSpecsCallback host, out List<string> messages)
+    {
+        host = new BoardSpecsCallback(SampleJson);
+        var dialog = new NewBoardSpecsDialog();
+        string result = "";
+        using (var driver = new DialogDriver())
+        {
+            driver.WhenShown(dialog, () => steps(dialog, driver));
+            dialog.Do(SampleJson, ref result, new IntPtr(1), host.Answer);
+            messages = driver.Messages;
+            driver.Rethrow();
+        }
+        return JObject.Parse(result);
+    }
+
+    static void Select(ComboBox combo, string name) =>
+        combo.SelectedIndex = combo.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(name);
+
+    [Fact]
+    public void BoardSpecsReturnChosenSizesLayersColoursAndFinishInNativeUnits()
+    {
+        var result = RunBoardSpecs((d, drv) =>
+        {
+            DialogDriver.Find<TextBox>(d, "BoardWidth").Text = "3";
+            DialogDriver.Find<TextBox>(d, "BoardHeight").Text = "2";
+            Select(DialogDriver.Find<ComboBox>(d, "NumberOfLayers"), "4");
+            Assert.True(DialogDriver.Find<Panel>(d, "panelFourLayer").Visible);
+            DialogDriver.Find<TextBox>(d, "FourLayerClearance").Text = "0.01";
+            Select(DialogDriver.Find<ComboBox>(d, "SolderMaskColor"), "Blue");
+            Select(DialogDriver.Find<ComboBox>(d, "SilkScreenColor"), "Black");
+            Select(DialogDriver.Find<ComboBox>(d, "FinishingCombo"), "ENIG (gold)");
+            // Panel routing asks for the panel layout; an empty box reads "" behind its placeholder.
+            Select(DialogDriver.Find<ComboBox>(d, "Routing"), "Panel, V-scoring");
+            var across = DialogDriver.Find<TextBox>(d, "PanelHorizontally");
+            Assert.True(across.Visible);
+            Assert.Equal("", across.Text);
+            DialogDriver.Find<Button>(d, "StartButton").PerformClick();
+            across.Text = "2";
+            DialogDriver.Find<TextBox>(d, "PanelVertically").Text = "3";
+            // Switching units converts the entered sizes through the host.
+            DialogDriver.Find<RadioButton>(d, "Unit_MM").Checked = true;
+            Assert.Equal("76.2", DialogDriver.Find<TextBox>(d, "BoardWidth").Text);
+            Assert.Equal("0.254", DialogDriver.Find<TextBox>(d, "FourLayerClearance").Text);
+            DialogDriver.Find<Button>(d, "StartButton").PerformClick();
+        }, out var host, out var messages);
+
+        Assert.Equal(new[] { "Panel Layout - Horizontally: Please enter a correct number of boards in panel." }, messages);
+        Assert.Equal(1, (int)result["Success"]);
+        Assert.Equal(1, (int)result["Routing"]);
+        Assert.Equal(2, (int)result["PanelHorizontally"]);
+        Assert.Equal(3, (int)result["PanelVertically"]);
+        Assert.Equal(7620, (double)result["BoardWidth"], 6);
+        Assert.Equal(5080, (double)result["BoardHeight"], 6);
+        Assert.Equal(25.4, (double)result["InnerLayerClearance"], 6);
+        Assert.Equal(4, (int)result["NumberOfLayers"]);
+        Assert.Equal(1.6, (double)result["MaterialThickness"], 6);
+        Assert.Equal(1, (int)result["SolderMaskColor"]);
+        Assert.Equal(2, (int)result["SilkScreenColor"]);
+        Assert.Equal(3, (int)result["SolderMask"]);
+        Assert.Equal(2, (int)result["Finish"]);
+        Assert.Equal("mm", (string)result["Unit"]);
+        // The preview is asked again for each colour or finish change.
+        Assert.True(host.Requests.Count(r => r == "image") >= 3);
+    }
+
+    [Fact]
+    public void BoardSpecsRefuseIncompatibleChoicesAndBadValues()
+    {
+        var result = RunBoardSpecs((d, drv) =>
+        {
+            var finish = DialogDriver.Find<ComboBox>(d, "FinishingCombo");
+            // A flexible board takes no HASL and no green mask: the dialog picks compatible ones.
+            Select(DialogDriver.Find<ComboBox>(d, "MaterialType"), "Flexible (polyimide)");
+            Assert.Equal("ENIG (gold)", finish.Text);
+            Assert.Equal("Yellow", DialogDriver.Find<ComboBox>(d, "SolderMaskColor").Text);
+            Assert.Equal("0.11 mm", DialogDriver.Find<ComboBox>(d, "MaterialThickness").Text);
+            Select(finish, "HASL");
+            Assert.Equal("ENIG (gold)", finish.Text);
+
+            var ok = DialogDriver.Find<Button>(d, "StartButton");
+            var width = DialogDriver.Find<TextBox>(d, "BoardWidth");
+            width.Text = "abc";
+            ok.PerformClick();
+            width.Text = "30";
+            ok.PerformClick();
+            width.Text = "0.1";
+            ok.PerformClick();
+            width.Text = "3";
+            DialogDriver.Find<TextBox>(d, "textboxDifferentDesigns").Text = "0";
+            ok.PerformClick();
+            Assert.True(d.Visible);
+            DialogDriver.Find<TextBox>(d, "textboxDifferentDesigns").Text = "2";
+            ok.PerformClick();
+        }, out var host, out var messages);
+
+        Assert.Equal(new[]
+        {
+            "Board Width: Please enter a correct number",
+            "Board Width: Value is too high",
+            "Board Width: Value is too low",
+            "Board Height: Different Design must be a number between 1 and 50.",
+        }, messages);
+        Assert.Equal(1, (int)result["Success"]);
+        Assert.Equal(8, (int)result["MaterialType"]);
+        Assert.Equal(2, (int)result["Finish"]);
+        Assert.Equal(4, (int)result["SolderMaskColor"]);
+        Assert.Equal(0.11, (double)result["MaterialThickness"], 6);
+        Assert.Equal(2, (int)result["DifferentDesign"]);
+    }
+
+    [Fact]
+    public void ProgressWindowShowsAddedLinesAndClosesOnlyByItsButton()
+    {
+        using (var w = new WaitWindow())
+        {
+            w.Show();
+            w.SetTitle("Order");
+            w.SetText("Uploading");
+            w.Add("Waiting for the fab");
+            w.Add("Done 50%");
+            w.SetLastLine("Done 100%");
+            var memo = DialogDriver.Find<TextBox>(w, "textboxMemo");
+            Assert.Equal(new[] { "Uploading", "Waiting for the fab", "Done 100%" }, memo.Lines);
+            Assert.Equal("Order", w.Text);
+
+            w.Close();
+            Assert.True(w.Visible);
+            var cts = new CancellationTokenSource();
+            w.SetCancelToken(cts);
+            var button = DialogDriver.Find<Button>(w, "buttonClose");
+            button.PerformClick();
+            Assert.True(cts.IsCancellationRequested);
+            Assert.True(w.Visible);
+            w.SetCancelToken(null);
+            button.Enabled = true;
+            button.PerformClick();
+            Assert.False(w.Visible);
+        }
+    }
+}
+
+/// <summary>J5 web utilities against the IP-information stand-in, and the link opener.</summary>
+[Collection("web stand-in on 18090")]
+public class DialogsWebTests : IDisposable
+{
+    const string Base = "http://127.0.0.1:18090/ipinfo/";
+
+    public DialogsWebTests()
+    {
+        WebServices.Stop();
+        WebServices.Start(18090);
+    }
+
+    public void Dispose() => WebServices.Stop();
+
+    [Fact]
+    public void HttpRequestGetsAndPostsAndReportsErrors()
+    {
+        // GetUserInfoFromIP asks the service (IpInfoUrl) about the caller itself.
+        var me = JObject.Parse(WebUtils.GetUserInfoFromIP());
+        Assert.Equal("success", (string)me["status"]);
+        Assert.Equal("127.0.0.1", (string)me["query"]);
+
+        Assert.Equal("Canada", (string)JObject.Parse(WebUtils.httpRequest(Base + "json/192.0.2.7"))["country"]);
+
+        var batch = JArray.Parse(WebUtils.httpRequest(Base + "batch", "[\"198.51.100.1\", {\"query\": \"10.1.2.3\"}]",
+            "{\"PostRawData\": 1, \"RawDataContentType\": \"application/json\", \"Headers\": [{\"Name\": \"X-Test\", \"Value\": \"1\"}]}"));
+        Assert.Equal("Germany", (string)batch[0]["country"]);
+        Assert.Equal("private range", (string)batch[1]["message"]);
+
+        // Without PostRawData the entries go as a multipart form, which the batch route refuses.
+        Assert.StartsWith("***ERROR: 400 BadRequest", WebUtils.httpRequest(Base + "batch", "[{\"Name\": \"q\", \"Value\": \"1.2.3.4\"}]"));
+        Assert.StartsWith("***ERROR: 404 NotFound", WebUtils.httpRequest(Base + "json/", "x", "{\"PostRawData\": 1}"));
+    }
+
+    [Fact]
+    public void GotoUrlOpensTheLinkInTheDefaultBrowser()
+    {
+        // The stand-in browser is registered as the default one, in a registry of this test's own
+        // (HKCR in MONO_REGISTRY_PATH; the user's UserChoice values are put back afterwards).
+        string log = Path.Combine(Path.GetTempPath(), "opened-" + Guid.NewGuid().ToString("N") + ".txt");
+        if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "d1-registry-" + Guid.NewGuid().ToString("N")));
+        const string choice = @"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\http\UserChoice";
+        object before = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(choice)?.GetValue("ProgID");
+        Environment.SetEnvironmentVariable("URL_OPENER_LOG", log);
+        try
+        {
+            DefaultBrowser.Register(Path.Combine(DialogDriver.Root(), "stubs", "opener", "browser.exe"));
+            WebUtils.gotoURL("https://www.example.com/help?a=1&b=2", true);
+            for (int i = 0; i < 50 && !File.Exists(log); i++) Thread.Sleep(100);
+            Assert.Equal("https://www.example.com/help?a=1&b=2", File.ReadAllText(log).Trim());
+        }
+        finally
+        {
+            foreach (string protocol in new[] { "http", "https" })
+                using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(choice.Replace(@"\http\", @"\" + protocol + @"\")))
+                    if (before == null) key.DeleteValue("ProgID", false); else key.SetValue("ProgID", before);
+            Environment.SetEnvironmentVariable("URL_OPENER_LOG", null);
+            File.Delete(log);
+        }
+    }
+}
