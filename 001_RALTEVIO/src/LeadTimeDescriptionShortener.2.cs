@@ -78,7 +78,7 @@ namespace RALTEVIO
                 // and is reported as an error.
                 if (gerbers.Trim() != "")
                 {
-                    System.IO.FileStream fs = new System.IO.FileStream(gerbers, FileMode.Open);
+                    System.IO.FileStream fs = new System.IO.FileStream(gerbers, FileMode.Open, FileAccess.Read);
                     requestContent.Add(new StreamContent(fs), "gerbers", Path.GetFileName(gerbers));
                 }
 

@@ -361,7 +361,7 @@ namespace CYREDEX
                         else
                         {
                             // The file is opened for the upload and is not closed in this method.
-                            var fileStream = new FileStream(FileName, FileMode.Open);
+                            var fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read);
                             string Name = getParam(entry, "Name");
                             form.Add(new StreamContent(fileStream), Name, Path.GetFileName(FileName));
                         }
