@@ -219,8 +219,11 @@ public class DialogsTests
 
 /// <summary>J5 web utilities against the IP-information stand-in, and the link opener.</summary>
 [Collection("web stand-in on 18090")]
-public class DialogsWebTests : IDisposable
+public unsafe class DialogsWebTests : IDisposable
 {
+    static string Http(string url, string post = "", string json = "") =>
+        Native.Take(Module1.MhttpRequest(Native.Ansi(url), Native.Ansi(post), Native.Ansi(json)));
+
     const string Base = "http://127.0.0.1:18090/ipinfo/";
 
     public DialogsWebTests()
@@ -235,24 +238,24 @@ public class DialogsWebTests : IDisposable
     public void HttpRequestGetsAndPostsAndReportsErrors()
     {
         // GetUserInfoFromIP asks the service (IpInfoUrl) about the caller itself.
-        var me = JObject.Parse(WebUtils.GetUserInfoFromIP());
+        var me = JObject.Parse(Native.Take(Module1.MGetUserInfoFromIP()));
         Assert.Equal("success", (string)me["status"]);
         Assert.Equal("127.0.0.1", (string)me["query"]);
 
-        Assert.Equal("Canada", (string)JObject.Parse(WebUtils.httpRequest(Base + "json/192.0.2.7"))["country"]);
+        Assert.Equal("Canada", (string)JObject.Parse(Http(Base + "json/192.0.2.7"))["country"]);
 
-        var batch = JArray.Parse(WebUtils.httpRequest(Base + "batch", "[\"198.51.100.1\", {\"query\": \"10.1.2.3\"}]",
+        var batch = JArray.Parse(Http(Base + "batch", "[\"198.51.100.1\", {\"query\": \"10.1.2.3\"}]",
             "{\"PostRawData\": 1, \"RawDataContentType\": \"application/json\", \"Headers\": [{\"Name\": \"X-Test\", \"Value\": \"1\"}]}"));
         Assert.Equal("Germany", (string)batch[0]["country"]);
         Assert.Equal("private range", (string)batch[1]["message"]);
 
         // Without PostRawData the entries go as a multipart form, which the batch route refuses.
-        Assert.StartsWith("***ERROR: 400 BadRequest", WebUtils.httpRequest(Base + "batch", "[{\"Name\": \"q\", \"Value\": \"1.2.3.4\"}]"));
-        Assert.StartsWith("***ERROR: 404 NotFound", WebUtils.httpRequest(Base + "json/", "x", "{\"PostRawData\": 1}"));
+        Assert.StartsWith("***ERROR: 400 BadRequest", Http(Base + "batch", "[{\"Name\": \"q\", \"Value\": \"1.2.3.4\"}]"));
+        Assert.StartsWith("***ERROR: 404 NotFound", Http(Base + "json/", "x", "{\"PostRawData\": 1}"));
     }
 
     [Fact]
-    public void GotoUrlOpensTheLinkInTheDefaultBrowser()
+    public void LinksOpenInTheDefaultBrowser()
     {
         // The stand-in browser is registered as the default one, in a registry of this test's own
         // (HKCR in MONO_REGISTRY_PATH; the user's UserChoice values are put back afterwards).
@@ -265,9 +268,12 @@ public class DialogsWebTests : IDisposable
         try
         {
             DefaultBrowser.Register(Path.Combine(DialogDriver.Root(), "stubs", "opener", "browser.exe"));
-            WebUtils.gotoURL("https://www.example.com/help?a=1&b=2", true);
+            Module1.MOpenLink(Native.Ansi("https://www.example.com/help?a=1&b=2"));
             for (int i = 0; i < 50 && !File.Exists(log); i++) Thread.Sleep(100);
-            Assert.Equal("https://www.example.com/help?a=1&b=2", File.ReadAllText(log).Trim());
+            // J17's certificate mode opens its page the same way, without the dialog.
+            Module1.MConfirmTaxExempt(true);
+            for (int i = 0; i < 50 && File.ReadAllLines(log).Length < 2; i++) Thread.Sleep(100);
+            Assert.Equal(new[] { "https://www.example.com/help?a=1&b=2", "https://www.DrasaVo.example/tax-exempt-certificate" }, File.ReadAllLines(log));
         }
         finally
         {

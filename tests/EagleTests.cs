@@ -7,12 +7,11 @@ using NativeBridge;
 using Xunit;
 
 /// <summary>
-/// J14: the Eagle library import as the bridge starts it (new CEagleImporter(in, out, branch,
-/// window).Go()) on the libraries in data/eagle/libs: transistors.lbr (SMD package SOT23,
+/// J14: the Eagle library import through the bridge's ConvertEagle on the libraries in data/eagle/libs: transistors.lbr (SMD package SOT23,
 /// through-hole package TO92, device set NPN using both) and docs.lbr (a package SOT23 whose
 /// elements all lie on layers the layer map leaves out).
 /// </summary>
-public class EagleTests
+public unsafe class EagleTests
 {
     private static readonly string Libs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "eagle", "libs");
 
@@ -26,7 +25,7 @@ public class EagleTests
         Console.SetOut(status);
         try
         {
-            new CEagleImporter(inDir, outDir, "Eagle", new CMWnd(IntPtr.Zero)).Go();
+            Module1.ConvertEagle(null, Native.Ansi(inDir), Native.Ansi(outDir), Native.Ansi("Eagle"), null);
         }
         finally
         {

@@ -178,6 +178,7 @@ public unsafe class FabTests : IDisposable
             var fields = File.ReadAllLines(Path.Combine(dir, "fields.txt"));
             Assert.Contains("async=1", fields); // sent once ("1,1" is refused)
             Assert.Contains("price=12.50", fields);
+            if (fab == "dormenex") Assert.Contains("comments=edited in the dialog", fields);
             Assert.Contains(Path.GetFileName(gerbers), new WebClient().DownloadString((string)order["Url"]));
         }
         Assert.Contains("comments=edited in the dialog", File.ReadAllLines(Path.Combine(WebServices.FabOrderStore, ((string)dnx["Url"]).Split('/').Last(), "fields.txt")));

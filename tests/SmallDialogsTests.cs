@@ -80,11 +80,11 @@ internal static class DialogPlayer
 }
 
 [Collection("dialogs")]
-public class SmallDialogsTests
+public unsafe class SmallDialogsTests
 {
     static int PasteMode(Func<Form, bool> choose)
     {
-        return DialogPlayer.Run(() => new dialogPasteWithNets().Do(),
+        return DialogPlayer.Run(() => Module1.MGetPasteWithNetsMode(),
             () => DialogPlayer.Shown<dialogPasteWithNets>() is Form f && choose(f));
     }
 
@@ -100,27 +100,26 @@ public class SmallDialogsTests
     public void OrderPlacedPopupShowsItsTextAndReturnsTheChoice()
     {
         string shown = null;
-        int ok = DialogPlayer.Run(() => new OrderPlacedPopup().Do("Thank you!", "Order 1234 is placed."),
+        int ok = DialogPlayer.Run(() => Module1.MOrderPlacedPopup(Native.Ansi("Thank you!"), Native.Ansi("Order 1234 is placed.")),
             () => DialogPlayer.Shown<OrderPlacedPopup>() is Form f && (shown = DialogPlayer.Get<Label>(f, "labelThank").Text + "|" + DialogPlayer.Get<TextBox>(f, "textMessage").Text) != null && DialogPlayer.Click(f, "buttonOK"));
         Assert.Equal(1, ok);
         Assert.Equal("Thank you!|Order 1234 is placed.", shown);
-        Assert.Equal(0, DialogPlayer.Run(() => new OrderPlacedPopup().Do("Thanks", "text"),
+        Assert.Equal(0, DialogPlayer.Run(() => Module1.MOrderPlacedPopup(Native.Ansi("Thanks"), Native.Ansi("text")),
             () => DialogPlayer.Shown<OrderPlacedPopup>() is Form f && DialogPlayer.Close(f)));
     }
 
     [Fact]
     public void TaxExemptAndPromptFormReturnTheChoice()
     {
-        Assert.Equal(1, DialogPlayer.Run(() => new ConfirmTaxExempt().Do(),
-            () => DialogPlayer.Shown<ConfirmTaxExempt>() is Form f && DialogPlayer.Click(f, "buttonOK")));
-        Assert.Equal(0, DialogPlayer.Run(() => new ConfirmTaxExempt().Do(),
-            () => DialogPlayer.Shown<ConfirmTaxExempt>() is Form f && DialogPlayer.Click(f, "buttonCancel")));
+        // The bridge shows the confirmation and returns once it is answered.
+        DialogPlayer.Run(() => { Module1.MConfirmTaxExempt(false); return 0; },
+            () => DialogPlayer.Shown<ConfirmTaxExempt>() is Form f && DialogPlayer.Click(f, "buttonOK"));
 
         string caption = null;
-        Assert.Equal(1, DialogPlayer.Run(() => new TestForm().Do("Question", "Go on?"),
+        Assert.Equal(1, DialogPlayer.Run(() => Module1.MTestForm(Native.Ansi("Question"), Native.Ansi("Go on?")),
             () => DialogPlayer.Shown<TestForm>() is Form f && (caption = f.Text + "|" + DialogPlayer.Get<Label>(f, "labelPrompt").Text) != null && DialogPlayer.Click(f, "buttonOK")));
         Assert.Equal("Question|Go on?", caption);
-        Assert.Equal(0, DialogPlayer.Run(() => new TestForm().Do("Question", "Go on?"),
+        Assert.Equal(0, DialogPlayer.Run(() => Module1.MTestForm(Native.Ansi("Question"), Native.Ansi("Go on?")),
             () => DialogPlayer.Shown<TestForm>() is Form f && DialogPlayer.Click(f, "buttonCancel")));
     }
 
@@ -130,7 +129,7 @@ public class SmallDialogsTests
         RouterExtraPasses dlg = null;
         var seen = new List<string>();
         string shownDefault = null;
-        int passes = DialogPlayer.Run(() => new RouterExtraPasses().Do(3),
+        int passes = DialogPlayer.Run(() => Module1.MGetNumOfExtraPassesForRouterDialog(3),
             () => (dlg = DialogPlayer.Shown<RouterExtraPasses>()) != null && (shownDefault = DialogPlayer.Get<TextBox>(dlg, "Passes").Text) != null,
             () => { DialogPlayer.Get<TextBox>(dlg, "Passes").Text = "two"; return DialogPlayer.Click(dlg, "buttonOK"); },
             () => DialogPlayer.CloseMessage(seen),
@@ -140,36 +139,7 @@ public class SmallDialogsTests
         Assert.Equal(new[] { "Please enter a whole number of passes from 0 to 99" }, seen);
         Assert.Equal(5, passes);
 
-        Assert.Equal(0, DialogPlayer.Run(() => new RouterExtraPasses().Do(3),
+        Assert.Equal(0, DialogPlayer.Run(() => Module1.MGetNumOfExtraPassesForRouterDialog(3),
             () => DialogPlayer.Shown<RouterExtraPasses>() is Form f && DialogPlayer.Click(f, "buttonCancel")));
-    }
-
-    [Fact]
-    public void DormeNexOrderWritesBackTheNotesOnlyWhenAccepted()
-    {
-        var order = new Dictionary<string, object> { ["ponumber"] = "PO-7", ["price"] = 12.5, ["comments"] = "c", ["panelnotes"] = "p" };
-        string comments = "c", panelnotes = "p", price = null;
-        bool placed = DialogPlayer.Run(() => DormeNexOrder.Go(order, ref comments, ref panelnotes),
-            () => DialogPlayer.Shown<DormeNexOrder>() is Form f && (price = DialogPlayer.Get<Label>(f, "labelPrice").Text) != null,
-            () =>
-            {
-                Form f = DialogPlayer.Shown<DormeNexOrder>();
-                DialogPlayer.Get<TextBox>(f, "Comments").Text = "rush please";
-                DialogPlayer.Get<TextBox>(f, "PanelNotes").Text = "2x3 panel";
-                return DialogPlayer.Click(f, "buttonOK");
-            });
-        Assert.True(placed);
-        Assert.Equal("Price: $12.50", price);
-        Assert.Equal(("rush please", "2x3 panel"), (comments, panelnotes));
-
-        bool again = DialogPlayer.Run(() => DormeNexOrder.Go(order, ref comments, ref panelnotes),
-            () =>
-            {
-                if (!(DialogPlayer.Shown<DormeNexOrder>() is Form f)) return false;
-                DialogPlayer.Get<TextBox>(f, "Comments").Text = "changed";
-                return DialogPlayer.Click(f, "buttonCancel");
-            });
-        Assert.False(again);
-        Assert.Equal("rush please", comments);
     }
 }
