@@ -273,7 +273,7 @@ public unsafe class DialogsWebTests : IDisposable
             // J17's certificate mode opens its page the same way, without the dialog.
             Module1.MConfirmTaxExempt(true);
             for (int i = 0; i < 50 && File.ReadAllLines(log).Length < 2; i++) Thread.Sleep(100);
-            Assert.Equal(new[] { "https://www.example.com/help?a=1&b=2", "https://www.DrasaVo.example/tax-exempt-certificate" }, File.ReadAllLines(log));
+            Assert.Equal(new[] { "https://www.example.com/help?a=1&b=2", "https://www.boardhelp.example/tax-exempt-certificate" }, File.ReadAllLines(log));
         }
         finally
         {

@@ -9,7 +9,7 @@ namespace CYREDEX
     /// </summary>
     public partial class ConfirmTaxExempt : Form
     {
-        const string CertificatePageURL = "https://www.DrasaVo.example/tax-exempt-certificate";
+        const string CertificatePageURL = "https://www.boardhelp.example/tax-exempt-certificate";
 
         public ConfirmTaxExempt()
         {
