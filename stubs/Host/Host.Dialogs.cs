@@ -54,7 +54,7 @@ public static class DefaultBrowser
 
 /// <summary>
 /// The native program's side of NewBoardSpecsDialog's callback. Requests (CallBackParams as JSON):
-/// "image" -> {"HBITMAP": a bitmap of the board in the chosen mask, silk, finish and fingers};
+/// "image" -> {"HBITMAP": a plain bitmap in the chosen mask colour};
 /// "small"/"large" (board size) and "small-clearance"/"large-clearance" -> {"result": 1 when the
 /// value, in units_from, is below/above the native program's limit, else 0}; "convert" ->
 /// {"Value": the value turned from units_from ("" = native units) into units_to, as text};
@@ -102,7 +102,7 @@ public class BoardSpecsCallback
         switch (cmd)
         {
             case "image":
-                answer["HBITMAP"] = (long)Preview((uint)p["SolderMaskColor"], (uint)p["SilkScreenColor"], (uint)p["Finish"], (uint)p["Fingers"]);
+                answer["HBITMAP"] = (long)Preview((uint)p["SolderMaskColor"]);
                 break;
             case "small":
             case "large":
@@ -131,50 +131,20 @@ public class BoardSpecsCallback
         return JsonConvert.SerializeObject(answer);
     }
 
-    /// <summary>The colour of a list item by its value (its Name as a colour name), or the fallback.</summary>
-    Color ItemColor(string list, uint value, Color fallback)
+    /// <summary>
+    /// The native program renders a preview of the board; the stand-in hands back a plain bitmap in
+    /// the chosen solder mask colour (the item's Name as a colour name, green when unknown).
+    /// </summary>
+    IntPtr Preview(uint maskColor)
     {
-        foreach (JToken item in data[list])
-            if ((uint)item["Value"] == value)
-            {
-                Color c = Color.FromName(((string)item["Name"]).Split(' ')[0]);
-                return c.IsKnownColor ? c : fallback;
-            }
-        return fallback;
-    }
-
-    /// <summary>A bitmap handle of the board drawn with the chosen colours, as the native program renders its preview.</summary>
-    IntPtr Preview(uint maskColor, uint silkColor, uint finish, uint fingers)
-    {
-        Color laminate = Color.FromArgb(196, 170, 110);
-        Color mask = maskColor == (uint)data["SolderMaskColorNone"] ? laminate : ItemColor("SolderMaskColors", maskColor, Color.Green);
-        Color silk = silkColor == (uint)data["SilkScreenColorNone"] ? Color.Empty : ItemColor("SilkScreenColors", silkColor, Color.White);
-        string finishName = "";
-        foreach (JToken item in data["Finishings"]) if ((uint)item["Value"] == finish) finishName = ((string)item["Name"]).ToLowerInvariant();
-        Color pads = finishName.Contains("gold") ? Color.Gold : finishName.Contains("osp") ? Color.FromArgb(200, 120, 60) : Color.Silver;
-
+        Color mask = Color.Green;
+        foreach (JToken item in data["SolderMaskColors"])
+            if ((uint)item["Value"] == maskColor && Color.FromName(((string)item["Name"]).Split(' ')[0]) is Color c && c.IsKnownColor)
+                mask = c;
         using (var bmp = new Bitmap(196, 199))
         {
             using (var g = Graphics.FromImage(bmp))
-            {
-                g.Clear(SystemColors.Control);
-                using (var b = new SolidBrush(mask)) g.FillRectangle(b, 10, 20, 176, 150);
-                using (var b = new SolidBrush(pads))
-                {
-                    for (int i = 0; i < 6; i++) g.FillRectangle(b, 30 + i * 22, 40, 12, 16);
-                    g.FillEllipse(b, 140, 110, 24, 24);
-                    if (fingers != 0)
-                        using (var gold = new SolidBrush(Color.Gold))
-                            for (int i = 0; i < 10; i++) g.FillRectangle(gold, 20 + i * 16, 150, 10, 20);
-                }
-                if (!silk.IsEmpty)
-                    using (var pen = new Pen(silk, 2))
-                    using (var b = new SolidBrush(silk))
-                    {
-                        g.DrawRectangle(pen, 26, 36, 136, 24);
-                        g.DrawString("U1", SystemFonts.DefaultFont, b, 30, 66);
-                    }
-            }
+                g.Clear(mask);
             return bmp.GetHbitmap();
         }
     }
