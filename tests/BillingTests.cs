@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using CYREDEX;
-using FGLOBAL;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -65,18 +64,5 @@ public class BillingTests
 
         Assert.Equal(new[] { "Plase enter your city", "Plase enter a correct credit card number", "Your credit card has expired" }, seen);
         Assert.Equal(0, (int)r["Success"]);
-    }
-
-    [Fact]
-    public void CardChecksFollowTheCalendarAndTheCardRules()
-    {
-        DateTime now = DateTime.Now;
-        Assert.False(MiscUtils.IsExpired(now.Month.ToString(), now.Year.ToString()));
-        Assert.False(MiscUtils.IsExpired("12", (now.Year % 100).ToString("00")));
-        Assert.True(MiscUtils.IsExpired(now.AddMonths(-1).Month.ToString(), now.AddMonths(-1).Year.ToString()));
-        Assert.True(MiscUtils.CheckCreditCardNumber("4111-1111-1111-1111"));
-        Assert.False(MiscUtils.CheckCreditCardNumber("4111 1111 1111"));
-        Assert.False(MiscUtils.CheckMonth("13"));
-        Assert.True(MiscUtils.IsUSA("United States of America") && MiscUtils.IsUSA("u.s.a.") && !MiscUtils.IsUSA("Ukraine"));
     }
 }

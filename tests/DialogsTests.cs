@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -29,10 +28,9 @@ sealed class DialogDriver : IDisposable
         watcher.Tick += (s, e) =>
         {
             foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                if (f.GetType().Name == "MessageBoxForm" && f.Visible && !f.InvokeRequired)
+                if (DialogPlayer.IsMessageBox(f) && f.Visible && !f.InvokeRequired)
                 {
-                    var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
-                    Messages.Add(f.Text + ": " + text);
+                    Messages.Add(f.Text + ": " + DialogPlayer.MessageText(f));
                     f.Close();
                 }
         };
@@ -65,8 +63,6 @@ sealed class DialogDriver : IDisposable
     /// <summary>The repository's root, from this source file's place.</summary>
     public static string Root([CallerFilePath] string file = "") => Path.GetDirectoryName(Path.GetDirectoryName(file));
 
-    public static T Find<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
-
     public void Dispose() => watcher.Dispose();
 }
 
@@ -76,14 +72,14 @@ public class DialogsTests
 {
     static readonly string SampleJson = File.ReadAllText(Path.Combine(DialogDriver.Root(), "stubs", "Host", "samples", "board-specs.json"));
 
-    static JObject RunBoardSpecs(Action<NewBoardSpecsDialog, DialogDriver> steps, out BoardSpecsCallback host, out List<string> messages)
+    static JObject RunBoardSpecs(Action<NewBoardSpecsDialog> steps, out BoardSpecsCallback host, out List<string> messages)
     {
         host = new BoardSpecsCallback(SampleJson);
         var dialog = new NewBoardSpecsDialog();
         string result = "";
         using (var driver = new DialogDriver())
         {
-            driver.WhenShown(dialog, () => steps(dialog, driver));
+            driver.WhenShown(dialog, () => steps(dialog));
             dialog.Do(SampleJson, ref result, new IntPtr(1), host.Answer);
             messages = driver.Messages;
             driver.Rethrow();
@@ -97,29 +93,29 @@ public class DialogsTests
     [Fact]
     public void BoardSpecsReturnChosenSizesLayersColoursAndFinishInNativeUnits()
     {
-        var result = RunBoardSpecs((d, drv) =>
+        var result = RunBoardSpecs(d =>
         {
-            DialogDriver.Find<TextBox>(d, "BoardWidth").Text = "3";
-            DialogDriver.Find<TextBox>(d, "BoardHeight").Text = "2";
-            Select(DialogDriver.Find<ComboBox>(d, "NumberOfLayers"), "4");
-            Assert.True(DialogDriver.Find<Panel>(d, "panelFourLayer").Visible);
-            DialogDriver.Find<TextBox>(d, "FourLayerClearance").Text = "0.01";
-            Select(DialogDriver.Find<ComboBox>(d, "SolderMaskColor"), "Blue");
-            Select(DialogDriver.Find<ComboBox>(d, "SilkScreenColor"), "Black");
-            Select(DialogDriver.Find<ComboBox>(d, "FinishingCombo"), "ENIG (gold)");
+            DialogPlayer.Get<TextBox>(d, "BoardWidth").Text = "3";
+            DialogPlayer.Get<TextBox>(d, "BoardHeight").Text = "2";
+            Select(DialogPlayer.Get<ComboBox>(d, "NumberOfLayers"), "4");
+            Assert.True(DialogPlayer.Get<Panel>(d, "panelFourLayer").Visible);
+            DialogPlayer.Get<TextBox>(d, "FourLayerClearance").Text = "0.01";
+            Select(DialogPlayer.Get<ComboBox>(d, "SolderMaskColor"), "Blue");
+            Select(DialogPlayer.Get<ComboBox>(d, "SilkScreenColor"), "Black");
+            Select(DialogPlayer.Get<ComboBox>(d, "FinishingCombo"), "ENIG (gold)");
             // Panel routing asks for the panel layout; an empty box reads "" behind its placeholder.
-            Select(DialogDriver.Find<ComboBox>(d, "Routing"), "Panel, V-scoring");
-            var across = DialogDriver.Find<TextBox>(d, "PanelHorizontally");
+            Select(DialogPlayer.Get<ComboBox>(d, "Routing"), "Panel, V-scoring");
+            var across = DialogPlayer.Get<TextBox>(d, "PanelHorizontally");
             Assert.True(across.Visible);
             Assert.Equal("", across.Text);
-            DialogDriver.Find<Button>(d, "StartButton").PerformClick();
+            DialogPlayer.Get<Button>(d, "StartButton").PerformClick();
             across.Text = "2";
-            DialogDriver.Find<TextBox>(d, "PanelVertically").Text = "3";
+            DialogPlayer.Get<TextBox>(d, "PanelVertically").Text = "3";
             // Switching units converts the entered sizes through the host.
-            DialogDriver.Find<RadioButton>(d, "Unit_MM").Checked = true;
-            Assert.Equal("76.2", DialogDriver.Find<TextBox>(d, "BoardWidth").Text);
-            Assert.Equal("0.254", DialogDriver.Find<TextBox>(d, "FourLayerClearance").Text);
-            DialogDriver.Find<Button>(d, "StartButton").PerformClick();
+            DialogPlayer.Get<RadioButton>(d, "Unit_MM").Checked = true;
+            Assert.Equal("76.2", DialogPlayer.Get<TextBox>(d, "BoardWidth").Text);
+            Assert.Equal("0.254", DialogPlayer.Get<TextBox>(d, "FourLayerClearance").Text);
+            DialogPlayer.Get<Button>(d, "StartButton").PerformClick();
         }, out var host, out var messages);
 
         Assert.Equal(new[] { "Panel Layout - Horizontally: Please enter a correct number of boards in panel." }, messages);
@@ -144,19 +140,19 @@ public class DialogsTests
     [Fact]
     public void BoardSpecsRefuseIncompatibleChoicesAndBadValues()
     {
-        var result = RunBoardSpecs((d, drv) =>
+        var result = RunBoardSpecs(d =>
         {
-            var finish = DialogDriver.Find<ComboBox>(d, "FinishingCombo");
+            var finish = DialogPlayer.Get<ComboBox>(d, "FinishingCombo");
             // A flexible board takes no HASL and no green mask: the dialog picks compatible ones.
-            Select(DialogDriver.Find<ComboBox>(d, "MaterialType"), "Flexible (polyimide)");
+            Select(DialogPlayer.Get<ComboBox>(d, "MaterialType"), "Flexible (polyimide)");
             Assert.Equal("ENIG (gold)", finish.Text);
-            Assert.Equal("Yellow", DialogDriver.Find<ComboBox>(d, "SolderMaskColor").Text);
-            Assert.Equal("0.11 mm", DialogDriver.Find<ComboBox>(d, "MaterialThickness").Text);
+            Assert.Equal("Yellow", DialogPlayer.Get<ComboBox>(d, "SolderMaskColor").Text);
+            Assert.Equal("0.11 mm", DialogPlayer.Get<ComboBox>(d, "MaterialThickness").Text);
             Select(finish, "HASL");
             Assert.Equal("ENIG (gold)", finish.Text);
 
-            var ok = DialogDriver.Find<Button>(d, "StartButton");
-            var width = DialogDriver.Find<TextBox>(d, "BoardWidth");
+            var ok = DialogPlayer.Get<Button>(d, "StartButton");
+            var width = DialogPlayer.Get<TextBox>(d, "BoardWidth");
             width.Text = "abc";
             ok.PerformClick();
             width.Text = "30";
@@ -164,10 +160,10 @@ public class DialogsTests
             width.Text = "0.1";
             ok.PerformClick();
             width.Text = "3";
-            DialogDriver.Find<TextBox>(d, "textboxDifferentDesigns").Text = "0";
+            DialogPlayer.Get<TextBox>(d, "textboxDifferentDesigns").Text = "0";
             ok.PerformClick();
             Assert.True(d.Visible);
-            DialogDriver.Find<TextBox>(d, "textboxDifferentDesigns").Text = "2";
+            DialogPlayer.Get<TextBox>(d, "textboxDifferentDesigns").Text = "2";
             ok.PerformClick();
         }, out var host, out var messages);
 
@@ -197,7 +193,7 @@ public class DialogsTests
             w.Add("Waiting for the fab");
             w.Add("Done 50%");
             w.SetLastLine("Done 100%");
-            var memo = DialogDriver.Find<TextBox>(w, "textboxMemo");
+            var memo = DialogPlayer.Get<TextBox>(w, "textboxMemo");
             Assert.Equal(new[] { "Uploading", "Waiting for the fab", "Done 100%" }, memo.Lines);
             Assert.Equal("Order", w.Text);
 
@@ -205,7 +201,7 @@ public class DialogsTests
             Assert.True(w.Visible);
             var cts = new CancellationTokenSource();
             w.SetCancelToken(cts);
-            var button = DialogDriver.Find<Button>(w, "buttonClose");
+            var button = DialogPlayer.Get<Button>(w, "buttonClose");
             button.PerformClick();
             Assert.True(cts.IsCancellationRequested);
             Assert.True(w.Visible);

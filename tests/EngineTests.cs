@@ -77,12 +77,12 @@ public class EngineTests
             Assert.Equal(180.0, ic.Item2.Value);
             Assert.Equal(FootprintType.NewTRANSISTOR(254, true, true), Guess(board, "Q1").Item1);
             Assert.Equal(180.0, Guess(board, "Q1").Item2.Value);
-            Assert.True(Guess(board, "X1").Item1.IsDIODE);
+            Assert.Equal(FootprintType.NewDIODE(254, true, true), Guess(board, "X1").Item1);
             var c5 = Guess(board, "C5");
             Assert.Equal(FootprintType.NewECAP(254, true, true), c5.Item1);
             Assert.Equal(180.0, c5.Item2.Value);
             Assert.Equal(FootprintType.NONE, Guess(board, "C6").Item1);
-            Assert.True(Guess(board, "D7").Item1.IsDIODE);
+            Assert.Equal(FootprintType.NewDIODE(254, true, true), Guess(board, "D7").Item1);
             Assert.Equal(FootprintType.NONE, Guess(board, "U9").Item1);
             Assert.Null(Guess(board, "U9").Item2);
         }

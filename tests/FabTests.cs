@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using CYREDEX;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -144,21 +145,6 @@ public unsafe class FabTests : IDisposable
         Assert.Empty(neither["Combos"]);
     }
 
-    // Clicks a button of the DormeNex order dialog once it shows (the timer ticks in the dialog's loop).
-    private static void WhenOrderDialogShows(string button, string comments = null)
-    {
-        var timer = new Timer { Interval = 100 };
-        timer.Tick += (s, e) =>
-        {
-            var dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "DormeNexOrder" && f.Visible);
-            if (dlg == null) return;
-            timer.Stop();
-            if (comments != null) dlg.Controls.Find("Comments", true)[0].Text = comments;
-            ((Button)dlg.Controls.Find(button, true)[0]).PerformClick();
-        };
-        timer.Start();
-    }
-
     [Fact]
     public void OrdersUploadTheGerberFileAndDormeNexCanBeCancelled()
     {
@@ -166,8 +152,8 @@ public unsafe class FabTests : IDisposable
         File.WriteAllText(gerbers, "%FSLAX26Y26*%\n%MOMM*%\n%ADD10C,1.6*%\nD10*\nX1000000Y1000000D03*\nM02*\n");
 
         var jlc = Call(Module1.MPlaceJLCPCBOrder, Input("jlcpcb", Board(), gerbers: gerbers));
-        WhenOrderDialogShows("buttonOK", "edited in the dialog");
-        var dnx = Call(Module1.MPlaceDormeNexOrder, Input("dormenex", Board(), gerbers: gerbers));
+        var dnx = DialogPlayer.Run(() => Call(Module1.MPlaceDormeNexOrder, Input("dormenex", Board(), gerbers: gerbers)),
+            () => DialogPlayer.Shown<DormeNexOrder>() is Form f && (DialogPlayer.Get<TextBox>(f, "Comments").Text = "edited in the dialog") != null && DialogPlayer.Click(f, "buttonOK"));
 
         foreach (var (order, fab) in new[] { (jlc, "jlcpcb"), (dnx, "dormenex") })
         {
@@ -181,11 +167,10 @@ public unsafe class FabTests : IDisposable
             if (fab == "dormenex") Assert.Contains("comments=edited in the dialog", fields);
             Assert.Contains(Path.GetFileName(gerbers), new WebClient().DownloadString((string)order["Url"]));
         }
-        Assert.Contains("comments=edited in the dialog", File.ReadAllLines(Path.Combine(WebServices.FabOrderStore, ((string)dnx["Url"]).Split('/').Last(), "fields.txt")));
 
         int orders = Directory.GetDirectories(WebServices.FabOrderStore).Length;
-        WhenOrderDialogShows("buttonCancel");
-        var cancelled = Call(Module1.MPlaceDormeNexOrder, Input("dormenex", Board(), gerbers: gerbers));
+        var cancelled = DialogPlayer.Run(() => Call(Module1.MPlaceDormeNexOrder, Input("dormenex", Board(), gerbers: gerbers)),
+            () => DialogPlayer.Shown<DormeNexOrder>() is Form f && DialogPlayer.Click(f, "buttonCancel"));
         Assert.False((bool)cancelled["Success"]);
         Assert.Equal("Order data upload has been cancelled.", (string)cancelled["Message"]);
         Assert.Equal(orders, Directory.GetDirectories(WebServices.FabOrderStore).Length);

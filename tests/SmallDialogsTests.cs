@@ -45,7 +45,10 @@ internal static class DialogPlayer
 
     static Form[] Open() => Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray();
 
-    static bool IsMessageBox(Form f) => f.GetType().Name == "MessageBoxForm";
+    public static bool IsMessageBox(Form f) => f.GetType().Name == "MessageBoxForm";
+
+    /// <summary>The text a message box shows.</summary>
+    public static string MessageText(Form box) => (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
 
     /// <summary>The open dialog of type F (null while none is shown).</summary>
     public static F Shown<F>() where F : Form => Open().OfType<F>().FirstOrDefault(f => f.IsHandleCreated);
@@ -70,7 +73,7 @@ internal static class DialogPlayer
     {
         Form box = Open().FirstOrDefault(IsMessageBox);
         if (box == null) return false;
-        seen.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+        seen.Add(MessageText(box));
         box.BeginInvoke((Action)box.Close);
         return true;
     }

@@ -13,10 +13,6 @@ namespace RALTEVIO
     {
         private string UploadURL = ConfigurationManager.AppSettings["UploadUrl"] ?? "https://upload.example/upload/";
 
-        public Ordering()
-        {
-        }
-
         public bool PlaceOrder(string fileName, string body, string infoJson) { return Upload("order", fileName, body, infoJson); }
 
         public bool SendTechSupport(string fileName, string body, string infoJson) { return Upload("techsupport", fileName, body, infoJson); }

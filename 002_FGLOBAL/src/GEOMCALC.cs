@@ -27,7 +27,7 @@ namespace FGLOBAL
 		}
 
 		/// <summary>Distance from P to the segment A-B.</summary>
-		internal static double GetDistanceToSegment(Tuple<double, double> P, Tuple<double, double> A, Tuple<double, double> B)
+		public static double GetDistanceToSegment(Tuple<double, double> P, Tuple<double, double> A, Tuple<double, double> B)
 		{
 			double dx = B.Item1 - A.Item1, dy = B.Item2 - A.Item2;
 			double len2 = dx * dx + dy * dy;

@@ -37,10 +37,6 @@ namespace Google.Apis.Sheets.v4
 
         public class Scope
         {
-            public static string Drive = "https://www.googleapis.com/auth/drive";
-            public static string DriveFile = "https://www.googleapis.com/auth/drive.file";
-            public static string DriveReadonly = "https://www.googleapis.com/auth/drive.readonly";
-            public static string Spreadsheets = "https://www.googleapis.com/auth/spreadsheets";
             public static string SpreadsheetsReadonly = "https://www.googleapis.com/auth/spreadsheets.readonly";
         }
     }
@@ -113,12 +109,7 @@ namespace Google.Apis.Sheets.v4
                     while (values.Count > 0 && values[values.Count - 1].Count == 0)
                         values.RemoveAt(values.Count - 1);
 
-                    return new ValueRange
-                    {
-                        Range = Range,
-                        MajorDimension = "ROWS",
-                        Values = values.Count == 0 ? null : values
-                    };
+                    return new ValueRange { Values = values.Count == 0 ? null : values };
                 }
 
                 /// <summary>
@@ -219,8 +210,6 @@ namespace Google.Apis.Sheets.v4.Data
 {
     public class ValueRange : Google.Apis.Requests.IDirectResponseSchema
     {
-        public virtual string MajorDimension { get; set; }
-        public virtual string Range { get; set; }
         public virtual IList<IList<object>> Values { get; set; }
         public virtual string ETag { get; set; }
     }

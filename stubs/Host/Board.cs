@@ -568,17 +568,10 @@ public partial class Board : IDisposable
     {
         Tuple<double, double> P1 = Tuple.Create(s[0], s[1]), P2 = Tuple.Create(s[2], s[3]), Q1 = Tuple.Create(t[0], t[1]), Q2 = Tuple.Create(t[2], t[3]);
         if (Cross(P1, P2, Q1) * Cross(P1, P2, Q2) < 0 && Cross(Q1, Q2, P1) * Cross(Q1, Q2, P2) < 0) return 0;
-        return new[] { Seg(P1, Q1, Q2), Seg(P2, Q1, Q2), Seg(Q1, P1, P2), Seg(Q2, P1, P2) }.Min();
+        return new[] { GEOMCALC.GetDistanceToSegment(P1, Q1, Q2), GEOMCALC.GetDistanceToSegment(P2, Q1, Q2), GEOMCALC.GetDistanceToSegment(Q1, P1, P2), GEOMCALC.GetDistanceToSegment(Q2, P1, P2) }.Min();
     }
 
     static double Cross(Tuple<double, double> a, Tuple<double, double> b, Tuple<double, double> c) => (b.Item1 - a.Item1) * (c.Item2 - a.Item2) - (b.Item2 - a.Item2) * (c.Item1 - a.Item1);
-
-    static double Seg(Tuple<double, double> p, Tuple<double, double> a, Tuple<double, double> b)
-    {
-        double dx = b.Item1 - a.Item1, dy = b.Item2 - a.Item2, len2 = dx * dx + dy * dy;
-        double t = len2 > 0 ? Math.Max(0, Math.Min(1, ((p.Item1 - a.Item1) * dx + (p.Item2 - a.Item2) * dy) / len2)) : 0;
-        return FPOINTD.Distance(p.Item1, p.Item2, a.Item1 + t * dx, a.Item2 + t * dy);
-    }
 
     // ---- the design rule check and layout improver callbacks ----
 

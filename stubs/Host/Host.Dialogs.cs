@@ -79,8 +79,8 @@ public class BoardSpecsCallback
 
     double ToNative(double value, string units)
     {
-        if (units == (string)data["Unit_in"]) return value * 2540;
-        if (units == (string)data["Unit_mm"]) return value * 100;
+        if (units == (string)data["Unit_in"]) return FGLOBAL.inch.to_native(value);
+        if (units == (string)data["Unit_mm"]) return FGLOBAL.mm.to_native(value);
         return value;
     }
 

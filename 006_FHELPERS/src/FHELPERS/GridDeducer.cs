@@ -79,7 +79,7 @@ namespace FHELPERS
             // Walks over every pair of coordinates, one pass of the loop per pair.
             FSharpList<double> min_diff(int i, int j, FSharpList<double> current)
             {
-                // Fewer than two coordinates never enter this branch, so the list of max_val slots
+                // Fewer than two coordinates never enter this loop, so the list of max_val slots
                 // is returned unchanged.
                 while (i < len - 1)
                 {
@@ -127,7 +127,7 @@ namespace FHELPERS
             CFEngineObject[] footprints = m_Doc.GetObjects(EngineObjectType.EngineObjectType_Box);
             Tuple<double, double>[] coors = SeqModule.ToArray(new GridDeducerHelpers.CoordinateSequence(footprints, holes, pads, null, null, null, null, null, null, null, null, null, null, null, 0, null));
             FSharpList<double> mindiffs = GetMinCoorDifferences(coors);
-            FSharpList<Tuple<double, int>> counts = GridDeducerHelpers.PartialCountDivisibleDifferences(this, coors).Invoke(mindiffs);
+            FSharpList<Tuple<double, int>> counts = CountDivisibleCoorDifferences(coors, mindiffs);
             return GetValueWithMaxDivisibleCount(counts);
         }
 

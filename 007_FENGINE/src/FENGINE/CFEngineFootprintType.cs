@@ -44,17 +44,6 @@ namespace FENGINE
         public static FootprintType NewTRANSISTOR(int item1, bool item2, bool item3) => new FootprintType(Tags.TRANSISTOR, item1, item2, item3);
         public static FootprintType NewECAP(int item1, bool item2, bool item3) => new FootprintType(Tags.ECAP, item1, item2, item3);
 
-        public int Tag => _tag;
-        public int Item1 => item1;
-        public bool Item2 => item2;
-        public bool Item3 => item3;
-        public bool IsNONE => _tag == Tags.NONE;
-        public bool IsIC => _tag == Tags.IC;
-        public bool IsDIP => _tag == Tags.DIP;
-        public bool IsDIODE => _tag == Tags.DIODE;
-        public bool IsTRANSISTOR => _tag == Tags.TRANSISTOR;
-        public bool IsECAP => _tag == Tags.ECAP;
-
         public bool Equals(FootprintType obj)
         {
             return obj != null && _tag == obj._tag && item1 == obj.item1 && item2 == obj.item2 && item3 == obj.item3;
