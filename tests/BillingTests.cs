@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using CYREDEX;
@@ -44,6 +45,37 @@ public class BillingTests
         Assert.Equal("NJ", (string)r["State"]);
         Assert.Equal(1, (int)r["AgreeToTerms"]);
         Assert.True((bool)r["AddressChanged"]);
+    }
+
+    /// <summary>Types text at the caret of the named box once it has the focus, as a user's keys do.</summary>
+    static bool Type(Form f, string box, string text)
+    {
+        TextBox b = DialogPlayer.Get<TextBox>(f, box);
+        if (!b.Focused) { b.Focus(); return false; }
+        b.Select(b.TextLength, 0);
+        b.SelectedText = text;
+        return true;
+    }
+
+    [Fact]
+    public void TypingIntoAnEmptyBoxReplacesItsPlaceholder()
+    {
+        // Email is focused by Submit's message, the others as a click would; Comments is left once empty.
+        var seen = new List<string>();
+        Color commentsLeftEmpty = Color.Empty;
+        JObject r = Billing(
+            f => Set(f, "Email", "") && (DialogPlayer.Get<CheckBox>(f, "AgreeToTermsOfUse").Checked = true) && DialogPlayer.Click(f, "buttonSubmit"),
+            f => DialogPlayer.CloseMessage(seen),
+            f => DialogPlayer.StillOpen(f) && Type(f, "Email", "ada@example.org"),
+            f => Type(f, "Comments", ""),
+            f => Type(f, "PurchaseOrderNumber", "PO-555") && (commentsLeftEmpty = DialogPlayer.Get<TextBox>(f, "Comments").ForeColor) != Color.Empty,
+            f => Type(f, "Comments", "Blue please") && DialogPlayer.Click(f, "buttonSubmit"));
+
+        Assert.Equal(new[] { "Plase enter your email address" }, seen);
+        Assert.Equal(Color.Gray, commentsLeftEmpty);
+        Assert.Equal("ada@example.org", (string)r["Email"]);
+        Assert.Equal("PO-555", (string)r["PurchaseOrderNumber"]);
+        Assert.Equal("Blue please", (string)r["Comments"]);
     }
 
     [Fact]

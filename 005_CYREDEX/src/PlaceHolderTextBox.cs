@@ -30,9 +30,9 @@ namespace CYREDEX
             set { SetShownText(value); }
         }
 
-        void SetShownText(string text)
+        void SetShownText(string text, bool? focused = null)
         {
-            if (string.IsNullOrEmpty(text) && placeHolderText != "" && !Focused)
+            if (string.IsNullOrEmpty(text) && placeHolderText != "" && !(focused ?? Focused))
             {
                 showingPlaceHolder = true;
                 base.Text = placeHolderText;
@@ -62,14 +62,14 @@ namespace CYREDEX
 
         protected override void OnEnter(EventArgs e)
         {
-            if (showingPlaceHolder) SetShownText("");
+            if (showingPlaceHolder) SetShownText("", true);
             base.OnEnter(e);
         }
 
         protected override void OnLeave(EventArgs e)
         {
             base.OnLeave(e);
-            if (base.Text == "") SetShownText("");
+            if (base.Text == "") SetShownText("", false);
         }
     }
 
@@ -98,9 +98,9 @@ namespace CYREDEX
             set { SetShownText(value); }
         }
 
-        void SetShownText(string text)
+        void SetShownText(string text, bool? focused = null)
         {
-            if (string.IsNullOrEmpty(text) && placeHolderText != "" && !Focused)
+            if (string.IsNullOrEmpty(text) && placeHolderText != "" && !(focused ?? Focused))
             {
                 showingPlaceHolder = true;
                 base.Text = placeHolderText;
@@ -130,14 +130,14 @@ namespace CYREDEX
 
         protected override void OnEnter(EventArgs e)
         {
-            if (showingPlaceHolder) SetShownText("");
+            if (showingPlaceHolder) SetShownText("", true);
             base.OnEnter(e);
         }
 
         protected override void OnLeave(EventArgs e)
         {
             base.OnLeave(e);
-            if (base.Text == "") SetShownText("");
+            if (base.Text == "") SetShownText("", false);
         }
     }
 }
