@@ -9,7 +9,8 @@ internal static partial class Host
     static int Cmd_billing(string[] args)
     {
         string jsonResult = "";
-        new CYREDEX.OrderBillingInfo().Do(File.ReadAllText(args[0]), ref jsonResult);
+        using (var dialog = new CYREDEX.OrderBillingInfo())
+            dialog.Do(File.ReadAllText(args[0]), ref jsonResult);
         Console.WriteLine(jsonResult);
         return 0;
     }

@@ -17,7 +17,8 @@ internal static partial class Host
         string json = File.ReadAllText(args[0]);
         var host = new BoardSpecsCallback(json);
         string result = "";
-        new CYREDEX.NewBoardSpecsDialog().Do(json, ref result, new IntPtr(1), host.Answer);
+        using (var dialog = new CYREDEX.NewBoardSpecsDialog())
+            dialog.Do(json, ref result, new IntPtr(1), host.Answer);
         Console.WriteLine(result);
         return 0;
     }
