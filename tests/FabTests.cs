@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using CYREDEX;
 using Newtonsoft.Json.Linq;
@@ -109,6 +111,25 @@ public unsafe class FabTests : IDisposable
         var expd = dnx["Combos"].Single(c => (string)c["Type"] == "Express");
         Assert.Equal((double)day["FabCost"] + 16, (double)expd["FabCost"], 2);
         Assert.True(dnx["Combos"].All(c => (bool)c["IsValid"] && (double)c["ShipTotal"] > 0));
+    }
+
+    [Fact]
+    public void AMachineWithCommaDecimalsGetsTheSameQuotes()
+    {
+        string jlc = Input("jlcpcb", Board()), dnx = Input("dormenex", Board());
+        var expected = new[] { Quote(new RALTEVIO.PcbPricingClient(), jlc), Quote(new RALTEVIO.LeadTimeDescriptionShortener(), dnx) };
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var actual = new[] { Quote(new RALTEVIO.PcbPricingClient(), jlc), Quote(new RALTEVIO.LeadTimeDescriptionShortener(), dnx) };
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.NotEmpty(actual[i]["Combos"]);
+                Assert.Equal(expected[i]["Combos"].ToString(), actual[i]["Combos"].ToString());
+            }
+        }
+        finally { Thread.CurrentThread.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -331,7 +331,7 @@ namespace RALTEVIO
                 // Unlike the in-house flag, these two flags need a value above zero, so a negative
                 // value counts as off.
                 result.Assembly.AssemblyEnabled = GetSSDoubleParam("Assembly\\s+Enabled", values) > 0;
-                result.Assembly.ForceRFQ = GetSSDoubleParam("Force\\s+To\\s+Manual\\s+Quote", values) > 0;
+                result.Assembly.ForceRFQ = GetSSDoubleParam("^Force\\s+To\\s+Manual\\s+Quote\\s*.?$", values) > 0;
                 // Not called with EmptyIsOK, so this parameter must have a value next to it.
                 result.Assembly.AssemblyDisabledReasonText = GetSSParam("Assembly\\s+Disabled\\s+Reason\\s+Text", values);
                 result.Assembly.AssemblyServicesNotice = GetSSParam("^Assembly\\s+Services\\s+Notice\\s*.?$", values,true).Trim();
@@ -342,9 +342,6 @@ namespace RALTEVIO
                 result.Assembly.Complexity.PinCountWeight = GetSSDoubleParam("^Pin\\s+Count\\s+Weight\\s*.?$", values);
                 result.Assembly.Complexity.QuantityWeight = GetSSDoubleParam("^PCB\\s+Quantity\\s+Weight\\s*.?$", values);
                 result.Assembly.Complexity.Threshold = GetSSDoubleParam("^Complexity\\s+Threshold\\s*.?$", values);
-                // The pattern is unanchored at the start, and "Force to Manual Quote" above is
-                // unanchored too, so that earlier lookup may match this cell if it comes first in
-                // row order.
                 result.Assembly.DormeNex.UserSuppliedPartsCountThreshould = GetSSDoubleParam("^Force\\s+to\\s+Manual\\s+Quote\\s+When\\s+User\\s+Supplied\\s+Parts\\s+Count\\s+Exceed\\s*.?$", values);
                 result.Assembly.DormeNex.ShippingToFabCost = GetSSDoubleParam("Shipping\\s+to\\s+DormeNex\\s+Cost\\s*.?$", values);
                 result.Assembly.DormeNex.MinCostTurnKey   = GetSSDoubleParam("DormeNex\\s+TurnKey\\s+Minimum\\s+Cost\\s*.?$", values);

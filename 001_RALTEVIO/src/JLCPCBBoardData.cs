@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DateTime = System.DateTime;
@@ -67,7 +68,7 @@ namespace RALTEVIO
 				if (double.IsNaN(d2))
 					throw new JLCPCBIncompatException($"@foruser: Instant quotation is not available for the board thickness {d:0.000} mm.");
 
-				string str = string.Format("{0:0.000}", d2);
+				string str = string.Format(CultureInfo.InvariantCulture, "{0:0.000}", d2);
 				return SupressTrailingZeros(str);
 			}
 
@@ -111,7 +112,7 @@ namespace RALTEVIO
 				// The gap is rounded to whole mils before being snapped down to a supported value.
 				double d2 = Math.Round(native.to_mil(d));
 				double d3 = PossibleMinTraceGap.GetLE(d2);
-				return string.Format("{0:0}", d3);
+				return string.Format(CultureInfo.InvariantCulture, "{0:0}", d3);
 			}
 
 			public string getMinHole_MM()
@@ -119,7 +120,7 @@ namespace RALTEVIO
 				double d = (double)Board["min_hole"];
 				double d2 = native.to_mm(d);
 				double d3 = PossibleMinHole.GetLE(d2);
-				string str = string.Format("{0:0.0#}", d3);
+				string str = string.Format(CultureInfo.InvariantCulture, "{0:0.0#}", d3);
 
 				return str;
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json;
@@ -60,7 +61,7 @@ namespace RALTEVIO
                 values.Add("ponumber", input["params"]["ponumber"]);
                 // The price is sent with exactly two decimals, e.g. 12.5 becomes "12.50". The cast
                 // throws if the input price is not a double.
-                values.Add("price", string.Format("{0:0.00}", (double)input["params"]["price"]));
+                values.Add("price", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", (double)input["params"]["price"]));
                 values.Add("access_code", "<ACCESS_CODE>");
                 values.Add("user_name",input["params"]["user_name"]);
                 values.Add("user_pwd", input["params"]["user_pwd"]);
@@ -159,6 +160,8 @@ namespace RALTEVIO
                             else
                                 Outp += e.Message;
                         }
+                        if (Outp.IndexOf(ERROR_MARK) == 0)
+                            throw new Exception(Outp);
 
                         string inf = "";
                         string dbg = "";

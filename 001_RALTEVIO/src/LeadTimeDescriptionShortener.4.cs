@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Specialized;
 using System.Text;
 using System.Threading;
@@ -42,7 +43,7 @@ namespace RALTEVIO
                     PostArguments.Add("cache_days", "1");
                 // The consolidation factor is sent with one decimal, e.g. 2 becomes "2.0", so
                 // equal values give equal cache signatures.
-                PostArguments.Add("consolidation", String.Format("{0:0.0}", ReadConsolidation(ref pricingInput)));
+                PostArguments.Add("consolidation", String.Format(CultureInfo.InvariantCulture, "{0:0.0}", ReadConsolidation(ref pricingInput)));
                 PostArguments.Add("jobid", ReadJobId(ref pricingInput));
 
                 // Build request signature (for the internal cache)
@@ -152,7 +153,7 @@ namespace RALTEVIO
                     }
                     // The server output is capped at 1023 characters before it is put into error
                     // messages.
-                    if (stdout.Length > 1024)
+                    if (stdout.Length > 1023)
                         stdout = stdout.Substring(0, 1023);
                     if (stdout.IndexOf(INCOMPAT_TAG) >= 0)
                         throw new DormeNexIncompatException(stdout);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Net;
 using System.Collections.Generic;
@@ -228,9 +229,9 @@ namespace RALTEVIO
 				S=(string)Params["PossibleMinHole"];
 				// A missing key, an empty entry such as a trailing separator, or non-numeric text
 				// makes the constructor throw.
-				foreach (var V in S.Split(SplitChars)) PossibleMinHole.Add(double.Parse(V));
+				foreach (var V in S.Split(SplitChars)) PossibleMinHole.Add(double.Parse(V, CultureInfo.InvariantCulture));
 				S=(string)Params["PossibleThicknesses"];
-				foreach (var V in S.Split(SplitChars)) PossibleThicknesses.Add(double.Parse(V));
+				foreach (var V in S.Split(SplitChars)) PossibleThicknesses.Add(double.Parse(V, CultureInfo.InvariantCulture));
 				S=""; 
 				// DecreaseLeadTime is optional; a missing or unreadable value falls through to
 				// zero.
@@ -242,15 +243,15 @@ namespace RALTEVIO
 				{
 					S="";
 				}
-				// Parsing uses the current culture, so the decimal separator depends on the
-				// machine's settings.
-				if (!double.TryParse(S, out DecreaseLeadTime_days)) DecreaseLeadTime_days=0;
+				// Parsing takes a point as the decimal separator, whatever the machine's
+				// settings.
+				if (!double.TryParse(S, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out DecreaseLeadTime_days)) DecreaseLeadTime_days=0;
 			}
 			/// <summary>
 			/// Dimensions are sent in inches with three decimals, for example 2.5 becomes "2.500".
 			/// </summary>
-			public string getWidth_inch()=>( string.Format("{0:0.000}", FGLOBAL.native.to_inch((double)Board["width"])) );
-			public string getLength_inch()=>( string.Format("{0:0.000}", FGLOBAL.native.to_inch((double)Board["length"])) );
+			public string getWidth_inch()=>( string.Format(CultureInfo.InvariantCulture, "{0:0.000}", FGLOBAL.native.to_inch((double)Board["width"])) );
+			public string getLength_inch()=>( string.Format(CultureInfo.InvariantCulture, "{0:0.000}", FGLOBAL.native.to_inch((double)Board["length"])) );
 			public string getLayers()=>( ((int)Board["layers"]).ToString() );
 		}
 	}

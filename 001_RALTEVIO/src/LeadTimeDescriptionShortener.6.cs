@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using FGLOBAL;
 
 namespace RALTEVIO
@@ -74,7 +75,7 @@ namespace RALTEVIO
                 if (double.IsNaN(finalSz))
                     throw new DormeNexIncompatException(string.Format("@foruser: Instant quotation is not available for the board thickness {0:0.000} mm.", materialThickness));
                 // Three decimals before trimming, so 1.6 becomes "1.600" and then "1.6".
-                string msz = string.Format("{0:0.000}", finalSz);
+                string msz = string.Format(CultureInfo.InvariantCulture, "{0:0.000}", finalSz);
                 return SupressTrailingZeros(msz);
             }
 
@@ -148,7 +149,7 @@ namespace RALTEVIO
                 double tdMill = Math.Round(native.to_mil(td));
                 double closest = PossibleMinTraceGap.GetLE(tdMill);
                 // Whole mils only; any fractional part of the chosen option is rounded away.
-                string msz = string.Format("{0:0}", closest);
+                string msz = string.Format(CultureInfo.InvariantCulture, "{0:0}", closest);
                 return msz;
             }
 
@@ -166,7 +167,7 @@ namespace RALTEVIO
                 double closest = PossibleMinHole.GetLE(mmHole);
                 // Prints at least one and at most two decimals, e.g. 0.3 as "0.3" and 0.25 as
                 // "0.25".
-                string msz = string.Format("{0:0.0#}", closest);
+                string msz = string.Format(CultureInfo.InvariantCulture, "{0:0.0#}", closest);
                 return msz;
             }
 

@@ -1,5 +1,6 @@
 using CYREDEX;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 namespace RALTEVIO
@@ -89,7 +90,7 @@ namespace RALTEVIO
                         Value = Math.Ceiling(Value);
                     }
                 }
-                var sOz = string.Format("{0:" + comma + "}", Value);
+                var sOz = string.Format(CultureInfo.InvariantCulture, "{0:" + comma + "}", Value);
                 return sOz;
             }
 
@@ -106,9 +107,9 @@ namespace RALTEVIO
                 double Value = (double)Board["inner_copper_weight"];
                 double fract = Value - Math.Floor(Value);
                 if (fract > 0.2) //ALLOW INCH 1/2 oz
-                    return string.Format("{0:0.0}", Value);
+                    return string.Format(CultureInfo.InvariantCulture, "{0:0.0}", Value);
                 else 
-                    return string.Format("{0:0}", Value);                
+                    return string.Format(CultureInfo.InvariantCulture, "{0:0}", Value);                
             }
 
             public string getFinishThickness()

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using FGLOBAL;
 using System.Threading;
 using System.Web.Script.Serialization;
@@ -208,11 +209,10 @@ namespace RALTEVIO
             if (idx < ShipTotal.Length)
             {
                 // Everything after the first '$' is parsed, so "Shipping: $16.00" gives 16.0. Text
-                // with thousands separators or trailing words depends on TryParse and the current
-                // culture.
+                // with trailing words returns false; a comma is read as a thousands separator.
                 string FSt = ShipTotal.Substring(idx + 1);
 
-                if(double.TryParse(FSt, out Result))
+                if(double.TryParse(FSt, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out Result))
 				    return true;
             }
 
@@ -235,7 +235,7 @@ namespace RALTEVIO
                     string FSt = DormeNexTotal.Substring(1);
                     // Parse throws on text that is not a number after the '$', such as "$N/A"; it
                     // does not return false.
-                    Result = double.Parse(FSt);
+                    Result = double.Parse(FSt, CultureInfo.InvariantCulture);
                     return true;
                 }
             }

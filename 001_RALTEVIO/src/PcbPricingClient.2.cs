@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net.Http;
 using System.IO;
 using CYREDEX;
@@ -59,7 +60,7 @@ namespace RALTEVIO
 
 				// The price is sent with two decimals, e.g. 12.5 becomes "12.50"; a non-numeric
 				// "price" throws and ends up as a failed result.
-				formFields.Add("price", String.Format("{0:0.00}", (double)par["price"]));
+				formFields.Add("price", String.Format(CultureInfo.InvariantCulture, "{0:0.00}", (double)par["price"]));
 
 				formFields.Add("access_code", "YOUR_ACCESS_CODE");
 
@@ -162,6 +163,7 @@ namespace RALTEVIO
 							if (e.InnerException != null) resp += e.InnerException.Message;
 							else resp += e.Message;
 						}
+						if (resp.IndexOf(ERROR_MARK) == 0) throw new Exception(resp);
 
 						string respBody = "";
 						string respInfoMessage = "";

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Text;
 using System.Collections.Specialized;
@@ -61,7 +62,7 @@ namespace RALTEVIO
                 if (CoorVersion && !ForceUseCache)
                 parameters.Add("cache_days", "1");
 
-                parameters.Add("consolidation", String.Format("{0:0.0}", ReadConsolidation(ref request)));
+                parameters.Add("consolidation", String.Format(CultureInfo.InvariantCulture, "{0:0.0}", ReadConsolidation(ref request)));
                 parameters.Add("jobid", ReadJobId(ref request));
 
                 // The joined "key=value;" string is the cache key, so it must be built after every
@@ -199,7 +200,7 @@ namespace RALTEVIO
                     }
 
                     // Keeps at most 1023 characters of server output in the error text.
-                    if (stdout.Length > 1024)
+                    if (stdout.Length > 1023)
                         stdout = stdout.Substring(0, 1023);
 
                     if (stdout.IndexOf(INCOMPAT_TAG) >= 0)

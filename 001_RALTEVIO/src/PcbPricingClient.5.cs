@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
@@ -254,13 +255,13 @@ namespace RALTEVIO
                 String s = (string)((dynamic)Params)["PossibleMinTraceGap"];
                 // Trace/gap values are parsed as integers, while hole sizes and thicknesses are
                 // parsed as doubles. Any entry that is empty or malformed, including one left by a
-                // trailing separator, throws a FormatException. double.Parse uses the current
+                // trailing separator, throws a FormatException. Decimals are read with a point, whatever the machine's
                 // culture.
                 foreach (String ms in s.Split(MyChar)) PossibleMinTraceGap.Add(Int32.Parse(ms));
                 s = (string)((dynamic)Params)["PossibleMinHole"];
-                foreach (String ms in s.Split(MyChar)) PossibleMinHole.Add(double.Parse(ms));
+                foreach (String ms in s.Split(MyChar)) PossibleMinHole.Add(double.Parse(ms, CultureInfo.InvariantCulture));
                 s = (string)((dynamic)Params)["PossibleThicknesses"];
-                foreach (String ms in s.Split(MyChar)) PossibleThicknesses.Add(double.Parse(ms));
+                foreach (String ms in s.Split(MyChar)) PossibleThicknesses.Add(double.Parse(ms, CultureInfo.InvariantCulture));
                 s = "";
                 // DecreaseLeadTime is optional. If it is missing or cannot be read, it becomes 0
                 // days instead of failing the constructor.
@@ -272,7 +273,7 @@ namespace RALTEVIO
                 {
                     s = "";
                 }
-                if (!double.TryParse(s, out DecreaseLeadTime_days)) DecreaseLeadTime_days = 0;
+                if (!double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out DecreaseLeadTime_days)) DecreaseLeadTime_days = 0;
             }
 
 
@@ -280,14 +281,14 @@ namespace RALTEVIO
             {
                 double w = FGLOBAL.native.to_inch((double)((dynamic)Board)["width"]);
                 // Formatted to three decimals, for example 2.5 becomes "2.500". The decimal
-                // separator follows the current culture.
-                string s = String.Format("{0:0.000}", w);
+                // separator is always a point.
+                string s = String.Format(CultureInfo.InvariantCulture, "{0:0.000}", w);
                 return s;
             }
             public string getLength_inch()
             {
                 double l = FGLOBAL.native.to_inch((double)((dynamic)Board)["length"]);
-                string s = String.Format("{0:0.000}", l);
+                string s = String.Format(CultureInfo.InvariantCulture, "{0:0.000}", l);
                 return s;
             }
             public string getLayers()

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
@@ -85,7 +86,7 @@ namespace RALTEVIO
                 }
 
                 // At this point value should be rounded.
-                string copperWeight = String.Format("{0:" + format + "}", Value);
+                string copperWeight = String.Format(CultureInfo.InvariantCulture, "{0:" + format + "}", Value);
 
                 return copperWeight;
             }
@@ -113,8 +114,8 @@ namespace RALTEVIO
 
                 // Unlike the outer layers, no snapping here: the fraction only picks the format,
                 // so 0.5 prints "0.5" but 1.1 prints "1" and 1.3 prints "1.3".
-                if (decimalPart > 0.2) return String.Format("{0:0.0}", copper_weight);
-                return String.Format("{0:0}", copper_weight);
+                if (decimalPart > 0.2) return String.Format(CultureInfo.InvariantCulture, "{0:0.0}", copper_weight);
+                return String.Format(CultureInfo.InvariantCulture, "{0:0}", copper_weight);
             }
 
             /// <summary>

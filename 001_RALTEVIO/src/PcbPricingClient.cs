@@ -3,6 +3,7 @@ using CYREDEX;
 using System.Windows.Forms;
 using FGLOBAL;
 using System;
+using System.Globalization;
 using System.Collections.Specialized;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -187,7 +188,7 @@ namespace RALTEVIO
             if (l < ShipTotal.Length)
             {
                 string strOut = ShipTotal.Substring(l + 1);
-                if (Double.TryParse(strOut, out Result))
+                if (Double.TryParse(strOut, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out Result))
                     return true;
             }
             return false;
@@ -207,7 +208,7 @@ namespace RALTEVIO
                 {
                     string strOut = JLCPCBTotal.Substring(1);
                     // Parse, not TryParse, so "$abc" throws instead of returning false.
-                    Result = Double.Parse(strOut);
+                    Result = Double.Parse(strOut, CultureInfo.InvariantCulture);
                     return true;
                 }
             }

@@ -227,7 +227,7 @@ namespace RALTEVIO
             public string version = "";
             public int price_version = 0;
             /// <summary>
-            /// Stays null if the file has no data field, and the comparison loops then fail on it.
+            /// Stays null if the file has no data field; PricingSet then refuses the file.
             /// </summary>
             public List<BoardPriceInfo> data = null;
         }
@@ -245,6 +245,7 @@ namespace RALTEVIO
                 string Content = File.ReadAllText(FileName);
                 PricingSetRaw Data = json.Deserialize<PricingSetRaw>(Content);
                 Prices = Data.data;
+                if (Prices == null) throw new Exception("No price data found.");
                 time = Data.time;
                 // Reads like "<version>, PF:<price_version>" in the report heading.
                 version_info = Data.version + ", PF:" + Data.price_version.ToString();
