@@ -180,6 +180,10 @@ public class DialogsTests
         Assert.Equal(4, (int)result["SolderMaskColor"]);
         Assert.Equal(0.11, (double)result["MaterialThickness"], 6);
         Assert.Equal(2, (int)result["DifferentDesign"]);
+
+        // The thickness set is the first tag's own name, whatever tags follow it.
+        using (var dialog = new NewBoardSpecsDialog())
+            Assert.Equal("alu", dialog.GetMaterialThicknessSetName(new DlgUtils.ComboBoxItem<uint>("Aluminum base", 2, 22, "#alu #thickset(alu) #layers(1 2)")));
     }
 
     [Fact]
@@ -248,6 +252,25 @@ public unsafe class DialogsWebTests : IDisposable
         // Without PostRawData the entries go as a multipart form, which the batch route refuses.
         Assert.StartsWith("***ERROR: 400 BadRequest", Http(Base + "batch", "[{\"Name\": \"q\", \"Value\": \"1.2.3.4\"}]"));
         Assert.StartsWith("***ERROR: 404 NotFound", Http(Base + "json/", "x", "{\"PostRawData\": 1}"));
+
+        // The host calls from its window thread: a post with headers must not wait for that thread.
+        string fromWindow = null;
+        var ui = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            fromWindow = Http(Base + "batch", "[\"203.0.113.9\"]", "{\"PostRawData\": 1, \"Headers\": [{\"Name\": \"X-Test\", \"Value\": \"1\"}]}");
+        }) { IsBackground = true };
+        ui.SetApartmentState(ApartmentState.STA);
+        ui.Start();
+        Assert.True(ui.Join(20000), "httpRequest deadlocked on the window thread");
+        Assert.Equal("Japan", (string)JArray.Parse(fromWindow)[0]["country"]);
+
+        // A file sent in a multipart form is closed once it is sent, so it can be changed again.
+        string file = Path.Combine(Path.GetTempPath(), "w4-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(file, "board");
+        Assert.StartsWith("***ERROR: 400 BadRequest", Http(Base + "batch", "[{\"Name\": \"f\", \"File\": \"" + file + "\"}]"));
+        File.WriteAllText(file, "changed");
+        File.Delete(file);
     }
 
     [Fact]

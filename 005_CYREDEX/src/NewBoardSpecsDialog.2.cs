@@ -8,7 +8,7 @@ namespace CYREDEX {
         public string GetMaterialThicknessSetName(DlgUtils.ComboBoxItem<uint> MatType)
         {
           System.Text.RegularExpressions.Regex funciones =
-            new System.Text.RegularExpressions.Regex(@"#thickset\((.+)\)");
+            new System.Text.RegularExpressions.Regex(@"#thickset\((.+?)\)");
           System.Text.RegularExpressions.MatchCollection wlBlocks = 
             funciones.Matches(MatType.Flags);
           // Only the first #thickset(...) tag in Flags is used; no tag yields an empty name.

@@ -40,8 +40,11 @@ namespace CYREDEX
 
             DlgUtils.AppTitle = AppTitle;
 
-            NameOnCard.Text = Data["NameOnCard"];
-            CardNumber.Text = Data["CardNumber"];
+            if ((int)Data["CCEnteredOnWeb"] <= 0)
+            {
+                NameOnCard.Text = Data["NameOnCard"];
+                CardNumber.Text = Data["CardNumber"];
+            }
             Month.Text = Data["Month"];
             Year.Text = Data["Year"];
             CVV.Text = Data["CVV"];

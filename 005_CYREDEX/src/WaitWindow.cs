@@ -163,13 +163,14 @@ namespace CYREDEX
         }
 
         /// <summary>
-        /// Every close except the button's normal path is cancelled here, so _allowClose must be
-        /// set before any Close() call meant to succeed.
+        /// Every close by the user or by Close() except the button's normal path is cancelled here,
+        /// so _allowClose must be set before any Close() call meant to succeed. Logoff, shutdown and
+        /// application exit are let through.
         /// </summary>
         private void WaitWindow_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             // Ha nem a Close gomb hívta (pl. Altium Ctrl+X), megakadályozzuk a bezárást
-            if (!_allowClose)
+            if (!_allowClose && e.CloseReason == CloseReason.UserClosing)
                 e.Cancel = true;
         }
 

@@ -63,7 +63,7 @@ namespace CYREDEX
 
         public static string GetUserInfoFromIP()
         {
-            var client = new HttpClient
+            using var client = new HttpClient
             {
                 Timeout = TimeSpan.FromSeconds(5)
             };
@@ -93,6 +93,7 @@ namespace CYREDEX
             // GetDefaultBrowserPath catches this and returns "".
             Object progIdValue = UserChoiceKey.GetValue("ProgID"); // this registry value might exist but contain an empty string
             string progId = progIdValue.ToString();
+            UserChoiceKey.Close();
             // An empty ProgID gives "", which makes the caller fall back to the https association.
             if (progId != string.Empty)
             {
@@ -100,6 +101,7 @@ namespace CYREDEX
                 RegistryKey pathKey = Registry.ClassesRoot.OpenSubKey(path);
                 Object pathKeyValue = pathKey.GetValue("");
                 shellCommand = pathKeyValue.ToString();
+                pathKey.Close();
             }
             return shellCommand;
         }
@@ -219,7 +221,7 @@ namespace CYREDEX
                             else
                                 request.Headers.Add(Head.Item1, Head.Item2);
                         }
-                        responseObj = await client.SendAsync(request);
+                        responseObj = await client.SendAsync(request).ConfigureAwait(false);
                     }
                     else
                     {
@@ -360,7 +362,7 @@ namespace CYREDEX
                         }
                         else
                         {
-                            // The file is opened for the upload and is not closed in this method.
+                            // The file is opened for the upload and closed with the form once it is sent.
                             var fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read);
                             string Name = getParam(entry, "Name");
                             form.Add(new StreamContent(fileStream), Name, Path.GetFileName(FileName));
@@ -391,11 +393,11 @@ namespace CYREDEX
                     data = new StringContent(PostData, System.Text.Encoding.UTF8, ContentType);
                 }
 
-                return httpPOST(URL, data, HTTPheaders, Timeout_sec * 1000).Result;
+                using (data) return httpPOST(URL, data, HTTPheaders, Timeout_sec * 1000).Result;
             }
             catch (Exception ex)
             {
-                return ex.Message;
+                return "***ERROR: " + ex.Message;
             }
         }
 
