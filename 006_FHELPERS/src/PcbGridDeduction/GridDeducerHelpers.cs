@@ -420,36 +420,42 @@ namespace PcbGridDeduction
             {
                 InsertMinDiffClosure insert = new InsertMinDiffClosure(null);
                 insert.@this = this0;
-                // The walk ends once FirstIndex reaches the last element. With len 3 the pairs
-                // visited are (0,1), (0,2) and (1,2), and then (2,3) stops the walk. With len 0 or
-                // 1 the list is returned untouched.
-                if (FirstIndex >= len - 1)
+                int FirstIndex = this.FirstIndex, SecondIndex = this.SecondIndex;
+                while (true)
                 {
-                    return mins;
-                }
+                    // The walk ends once FirstIndex reaches the last element. With len 3 the pairs
+                    // visited are (0,1), (0,2) and (1,2), and then (2,3) stops the walk. With len 0 or
+                    // 1 the list is returned untouched.
+                    if (FirstIndex >= len - 1)
+                    {
+                        return mins;
+                    }
 
-                Tuple<double, double> first = coors[FirstIndex];
-                Tuple<double, double> second = coors[SecondIndex];
-                double dx = Math.Abs(first.Item1 - second.Item1);
-                double dy = Math.Abs(first.Item2 - second.Item2);
-                Tuple<int, int> nextPair;
-                // After the last partner of FirstIndex, the walk moves to the next first index
-                // paired with its immediate successor.
-                if (SecondIndex >= len - 1)
-                {
-                    nextPair = new Tuple<int, int>(FirstIndex + 1, FirstIndex + 2);
+                    Tuple<double, double> first = coors[FirstIndex];
+                    Tuple<double, double> second = coors[SecondIndex];
+                    double dx = Math.Abs(first.Item1 - second.Item1);
+                    double dy = Math.Abs(first.Item2 - second.Item2);
+                    Tuple<int, int> nextPair;
+                    // After the last partner of FirstIndex, the walk moves to the next first index
+                    // paired with its immediate successor.
+                    if (SecondIndex >= len - 1)
+                    {
+                        nextPair = new Tuple<int, int>(FirstIndex + 1, FirstIndex + 2);
+                    }
+                    else
+                    {
+                        nextPair = new Tuple<int, int>(FirstIndex, SecondIndex + 1);
+                    }
+                    // dx is inserted before dy. Both must pass the min_nonzero filter inside
+                    // InsertMinDiff.
+                    FSharpList<double> withDx = insert.Invoke(dx).Invoke(mins);
+                    FSharpList<double> withDy = insert.Invoke(dy).Invoke(withDx);
+                    // One pass of the loop per pair, so the stack does not grow with the number of
+                    // coordinates.
+                    mins = withDy;
+                    FirstIndex = nextPair.Item1;
+                    SecondIndex = nextPair.Item2;
                 }
-                else
-                {
-                    nextPair = new Tuple<int, int>(FirstIndex, SecondIndex + 1);
-                }
-                // dx is inserted before dy. Both must pass the min_nonzero filter inside
-                // InsertMinDiff.
-                FSharpList<double> withDx = insert.Invoke(dx).Invoke(mins);
-                FSharpList<double> withDy = insert.Invoke(dy).Invoke(withDx);
-                // Each pair adds one nested call, so the recursion depth is about len²/2 for len
-                // coordinates.
-                return BuildMinDiffFolder(this.@this, coors, len, nextPair.Item1, nextPair.Item2).Invoke(withDy);
             }
         }
 
