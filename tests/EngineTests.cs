@@ -67,13 +67,14 @@ public class EngineTests
             + "{\"type\":\"footprint\",\"name\":\"C5\",\"pads\":" + Pads(Pad("1", 0, 0), Pad("2", 2.54, 0)) + ",\"objects\":[{\"type\":\"circle\",\"at\":[1.27,0],\"diameter\":5},{\"type\":\"trace\",\"from\":[0,2],\"to\":[1,2]},{\"type\":\"trace\",\"from\":[0,3],\"to\":[1,3]}]},"
             + "{\"type\":\"footprint\",\"name\":\"C6\",\"pads\":" + Pads(Pad("1", 0, 0), Pad("2", 2.54, 0)) + "},"
             + "{\"type\":\"footprint\",\"name\":\"D7\",\"pads\":" + Pads(Pad("1", 0, 0), Pad("2", 2.54, 0)) + "},"
+            + "{\"type\":\"footprint\",\"name\":\"LED3\",\"pads\":" + Pads(Pad("1", 0, 0), Pad("2", 2.54, 0)) + "},"
             // Pads not symmetric about their middle: no type, no rotation.
             + "{\"type\":\"footprint\",\"name\":\"U9\",\"pads\":" + Pads(Pad("1", 0, 0), Pad("2", 1, 0), Pad("3", 5, 0)) + "}"
             + "]}";
         using (var board = Board.Parse(json))
         {
             var ic = Guess(board, "U2");
-            Assert.Equal(FootprintType.NewIC(0, false, true), ic.Item1);
+            Assert.Equal(FootprintType.NewIC(2, false, true), ic.Item1);
             Assert.Equal(180.0, ic.Item2.Value);
             Assert.Equal(FootprintType.NewTRANSISTOR(254, true, true), Guess(board, "Q1").Item1);
             Assert.Equal(180.0, Guess(board, "Q1").Item2.Value);
@@ -83,6 +84,7 @@ public class EngineTests
             Assert.Equal(180.0, c5.Item2.Value);
             Assert.Equal(FootprintType.NONE, Guess(board, "C6").Item1);
             Assert.Equal(FootprintType.NewDIODE(254, true, true), Guess(board, "D7").Item1);
+            Assert.Equal(FootprintType.NewDIODE(254, true, true), Guess(board, "LED3").Item1);
             Assert.Equal(FootprintType.NONE, Guess(board, "U9").Item1);
             Assert.Null(Guess(board, "U9").Item2);
         }

@@ -39,10 +39,10 @@ namespace DesignRuleChecks
                     }
                     Tuple<FSharpOption<TKey>, TItem> head = footprint_orients.Head;
                     FSharpOption<TKey> headKey = head.Item1;
-                    // The fold starts with a null key, so the first pair always opens a group
-                    // instead of closing an empty one.
+                    // The fold starts with no items, so the first pair always opens a group
+                    // instead of closing an empty one. A missing key (null) is a key of its own.
                     bool sameGroup = LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(currentKey, headKey)
-                        || currentKey == null;
+                        || currentItems.IsEmpty;
                     if (sameGroup)
                     {
                         tupledArg = new Tuple<FSharpOption<TKey>, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>>, FSharpList<TItem>>(headKey, groups, FSharpList<TItem>.Cons(head.Item2, currentItems));

@@ -167,8 +167,11 @@ namespace FENGINE
                 }
             }
 
-            // nextr is the union of the cluster rects. If every object became a candidate, this
-            // union stays the empty FRECTD(false).
+            // If every object became a candidate, none stands out from the others and there is no
+            // cluster to measure from, so nothing is reported.
+            if (obj2r.IsEmpty) return FSharpList<CFEngineObject>.Empty;
+
+            // nextr is the union of the cluster rects.
             FGLOBAL.FRECTD nextr = obj2r.Aggregate(new FGLOBAL.FRECTD(false), (fre, x) => UnionRects(fre, x));
 
             // Example: a 3 inch cluster gives max(6, 10) = 10 inch, so small boards still need a

@@ -154,11 +154,10 @@ namespace FENGINE
                     {
                         FSharpOption<double> Item5 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(rc_with_orientation, "1", item);
                         // An equal number of rows and columns makes it an IC, otherwise it is a
-                        // DIP. The IC takes the smaller count integer-divided by 20, so a 4 by 4
-                        // grid gives 0.
+                        // DIP. Both take the line count, so a 4 by 4 grid gives 4.
                         if (item3 == item4)
                         {
-                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewIC(item3 / 20, isOnTop, isSMD), Item5);
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewIC(item3, isOnTop, isSMD), Item5);
                         }
                         return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewDIP(item3, isOnTop, isSMD), Item5);
                     }

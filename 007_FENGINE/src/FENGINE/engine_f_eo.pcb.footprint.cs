@@ -87,7 +87,7 @@ namespace FENGINE {
                         // a DIP.
                         if (min_lines == max_lines) {
                             return new Tuple<FootprintType, F.FSharpOption<double>>(
-                                FootprintType.NewIC(min_lines / 20, is_on_top, b_smd), polar);
+                                FootprintType.NewIC(min_lines, is_on_top, b_smd), polar);
                         }
                         return new Tuple<FootprintType, F.FSharpOption<double>>(
                                 FootprintType.NewDIP(min_lines, is_on_top, b_smd), polar);

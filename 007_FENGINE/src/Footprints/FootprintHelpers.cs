@@ -112,10 +112,9 @@ internal sealed class FootprintTypeResolver : FSharpFunc<CFEngineObject[], Footp
 
     public override FootprintType Invoke(CFEngineObject[] pads) {
         FSharpFunc<Unit, bool> hasSilkPair = new HasSilkPair(this.@this);
-        // Only a single non-digit followed by a digit is captured, so the prefix is at most one
-        // letter and the "LED" comparison below can never match; "D12" gives "D" and "LED1" gives
-        // no prefix.
-        Match match = Regex.Match(this.@this.GetName, "^(\\D)\\d+");
+        // The non-digits before the first digit are the prefix: "D12" gives "D" and "LED1" gives
+        // "LED".
+        Match match = Regex.Match(this.@this.GetName, "^(\\D+)\\d+");
         string prefix;
         if (match.Success) {
             prefix = match.Groups[1].ToString().ToUpper();

@@ -333,12 +333,12 @@ internal static partial class ImproverClosures
 
         public override nint Invoke(nint result, nint curr)
         {
-            // Ignores the accumulated value and looks only at the current element.
-            if (curr != this.@this.nullptr)
+            // Keeps the first element that is not nullptr; until one is found, takes the current one.
+            if (result == this.@this.nullptr)
             {
                 return curr;
             }
-            return this.@this.nullptr;
+            return result;
         }
     }
 

@@ -1,6 +1,6 @@
 using System;
 using FGLOBAL;
-using Microsoft.FSharp.Core.OptimizedClosures;
+using static Microsoft.FSharp.Core.OptimizedClosures;
 
 namespace Geometry {
     internal static class DistanceFilters {
