@@ -35,7 +35,7 @@ namespace FHELPERS
         /// <summary>
         /// Drop last element of list.
         /// </summary>
-        internal FSharpList<T> Head<T>(FSharpList<T> lst)
+        internal FSharpList<T> DropLast<T>(FSharpList<T> lst)
         {
             // Lists of zero or one item yield the empty list.
             if (Microsoft.FSharp.Collections.ListModule.Length<T>(lst) < 2)
@@ -47,7 +47,7 @@ namespace FHELPERS
                 var first = lst.Head;
                 var t = Microsoft.FSharp.Collections.ListModule.Tail<T>(lst);
 
-                return FSharpList<T>.Cons(first, Head<T>(t));
+                return FSharpList<T>.Cons(first, DropLast<T>(t));
             }
         }
 
@@ -72,7 +72,7 @@ namespace FHELPERS
                 if (value == head) return lst;
                 // Inserting drops the last item, so the list length stays fixed while a larger
                 // entry falls off the end.
-                if (value < head)  return FSharpList<double>.Cons(value, Head(lst));
+                if (value < head)  return FSharpList<double>.Cons(value, DropLast(lst));
                 else               return FSharpList<double>.Cons(head, put_min_if_not_below_zero(value, lst.Tail));
             }
 

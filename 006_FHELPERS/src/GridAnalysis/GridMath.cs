@@ -277,7 +277,7 @@ namespace GridAnalysis
 				// larger one is passed on into the tail with num kept in place.
 				if (value < num)
 				{
-					return FSharpList<double>.Cons(value, @this.Head<double>(mins));
+					return FSharpList<double>.Cons(value, @this.DropLast<double>(mins));
 				}
 				return FSharpList<double>.Cons(num, FSharpFunc<double, FSharpList<double>>.InvokeFast<FSharpList<double>>(this, value, ListModule.Tail<double>(mins)));
 			}

@@ -49,7 +49,7 @@ namespace PcbGridDeduction
             // larger. For example, 1.27 goes into [0.635; 2.54] to give [0.635; 1.27; ...].
             if (value < head)
             {
-                return FSharpList<double>.Cons(value, @this.Head<double>(mins));
+                return FSharpList<double>.Cons(value, @this.DropLast<double>(mins));
             }
             // Keeps the smaller head and recurses into the tail. Recursion depth grows with the
             // list length.
