@@ -132,46 +132,46 @@ namespace PcbGridDeduction
             public CFEngineObject[] Footprints;
             public CFEngineObject[] Holes;
             public CFEngineObject[] Pads;
-            public CFEngineObject obj;
+            public CFEngineObject CurrentPadObject;
             public CFEnginePad CurrentPad;
-            public CFKernelObject KernelObj;
+            public CFKernelObject PadKernelObj;
             public CFEngineObject CurrentHoleObject;
             public CFEngineHole hole;
-            public CFKernelObject KernelObj0;
+            public CFKernelObject HoleKernelObj;
             public CFEngineObject CurrentFootprintObject;
             public CFEngineFootprintPCB footpr;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public IEnumerator<CFEngineObject> @enum;
+            public IEnumerator<CFEngineObject> padEnum;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public IEnumerator<CFEngineObject> enum0;
+            public IEnumerator<CFEngineObject> holeEnum;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public IEnumerator<CFEngineObject> enum1;
+            public IEnumerator<CFEngineObject> footprintEnum;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public int State;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public Tuple<double, double> current;
 
             public CoordinateSequence(CFEngineObject[] Footprints, CFEngineObject[] Holes, CFEngineObject[] Pads,
-                CFEngineObject obj, CFEnginePad currentPad, CFKernelObject KernelObj,
-                CFEngineObject currentHoleObject, CFEngineHole hole, CFKernelObject KernelObj0,
+                CFEngineObject currentPadObject, CFEnginePad currentPad, CFKernelObject padKernelObj,
+                CFEngineObject currentHoleObject, CFEngineHole hole, CFKernelObject holeKernelObj,
                 CFEngineObject currentFootprintObject, CFEngineFootprintPCB footpr,
-                IEnumerator<CFEngineObject> @enum, IEnumerator<CFEngineObject> enum0, IEnumerator<CFEngineObject> enum1,
+                IEnumerator<CFEngineObject> padEnum, IEnumerator<CFEngineObject> holeEnum, IEnumerator<CFEngineObject> footprintEnum,
                 int state, Tuple<double, double> current)
             {
                 this.Footprints = Footprints;
                 this.Holes = Holes;
                 this.Pads = Pads;
-                this.obj = obj;
+                this.CurrentPadObject = currentPadObject;
                 this.CurrentPad = currentPad;
-                this.KernelObj = KernelObj;
+                this.PadKernelObj = padKernelObj;
                 this.CurrentHoleObject = currentHoleObject;
                 this.hole = hole;
-                this.KernelObj0 = KernelObj0;
+                this.HoleKernelObj = holeKernelObj;
                 this.CurrentFootprintObject = currentFootprintObject;
                 this.footpr = footpr;
-                this.@enum = @enum;
-                this.enum0 = enum0;
-                this.enum1 = enum1;
+                this.padEnum = padEnum;
+                this.holeEnum = holeEnum;
+                this.footprintEnum = footprintEnum;
                 this.State = state;
                 this.current = current;
             }
@@ -190,16 +190,16 @@ namespace PcbGridDeduction
                         step = 1;
                         break;
                     case 2:
-                        KernelObj = null;
+                        PadKernelObj = null;
                         CurrentPad = null;
-                        obj = null;
+                        CurrentPadObject = null;
                         step = 0;
                         break;
                     case 3:
                         step = 3;
                         break;
                     case 4:
-                        KernelObj0 = null;
+                        HoleKernelObj = null;
                         hole = null;
                         CurrentHoleObject = null;
                         step = 2;
@@ -216,21 +216,21 @@ namespace PcbGridDeduction
                         step = 6;
                         break;
                     default:
-                        @enum = ((IEnumerable<CFEngineObject>)Pads).GetEnumerator();
+                        padEnum = ((IEnumerable<CFEngineObject>)Pads).GetEnumerator();
                         State = 1;
                         step = 0;
                         break;
                 }
 
-                if (step <= 0 && @enum.MoveNext())
+                if (step <= 0 && padEnum.MoveNext())
                 {
-                    obj = @enum.Current;
+                    CurrentPadObject = padEnum.Current;
                     // The casts throw if an array holds an object of another type. Pads must hold
                     // CFEnginePad and Holes must hold CFEngineHole.
-                    CurrentPad = (CFEnginePad)obj;
-                    KernelObj = ((CFEngineObject)CurrentPad).GetKernelObject;
+                    CurrentPad = (CFEnginePad)CurrentPadObject;
+                    PadKernelObj = ((CFEngineObject)CurrentPad).GetKernelObject;
                     State = 2;
-                    current = KernelObj.position;
+                    current = PadKernelObj.position;
                     return 1;
                 }
 
@@ -239,40 +239,40 @@ namespace PcbGridDeduction
                     // State is set to 7 before Dispose. If Dispose throws, Close then does not try
                     // to dispose this enumerator again.
                     State = 7;
-                    if (@enum != null)
+                    if (padEnum != null)
                     {
-                        @enum.Dispose();
+                        padEnum.Dispose();
                     }
-                    @enum = null;
-                    enum0 = ((IEnumerable<CFEngineObject>)Holes).GetEnumerator();
+                    padEnum = null;
+                    holeEnum = ((IEnumerable<CFEngineObject>)Holes).GetEnumerator();
                     State = 3;
                 }
 
-                if (step <= 2 && enum0.MoveNext())
+                if (step <= 2 && holeEnum.MoveNext())
                 {
-                    CurrentHoleObject = enum0.Current;
+                    CurrentHoleObject = holeEnum.Current;
                     hole = (CFEngineHole)CurrentHoleObject;
-                    KernelObj0 = ((CFEngineObject)hole).GetKernelObject;
+                    HoleKernelObj = ((CFEngineObject)hole).GetKernelObject;
                     State = 4;
-                    current = KernelObj0.position;
+                    current = HoleKernelObj.position;
                     return 1;
                 }
 
                 if (step <= 3)
                 {
                     State = 7;
-                    if (enum0 != null)
+                    if (holeEnum != null)
                     {
-                        enum0.Dispose();
+                        holeEnum.Dispose();
                     }
-                    enum0 = null;
-                    enum1 = ((IEnumerable<CFEngineObject>)Footprints).GetEnumerator();
+                    holeEnum = null;
+                    footprintEnum = ((IEnumerable<CFEngineObject>)Footprints).GetEnumerator();
                     State = 5;
                 }
 
-                if (step <= 4 && enum1.MoveNext())
+                if (step <= 4 && footprintEnum.MoveNext())
                 {
-                    CurrentFootprintObject = enum1.Current;
+                    CurrentFootprintObject = footprintEnum.Current;
                     footpr = (CFEngineFootprintPCB)CurrentFootprintObject;
                     State = 6;
                     // Footprints contribute their reference point rather than a kernel-object
@@ -284,11 +284,11 @@ namespace PcbGridDeduction
                 if (step <= 5)
                 {
                     State = 7;
-                    if (enum1 != null)
+                    if (footprintEnum != null)
                     {
-                        enum1.Dispose();
+                        footprintEnum.Dispose();
                     }
-                    enum1 = null;
+                    footprintEnum = null;
                     State = 7;
                 }
 
@@ -314,24 +314,24 @@ namespace PcbGridDeduction
                             case 1:
                             case 2:
                                 State = 7;
-                                if (@enum != null)
+                                if (padEnum != null)
                                 {
-                                    @enum.Dispose();
+                                    padEnum.Dispose();
                                 }
                                 break;
                             case 3:
                             case 4:
                                 State = 7;
-                                if (enum0 != null)
+                                if (holeEnum != null)
                                 {
-                                    enum0.Dispose();
+                                    holeEnum.Dispose();
                                 }
                                 break;
                             default:
                                 State = 7;
-                                if (enum1 != null)
+                                if (footprintEnum != null)
                                 {
-                                    enum1.Dispose();
+                                    footprintEnum.Dispose();
                                 }
                                 break;
                         }
