@@ -95,10 +95,10 @@ namespace FHELPERS
                     var (next_i, next_j) = (j >= len - 1) ? (i + 1, i + 2) : (i, j + 1);
 
                     var mins1 = current;
-                    var mins2 = put_min_if_not_below_zero(dx, mins1);
-                    var mins3 = put_min_if_not_below_zero(dy, mins2);
+                    var with_dx = put_min_if_not_below_zero(dx, mins1);
+                    var with_dy = put_min_if_not_below_zero(dy, with_dx);
 
-                    (i, j, current) = (next_i, next_j, mins3);
+                    (i, j, current) = (next_i, next_j, with_dy);
                 }
                 return current;
             }

@@ -24,14 +24,14 @@ namespace PcbGridDeduction
 
         internal partial class MinDiffFolderClosure
         {
-            internal MinDiffFolderClosure(GridDeducer @this, Tuple<double, double>[] coors, int len, int FirstIndex, int SecondIndex, GridDeducer this0)
+            internal MinDiffFolderClosure(GridDeducer @this, Tuple<double, double>[] coors, int len, int FirstIndex, int SecondIndex, GridDeducer deducer)
             {
                 this.@this = @this;
                 this.coors = coors;
                 this.len = len;
                 this.FirstIndex = FirstIndex;
                 this.SecondIndex = SecondIndex;
-                this.this0 = this0;
+                this.deducer = deducer;
             }
         }
 
@@ -57,14 +57,14 @@ namespace PcbGridDeduction
 
         internal partial class CountFolderClosure
         {
-            internal CountFolderClosure(GridDeducer @this, Tuple<double, double>[] coors, int len, int FirstIndex, int SecondIndex, GridDeducer this0)
+            internal CountFolderClosure(GridDeducer @this, Tuple<double, double>[] coors, int len, int FirstIndex, int SecondIndex, GridDeducer deducer)
             {
                 this.@this = @this;
                 this.coors = coors;
                 this.len = len;
                 this.FirstIndex = FirstIndex;
                 this.SecondIndex = SecondIndex;
-                this.this0 = this0;
+                this.deducer = deducer;
             }
         }
     }

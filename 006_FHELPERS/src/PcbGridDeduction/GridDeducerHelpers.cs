@@ -414,12 +414,12 @@ namespace PcbGridDeduction
             public int FirstIndex;
             public int SecondIndex;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public GridDeducer this0;
+            public GridDeducer deducer;
 
             public override FSharpList<double> Invoke(FSharpList<double> mins)
             {
                 InsertMinDiffClosure insert = new InsertMinDiffClosure(null);
-                insert.@this = this0;
+                insert.@this = deducer;
                 int FirstIndex = this.FirstIndex, SecondIndex = this.SecondIndex;
                 while (true)
                 {
@@ -591,12 +591,12 @@ namespace PcbGridDeduction
             public int FirstIndex;
             public int SecondIndex;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public GridDeducer this0;
+            public GridDeducer deducer;
 
             public override FSharpList<Tuple<double, int>> Invoke(FSharpList<Tuple<double, int>> counts)
             {
                 UpdateCountsClosure update = new UpdateCountsClosure(null);
-                update.@this = this0;
+                update.@this = deducer;
                 int FirstIndex = this.FirstIndex, SecondIndex = this.SecondIndex;
                 while (true)
                 {
@@ -618,11 +618,11 @@ namespace PcbGridDeduction
                     {
                         nextPair = new Tuple<int, int>(FirstIndex, SecondIndex + 1);
                     }
-                    FSharpList<Tuple<double, int>> counts2 = update.Invoke(dx).Invoke(counts);
-                    FSharpList<Tuple<double, int>> counts3 = update.Invoke(dy).Invoke(counts2);
+                    FSharpList<Tuple<double, int>> withDx = update.Invoke(dx).Invoke(counts);
+                    FSharpList<Tuple<double, int>> withDy = update.Invoke(dy).Invoke(withDx);
                     // The counts list passes through every pair in the same order as the min-diff
                     // walk, so each pair's dx and dy is counted once per spacing.
-                    counts = counts3;
+                    counts = withDy;
                     FirstIndex = nextPair.Item1;
                     SecondIndex = nextPair.Item2;
                 }
@@ -767,10 +767,10 @@ namespace PcbGridDeduction
                 this.curdiff = curdiff;
             }
 
-            public override Tuple<int, double> Invoke(Tuple<double, int> tupledArg)
+            public override Tuple<int, double> Invoke(Tuple<double, int> entry)
             {
-                double diff = tupledArg.Item1;
-                int count = tupledArg.Item2;
+                double diff = entry.Item1;
+                int count = entry.Item2;
                 if (count > maxcount)
                 {
                     // Note that the output order (count, spacing) is the reverse of the input
@@ -791,10 +791,10 @@ namespace PcbGridDeduction
             {
             }
 
-            public override FSharpFunc<Tuple<double, int>, Tuple<int, double>> Invoke(Tuple<int, double> tupledArg)
+            public override FSharpFunc<Tuple<double, int>, Tuple<int, double>> Invoke(Tuple<int, double> best)
             {
-                int maxcount = tupledArg.Item1;
-                double curdiff = tupledArg.Item2;
+                int maxcount = best.Item1;
+                double curdiff = best.Item2;
                 return new MaxCountSelector(maxcount, curdiff);
             }
         }
