@@ -228,7 +228,7 @@ namespace PcbGridDeduction
                     // The casts throw if an array holds an object of another type. Pads must hold
                     // CFEnginePad and Holes must hold CFEngineHole.
                     CurrentPad = (CFEnginePad)CurrentPadObject;
-                    PadKernelObj = ((CFEngineObject)CurrentPad).GetKernelObject;
+                    PadKernelObj = CurrentPad.GetKernelObject;
                     State = 2;
                     current = PadKernelObj.position;
                     return 1;
@@ -252,7 +252,7 @@ namespace PcbGridDeduction
                 {
                     CurrentHoleObject = holeEnum.Current;
                     hole = (CFEngineHole)CurrentHoleObject;
-                    HoleKernelObj = ((CFEngineObject)hole).GetKernelObject;
+                    HoleKernelObj = hole.GetKernelObject;
                     State = 4;
                     current = HoleKernelObj.position;
                     return 1;
