@@ -94,8 +94,7 @@ namespace FHELPERS
                     // (1,2).
                     var (next_i, next_j) = (j >= len - 1) ? (i + 1, i + 2) : (i, j + 1);
 
-                    var mins1 = current;
-                    var with_dx = put_min_if_not_below_zero(dx, mins1);
+                    var with_dx = put_min_if_not_below_zero(dx, current);
                     var with_dy = put_min_if_not_below_zero(dy, with_dx);
 
                     (i, j, current) = (next_i, next_j, with_dy);
@@ -137,14 +136,12 @@ namespace FHELPERS
         /// </summary>
         internal double GetValueWithMaxDivisibleCount(FSharpList<Tuple<double, int>> counts)
         {
-            var maxcount_args = Microsoft.FSharp.Collections.ListModule.Fold<Tuple<double, int>, Tuple<int, double>>(
+            var (maxcount, curdiff) = Microsoft.FSharp.Collections.ListModule.Fold<Tuple<double, int>, Tuple<int, double>>(
                                     FuncConvert.FromFunc<Tuple<int, double>, Tuple<double, int>, Tuple<int, double>>((acc, item) =>
                                         (item.Item2 > acc.Item1) ? new Tuple<int, double>(item.Item2, item.Item1)
                                                                  : new Tuple<int, double>(acc.Item1, acc.Item2)),
                                     new Tuple<int, double>(0, 0.0),
                                     counts);
-
-            var (maxcount, curdiff) = maxcount_args;
 
             // A count of zero on every item, or an empty list, leaves the seed (0, 0.0), which
             // yields the default step.
