@@ -763,7 +763,7 @@ namespace EagleImport
         [Serializable]
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
         [CompilationMapping(SourceConstructFlags.Closure)]
-        internal sealed class WireCoordSequence : GeneratedSequenceBase<double>
+        internal sealed class RectangleCoordSequence : GeneratedSequenceBase<double>
         {
             public CEagleImporter x;
 
@@ -778,7 +778,7 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public WireCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public RectangleCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
                 this.x = x;
                 this.elem = elem;
@@ -863,7 +863,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.WireCoordSequence(this.x, this.elem, null, 0, 0.0);
+                return new EagleConverters.RectangleCoordSequence(this.x, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -1001,8 +1001,8 @@ namespace EagleImport
             {
                 string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                 string arg_thd = this.MakeLayerAttr.Invoke(eagle_layer);
-                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence(this.x, elem, null, 0, 0.0));
-                // The indices follow WireCoordSequence's order x1, y1, x2, y2, which differs from
+                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.RectangleCoordSequence(this.x, elem, null, 0, 0.0));
+                // The indices follow RectangleCoordSequence's order x1, y1, x2, y2, which differs from
                 // the order used for wires.
                 Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(0.0, eagle_layer));
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><rectto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
@@ -1244,7 +1244,7 @@ namespace EagleImport
         [Serializable]
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
         [CompilationMapping(SourceConstructFlags.Closure)]
-        internal sealed class LineCoordSequence : GeneratedSequenceBase<double>
+        internal sealed class WireArcCoordSequence : GeneratedSequenceBase<double>
         {
             public CEagleImporter x;
 
@@ -1259,7 +1259,7 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public LineCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public WireArcCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
                 this.x = x;
                 this.elem = elem;
@@ -1276,7 +1276,7 @@ namespace EagleImport
                     {
                         if (this.StateIndex != 2)
                         {
-                            // Yields x1, x2, y1, y2. This order is not the one WireCoordSequence
+                            // Yields x1, x2, y1, y2. This order is not the one RectangleCoordSequence
                             // uses, and WireArcConverter's indices depend on it.
                             IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x1", "x2", "y1", "y2", "width" });
                             this.@enum = attrNames.GetEnumerator();
@@ -1346,7 +1346,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.LineCoordSequence(this.x, this.elem, null, 0, 0.0);
+                return new EagleConverters.WireArcCoordSequence(this.x, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -1498,8 +1498,8 @@ namespace EagleImport
             {
                 string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                 string layerAttr = this.MakeLayerAttr.Invoke(eagle_layer);
-                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.LineCoordSequence(this.x, elem, null, 0, 0.0));
-                // LineCoordSequence yields x1, x2, y1, y2, so indices 0 and 1 are the X values and
+                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireArcCoordSequence(this.x, elem, null, 0, 0.0));
+                // WireArcCoordSequence yields x1, x2, y1, y2, so indices 0 and 1 are the X values and
                 // 2 and 3 are the Y values. The format below is fed startX, startY, endX, endY to
                 // put each pair back together.
                 Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(fSharpList[4], eagle_layer));
@@ -1518,7 +1518,7 @@ namespace EagleImport
         [Serializable]
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
         [CompilationMapping(SourceConstructFlags.Closure)]
-        internal sealed class WireCoordSequence2 : GeneratedSequenceBase<double>
+        internal sealed class WireCoordSequence : GeneratedSequenceBase<double>
         {
             public CEagleImporter x;
 
@@ -1533,7 +1533,7 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public WireCoordSequence2(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public WireCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
                 this.x = x;
                 this.elem = elem;
@@ -1550,7 +1550,7 @@ namespace EagleImport
                     {
                         if (this.StateIndex != 2)
                         {
-                            // Uses the same x1, x2, y1, y2 order as LineCoordSequence, because
+                            // Uses the same x1, x2, y1, y2 order as WireArcCoordSequence, because
                             // WireConverter indexes it the same way.
                             IEnumerable<string> attrNames = ListModule.OfArray(new[] { "x1", "x2", "y1", "y2", "width" });
                             this.@enum = attrNames.GetEnumerator();
@@ -1620,7 +1620,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.WireCoordSequence2(this.x, this.elem, null, 0, 0.0);
+                return new EagleConverters.WireCoordSequence(this.x, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -1771,7 +1771,7 @@ namespace EagleImport
                 {
                     string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                     string layerAttr = this.MakeLayerAttr.Invoke(eagle_layer);
-                    FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence2(this.x, elem, null, 0, 0.0));
+                    FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence(this.x, elem, null, 0, 0.0));
                     // This uses the same x1, x2, y1, y2 order as the arc path. For example, x1=1,
                     // y1=2, x2=3, y2=4 gives moveto x="1.000" y="-2.000" and lineto x="3.000"
                     // y="-4.000".
