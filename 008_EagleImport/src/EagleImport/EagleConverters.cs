@@ -867,13 +867,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage1 : FSharpFunc<string, string>
+        internal sealed class RectangleFormat1 : FSharpFunc<string, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage1(FSharpFunc<string, string> inner)
+            internal RectangleFormat1(FSharpFunc<string, string> inner)
             {
                 this.Inner = inner;
             }
@@ -883,71 +883,71 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage2 : FSharpFunc<double, FSharpFunc<string, string>>
+        internal sealed class RectangleFormat2 : FSharpFunc<double, FSharpFunc<string, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<string, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage2(FSharpFunc<double, FSharpFunc<string, string>> inner)
+            internal RectangleFormat2(FSharpFunc<double, FSharpFunc<string, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<string, string> Invoke(double arg50)
             {
                 FSharpFunc<string, string> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.CurriedStage1(clo);
+                return new EagleConverters.RectangleFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage3 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
+        internal sealed class RectangleFormat3 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage3(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
+            internal RectangleFormat3(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg40)
             {
                 FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.CurriedStage2(clo);
+                return new EagleConverters.RectangleFormat2(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage4 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
+        internal sealed class RectangleFormat4 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage4(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
+            internal RectangleFormat4(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg30)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.CurriedStage3(clo);
+                return new EagleConverters.RectangleFormat3(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
+        internal sealed class RectangleFormat5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
+            internal RectangleFormat5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg20)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage4(clo);
+                return new EagleConverters.RectangleFormat4(clo);
             }
         }
         /// <summary>
@@ -955,20 +955,20 @@ namespace EagleImport
         /// width, before the layer attribute string.
         /// </summary>
         [Serializable]
-        internal sealed class CurriedStage6 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
+        internal sealed class RectangleFormat6 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage6(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
+            internal RectangleFormat6(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg10)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage5(clo);
+                return new EagleConverters.RectangleFormat5(clo);
             }
         }
         /// <summary>
@@ -1006,7 +1006,7 @@ namespace EagleImport
                 // the order used for wires.
                 Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(0.0, eagle_layer));
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><rectto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
-                EagleConverters.CurriedStage6 format2 = new EagleConverters.CurriedStage6(clo);
+                EagleConverters.RectangleFormat6 format2 = new EagleConverters.RectangleFormat6(clo);
                 FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(format2, tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, tuple.Item5);
                 return new Tuple<string, Point>(clo2.Invoke(arg_thd), this.x.NoPoint);
             }
@@ -1120,13 +1120,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage7 : FSharpFunc<string, string>
+        internal sealed class CircleFormat1 : FSharpFunc<string, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage7(FSharpFunc<string, string> inner)
+            internal CircleFormat1(FSharpFunc<string, string> inner)
             {
                 this.Inner = inner;
             }
@@ -1136,54 +1136,54 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage8 : FSharpFunc<double, FSharpFunc<string, string>>
+        internal sealed class CircleFormat2 : FSharpFunc<double, FSharpFunc<string, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<string, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage8(FSharpFunc<double, FSharpFunc<string, string>> inner)
+            internal CircleFormat2(FSharpFunc<double, FSharpFunc<string, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<string, string> Invoke(double arg40)
             {
                 FSharpFunc<string, string> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.CurriedStage7(clo);
+                return new EagleConverters.CircleFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage9 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
+        internal sealed class CircleFormat3 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage9(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
+            internal CircleFormat3(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg30)
             {
                 FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.CurriedStage8(clo);
+                return new EagleConverters.CircleFormat2(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage10 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
+        internal sealed class CircleFormat4 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage10(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
+            internal CircleFormat4(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg20)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage9(clo);
+                return new EagleConverters.CircleFormat3(clo);
             }
         }
         /// <summary>
@@ -1191,20 +1191,20 @@ namespace EagleImport
         /// attribute string.
         /// </summary>
         [Serializable]
-        internal sealed class CurriedStage11 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
+        internal sealed class CircleFormat5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage11(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
+            internal CircleFormat5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg10)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage10(clo);
+                return new EagleConverters.CircleFormat4(clo);
             }
         }
         /// <summary>
@@ -1238,7 +1238,7 @@ namespace EagleImport
                 FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.CircleCoordSequence(this.x, elem, null, 0, 0.0));
                 Tuple<double, double, double, double> tuple = new Tuple<double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], this.x.AdjustLineWidth(fSharpList[3], eagle_layer));
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>, Unit, string, string, Tuple<double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><circle r=\"%.2f\" width=\"%.2f\"%s/>"));
-                return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<double, double, string, string>(new EagleConverters.CurriedStage11(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, arg_fth), this.x.NoPoint);
+                return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<double, double, string, string>(new EagleConverters.CircleFormat5(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, arg_fth), this.x.NoPoint);
             }
         }
         [Serializable]
@@ -1350,13 +1350,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage12 : FSharpFunc<string, string>
+        internal sealed class WireArcFormat1 : FSharpFunc<string, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage12(FSharpFunc<string, string> inner)
+            internal WireArcFormat1(FSharpFunc<string, string> inner)
             {
                 this.Inner = inner;
             }
@@ -1366,88 +1366,88 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage13 : FSharpFunc<double, FSharpFunc<string, string>>
+        internal sealed class WireArcFormat2 : FSharpFunc<double, FSharpFunc<string, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<string, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage13(FSharpFunc<double, FSharpFunc<string, string>> inner)
+            internal WireArcFormat2(FSharpFunc<double, FSharpFunc<string, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<string, string> Invoke(double arg60)
             {
                 FSharpFunc<string, string> clo = this.Inner.Invoke(arg60);
-                return new EagleConverters.CurriedStage12(clo);
+                return new EagleConverters.WireArcFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage14 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
+        internal sealed class WireArcFormat3 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage14(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
+            internal WireArcFormat3(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg50)
             {
                 FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.CurriedStage13(clo);
+                return new EagleConverters.WireArcFormat2(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage15 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
+        internal sealed class WireArcFormat4 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage15(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
+            internal WireArcFormat4(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg40)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.CurriedStage14(clo);
+                return new EagleConverters.WireArcFormat3(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage16 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
+        internal sealed class WireArcFormat5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage16(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
+            internal WireArcFormat5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg30)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.CurriedStage15(clo);
+                return new EagleConverters.WireArcFormat4(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage17 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
+        internal sealed class WireArcFormat6 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage17(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
+            internal WireArcFormat6(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg20)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage16(clo);
+                return new EagleConverters.WireArcFormat5(clo);
             }
         }
         /// <summary>
@@ -1455,20 +1455,20 @@ namespace EagleImport
         /// together with the layer attribute in a second InvokeFast call.
         /// </summary>
         [Serializable]
-        internal sealed class CurriedStage18 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>
+        internal sealed class WireArcFormat7 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage18(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> inner)
+            internal WireArcFormat7(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Invoke(double arg10)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage17(clo);
+                return new EagleConverters.WireArcFormat6(clo);
             }
         }
         /// <summary>
@@ -1510,7 +1510,7 @@ namespace EagleImport
                 double width = tuple.Item5;
                 double curve = this.x.GetAttrDouble("curve", elem);
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><arcto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\" curve=\"%.2f\"%s/>"));
-                EagleConverters.CurriedStage18 format2 = new EagleConverters.CurriedStage18(clo);
+                EagleConverters.WireArcFormat7 format2 = new EagleConverters.WireArcFormat7(clo);
                 FSharpFunc<double, FSharpFunc<string, string>> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<double, FSharpFunc<string, string>>>(format2, startX, startY, endX, endY, width);
                 return new Tuple<string, Point>(FSharpFunc<double, string>.InvokeFast<string>(clo2, curve, layerAttr), this.x.NoPoint);
             }
@@ -1624,13 +1624,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage19 : FSharpFunc<string, string>
+        internal sealed class WireFormat1 : FSharpFunc<string, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage19(FSharpFunc<string, string> inner)
+            internal WireFormat1(FSharpFunc<string, string> inner)
             {
                 this.Inner = inner;
             }
@@ -1640,91 +1640,91 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage20 : FSharpFunc<double, FSharpFunc<string, string>>
+        internal sealed class WireFormat2 : FSharpFunc<double, FSharpFunc<string, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<string, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage20(FSharpFunc<double, FSharpFunc<string, string>> inner)
+            internal WireFormat2(FSharpFunc<double, FSharpFunc<string, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<string, string> Invoke(double arg50)
             {
                 FSharpFunc<string, string> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.CurriedStage19(clo);
+                return new EagleConverters.WireFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage21 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
+        internal sealed class WireFormat3 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage21(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
+            internal WireFormat3(FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg40)
             {
                 FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.CurriedStage20(clo);
+                return new EagleConverters.WireFormat2(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage22 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
+        internal sealed class WireFormat4 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage22(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
+            internal WireFormat4(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg30)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.CurriedStage21(clo);
+                return new EagleConverters.WireFormat3(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage23 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
+        internal sealed class WireFormat5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage23(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
+            internal WireFormat5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg20)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage22(clo);
+                return new EagleConverters.WireFormat4(clo);
             }
         }
         /// <summary>
         /// Peels the straight-wire format's five doubles before the layer attribute string.
         /// </summary>
         [Serializable]
-        internal sealed class CurriedStage24 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
+        internal sealed class WireFormat6 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage24(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
+            internal WireFormat6(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg10)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage23(clo);
+                return new EagleConverters.WireFormat5(clo);
             }
         }
         /// <summary>
@@ -1782,7 +1782,7 @@ namespace EagleImport
                     double endY = tuple.Item4;
                     double width = tuple.Item5;
                     FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><lineto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
-                    EagleConverters.CurriedStage24 format2 = new EagleConverters.CurriedStage24(clo);
+                    EagleConverters.WireFormat6 format2 = new EagleConverters.WireFormat6(clo);
                     FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(format2, startX, startY, endX, endY, width);
                     return new Tuple<string, Point>(clo2.Invoke(layerAttr), this.x.NoPoint);
                 }
@@ -1926,13 +1926,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage25 : FSharpFunc<double, string>
+        internal sealed class DesignatorFormat1 : FSharpFunc<double, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage25(FSharpFunc<double, string> inner)
+            internal DesignatorFormat1(FSharpFunc<double, string> inner)
             {
                 this.Inner = inner;
             }
@@ -1945,30 +1945,30 @@ namespace EagleImport
         /// Peels the designator's x and y, both printed with two decimals.
         /// </summary>
         [Serializable]
-        internal sealed class CurriedStage26 : FSharpFunc<double, FSharpFunc<double, string>>
+        internal sealed class DesignatorFormat2 : FSharpFunc<double, FSharpFunc<double, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage26(FSharpFunc<double, FSharpFunc<double, string>> inner)
+            internal DesignatorFormat2(FSharpFunc<double, FSharpFunc<double, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, string> Invoke(double arg10)
             {
                 FSharpFunc<double, string> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage25(clo);
+                return new EagleConverters.DesignatorFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage27 : FSharpFunc<int, string>
+        internal sealed class FootprintStatusFormat1 : FSharpFunc<int, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage27(FSharpFunc<int, string> inner)
+            internal FootprintStatusFormat1(FSharpFunc<int, string> inner)
             {
                 this.Inner = inner;
             }
@@ -1978,40 +1978,40 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage28 : FSharpFunc<int, FSharpFunc<int, string>>
+        internal sealed class FootprintStatusFormat2 : FSharpFunc<int, FSharpFunc<int, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, FSharpFunc<int, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage28(FSharpFunc<int, FSharpFunc<int, string>> inner)
+            internal FootprintStatusFormat2(FSharpFunc<int, FSharpFunc<int, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<int, string> Invoke(int arg20)
             {
                 FSharpFunc<int, string> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage27(clo);
+                return new EagleConverters.FootprintStatusFormat1(clo);
             }
         }
         /// <summary>
         /// Peels the file label and the two integers for the "footprint %d of %d" status text.
         /// </summary>
         [Serializable]
-        internal sealed class CurriedStage29 : FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>
+        internal sealed class FootprintStatusFormat3 : FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage29(FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> inner)
+            internal FootprintStatusFormat3(FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string arg10)
             {
                 FSharpFunc<int, FSharpFunc<int, string>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage28(clo);
+                return new EagleConverters.FootprintStatusFormat2(clo);
             }
         }
         [Serializable]
@@ -2030,13 +2030,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage30 : FSharpFunc<string, string>
+        internal sealed class StringFormat1 : FSharpFunc<string, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage30(FSharpFunc<string, string> inner)
+            internal StringFormat1(FSharpFunc<string, string> inner)
             {
                 this.Inner = inner;
             }
@@ -2046,40 +2046,40 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage31 : FSharpFunc<string, FSharpFunc<string, string>>
+        internal sealed class StringFormat2 : FSharpFunc<string, FSharpFunc<string, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, FSharpFunc<string, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage31(FSharpFunc<string, FSharpFunc<string, string>> inner)
+            internal StringFormat2(FSharpFunc<string, FSharpFunc<string, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<string, string> Invoke(string arg20)
             {
                 FSharpFunc<string, string> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage30(clo);
+                return new EagleConverters.StringFormat1(clo);
             }
         }
         /// <summary>
         /// Peels the three strings of the package-only device line: tag, description and package.
         /// </summary>
         [Serializable]
-        internal sealed class CurriedStage32 : FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>
+        internal sealed class StringFormat3 : FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage32(FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> inner)
+            internal StringFormat3(FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg10)
             {
                 FSharpFunc<string, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage31(clo);
+                return new EagleConverters.StringFormat2(clo);
             }
         }
         /// <summary>
@@ -2141,7 +2141,7 @@ namespace EagleImport
                     double designatorX = item2.CoordX + (this.x.DesignatoTextLen / 2.0);
                     double designatorY = item2.CoordY - this.x.DesignatorVerticalShift;
                     FSharpFunc<double, FSharpFunc<double, string>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, string>>, Unit, string, string, Tuple<double, double>>("<designator x=\"%.2f\" y=\"%.2f\" />\n"));
-                    string_designator = FSharpFunc<double, double>.InvokeFast<string>(new EagleConverters.CurriedStage26(clo), designatorX, designatorY);
+                    string_designator = FSharpFunc<double, double>.InvokeFast<string>(new EagleConverters.DesignatorFormat2(clo), designatorX, designatorY);
                 }
                 else
                 {
@@ -2151,7 +2151,7 @@ namespace EagleImport
                 FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, footprint %d of %d"));
                 // num_footprints starts at 0, so the first package reports "footprint 0 of N",
                 // where N counts every child of packages.
-                staticStatus.MSetWindowText(FSharpFunc<string, int>.InvokeFast<int, string>(new EagleConverters.CurriedStage29(format1), this.InputFile, num_footprints, this.NumPackages));
+                staticStatus.MSetWindowText(FSharpFunc<string, int>.InvokeFast<int, string>(new EagleConverters.FootprintStatusFormat3(format1), this.InputFile, num_footprints, this.NumPackages));
                 string string_smd_or_pth;
                 // Strictly more SMD than PAD elements gives SMT. A tie gives PTH, and that
                 // includes a package with neither. For example, 2 SMD and 2 PAD give PTH.
@@ -2188,7 +2188,7 @@ namespace EagleImport
                 {
                     string package_name = this.x.TrimStr(this.x.UndoubleSpaces(this.x.UndoubleUnderscores(text2)));
                     FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> clo4 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>, Unit, string, string, Tuple<string, string, string>>("<%s desc=\"%s\" dname=\"U\" package=\"%s\"/>\n"));
-                    this.file_devices.Write(FSharpFunc<string, string>.InvokeFast<string, string>(new EagleConverters.CurriedStage32(clo4), fp_id, package_name, fp_id));
+                    this.file_devices.Write(FSharpFunc<string, string>.InvokeFast<string, string>(new EagleConverters.StringFormat3(clo4), fp_id, package_name, fp_id));
                 }
                 return num_footprints + 1;
             }
@@ -2286,13 +2286,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage33 : FSharpFunc<int, string>
+        internal sealed class DoneStatusFormat1 : FSharpFunc<int, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage33(FSharpFunc<int, string> inner)
+            internal DoneStatusFormat1(FSharpFunc<int, string> inner)
             {
                 this.Inner = inner;
             }
@@ -2302,37 +2302,37 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage34 : FSharpFunc<int, FSharpFunc<int, string>>
+        internal sealed class DoneStatusFormat2 : FSharpFunc<int, FSharpFunc<int, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, FSharpFunc<int, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage34(FSharpFunc<int, FSharpFunc<int, string>> inner)
+            internal DoneStatusFormat2(FSharpFunc<int, FSharpFunc<int, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<int, string> Invoke(int arg20)
             {
                 FSharpFunc<int, string> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage33(clo);
+                return new EagleConverters.DoneStatusFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage35 : FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>>
+        internal sealed class DoneStatusFormat3 : FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage35(FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>> inner)
+            internal DoneStatusFormat3(FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(int arg10)
             {
                 FSharpFunc<int, FSharpFunc<int, string>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage34(clo);
+                return new EagleConverters.DoneStatusFormat2(clo);
             }
         }
         [Serializable]
@@ -2591,13 +2591,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage41 : FSharpFunc<double, string>
+        internal sealed class SmdFormat1 : FSharpFunc<double, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage41(FSharpFunc<double, string> inner)
+            internal SmdFormat1(FSharpFunc<double, string> inner)
             {
                 this.Inner = inner;
             }
@@ -2607,88 +2607,88 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage42 : FSharpFunc<double, FSharpFunc<double, string>>
+        internal sealed class SmdFormat2 : FSharpFunc<double, FSharpFunc<double, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage42(FSharpFunc<double, FSharpFunc<double, string>> inner)
+            internal SmdFormat2(FSharpFunc<double, FSharpFunc<double, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, string> Invoke(double arg50)
             {
                 FSharpFunc<double, string> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.CurriedStage41(clo);
+                return new EagleConverters.SmdFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage43 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
+        internal sealed class SmdFormat3 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage43(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
+            internal SmdFormat3(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg40)
             {
                 FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.CurriedStage42(clo);
+                return new EagleConverters.SmdFormat2(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage44 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
+        internal sealed class SmdFormat4 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage44(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
+            internal SmdFormat4(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg30)
             {
                 FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.CurriedStage43(clo);
+                return new EagleConverters.SmdFormat3(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage45 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
+        internal sealed class SmdFormat5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage45(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
+            internal SmdFormat5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg20)
             {
                 FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage44(clo);
+                return new EagleConverters.SmdFormat4(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage46 : FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>
+        internal sealed class SmdFormat6 : FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage46(FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> inner)
+            internal SmdFormat6(FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string arg10)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage45(clo);
+                return new EagleConverters.SmdFormat5(clo);
             }
         }
         [Serializable]
@@ -2800,13 +2800,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage47 : FSharpFunc<double, string>
+        internal sealed class PadFormat1 : FSharpFunc<double, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage47(FSharpFunc<double, string> inner)
+            internal PadFormat1(FSharpFunc<double, string> inner)
             {
                 this.Inner = inner;
             }
@@ -2816,88 +2816,88 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage48 : FSharpFunc<double, FSharpFunc<double, string>>
+        internal sealed class PadFormat2 : FSharpFunc<double, FSharpFunc<double, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage48(FSharpFunc<double, FSharpFunc<double, string>> inner)
+            internal PadFormat2(FSharpFunc<double, FSharpFunc<double, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, string> Invoke(double arg50)
             {
                 FSharpFunc<double, string> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.CurriedStage47(clo);
+                return new EagleConverters.PadFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage49 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
+        internal sealed class PadFormat3 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage49(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
+            internal PadFormat3(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg40)
             {
                 FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.CurriedStage48(clo);
+                return new EagleConverters.PadFormat2(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage50 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
+        internal sealed class PadFormat4 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage50(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
+            internal PadFormat4(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg30)
             {
                 FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.CurriedStage49(clo);
+                return new EagleConverters.PadFormat3(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage51 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
+        internal sealed class PadFormat5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage51(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
+            internal PadFormat5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg20)
             {
                 FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage50(clo);
+                return new EagleConverters.PadFormat4(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage52 : FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>
+        internal sealed class PadFormat6 : FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage52(FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> inner)
+            internal PadFormat6(FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string arg10)
             {
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage51(clo);
+                return new EagleConverters.PadFormat5(clo);
             }
         }
         [Serializable]
@@ -3010,13 +3010,13 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage53 : FSharpFunc<double, string>
+        internal sealed class HoleFormat1 : FSharpFunc<double, string>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, string> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage53(FSharpFunc<double, string> inner)
+            internal HoleFormat1(FSharpFunc<double, string> inner)
             {
                 this.Inner = inner;
             }
@@ -3026,71 +3026,71 @@ namespace EagleImport
             }
         }
         [Serializable]
-        internal sealed class CurriedStage54 : FSharpFunc<double, FSharpFunc<double, string>>
+        internal sealed class HoleFormat2 : FSharpFunc<double, FSharpFunc<double, string>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, string>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage54(FSharpFunc<double, FSharpFunc<double, string>> inner)
+            internal HoleFormat2(FSharpFunc<double, FSharpFunc<double, string>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, string> Invoke(double arg40)
             {
                 FSharpFunc<double, string> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.CurriedStage53(clo);
+                return new EagleConverters.HoleFormat1(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage55 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
+        internal sealed class HoleFormat3 : FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage55(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
+            internal HoleFormat3(FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg30)
             {
                 FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.CurriedStage54(clo);
+                return new EagleConverters.HoleFormat2(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage56 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
+        internal sealed class HoleFormat4 : FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage56(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
+            internal HoleFormat4(FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg20)
             {
                 FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage55(clo);
+                return new EagleConverters.HoleFormat3(clo);
             }
         }
         [Serializable]
-        internal sealed class CurriedStage57 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
+        internal sealed class HoleFormat5 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Inner;
 
             [DebuggerNonUserCode]
-            internal CurriedStage57(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
+            internal HoleFormat5(FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> inner)
             {
                 this.Inner = inner;
             }
             public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg10)
             {
                 FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage56(clo);
+                return new EagleConverters.HoleFormat4(clo);
             }
         }
         [Serializable]
