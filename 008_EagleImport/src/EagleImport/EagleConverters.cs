@@ -167,16 +167,16 @@ namespace EagleImport
         [Serializable]
         internal sealed class DescriptionLengthGuard : FSharpFunc<string, string>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             [DebuggerNonUserCode]
-            internal DescriptionLengthGuard(CEagleImporter x)
+            internal DescriptionLengthGuard(CEagleImporter importer)
             {
-                this.x = x;
+                this.Importer = importer;
             }
             public override string Invoke(string desc)
             {
-                if (StringModule.Length(desc) > this.x.MAX_ITEM_DESCRIPTION_LEN)
+                if (StringModule.Length(desc) > this.Importer.MAX_ITEM_DESCRIPTION_LEN)
                 {
                     return desc + "***ERROR: too long";
                 }
@@ -265,7 +265,7 @@ namespace EagleImport
         [Serializable]
         internal sealed class DeviceFolder : OptimizedClosures.FSharpFunc<Tuple<string, int, FSharpList<string>>, XElement, Tuple<string, int, FSharpList<string>>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public int files_count;
 
@@ -282,9 +282,9 @@ namespace EagleImport
             public string DevicesSetNameItem;
 
             [DebuggerNonUserCode]
-            internal DeviceFolder(CEagleImporter x, int files_count, XElement PackagesSection, string DevicesSetName, string Designator, int DevicesCount, string DeviceSetDescrItem, string DevicesSetNameItem)
+            internal DeviceFolder(CEagleImporter importer, int files_count, XElement PackagesSection, string DevicesSetName, string Designator, int DevicesCount, string DeviceSetDescrItem, string DevicesSetNameItem)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.files_count = files_count;
                 this.PackagesSection = PackagesSection;
                 this.DevicesSetName = DevicesSetName;
@@ -300,22 +300,22 @@ namespace EagleImport
                 FSharpList<string> items = tupledArg.Item3;
                 // The device's package attribute names a package element in the packages section.
                 // That element is found by its name attribute.
-                string packageName = this.x.GetAttr("package", device);
-                XElement chldNodeByAttr = this.x.GetChldNodeByAttr("name", packageName, this.PackagesSection);
-                string footprintId = this.x.MakeFootprintID(packageName, this.files_count);
+                string packageName = this.Importer.GetAttr("package", device);
+                XElement chldNodeByAttr = this.Importer.GetChldNodeByAttr("name", packageName, this.PackagesSection);
+                string footprintId = this.Importer.MakeFootprintID(packageName, this.files_count);
                 // Any exception while fetching the package's description child leaves packageDescr
                 // empty instead of stopping the set.
                 string packageDescr;
                 try
                 {
-                    XElement chldNode = this.x.GetChldNode("description", chldNodeByAttr);
+                    XElement chldNode = this.Importer.GetChldNode("description", chldNodeByAttr);
                     packageDescr = chldNode.Value.ToString();
                 }
                 catch (Exception)
                 {
                     packageDescr = "";
                 }
-                string deviceName = this.x.GetAttr("name", device);
+                string deviceName = this.Importer.GetAttr("name", device);
                 string fullDeviceName;
                 // A set with exactly one device uses the set name alone. Otherwise the device name
                 // is appended, or the package name when the device name is empty. For example, set
@@ -335,23 +335,23 @@ namespace EagleImport
                 {
                     fullDeviceName = this.DevicesSetName + deviceName;
                 }
-                string deviceId = this.x.MakeDeviceID(fullDeviceName);
-                string item_desc = this.x.PrepareDescriptionItem(packageDescr);
-                string item_name = this.x.PrepareDescriptionItem(packageName);
-                FSharpFunc<string, string> clo = new EagleConverters.DescriptionLengthGuard(this.x);
-                string dev_desc = this.x.PrepareDescriptionItem(deviceName);
-                string pattern = this.x.m_ItemDescriptionPattern;
+                string deviceId = this.Importer.MakeDeviceID(fullDeviceName);
+                string item_desc = this.Importer.PrepareDescriptionItem(packageDescr);
+                string item_name = this.Importer.PrepareDescriptionItem(packageName);
+                FSharpFunc<string, string> clo = new EagleConverters.DescriptionLengthGuard(this.Importer);
+                string dev_desc = this.Importer.PrepareDescriptionItem(deviceName);
+                string pattern = this.Importer.m_ItemDescriptionPattern;
                 // The markers are substituted in a fixed order: set name, set description, device
                 // name, package name, package description. Each step works on the output of the
                 // previous one. Every replacer takes the value first and the target string second.
-                string withDevsetName = this.x.ReplaceDevsetNameMarker.Invoke(this.DevicesSetNameItem).Invoke(pattern);
-                string withDevsetDescr = this.x.ReplaceDevsetDescrMarker.Invoke(this.DeviceSetDescrItem).Invoke(withDevsetName);
-                string withDeviceName = this.x.ReplaceDeviceNameMarker.Invoke(dev_desc).Invoke(withDevsetDescr);
-                string withPackageName = this.x.ReplacePackageNameMarker.Invoke(item_name).Invoke(withDeviceName);
-                string withPackageDescr = this.x.ReplacePackageDescrMarker.Invoke(item_desc).Invoke(withPackageName);
+                string withDevsetName = this.Importer.ReplaceDevsetNameMarker.Invoke(this.DevicesSetNameItem).Invoke(pattern);
+                string withDevsetDescr = this.Importer.ReplaceDevsetDescrMarker.Invoke(this.DeviceSetDescrItem).Invoke(withDevsetName);
+                string withDeviceName = this.Importer.ReplaceDeviceNameMarker.Invoke(dev_desc).Invoke(withDevsetDescr);
+                string withPackageName = this.Importer.ReplacePackageNameMarker.Invoke(item_name).Invoke(withDeviceName);
+                string withPackageDescr = this.Importer.ReplacePackageDescrMarker.Invoke(item_desc).Invoke(withPackageName);
                 // Underscores are collapsed before spaces. The length guard then runs on this
                 // final form, so the limit applies to the text that is actually written.
-                string str2 = this.x.UndoubleSpaces(this.x.UndoubleUnderscores(withPackageDescr));
+                string str2 = this.Importer.UndoubleSpaces(this.Importer.UndoubleUnderscores(withPackageDescr));
                 string description = clo.Invoke(str2);
                 // The line carries, in order, the device id as the tag, the description, the set's
                 // designator as dname, and the footprint id as package.
@@ -549,7 +549,7 @@ namespace EagleImport
         [Serializable]
         internal sealed class DeviceSetFolder : OptimizedClosures.FSharpFunc<Tuple<int, int, FSharpList<string>>, XElement, Tuple<int, int, FSharpList<string>>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public StreamWriter file_devices;
 
@@ -562,9 +562,9 @@ namespace EagleImport
             public string InputFile;
 
             [DebuggerNonUserCode]
-            internal DeviceSetFolder(CEagleImporter x, StreamWriter file_devices, int files_count, XElement PackagesSection, int DeviceSetsNum, string InputFile)
+            internal DeviceSetFolder(CEagleImporter importer, StreamWriter file_devices, int files_count, XElement PackagesSection, int DeviceSetsNum, string InputFile)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.file_devices = file_devices;
                 this.files_count = files_count;
                 this.PackagesSection = PackagesSection;
@@ -578,11 +578,11 @@ namespace EagleImport
                 FSharpList<string> fSharpList = tupledArg.Item3;
                 // The name attribute is required. XElement.Attribute returns null when it is
                 // absent, and .Value then throws NullReferenceException outside any try.
-                string text = device_set.Attribute(this.x.xns("name")).Value.ToString();
+                string text = device_set.Attribute(this.Importer.xns("name")).Value.ToString();
                 string designator;
                 try
                 {
-                    designator = device_set.Attribute(this.x.xns("prefix")).Value.ToString();
+                    designator = device_set.Attribute(this.Importer.xns("prefix")).Value.ToString();
                 }
                 catch (Exception)
                 {
@@ -590,11 +590,11 @@ namespace EagleImport
                     // set.
                     designator = "U";
                 }
-                XElement chldNode = this.x.GetChldNode("devices", device_set);
+                XElement chldNode = this.Importer.GetChldNode("devices", device_set);
                 string text2;
                 try
                 {
-                    XElement chldNode2 = this.x.GetChldNode("description", device_set);
+                    XElement chldNode2 = this.Importer.GetChldNode("description", device_set);
                     text2 = chldNode2.Value.ToString();
                 }
                 catch (Exception)
@@ -604,19 +604,19 @@ namespace EagleImport
                 // This counts all children of devices, before DeviceSequence filters out the ones
                 // without a package.
                 int length = SeqModule.Length<XElement>(chldNode.Elements());
-                string item_desc = this.x.PrepareDescriptionItem(text2);
-                string item_name = this.x.PrepareDescriptionItem(text);
-                FSharpFunc<Tuple<string, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<string, int, FSharpList<string>>>> clo = new EagleConverters.DeviceFolder(this.x, this.files_count, this.PackagesSection, text, designator, length, item_desc, item_name);
+                string item_desc = this.Importer.PrepareDescriptionItem(text2);
+                string item_name = this.Importer.PrepareDescriptionItem(text);
+                FSharpFunc<Tuple<string, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<string, int, FSharpList<string>>>> clo = new EagleConverters.DeviceFolder(this.Importer, this.files_count, this.PackagesSection, text, designator, length, item_desc, item_name);
                 // The filtered devices are materialised into a list before the fold, so
                 // DeviceSequence is enumerated exactly once here.
-                FSharpList<XElement> devices = SeqModule.ToList<XElement>(new EagleConverters.DeviceSequence(this.x, chldNode, null, 0, null));
+                FSharpList<XElement> devices = SeqModule.ToList<XElement>(new EagleConverters.DeviceSequence(this.Importer, chldNode, null, 0, null));
                 // The text accumulator restarts empty for each set. The device count and the
                 // package-name list carry across sets within the file.
                 Tuple<string, int, FSharpList<string>> tupledArg2 = ListModule.Fold<XElement, Tuple<string, int, FSharpList<string>>>(clo, new Tuple<string, int, FSharpList<string>>("", devicesNum, fSharpList), devices);
                 FSharpList<string> item = tupledArg2.Item3;
                 string item1 = tupledArg2.Item1;
                 int item2 = tupledArg2.Item2;
-                CMWnd staticStatus = this.x.m_staticStatus;
+                CMWnd staticStatus = this.Importer.m_staticStatus;
                 FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, deviceset %d of %d"));
                 // m is 0-based, so the first set reports "deviceset 0 of N". N counts every child
                 // of devicesets.
@@ -632,19 +632,19 @@ namespace EagleImport
         [Serializable]
         internal sealed class LayerNameMatcher : FSharpFunc<XElement, bool>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public string eagle_layer;
 
             [DebuggerNonUserCode]
-            internal LayerNameMatcher(CEagleImporter x, string eagle_layer)
+            internal LayerNameMatcher(CEagleImporter importer, string eagle_layer)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.eagle_layer = eagle_layer;
             }
             public override bool Invoke(XElement l)
             {
-                return string.Equals(l.Attribute(this.x.xns("name")).Value.ToString(), this.eagle_layer);
+                return string.Equals(l.Attribute(this.Importer.xns("name")).Value.ToString(), this.eagle_layer);
             }
         }
         /// <summary>
@@ -655,14 +655,14 @@ namespace EagleImport
         [Serializable]
         internal sealed class LayerMapParser : FSharpFunc<string, Tuple<int, string>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public XElement LayersSection;
 
             [DebuggerNonUserCode]
-            internal LayerMapParser(CEagleImporter x, XElement LayersSection)
+            internal LayerMapParser(CEagleImporter importer, XElement LayersSection)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.LayersSection = LayersSection;
             }
             public override Tuple<int, string> Invoke(string layer_map)
@@ -686,10 +686,10 @@ namespace EagleImport
                 string dest_layer = tuple.Item1;
                 // Find throws KeyNotFoundException when no layer carries this exact,
                 // case-sensitive name. It stops at the first layer that matches.
-                XElement arg_thd = SeqModule.Find<XElement>(new EagleConverters.LayerNameMatcher(this.x, dest_layer), this.LayersSection.Elements());
+                XElement arg_thd = SeqModule.Find<XElement>(new EagleConverters.LayerNameMatcher(this.Importer, dest_layer), this.LayersSection.Elements());
                 // The number attribute must be integer text. int.Parse throws FormatException
                 // otherwise and parses with the current culture.
-                int layerNumber = int.Parse(arg_thd.Attribute(this.x.xns("number")).Value.ToString());
+                int layerNumber = int.Parse(arg_thd.Attribute(this.Importer.xns("number")).Value.ToString());
                 return new Tuple<int, string>(layerNumber, item);
             }
         }
@@ -740,18 +740,18 @@ namespace EagleImport
         [Serializable]
         internal sealed class P2PLayerAttr : FSharpFunc<string, string>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             [DebuggerNonUserCode]
-            internal P2PLayerAttr(CEagleImporter x)
+            internal P2PLayerAttr(CEagleImporter importer)
             {
-                this.x = x;
+                this.Importer = importer;
             }
             public override string Invoke(string p2p_layer)
             {
-                if (string.Equals(p2p_layer, this.x.P2P_ATTRIBUTE_LAYER))
+                if (string.Equals(p2p_layer, this.Importer.P2P_ATTRIBUTE_LAYER))
                 {
-                    return ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>(" layer=\"%s\"")).Invoke(this.x.P2P_ATTRIBUTE_LAYER);
+                    return ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>(" layer=\"%s\"")).Invoke(this.Importer.P2P_ATTRIBUTE_LAYER);
                 }
                 return "";
             }
@@ -765,7 +765,7 @@ namespace EagleImport
         [CompilationMapping(SourceConstructFlags.Closure)]
         internal sealed class RectangleCoordSequence : GeneratedSequenceBase<double>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public XElement elem;
 
@@ -778,9 +778,9 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public RectangleCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public RectangleCoordSequence(CEagleImporter importer, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.elem = elem;
                 this.@enum = @enum;
                 this.StateIndex = stateIndex;
@@ -803,7 +803,7 @@ namespace EagleImport
                         {
                             string attrName = this.@enum.Current;
                             this.StateIndex = 2;
-                            this.current = this.x.GetAttrDoubleNative(attrName, this.elem);
+                            this.current = this.Importer.GetAttrDoubleNative(attrName, this.elem);
                             return 1;
                         }
                     }
@@ -863,7 +863,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.RectangleCoordSequence(this.x, this.elem, null, 0, 0.0);
+                return new EagleConverters.RectangleCoordSequence(this.Importer, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -981,7 +981,7 @@ namespace EagleImport
         [Serializable]
         internal sealed class RectangleConverter : FSharpFunc<XElement, Tuple<string, Point>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public int SomeAllowedLayer;
 
@@ -990,25 +990,25 @@ namespace EagleImport
             public FSharpFunc<string, string> MakeLayerAttr;
 
             [DebuggerNonUserCode]
-            internal RectangleConverter(CEagleImporter x, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
+            internal RectangleConverter(CEagleImporter importer, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.SomeAllowedLayer = SomeAllowedLayer;
                 this.GetPad2PadLayer = GetPad2PadLayer;
                 this.MakeLayerAttr = MakeLayerAttr;
             }
             public override Tuple<string, Point> Invoke(XElement elem)
             {
-                string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string eagle_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                 string arg_thd = this.MakeLayerAttr.Invoke(eagle_layer);
-                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.RectangleCoordSequence(this.x, elem, null, 0, 0.0));
+                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.RectangleCoordSequence(this.Importer, elem, null, 0, 0.0));
                 // The indices follow RectangleCoordSequence's order x1, y1, x2, y2, which differs from
                 // the order used for wires.
-                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(0.0, eagle_layer));
+                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(0.0, eagle_layer));
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><rectto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
                 EagleConverters.RectangleFormat6 format2 = new EagleConverters.RectangleFormat6(clo);
                 FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(format2, tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, tuple.Item5);
-                return new Tuple<string, Point>(clo2.Invoke(arg_thd), this.x.NoPoint);
+                return new Tuple<string, Point>(clo2.Invoke(arg_thd), this.Importer.NoPoint);
             }
         }
         [Serializable]
@@ -1016,7 +1016,7 @@ namespace EagleImport
         [CompilationMapping(SourceConstructFlags.Closure)]
         internal sealed class CircleCoordSequence : GeneratedSequenceBase<double>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public XElement elem;
 
@@ -1029,9 +1029,9 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public CircleCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public CircleCoordSequence(CEagleImporter importer, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.elem = elem;
                 this.@enum = @enum;
                 this.StateIndex = stateIndex;
@@ -1056,7 +1056,7 @@ namespace EagleImport
                         {
                             string attrName = this.@enum.Current;
                             this.StateIndex = 2;
-                            this.current = this.x.GetAttrDoubleNative(attrName, this.elem);
+                            this.current = this.Importer.GetAttrDoubleNative(attrName, this.elem);
                             return 1;
                         }
                     }
@@ -1116,7 +1116,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.CircleCoordSequence(this.x, this.elem, null, 0, 0.0);
+                return new EagleConverters.CircleCoordSequence(this.Importer, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -1215,7 +1215,7 @@ namespace EagleImport
         [Serializable]
         internal sealed class CircleConverter : FSharpFunc<XElement, Tuple<string, Point>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public int SomeAllowedLayer;
 
@@ -1224,21 +1224,21 @@ namespace EagleImport
             public FSharpFunc<string, string> MakeLayerAttr;
 
             [DebuggerNonUserCode]
-            internal CircleConverter(CEagleImporter x, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
+            internal CircleConverter(CEagleImporter importer, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.SomeAllowedLayer = SomeAllowedLayer;
                 this.GetPad2PadLayer = GetPad2PadLayer;
                 this.MakeLayerAttr = MakeLayerAttr;
             }
             public override Tuple<string, Point> Invoke(XElement elem)
             {
-                string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string eagle_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                 string arg_fth = this.MakeLayerAttr.Invoke(eagle_layer);
-                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.CircleCoordSequence(this.x, elem, null, 0, 0.0));
-                Tuple<double, double, double, double> tuple = new Tuple<double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], this.x.AdjustLineWidth(fSharpList[3], eagle_layer));
+                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.CircleCoordSequence(this.Importer, elem, null, 0, 0.0));
+                Tuple<double, double, double, double> tuple = new Tuple<double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], this.Importer.AdjustLineWidth(fSharpList[3], eagle_layer));
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>, Unit, string, string, Tuple<double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><circle r=\"%.2f\" width=\"%.2f\"%s/>"));
-                return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<double, double, string, string>(new EagleConverters.CircleFormat5(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, arg_fth), this.x.NoPoint);
+                return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<double, double, string, string>(new EagleConverters.CircleFormat5(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, arg_fth), this.Importer.NoPoint);
             }
         }
         [Serializable]
@@ -1246,7 +1246,7 @@ namespace EagleImport
         [CompilationMapping(SourceConstructFlags.Closure)]
         internal sealed class WireArcCoordSequence : GeneratedSequenceBase<double>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public XElement elem;
 
@@ -1259,9 +1259,9 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public WireArcCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public WireArcCoordSequence(CEagleImporter importer, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.elem = elem;
                 this.@enum = @enum;
                 this.StateIndex = stateIndex;
@@ -1286,7 +1286,7 @@ namespace EagleImport
                         {
                             string attrName = this.@enum.Current;
                             this.StateIndex = 2;
-                            this.current = this.x.GetAttrDoubleNative(attrName, this.elem);
+                            this.current = this.Importer.GetAttrDoubleNative(attrName, this.elem);
                             return 1;
                         }
                     }
@@ -1346,7 +1346,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.WireArcCoordSequence(this.x, this.elem, null, 0, 0.0);
+                return new EagleConverters.WireArcCoordSequence(this.Importer, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -1478,7 +1478,7 @@ namespace EagleImport
         [Serializable]
         internal sealed class WireArcConverter : FSharpFunc<XElement, Tuple<string, Point>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public int SomeAllowedLayer;
 
@@ -1487,32 +1487,32 @@ namespace EagleImport
             public FSharpFunc<string, string> MakeLayerAttr;
 
             [DebuggerNonUserCode]
-            internal WireArcConverter(CEagleImporter x, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
+            internal WireArcConverter(CEagleImporter importer, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.SomeAllowedLayer = SomeAllowedLayer;
                 this.GetPad2PadLayer = GetPad2PadLayer;
                 this.MakeLayerAttr = MakeLayerAttr;
             }
             public override Tuple<string, Point> Invoke(XElement elem)
             {
-                string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string eagle_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                 string layerAttr = this.MakeLayerAttr.Invoke(eagle_layer);
-                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireArcCoordSequence(this.x, elem, null, 0, 0.0));
+                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireArcCoordSequence(this.Importer, elem, null, 0, 0.0));
                 // WireArcCoordSequence yields x1, x2, y1, y2, so indices 0 and 1 are the X values and
                 // 2 and 3 are the Y values. The format below is fed startX, startY, endX, endY to
                 // put each pair back together.
-                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(fSharpList[4], eagle_layer));
+                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(fSharpList[4], eagle_layer));
                 double startX = tuple.Item1;
                 double endX = tuple.Item2;
                 double startY = tuple.Item3;
                 double endY = tuple.Item4;
                 double width = tuple.Item5;
-                double curve = this.x.GetAttrDouble("curve", elem);
+                double curve = this.Importer.GetAttrDouble("curve", elem);
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><arcto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\" curve=\"%.2f\"%s/>"));
                 EagleConverters.WireArcFormat7 format2 = new EagleConverters.WireArcFormat7(clo);
                 FSharpFunc<double, FSharpFunc<string, string>> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<double, FSharpFunc<string, string>>>(format2, startX, startY, endX, endY, width);
-                return new Tuple<string, Point>(FSharpFunc<double, string>.InvokeFast<string>(clo2, curve, layerAttr), this.x.NoPoint);
+                return new Tuple<string, Point>(FSharpFunc<double, string>.InvokeFast<string>(clo2, curve, layerAttr), this.Importer.NoPoint);
             }
         }
         [Serializable]
@@ -1520,7 +1520,7 @@ namespace EagleImport
         [CompilationMapping(SourceConstructFlags.Closure)]
         internal sealed class WireCoordSequence : GeneratedSequenceBase<double>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public XElement elem;
 
@@ -1533,9 +1533,9 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public WireCoordSequence(CEagleImporter x, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public WireCoordSequence(CEagleImporter importer, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.elem = elem;
                 this.@enum = @enum;
                 this.StateIndex = stateIndex;
@@ -1560,7 +1560,7 @@ namespace EagleImport
                         {
                             string attrName = this.@enum.Current;
                             this.StateIndex = 2;
-                            this.current = this.x.GetAttrDoubleNative(attrName, this.elem);
+                            this.current = this.Importer.GetAttrDoubleNative(attrName, this.elem);
                             return 1;
                         }
                     }
@@ -1620,7 +1620,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.WireCoordSequence(this.x, this.elem, null, 0, 0.0);
+                return new EagleConverters.WireCoordSequence(this.Importer, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -1734,7 +1734,7 @@ namespace EagleImport
         [Serializable]
         internal sealed class WireConverter : FSharpFunc<XElement, Tuple<string, Point>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public int SomeAllowedLayer;
 
@@ -1745,9 +1745,9 @@ namespace EagleImport
             public FSharpFunc<XElement, Tuple<string, Point>> ConvertWireArc;
 
             [DebuggerNonUserCode]
-            internal WireConverter(CEagleImporter x, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr, FSharpFunc<XElement, Tuple<string, Point>> ConvertWireArc)
+            internal WireConverter(CEagleImporter importer, int SomeAllowedLayer, FSharpFunc<int, string> GetPad2PadLayer, FSharpFunc<string, string> MakeLayerAttr, FSharpFunc<XElement, Tuple<string, Point>> ConvertWireArc)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.SomeAllowedLayer = SomeAllowedLayer;
                 this.GetPad2PadLayer = GetPad2PadLayer;
                 this.MakeLayerAttr = MakeLayerAttr;
@@ -1761,7 +1761,7 @@ namespace EagleImport
                     // A missing curve attribute makes Attribute return null. The resulting
                     // NullReferenceException is caught and treated as empty, and a curve=""
                     // attribute is treated the same way.
-                    text = elem.Attribute(this.x.xns("curve")).Value.ToString();
+                    text = elem.Attribute(this.Importer.xns("curve")).Value.ToString();
                 }
                 catch (Exception)
                 {
@@ -1769,13 +1769,13 @@ namespace EagleImport
                 }
                 if (string.Equals(text, ""))
                 {
-                    string eagle_layer = this.GetPad2PadLayer.Invoke(this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                    string eagle_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                     string layerAttr = this.MakeLayerAttr.Invoke(eagle_layer);
-                    FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence(this.x, elem, null, 0, 0.0));
+                    FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence(this.Importer, elem, null, 0, 0.0));
                     // This uses the same x1, x2, y1, y2 order as the arc path. For example, x1=1,
                     // y1=2, x2=3, y2=4 gives moveto x="1.000" y="-2.000" and lineto x="3.000"
                     // y="-4.000".
-                    Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.x.AdjustLineWidth(fSharpList[4], eagle_layer));
+                    Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(fSharpList[4], eagle_layer));
                     double startX = tuple.Item1;
                     double endX = tuple.Item2;
                     double startY = tuple.Item3;
@@ -1784,7 +1784,7 @@ namespace EagleImport
                     FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><lineto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
                     EagleConverters.WireFormat6 format2 = new EagleConverters.WireFormat6(clo);
                     FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(format2, startX, startY, endX, endY, width);
-                    return new Tuple<string, Point>(clo2.Invoke(layerAttr), this.x.NoPoint);
+                    return new Tuple<string, Point>(clo2.Invoke(layerAttr), this.Importer.NoPoint);
                 }
                 return this.ConvertWireArc.Invoke(elem);
             }
@@ -1812,7 +1812,7 @@ namespace EagleImport
         [Serializable]
         internal sealed class DrawCommandFolder : OptimizedClosures.FSharpFunc<Tuple<string, int, int, Point>, XElement, Tuple<string, int, int, Point>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public FSharpList<Tuple<int, string>> NumberLayerMap;
 
@@ -1825,9 +1825,9 @@ namespace EagleImport
             public FSharpFunc<XElement, Tuple<string, Point>> ConvertWire;
 
             [DebuggerNonUserCode]
-            internal DrawCommandFolder(CEagleImporter x, FSharpList<Tuple<int, string>> NumberLayerMap, int SomeAllowedLayer, FSharpFunc<XElement, Tuple<string, Point>> ConvertRectangle, FSharpFunc<XElement, Tuple<string, Point>> ConvertCircle, FSharpFunc<XElement, Tuple<string, Point>> ConvertWire)
+            internal DrawCommandFolder(CEagleImporter importer, FSharpList<Tuple<int, string>> NumberLayerMap, int SomeAllowedLayer, FSharpFunc<XElement, Tuple<string, Point>> ConvertRectangle, FSharpFunc<XElement, Tuple<string, Point>> ConvertCircle, FSharpFunc<XElement, Tuple<string, Point>> ConvertWire)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.NumberLayerMap = NumberLayerMap;
                 this.SomeAllowedLayer = SomeAllowedLayer;
                 this.ConvertRectangle = ConvertRectangle;
@@ -1845,7 +1845,7 @@ namespace EagleImport
                 // This repeats the exact call the rectangle, circle and wire converters make. A
                 // layer that passes the Exists check here is therefore always found by
                 // LayerNameLookup inside those converters.
-                int eagle_layer = this.x.GetAttrInt("layer", this.SomeAllowedLayer, elem);
+                int eagle_layer = this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem);
                 FSharpFunc<Tuple<int, string>, bool> clo = new EagleConverters.LayerNumberEquals(eagle_layer);
                 if (ListModule.Exists<Tuple<int, string>>(clo, this.NumberLayerMap))
                 {
@@ -1854,22 +1854,22 @@ namespace EagleImport
                     // The switch is on the result of dr(key), not on the raw element name.
                     // Anything it does not list throws, and the message carries the raw element
                     // name from key.
-                    switch (this.x.dr(key))
+                    switch (this.Importer.dr(key))
                     {
                         case "SMD":
                             // Only SMD adds 1 to the second counter and only PAD adds 1 to the
                             // third; every other kind adds 0. PackageWriter compares these two
                             // counts to choose SMT or PTH.
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.x.ConvertSmd(elem), 1, 0);
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertSmd(elem), 1, 0);
                             break;
                         case "WIRE":
                             tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertWire.Invoke(elem), 0, 0);
                             break;
                         case "PAD":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.x.ConvertPad(elem), 0, 1);
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertPad(elem), 0, 1);
                             break;
                         case "TEXT":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.x.ConvertText(elem), 0, 0);
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertText(elem), 0, 0);
                             break;
                         case "CIRCLE":
                             tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertCircle.Invoke(elem), 0, 0);
@@ -1878,15 +1878,15 @@ namespace EagleImport
                             tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertRectangle.Invoke(elem), 0, 0);
                             break;
                         case "HOLE":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.x.ConvertHole(elem), 0, 0);
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertHole(elem), 0, 0);
                             break;
                         // DESCRIPTION and POLYGON are accepted so they do not hit the
                         // unknown-command throw, but they contribute no text.
                         case "DESCRIPTION":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.x.NoPoint), 0, 0);
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.Importer.NoPoint), 0, 0);
                             break;
                         case "POLYGON":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.x.NoPoint), 0, 0);
+                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.Importer.NoPoint), 0, 0);
                             break;
                         default:
                             throw new Exception(ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("Unknown draw command %s")).Invoke(key));
@@ -2090,7 +2090,7 @@ namespace EagleImport
         [Serializable]
         internal sealed class PackageWriter : OptimizedClosures.FSharpFunc<int, XElement, int>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public StreamWriter file_devices;
 
@@ -2107,9 +2107,9 @@ namespace EagleImport
             public FSharpList<string> PackageRefs;
 
             [DebuggerNonUserCode]
-            internal PackageWriter(CEagleImporter x, StreamWriter file_devices, StreamWriter file_packages, int files_count, int NumPackages, string InputFile, FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> ConvertOneEagleItem, FSharpList<string> PackageRefs)
+            internal PackageWriter(CEagleImporter importer, StreamWriter file_devices, StreamWriter file_packages, int files_count, int NumPackages, string InputFile, FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> ConvertOneEagleItem, FSharpList<string> PackageRefs)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.file_devices = file_devices;
                 this.file_packages = file_packages;
                 this.files_count = files_count;
@@ -2122,15 +2122,15 @@ namespace EagleImport
             {
                 // Children are converted in document order, so draw commands keep the order of the
                 // source package. The fold starts from NoPoint with zero counts and empty text.
-                Tuple<string, int, int, Point> converted = SeqModule.Fold<XElement, Tuple<string, int, int, Point>>(this.ConvertOneEagleItem, new Tuple<string, int, int, Point>("", 0, 0, this.x.NoPoint), elem.Elements());
+                Tuple<string, int, int, Point> converted = SeqModule.Fold<XElement, Tuple<string, int, int, Point>>(this.ConvertOneEagleItem, new Tuple<string, int, int, Point>("", 0, 0, this.Importer.NoPoint), elem.Elements());
                 int smdCount = converted.Item2;
                 int padCount = converted.Item3;
                 string text = converted.Item1;
                 Point item2 = converted.Item4;
                 // The package name attribute is read only after the fold. A package without one
                 // still has its children converted before the NullReferenceException from .Value.
-                string text2 = elem.Attribute(this.x.xns("name")).Value.ToString();
-                string fp_id = this.x.MakeFootprintID(text2, this.files_count);
+                string text2 = elem.Attribute(this.Importer.xns("name")).Value.ToString();
+                string fp_id = this.Importer.MakeFootprintID(text2, this.files_count);
                 string string_designator;
                 // A designator is written only when some child gave an initialized anchor. It sits
                 // half the text length right of the anchor and one shift below it. For example,
@@ -2138,8 +2138,8 @@ namespace EagleImport
                 // gives x="2.00" y="2.50".
                 if (item2.InitializedFlag)
                 {
-                    double designatorX = item2.CoordX + (this.x.DesignatoTextLen / 2.0);
-                    double designatorY = item2.CoordY - this.x.DesignatorVerticalShift;
+                    double designatorX = item2.CoordX + (this.Importer.DesignatoTextLen / 2.0);
+                    double designatorY = item2.CoordY - this.Importer.DesignatorVerticalShift;
                     FSharpFunc<double, FSharpFunc<double, string>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, string>>, Unit, string, string, Tuple<double, double>>("<designator x=\"%.2f\" y=\"%.2f\" />\n"));
                     string_designator = FSharpFunc<double, double>.InvokeFast<string>(new EagleConverters.DesignatorFormat2(clo), designatorX, designatorY);
                 }
@@ -2147,7 +2147,7 @@ namespace EagleImport
                 {
                     string_designator = "";
                 }
-                CMWnd staticStatus = this.x.m_staticStatus;
+                CMWnd staticStatus = this.Importer.m_staticStatus;
                 FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, footprint %d of %d"));
                 // num_footprints starts at 0, so the first package reports "footprint 0 of N",
                 // where N counts every child of packages.
@@ -2186,7 +2186,7 @@ namespace EagleImport
                 // package name with underscores and spaces undoubled and then trimmed.
                 if (!ListModule.Exists<string>(clo2, this.PackageRefs))
                 {
-                    string package_name = this.x.TrimStr(this.x.UndoubleSpaces(this.x.UndoubleUnderscores(text2)));
+                    string package_name = this.Importer.TrimStr(this.Importer.UndoubleSpaces(this.Importer.UndoubleUnderscores(text2)));
                     FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> clo4 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>, Unit, string, string, Tuple<string, string, string>>("<%s desc=\"%s\" dname=\"U\" package=\"%s\"/>\n"));
                     this.file_devices.Write(FSharpFunc<string, string>.InvokeFast<string, string>(new EagleConverters.StringFormat3(clo4), fp_id, package_name, fp_id));
                 }
@@ -2196,16 +2196,16 @@ namespace EagleImport
         [Serializable]
         internal sealed class LibraryFileProcessor : OptimizedClosures.FSharpFunc<Tuple<int, int, int>, string, Tuple<int, int, int>>
         {
-            public CEagleImporter x;
+            public CEagleImporter Importer;
 
             public StreamWriter file_devices;
 
             public StreamWriter file_packages;
 
             [DebuggerNonUserCode]
-            internal LibraryFileProcessor(CEagleImporter x, StreamWriter file_devices, StreamWriter file_packages)
+            internal LibraryFileProcessor(CEagleImporter importer, StreamWriter file_devices, StreamWriter file_packages)
             {
-                this.x = x;
+                this.Importer = importer;
                 this.file_devices = file_devices;
                 this.file_packages = file_packages;
             }
@@ -2232,26 +2232,26 @@ namespace EagleImport
                 }
                 // The file is expected to contain drawing, with layers and library below it, and
                 // packages and devicesets below library.
-                XElement chldNode = this.x.GetChldNode("drawing", xdocument.Root);
-                XElement chldNode2 = this.x.GetChldNode("layers", chldNode);
-                XElement chldNode3 = this.x.GetChldNode("library", chldNode);
-                XElement chldNode4 = this.x.GetChldNode("packages", chldNode3);
+                XElement chldNode = this.Importer.GetChldNode("drawing", xdocument.Root);
+                XElement chldNode2 = this.Importer.GetChldNode("layers", chldNode);
+                XElement chldNode3 = this.Importer.GetChldNode("library", chldNode);
+                XElement chldNode4 = this.Importer.GetChldNode("packages", chldNode3);
                 int num3 = SeqModule.Length<XElement>(chldNode4.Elements());
-                XElement chldNode5 = this.x.GetChldNode("devicesets", chldNode3);
+                XElement chldNode5 = this.Importer.GetChldNode("devicesets", chldNode3);
                 int num4 = SeqModule.Length<XElement>(chldNode5.Elements());
-                Tuple<string, string> fileDirAndName = this.x.GetFileDirAndName(eagle_library_filename);
+                Tuple<string, string> fileDirAndName = this.Importer.GetFileDirAndName(eagle_library_filename);
                 string item = fileDirAndName.Item2;
 
                 // The same file index reaches both DeviceSetFolder and PackageWriter. A device's
                 // package reference and the footprint element it names are therefore built by
                 // MakeFootprintID from the same (package name, file index) pair.
-                FSharpFunc<Tuple<int, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<int, int, FSharpList<string>>>> convertOneDeviceSet = new EagleConverters.DeviceSetFolder(this.x, this.file_devices, filesCount, chldNode4, num4, item);
-                FSharpFunc<string, Tuple<int, string>> map_layer = new EagleConverters.LayerMapParser(this.x, chldNode2);
+                FSharpFunc<Tuple<int, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<int, int, FSharpList<string>>>> convertOneDeviceSet = new EagleConverters.DeviceSetFolder(this.Importer, this.file_devices, filesCount, chldNode4, num4, item);
+                FSharpFunc<string, Tuple<int, string>> map_layer = new EagleConverters.LayerMapParser(this.Importer, chldNode2);
                 // Each LAYER_MAP entry is resolved against this file's own layers section, so the
                 // same map can give different layer numbers in different files. Map runs eagerly.
                 // Any entry whose Eagle layer name is missing from this file throws here, before
                 // either fold starts.
-                FSharpList<Tuple<int, string>> numberLayerMap = ListModule.Map<string, Tuple<int, string>>(map_layer, this.x.LAYER_MAP);
+                FSharpList<Tuple<int, string>> numberLayerMap = ListModule.Map<string, Tuple<int, string>>(map_layer, this.Importer.LAYER_MAP);
                 // The Eagle layer number of the first LAYER_MAP entry is passed into every
                 // GetAttrInt("layer", ...) call made by the converters and the folder. An empty
                 // LAYER_MAP makes this index throw, and nothing has been written for this file at
@@ -2259,17 +2259,17 @@ namespace EagleImport
                 Tuple<int, string> tuple = numberLayerMap[0];
                 int param_1_item = tuple.Item1;
                 FSharpFunc<int, string> getPad2PadLayer = new EagleConverters.LayerNameLookup(numberLayerMap);
-                FSharpFunc<string, string> MakeLayerAttr = new EagleConverters.P2PLayerAttr(this.x);
-                FSharpFunc<XElement, Tuple<string, Point>> convertRectangle = new EagleConverters.RectangleConverter(this.x, param_1_item, getPad2PadLayer, MakeLayerAttr);
-                FSharpFunc<XElement, Tuple<string, Point>> convertCircle = new EagleConverters.CircleConverter(this.x, param_1_item, getPad2PadLayer, MakeLayerAttr);
+                FSharpFunc<string, string> MakeLayerAttr = new EagleConverters.P2PLayerAttr(this.Importer);
+                FSharpFunc<XElement, Tuple<string, Point>> convertRectangle = new EagleConverters.RectangleConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
+                FSharpFunc<XElement, Tuple<string, Point>> convertCircle = new EagleConverters.CircleConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
                 // The names run opposite to the types here. convertWire holds the
                 // WireArcConverter, and convertWireArc holds the WireConverter that wraps it. Only
                 // convertWireArc is passed to DrawCommandFolder, where it is stored as
                 // ConvertWire. So every WIRE element first goes through the curve check, and only
                 // elements with a non-empty curve attribute reach the arc converter.
-                FSharpFunc<XElement, Tuple<string, Point>> convertWire = new EagleConverters.WireArcConverter(this.x, param_1_item, getPad2PadLayer, MakeLayerAttr);
-                FSharpFunc<XElement, Tuple<string, Point>> convertWireArc = new EagleConverters.WireConverter(this.x, param_1_item, getPad2PadLayer, MakeLayerAttr, convertWire);
-                FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> convertOneEagleItem = new EagleConverters.DrawCommandFolder(this.x, numberLayerMap, param_1_item, convertRectangle, convertCircle, convertWireArc);
+                FSharpFunc<XElement, Tuple<string, Point>> convertWire = new EagleConverters.WireArcConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
+                FSharpFunc<XElement, Tuple<string, Point>> convertWireArc = new EagleConverters.WireConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr, convertWire);
+                FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> convertOneEagleItem = new EagleConverters.DrawCommandFolder(this.Importer, numberLayerMap, param_1_item, convertRectangle, convertCircle, convertWireArc);
                 // The device sets must be folded before any package is written. The package-name
                 // list this fold returns (item4) is what PackageWriter checks to decide whether a
                 // package still needs a device line of its own. All device lines for this file
@@ -2277,7 +2277,7 @@ namespace EagleImport
                 Tuple<int, int, FSharpList<string>> tupledArg2 = SeqModule.Fold<XElement, Tuple<int, int, FSharpList<string>>>(convertOneDeviceSet, new Tuple<int, int, FSharpList<string>>(0, 0, FSharpList<string>.Empty), chldNode5.Elements());
                 FSharpList<string> item4 = tupledArg2.Item3;
                 int item5 = tupledArg2.Item1;
-                FSharpFunc<int, FSharpFunc<XElement, int>> packageWriter = new EagleConverters.PackageWriter(this.x, this.file_devices, this.file_packages, filesCount, num3, item, convertOneEagleItem, item4);
+                FSharpFunc<int, FSharpFunc<XElement, int>> packageWriter = new EagleConverters.PackageWriter(this.Importer, this.file_devices, this.file_packages, filesCount, num3, item, convertOneEagleItem, item4);
                 int footprintsCount = SeqModule.Fold<XElement, int>(packageWriter, 0, chldNode4.Elements());
                 // This returns (files processed, footprints so far, devices so far). The device
                 // count includes only devices that DeviceSequence kept, not the package-only lines
@@ -2430,22 +2430,22 @@ namespace EagleImport
         internal sealed class AttrValueMatcher : FSharpFunc<XElement, bool>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public CEagleImporter @this;
+            public CEagleImporter Importer;
 
             public string attr_name;
 
             public string attr_value;
 
             [DebuggerNonUserCode]
-            internal AttrValueMatcher(CEagleImporter @this, string attr_name, string attr_value)
+            internal AttrValueMatcher(CEagleImporter importer, string attr_name, string attr_value)
             {
-                this.@this = @this;
+                this.Importer = importer;
                 this.attr_name = attr_name;
                 this.attr_value = attr_value;
             }
             public override bool Invoke(XElement elem)
             {
-                return string.Equals(elem.Attribute(this.@this.xns(this.attr_name)).Value.ToString(), this.attr_value);
+                return string.Equals(elem.Attribute(this.Importer.xns(this.attr_name)).Value.ToString(), this.attr_value);
             }
         }
         [Serializable]
@@ -2487,7 +2487,7 @@ namespace EagleImport
         internal sealed partial class DesignatorCoordSequence : GeneratedSequenceBase<double>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public CEagleImporter @this;
+            public CEagleImporter Importer;
 
             public XElement elem;
 
@@ -2500,9 +2500,9 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public DesignatorCoordSequence(CEagleImporter @this, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public DesignatorCoordSequence(CEagleImporter importer, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
-                this.@this = @this;
+                this.Importer = importer;
                 this.elem = elem;
                 this.@enum = @enum;
                 this.StateIndex = stateIndex;
@@ -2527,7 +2527,7 @@ namespace EagleImport
                         {
                             string attrName = this.@enum.Current;
                             this.StateIndex = 2;
-                            this.current = this.@this.GetAttrDoubleNative(attrName, this.elem);
+                            this.current = this.Importer.GetAttrDoubleNative(attrName, this.elem);
                             return 1;
                         }
                     }
@@ -2587,7 +2587,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.DesignatorCoordSequence(this.@this, this.elem, null, 0, 0.0);
+                return new EagleConverters.DesignatorCoordSequence(this.Importer, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -2697,7 +2697,7 @@ namespace EagleImport
         internal sealed partial class HoleCoordSequence : GeneratedSequenceBase<double>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public CEagleImporter @this;
+            public CEagleImporter Importer;
 
             public XElement elem;
 
@@ -2710,9 +2710,9 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public HoleCoordSequence(CEagleImporter @this, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public HoleCoordSequence(CEagleImporter importer, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
-                this.@this = @this;
+                this.Importer = importer;
                 this.elem = elem;
                 this.@enum = @enum;
                 this.StateIndex = stateIndex;
@@ -2736,7 +2736,7 @@ namespace EagleImport
                         {
                             string attrName = this.@enum.Current;
                             this.StateIndex = 2;
-                            this.current = this.@this.GetAttrDoubleNative(attrName, this.elem);
+                            this.current = this.Importer.GetAttrDoubleNative(attrName, this.elem);
                             return 1;
                         }
                     }
@@ -2796,7 +2796,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.HoleCoordSequence(this.@this, this.elem, null, 0, 0.0);
+                return new EagleConverters.HoleCoordSequence(this.Importer, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -2906,7 +2906,7 @@ namespace EagleImport
         internal sealed partial class PadDrillCoordSequence : GeneratedSequenceBase<double>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public CEagleImporter @this;
+            public CEagleImporter Importer;
 
             public XElement elem;
 
@@ -2919,9 +2919,9 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public PadDrillCoordSequence(CEagleImporter @this, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public PadDrillCoordSequence(CEagleImporter importer, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
-                this.@this = @this;
+                this.Importer = importer;
                 this.elem = elem;
                 this.@enum = @enum;
                 this.StateIndex = stateIndex;
@@ -2946,7 +2946,7 @@ namespace EagleImport
                         {
                             string attrName = this.@enum.Current;
                             this.StateIndex = 2;
-                            this.current = this.@this.GetAttrDoubleNative(attrName, this.elem);
+                            this.current = this.Importer.GetAttrDoubleNative(attrName, this.elem);
                             return 1;
                         }
                     }
@@ -3006,7 +3006,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.PadDrillCoordSequence(this.@this, this.elem, null, 0, 0.0);
+                return new EagleConverters.PadDrillCoordSequence(this.Importer, this.elem, null, 0, 0.0);
             }
         }
         [Serializable]
@@ -3099,7 +3099,7 @@ namespace EagleImport
         internal sealed partial class PointCoordSequence : GeneratedSequenceBase<double>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public CEagleImporter @this;
+            public CEagleImporter Importer;
 
             public XElement elem;
 
@@ -3112,9 +3112,9 @@ namespace EagleImport
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public double current;
 
-            public PointCoordSequence(CEagleImporter @this, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
+            public PointCoordSequence(CEagleImporter importer, XElement elem, IEnumerator<string> @enum, int stateIndex, double current)
             {
-                this.@this = @this;
+                this.Importer = importer;
                 this.elem = elem;
                 this.@enum = @enum;
                 this.StateIndex = stateIndex;
@@ -3138,7 +3138,7 @@ namespace EagleImport
                         {
                             string attrName = this.@enum.Current;
                             this.StateIndex = 2;
-                            this.current = this.@this.GetAttrDoubleNative(attrName, this.elem);
+                            this.current = this.Importer.GetAttrDoubleNative(attrName, this.elem);
                             return 1;
                         }
                     }
@@ -3198,7 +3198,7 @@ namespace EagleImport
             [DebuggerNonUserCode]
             public override IEnumerator<double> GetFreshEnumerator()
             {
-                return new EagleConverters.PointCoordSequence(this.@this, this.elem, null, 0, 0.0);
+                return new EagleConverters.PointCoordSequence(this.Importer, this.elem, null, 0, 0.0);
             }
         }
     }
