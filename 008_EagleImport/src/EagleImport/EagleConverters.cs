@@ -215,8 +215,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, string> Invoke(string arg30)
             {
-                FSharpFunc<string, string> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.ForwardFunc1(clo);
+                return new EagleConverters.ForwardFunc1(this.Inner.Invoke(arg30));
             }
         }
         [Serializable]
@@ -232,8 +231,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg20)
             {
-                FSharpFunc<string, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.ForwardFunc2(clo);
+                return new EagleConverters.ForwardFunc2(this.Inner.Invoke(arg20));
             }
         }
         /// <summary>
@@ -254,8 +252,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> Invoke(string arg10)
             {
-                FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.ForwardFunc3(clo);
+                return new EagleConverters.ForwardFunc3(this.Inner.Invoke(arg10));
             }
         }
         /// <summary>
@@ -308,8 +305,7 @@ namespace EagleImport
                 string packageDescr;
                 try
                 {
-                    XElement chldNode = this.Importer.GetChldNode("description", chldNodeByAttr);
-                    packageDescr = chldNode.Value.ToString();
+                    packageDescr = this.Importer.GetChldNode("description", chldNodeByAttr).Value.ToString();
                 }
                 catch (Exception)
                 {
@@ -517,8 +513,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, string> Invoke(int arg20)
             {
-                FSharpFunc<int, string> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.ForwardIntFunc1(clo);
+                return new EagleConverters.ForwardIntFunc1(this.Inner.Invoke(arg20));
             }
         }
         /// <summary>
@@ -537,8 +532,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string arg10)
             {
-                FSharpFunc<int, FSharpFunc<int, string>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.ForwardIntFunc2(clo);
+                return new EagleConverters.ForwardIntFunc2(this.Inner.Invoke(arg10));
             }
         }
         /// <summary>
@@ -594,8 +588,7 @@ namespace EagleImport
                 string text2;
                 try
                 {
-                    XElement chldNode2 = this.Importer.GetChldNode("description", device_set);
-                    text2 = chldNode2.Value.ToString();
+                    text2 = this.Importer.GetChldNode("description", device_set).Value.ToString();
                 }
                 catch (Exception)
                 {
@@ -679,8 +672,7 @@ namespace EagleImport
                 }
                 else
                 {
-                    string messageText = "Error parsing layer mapping";
-                    throw Operators.Failure(messageText);
+                    throw Operators.Failure("Error parsing layer mapping");
                 }
                 string item = tuple.Item2;
                 string dest_layer = tuple.Item1;
@@ -895,8 +887,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, string> Invoke(double arg50)
             {
-                FSharpFunc<string, string> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.RectangleFormat1(clo);
+                return new EagleConverters.RectangleFormat1(this.Inner.Invoke(arg50));
             }
         }
         [Serializable]
@@ -912,8 +903,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg40)
             {
-                FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.RectangleFormat2(clo);
+                return new EagleConverters.RectangleFormat2(this.Inner.Invoke(arg40));
             }
         }
         [Serializable]
@@ -929,8 +919,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg30)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.RectangleFormat3(clo);
+                return new EagleConverters.RectangleFormat3(this.Inner.Invoke(arg30));
             }
         }
         [Serializable]
@@ -946,8 +935,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg20)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.RectangleFormat4(clo);
+                return new EagleConverters.RectangleFormat4(this.Inner.Invoke(arg20));
             }
         }
         /// <summary>
@@ -967,8 +955,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg10)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.RectangleFormat5(clo);
+                return new EagleConverters.RectangleFormat5(this.Inner.Invoke(arg10));
             }
         }
         /// <summary>
@@ -1006,8 +993,7 @@ namespace EagleImport
                 // the order used for wires.
                 Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(0.0, eagle_layer));
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><rectto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
-                EagleConverters.RectangleFormat6 format2 = new EagleConverters.RectangleFormat6(clo);
-                FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(format2, tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, tuple.Item5);
+                FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(new EagleConverters.RectangleFormat6(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, tuple.Item5);
                 return new Tuple<string, Point>(clo2.Invoke(arg_thd), this.Importer.NoPoint);
             }
         }
@@ -1148,8 +1134,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, string> Invoke(double arg40)
             {
-                FSharpFunc<string, string> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.CircleFormat1(clo);
+                return new EagleConverters.CircleFormat1(this.Inner.Invoke(arg40));
             }
         }
         [Serializable]
@@ -1165,8 +1150,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg30)
             {
-                FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.CircleFormat2(clo);
+                return new EagleConverters.CircleFormat2(this.Inner.Invoke(arg30));
             }
         }
         [Serializable]
@@ -1182,8 +1166,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg20)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CircleFormat3(clo);
+                return new EagleConverters.CircleFormat3(this.Inner.Invoke(arg20));
             }
         }
         /// <summary>
@@ -1203,8 +1186,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg10)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CircleFormat4(clo);
+                return new EagleConverters.CircleFormat4(this.Inner.Invoke(arg10));
             }
         }
         /// <summary>
@@ -1378,8 +1360,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, string> Invoke(double arg60)
             {
-                FSharpFunc<string, string> clo = this.Inner.Invoke(arg60);
-                return new EagleConverters.WireArcFormat1(clo);
+                return new EagleConverters.WireArcFormat1(this.Inner.Invoke(arg60));
             }
         }
         [Serializable]
@@ -1395,8 +1376,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg50)
             {
-                FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.WireArcFormat2(clo);
+                return new EagleConverters.WireArcFormat2(this.Inner.Invoke(arg50));
             }
         }
         [Serializable]
@@ -1412,8 +1392,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg40)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.WireArcFormat3(clo);
+                return new EagleConverters.WireArcFormat3(this.Inner.Invoke(arg40));
             }
         }
         [Serializable]
@@ -1429,8 +1408,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg30)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.WireArcFormat4(clo);
+                return new EagleConverters.WireArcFormat4(this.Inner.Invoke(arg30));
             }
         }
         [Serializable]
@@ -1446,8 +1424,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg20)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.WireArcFormat5(clo);
+                return new EagleConverters.WireArcFormat5(this.Inner.Invoke(arg20));
             }
         }
         /// <summary>
@@ -1467,8 +1444,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Invoke(double arg10)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.WireArcFormat6(clo);
+                return new EagleConverters.WireArcFormat6(this.Inner.Invoke(arg10));
             }
         }
         /// <summary>
@@ -1510,8 +1486,7 @@ namespace EagleImport
                 double width = tuple.Item5;
                 double curve = this.Importer.GetAttrDouble("curve", elem);
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><arcto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\" curve=\"%.2f\"%s/>"));
-                EagleConverters.WireArcFormat7 format2 = new EagleConverters.WireArcFormat7(clo);
-                FSharpFunc<double, FSharpFunc<string, string>> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<double, FSharpFunc<string, string>>>(format2, startX, startY, endX, endY, width);
+                FSharpFunc<double, FSharpFunc<string, string>> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<double, FSharpFunc<string, string>>>(new EagleConverters.WireArcFormat7(clo), startX, startY, endX, endY, width);
                 return new Tuple<string, Point>(FSharpFunc<double, string>.InvokeFast<string>(clo2, curve, layerAttr), this.Importer.NoPoint);
             }
         }
@@ -1652,8 +1627,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, string> Invoke(double arg50)
             {
-                FSharpFunc<string, string> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.WireFormat1(clo);
+                return new EagleConverters.WireFormat1(this.Inner.Invoke(arg50));
             }
         }
         [Serializable]
@@ -1669,8 +1643,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg40)
             {
-                FSharpFunc<double, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.WireFormat2(clo);
+                return new EagleConverters.WireFormat2(this.Inner.Invoke(arg40));
             }
         }
         [Serializable]
@@ -1686,8 +1659,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg30)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.WireFormat3(clo);
+                return new EagleConverters.WireFormat3(this.Inner.Invoke(arg30));
             }
         }
         [Serializable]
@@ -1703,8 +1675,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg20)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.WireFormat4(clo);
+                return new EagleConverters.WireFormat4(this.Inner.Invoke(arg20));
             }
         }
         /// <summary>
@@ -1723,8 +1694,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg10)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.WireFormat5(clo);
+                return new EagleConverters.WireFormat5(this.Inner.Invoke(arg10));
             }
         }
         /// <summary>
@@ -1782,8 +1752,7 @@ namespace EagleImport
                     double endY = tuple.Item4;
                     double width = tuple.Item5;
                     FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><lineto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
-                    EagleConverters.WireFormat6 format2 = new EagleConverters.WireFormat6(clo);
-                    FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(format2, startX, startY, endX, endY, width);
+                    FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(new EagleConverters.WireFormat6(clo), startX, startY, endX, endY, width);
                     return new Tuple<string, Point>(clo2.Invoke(layerAttr), this.Importer.NoPoint);
                 }
                 return this.ConvertWireArc.Invoke(elem);
@@ -1846,8 +1815,7 @@ namespace EagleImport
                 // layer that passes the Exists check here is therefore always found by
                 // LayerNameLookup inside those converters.
                 int eagle_layer = this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem);
-                FSharpFunc<Tuple<int, string>, bool> clo = new EagleConverters.LayerNumberEquals(eagle_layer);
-                if (ListModule.Exists<Tuple<int, string>>(clo, this.NumberLayerMap))
+                if (ListModule.Exists<Tuple<int, string>>(new EagleConverters.LayerNumberEquals(eagle_layer), this.NumberLayerMap))
                 {
                     Tuple<Tuple<string, Point>, int, int> tupleFound;
                     string key = dev_set_name;
@@ -1957,8 +1925,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, string> Invoke(double arg10)
             {
-                FSharpFunc<double, string> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.DesignatorFormat1(clo);
+                return new EagleConverters.DesignatorFormat1(this.Inner.Invoke(arg10));
             }
         }
         [Serializable]
@@ -1990,8 +1957,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, string> Invoke(int arg20)
             {
-                FSharpFunc<int, string> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.FootprintStatusFormat1(clo);
+                return new EagleConverters.FootprintStatusFormat1(this.Inner.Invoke(arg20));
             }
         }
         /// <summary>
@@ -2010,8 +1976,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string arg10)
             {
-                FSharpFunc<int, FSharpFunc<int, string>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.FootprintStatusFormat2(clo);
+                return new EagleConverters.FootprintStatusFormat2(this.Inner.Invoke(arg10));
             }
         }
         [Serializable]
@@ -2058,8 +2023,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, string> Invoke(string arg20)
             {
-                FSharpFunc<string, string> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.StringFormat1(clo);
+                return new EagleConverters.StringFormat1(this.Inner.Invoke(arg20));
             }
         }
         /// <summary>
@@ -2078,8 +2042,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg10)
             {
-                FSharpFunc<string, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.StringFormat2(clo);
+                return new EagleConverters.StringFormat2(this.Inner.Invoke(arg10));
             }
         }
         /// <summary>
@@ -2179,12 +2142,11 @@ namespace EagleImport
                     "</",
                     fp_id
                 }) + ">\n");
-                FSharpFunc<string, bool> clo2 = new EagleConverters.FootprintNameMatcher(text2);
                 // PackageRefs holds the package attribute values of every device that
                 // DeviceSequence kept, compared exactly and case-sensitively. The standalone line
                 // uses dname "U" and fp_id both as the tag and as the package. Its desc is the
                 // package name with underscores and spaces undoubled and then trimmed.
-                if (!ListModule.Exists<string>(clo2, this.PackageRefs))
+                if (!ListModule.Exists<string>(new EagleConverters.FootprintNameMatcher(text2), this.PackageRefs))
                 {
                     string package_name = this.Importer.TrimStr(this.Importer.UndoubleSpaces(this.Importer.UndoubleUnderscores(text2)));
                     FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> clo4 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>, Unit, string, string, Tuple<string, string, string>>("<%s desc=\"%s\" dname=\"U\" package=\"%s\"/>\n"));
@@ -2256,8 +2218,7 @@ namespace EagleImport
                 // GetAttrInt("layer", ...) call made by the converters and the folder. An empty
                 // LAYER_MAP makes this index throw, and nothing has been written for this file at
                 // that point.
-                Tuple<int, string> tuple = numberLayerMap[0];
-                int param_1_item = tuple.Item1;
+                int param_1_item = numberLayerMap[0].Item1;
                 FSharpFunc<int, string> getPad2PadLayer = new EagleConverters.LayerNameLookup(numberLayerMap);
                 FSharpFunc<string, string> MakeLayerAttr = new EagleConverters.P2PLayerAttr(this.Importer);
                 FSharpFunc<XElement, Tuple<string, Point>> convertRectangle = new EagleConverters.RectangleConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
@@ -2314,8 +2275,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, string> Invoke(int arg20)
             {
-                FSharpFunc<int, string> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.DoneStatusFormat1(clo);
+                return new EagleConverters.DoneStatusFormat1(this.Inner.Invoke(arg20));
             }
         }
         [Serializable]
@@ -2331,8 +2291,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(int arg10)
             {
-                FSharpFunc<int, FSharpFunc<int, string>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.DoneStatusFormat2(clo);
+                return new EagleConverters.DoneStatusFormat2(this.Inner.Invoke(arg10));
             }
         }
         [Serializable]
@@ -2364,8 +2323,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, string> Invoke(string arg20)
             {
-                FSharpFunc<string, string> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.CurriedStage36(clo);
+                return new EagleConverters.CurriedStage36(this.Inner.Invoke(arg20));
             }
         }
         [Serializable]
@@ -2381,8 +2339,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg10)
             {
-                FSharpFunc<string, FSharpFunc<string, string>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage37(clo);
+                return new EagleConverters.CurriedStage37(this.Inner.Invoke(arg10));
             }
         }
         /// <summary>
@@ -2477,8 +2434,7 @@ namespace EagleImport
             }
             public override FSharpFunc<string, Unit> Invoke(string arg10)
             {
-                FSharpFunc<string, Unit> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.CurriedStage39(clo);
+                return new EagleConverters.CurriedStage39(this.Inner.Invoke(arg10));
             }
         }
         [Serializable]
@@ -2619,8 +2575,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, string> Invoke(double arg50)
             {
-                FSharpFunc<double, string> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.SmdFormat1(clo);
+                return new EagleConverters.SmdFormat1(this.Inner.Invoke(arg50));
             }
         }
         [Serializable]
@@ -2636,8 +2591,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg40)
             {
-                FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.SmdFormat2(clo);
+                return new EagleConverters.SmdFormat2(this.Inner.Invoke(arg40));
             }
         }
         [Serializable]
@@ -2653,8 +2607,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg30)
             {
-                FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.SmdFormat3(clo);
+                return new EagleConverters.SmdFormat3(this.Inner.Invoke(arg30));
             }
         }
         [Serializable]
@@ -2670,8 +2623,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg20)
             {
-                FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.SmdFormat4(clo);
+                return new EagleConverters.SmdFormat4(this.Inner.Invoke(arg20));
             }
         }
         [Serializable]
@@ -2687,8 +2639,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string arg10)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.SmdFormat5(clo);
+                return new EagleConverters.SmdFormat5(this.Inner.Invoke(arg10));
             }
         }
         [Serializable]
@@ -2828,8 +2779,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, string> Invoke(double arg50)
             {
-                FSharpFunc<double, string> clo = this.Inner.Invoke(arg50);
-                return new EagleConverters.PadFormat1(clo);
+                return new EagleConverters.PadFormat1(this.Inner.Invoke(arg50));
             }
         }
         [Serializable]
@@ -2845,8 +2795,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg40)
             {
-                FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.PadFormat2(clo);
+                return new EagleConverters.PadFormat2(this.Inner.Invoke(arg40));
             }
         }
         [Serializable]
@@ -2862,8 +2811,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg30)
             {
-                FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.PadFormat3(clo);
+                return new EagleConverters.PadFormat3(this.Inner.Invoke(arg30));
             }
         }
         [Serializable]
@@ -2879,8 +2827,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg20)
             {
-                FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.PadFormat4(clo);
+                return new EagleConverters.PadFormat4(this.Inner.Invoke(arg20));
             }
         }
         [Serializable]
@@ -2896,8 +2843,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string arg10)
             {
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.PadFormat5(clo);
+                return new EagleConverters.PadFormat5(this.Inner.Invoke(arg10));
             }
         }
         [Serializable]
@@ -3038,8 +2984,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, string> Invoke(double arg40)
             {
-                FSharpFunc<double, string> clo = this.Inner.Invoke(arg40);
-                return new EagleConverters.HoleFormat1(clo);
+                return new EagleConverters.HoleFormat1(this.Inner.Invoke(arg40));
             }
         }
         [Serializable]
@@ -3055,8 +3000,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg30)
             {
-                FSharpFunc<double, FSharpFunc<double, string>> clo = this.Inner.Invoke(arg30);
-                return new EagleConverters.HoleFormat2(clo);
+                return new EagleConverters.HoleFormat2(this.Inner.Invoke(arg30));
             }
         }
         [Serializable]
@@ -3072,8 +3016,7 @@ namespace EagleImport
             }
             public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg20)
             {
-                FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> clo = this.Inner.Invoke(arg20);
-                return new EagleConverters.HoleFormat3(clo);
+                return new EagleConverters.HoleFormat3(this.Inner.Invoke(arg20));
             }
         }
         [Serializable]
@@ -3089,8 +3032,7 @@ namespace EagleImport
             }
             public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg10)
             {
-                FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> clo = this.Inner.Invoke(arg10);
-                return new EagleConverters.HoleFormat4(clo);
+                return new EagleConverters.HoleFormat4(this.Inner.Invoke(arg10));
             }
         }
         [Serializable]
