@@ -674,15 +674,15 @@ namespace EagleImport
                 {
                     throw Operators.Failure("Error parsing layer mapping");
                 }
-                string item = tuple.Item2;
-                string dest_layer = tuple.Item1;
+                string dest_layer = tuple.Item2;
+                string eagle_layer = tuple.Item1;
                 // Find throws KeyNotFoundException when no layer carries this exact,
                 // case-sensitive name. It stops at the first layer that matches.
-                XElement arg_thd = SeqModule.Find<XElement>(new EagleConverters.LayerNameMatcher(this.Importer, dest_layer), this.LayersSection.Elements());
+                XElement layer = SeqModule.Find<XElement>(new EagleConverters.LayerNameMatcher(this.Importer, eagle_layer), this.LayersSection.Elements());
                 // The number attribute must be integer text. int.Parse throws FormatException
                 // otherwise and parses with the current culture.
-                int layerNumber = int.Parse(arg_thd.Attribute(this.Importer.xns("number")).Value.ToString());
-                return new Tuple<int, string>(layerNumber, item);
+                int layerNumber = int.Parse(layer.Attribute(this.Importer.xns("number")).Value.ToString());
+                return new Tuple<int, string>(layerNumber, dest_layer);
             }
         }
         /// <summary>
@@ -986,12 +986,12 @@ namespace EagleImport
             }
             public override Tuple<string, Point> Invoke(XElement elem)
             {
-                string eagle_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
-                string arg_thd = this.MakeLayerAttr.Invoke(eagle_layer);
+                string p2p_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string arg_thd = this.MakeLayerAttr.Invoke(p2p_layer);
                 FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.RectangleCoordSequence(this.Importer, elem, null, 0, 0.0));
                 // The indices follow RectangleCoordSequence's order x1, y1, x2, y2, which differs from
                 // the order used for wires.
-                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(0.0, eagle_layer));
+                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(0.0, p2p_layer));
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><rectto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
                 FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(new EagleConverters.RectangleFormat6(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, tuple.Item5);
                 return new Tuple<string, Point>(clo2.Invoke(arg_thd), this.Importer.NoPoint);
@@ -1215,10 +1215,10 @@ namespace EagleImport
             }
             public override Tuple<string, Point> Invoke(XElement elem)
             {
-                string eagle_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
-                string arg_fth = this.MakeLayerAttr.Invoke(eagle_layer);
+                string p2p_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string arg_fth = this.MakeLayerAttr.Invoke(p2p_layer);
                 FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.CircleCoordSequence(this.Importer, elem, null, 0, 0.0));
-                Tuple<double, double, double, double> tuple = new Tuple<double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], this.Importer.AdjustLineWidth(fSharpList[3], eagle_layer));
+                Tuple<double, double, double, double> tuple = new Tuple<double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], this.Importer.AdjustLineWidth(fSharpList[3], p2p_layer));
                 FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>, Unit, string, string, Tuple<double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><circle r=\"%.2f\" width=\"%.2f\"%s/>"));
                 return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<double, double, string, string>(new EagleConverters.CircleFormat5(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, arg_fth), this.Importer.NoPoint);
             }
@@ -1472,13 +1472,13 @@ namespace EagleImport
             }
             public override Tuple<string, Point> Invoke(XElement elem)
             {
-                string eagle_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
-                string layerAttr = this.MakeLayerAttr.Invoke(eagle_layer);
+                string p2p_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                string layerAttr = this.MakeLayerAttr.Invoke(p2p_layer);
                 FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireArcCoordSequence(this.Importer, elem, null, 0, 0.0));
                 // WireArcCoordSequence yields x1, x2, y1, y2, so indices 0 and 1 are the X values and
                 // 2 and 3 are the Y values. The format below is fed startX, startY, endX, endY to
                 // put each pair back together.
-                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(fSharpList[4], eagle_layer));
+                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(fSharpList[4], p2p_layer));
                 double startX = tuple.Item1;
                 double endX = tuple.Item2;
                 double startY = tuple.Item3;
@@ -1739,13 +1739,13 @@ namespace EagleImport
                 }
                 if (string.Equals(text, ""))
                 {
-                    string eagle_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
-                    string layerAttr = this.MakeLayerAttr.Invoke(eagle_layer);
+                    string p2p_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
+                    string layerAttr = this.MakeLayerAttr.Invoke(p2p_layer);
                     FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence(this.Importer, elem, null, 0, 0.0));
                     // This uses the same x1, x2, y1, y2 order as the arc path. For example, x1=1,
                     // y1=2, x2=3, y2=4 gives moveto x="1.000" y="-2.000" and lineto x="3.000"
                     // y="-4.000".
-                    Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(fSharpList[4], eagle_layer));
+                    Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(fSharpList[4], p2p_layer));
                     double startX = tuple.Item1;
                     double endX = tuple.Item2;
                     double startY = tuple.Item3;
@@ -1810,7 +1810,7 @@ namespace EagleImport
                 int num2 = tupledArg.Item3;
                 Point point = tupledArg.Item4;
                 Tuple<string, int, int, Point> result = new Tuple<string, int, int, Point>(text, num, num2, point);
-                string dev_set_name = elem.Name.ToString();
+                string elemName = elem.Name.ToString();
                 // This repeats the exact call the rectangle, circle and wire converters make. A
                 // layer that passes the Exists check here is therefore always found by
                 // LayerNameLookup inside those converters.
@@ -1818,7 +1818,7 @@ namespace EagleImport
                 if (ListModule.Exists<Tuple<int, string>>(new EagleConverters.LayerNumberEquals(eagle_layer), this.NumberLayerMap))
                 {
                     Tuple<Tuple<string, Point>, int, int> tupleFound;
-                    string key = dev_set_name;
+                    string key = elemName;
                     // The switch is on the result of dr(key), not on the raw element name.
                     // Anything it does not list throws, and the message carries the raw element
                     // name from key.
@@ -2097,11 +2097,11 @@ namespace EagleImport
                 string string_designator;
                 // A designator is written only when some child gave an initialized anchor. It sits
                 // half the text length right of the anchor and one shift below it. For example,
-                // anchor (1.00, 3.00) with DesignatoTextLen 2.0 and DesignatorVerticalShift 0.5
+                // anchor (1.00, 3.00) with DesignatorTextLen 2.0 and DesignatorVerticalShift 0.5
                 // gives x="2.00" y="2.50".
                 if (item2.InitializedFlag)
                 {
-                    double designatorX = item2.CoordX + (this.Importer.DesignatoTextLen / 2.0);
+                    double designatorX = item2.CoordX + (this.Importer.DesignatorTextLen / 2.0);
                     double designatorY = item2.CoordY - this.Importer.DesignatorVerticalShift;
                     FSharpFunc<double, FSharpFunc<double, string>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, string>>, Unit, string, string, Tuple<double, double>>("<designator x=\"%.2f\" y=\"%.2f\" />\n"));
                     string_designator = FSharpFunc<double, double>.InvokeFast<string>(new EagleConverters.DesignatorFormat2(clo), designatorX, designatorY);
@@ -2223,14 +2223,14 @@ namespace EagleImport
                 FSharpFunc<string, string> MakeLayerAttr = new EagleConverters.P2PLayerAttr(this.Importer);
                 FSharpFunc<XElement, Tuple<string, Point>> convertRectangle = new EagleConverters.RectangleConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
                 FSharpFunc<XElement, Tuple<string, Point>> convertCircle = new EagleConverters.CircleConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
-                // The names run opposite to the types here. convertWire holds the
-                // WireArcConverter, and convertWireArc holds the WireConverter that wraps it. Only
-                // convertWireArc is passed to DrawCommandFolder, where it is stored as
-                // ConvertWire. So every WIRE element first goes through the curve check, and only
-                // elements with a non-empty curve attribute reach the arc converter.
-                FSharpFunc<XElement, Tuple<string, Point>> convertWire = new EagleConverters.WireArcConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
-                FSharpFunc<XElement, Tuple<string, Point>> convertWireArc = new EagleConverters.WireConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr, convertWire);
-                FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> convertOneEagleItem = new EagleConverters.DrawCommandFolder(this.Importer, numberLayerMap, param_1_item, convertRectangle, convertCircle, convertWireArc);
+                // convertWireArc holds the WireArcConverter, and convertWire holds the
+                // WireConverter that wraps it. Only convertWire is passed to DrawCommandFolder,
+                // where it is stored as ConvertWire. So every WIRE element first goes through the
+                // curve check, and only elements with a non-empty curve attribute reach the arc
+                // converter.
+                FSharpFunc<XElement, Tuple<string, Point>> convertWireArc = new EagleConverters.WireArcConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
+                FSharpFunc<XElement, Tuple<string, Point>> convertWire = new EagleConverters.WireConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr, convertWireArc);
+                FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> convertOneEagleItem = new EagleConverters.DrawCommandFolder(this.Importer, numberLayerMap, param_1_item, convertRectangle, convertCircle, convertWire);
                 // The device sets must be folded before any package is written. The package-name
                 // list this fold returns (item4) is what PackageWriter checks to decide whether a
                 // package still needs a device line of its own. All device lines for this file

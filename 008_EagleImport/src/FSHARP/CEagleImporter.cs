@@ -39,7 +39,7 @@ namespace FSHARP
 
         internal double MIN_LINE_WIDTH = 0.1;
 
-        internal double DesignatoTextLen = 2.0;
+        internal double DesignatorTextLen = 2.0;
 
         internal double DesignatorVerticalShift = 0.5;
 
