@@ -298,14 +298,14 @@ namespace EagleImport
                 // The device's package attribute names a package element in the packages section.
                 // That element is found by its name attribute.
                 string packageName = this.Importer.GetAttr("package", device);
-                XElement chldNodeByAttr = this.Importer.GetChldNodeByAttr("name", packageName, this.PackagesSection);
+                XElement package = this.Importer.GetChldNodeByAttr("name", packageName, this.PackagesSection);
                 string footprintId = this.Importer.MakeFootprintID(packageName, this.files_count);
                 // Any exception while fetching the package's description child leaves packageDescr
                 // empty instead of stopping the set.
                 string packageDescr;
                 try
                 {
-                    packageDescr = this.Importer.GetChldNode("description", chldNodeByAttr).Value.ToString();
+                    packageDescr = this.Importer.GetChldNode("description", package).Value.ToString();
                 }
                 catch (Exception)
                 {
@@ -334,7 +334,7 @@ namespace EagleImport
                 string deviceId = this.Importer.MakeDeviceID(fullDeviceName);
                 string item_desc = this.Importer.PrepareDescriptionItem(packageDescr);
                 string item_name = this.Importer.PrepareDescriptionItem(packageName);
-                FSharpFunc<string, string> clo = new EagleConverters.DescriptionLengthGuard(this.Importer);
+                FSharpFunc<string, string> guardLength = new EagleConverters.DescriptionLengthGuard(this.Importer);
                 string dev_desc = this.Importer.PrepareDescriptionItem(deviceName);
                 string pattern = this.Importer.m_ItemDescriptionPattern;
                 // The markers are substituted in a fixed order: set name, set description, device
@@ -347,12 +347,12 @@ namespace EagleImport
                 string withPackageDescr = this.Importer.ReplacePackageDescrMarker.Invoke(item_desc).Invoke(withPackageName);
                 // Underscores are collapsed before spaces. The length guard then runs on this
                 // final form, so the limit applies to the text that is actually written.
-                string str2 = this.Importer.UndoubleSpaces(this.Importer.UndoubleUnderscores(withPackageDescr));
-                string description = clo.Invoke(str2);
+                string undoubled = this.Importer.UndoubleSpaces(this.Importer.UndoubleUnderscores(withPackageDescr));
+                string description = guardLength.Invoke(undoubled);
                 // The line carries, in order, the device id as the tag, the description, the set's
                 // designator as dname, and the footprint id as package.
-                FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>> clo2 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>>, Unit, string, string, Tuple<string, string, string, string>>("<%s desc=\"%s\" dname=\"%s\" package=\"%s\"/>\n"));
-                string deviceLine = FSharpFunc<string, string>.InvokeFast<string, string, string>(new EagleConverters.ForwardFunc4(clo2), deviceId, description, this.Designator, footprintId);
+                FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>> lineFormat = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>>, Unit, string, string, Tuple<string, string, string, string>>("<%s desc=\"%s\" dname=\"%s\" package=\"%s\"/>\n"));
+                string deviceLine = FSharpFunc<string, string>.InvokeFast<string, string, string>(new EagleConverters.ForwardFunc4(lineFormat), deviceId, description, this.Designator, footprintId);
                 // Package names are prepended, so the list is in reverse order and can hold
                 // duplicates. It is only ever searched for membership.
                 return new Tuple<string, int, FSharpList<string>>(devicesText + deviceLine, devicesNum + 1, FSharpList<string>.Cons(packageName, items));
@@ -568,11 +568,11 @@ namespace EagleImport
             public override Tuple<int, int, FSharpList<string>> Invoke(Tuple<int, int, FSharpList<string>> tupledArg, XElement device_set)
             {
                 int devicesNum = tupledArg.Item1;
-                int m = tupledArg.Item2;
-                FSharpList<string> fSharpList = tupledArg.Item3;
+                int setIndex = tupledArg.Item2;
+                FSharpList<string> packageRefs = tupledArg.Item3;
                 // The name attribute is required. XElement.Attribute returns null when it is
                 // absent, and .Value then throws NullReferenceException outside any try.
-                string text = device_set.Attribute(this.Importer.xns("name")).Value.ToString();
+                string setName = device_set.Attribute(this.Importer.xns("name")).Value.ToString();
                 string designator;
                 try
                 {
@@ -584,38 +584,38 @@ namespace EagleImport
                     // set.
                     designator = "U";
                 }
-                XElement chldNode = this.Importer.GetChldNode("devices", device_set);
-                string text2;
+                XElement devicesNode = this.Importer.GetChldNode("devices", device_set);
+                string setDescr;
                 try
                 {
-                    text2 = this.Importer.GetChldNode("description", device_set).Value.ToString();
+                    setDescr = this.Importer.GetChldNode("description", device_set).Value.ToString();
                 }
                 catch (Exception)
                 {
-                    text2 = "";
+                    setDescr = "";
                 }
                 // This counts all children of devices, before DeviceSequence filters out the ones
                 // without a package.
-                int length = SeqModule.Length<XElement>(chldNode.Elements());
-                string item_desc = this.Importer.PrepareDescriptionItem(text2);
-                string item_name = this.Importer.PrepareDescriptionItem(text);
-                FSharpFunc<Tuple<string, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<string, int, FSharpList<string>>>> clo = new EagleConverters.DeviceFolder(this.Importer, this.files_count, this.PackagesSection, text, designator, length, item_desc, item_name);
+                int devicesCount = SeqModule.Length<XElement>(devicesNode.Elements());
+                string item_desc = this.Importer.PrepareDescriptionItem(setDescr);
+                string item_name = this.Importer.PrepareDescriptionItem(setName);
+                FSharpFunc<Tuple<string, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<string, int, FSharpList<string>>>> convertOneDevice = new EagleConverters.DeviceFolder(this.Importer, this.files_count, this.PackagesSection, setName, designator, devicesCount, item_desc, item_name);
                 // The filtered devices are materialised into a list before the fold, so
                 // DeviceSequence is enumerated exactly once here.
-                FSharpList<XElement> devices = SeqModule.ToList<XElement>(new EagleConverters.DeviceSequence(this.Importer, chldNode, null, 0, null));
+                FSharpList<XElement> devices = SeqModule.ToList<XElement>(new EagleConverters.DeviceSequence(this.Importer, devicesNode, null, 0, null));
                 // The text accumulator restarts empty for each set. The device count and the
                 // package-name list carry across sets within the file.
-                Tuple<string, int, FSharpList<string>> tupledArg2 = ListModule.Fold<XElement, Tuple<string, int, FSharpList<string>>>(clo, new Tuple<string, int, FSharpList<string>>("", devicesNum, fSharpList), devices);
-                FSharpList<string> item = tupledArg2.Item3;
-                string item1 = tupledArg2.Item1;
-                int item2 = tupledArg2.Item2;
+                Tuple<string, int, FSharpList<string>> folded = ListModule.Fold<XElement, Tuple<string, int, FSharpList<string>>>(convertOneDevice, new Tuple<string, int, FSharpList<string>>("", devicesNum, packageRefs), devices);
+                FSharpList<string> newPackageRefs = folded.Item3;
+                string devicesLines = folded.Item1;
+                int newDevicesNum = folded.Item2;
                 CMWnd staticStatus = this.Importer.m_staticStatus;
-                FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, deviceset %d of %d"));
-                // m is 0-based, so the first set reports "deviceset 0 of N". N counts every child
+                FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> statusFormat = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, deviceset %d of %d"));
+                // setIndex is 0-based, so the first set reports "deviceset 0 of N". N counts every child
                 // of devicesets.
-                staticStatus.MSetWindowText(FSharpFunc<string, int>.InvokeFast<int, string>(new EagleConverters.ForwardIntFunc3(format1), this.InputFile, m, this.DeviceSetsNum));
-                this.file_devices.Write(item1);
-                return new Tuple<int, int, FSharpList<string>>(item2, m + 1, item);
+                staticStatus.MSetWindowText(FSharpFunc<string, int>.InvokeFast<int, string>(new EagleConverters.ForwardIntFunc3(statusFormat), this.InputFile, setIndex, this.DeviceSetsNum));
+                this.file_devices.Write(devicesLines);
+                return new Tuple<int, int, FSharpList<string>>(newDevicesNum, setIndex + 1, newPackageRefs);
             }
         }
         /// <summary>
@@ -635,9 +635,9 @@ namespace EagleImport
                 this.Importer = importer;
                 this.eagle_layer = eagle_layer;
             }
-            public override bool Invoke(XElement l)
+            public override bool Invoke(XElement layer)
             {
-                return string.Equals(l.Attribute(this.Importer.xns("name")).Value.ToString(), this.eagle_layer);
+                return string.Equals(layer.Attribute(this.Importer.xns("name")).Value.ToString(), this.eagle_layer);
             }
         }
         /// <summary>
@@ -699,9 +699,9 @@ namespace EagleImport
             {
                 this.eagle_layer = eagle_layer;
             }
-            public override bool Invoke(Tuple<int, string> l)
+            public override bool Invoke(Tuple<int, string> entry)
             {
-                return (l.Item1 == this.eagle_layer);
+                return (entry.Item1 == this.eagle_layer);
             }
         }
         /// <summary>
@@ -987,14 +987,14 @@ namespace EagleImport
             public override Tuple<string, Point> Invoke(XElement elem)
             {
                 string p2p_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
-                string arg_thd = this.MakeLayerAttr.Invoke(p2p_layer);
-                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.RectangleCoordSequence(this.Importer, elem, null, 0, 0.0));
+                string layerAttr = this.MakeLayerAttr.Invoke(p2p_layer);
+                FSharpList<double> coords = SeqModule.ToList<double>(new EagleConverters.RectangleCoordSequence(this.Importer, elem, null, 0, 0.0));
                 // The indices follow RectangleCoordSequence's order x1, y1, x2, y2, which differs from
                 // the order used for wires.
-                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(0.0, p2p_layer));
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><rectto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
-                FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(new EagleConverters.RectangleFormat6(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, tuple.Item5);
-                return new Tuple<string, Point>(clo2.Invoke(arg_thd), this.Importer.NoPoint);
+                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(coords[0], -coords[1], coords[2], -coords[3], this.Importer.AdjustLineWidth(0.0, p2p_layer));
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> format = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><rectto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
+                FSharpFunc<string, string> last = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(new EagleConverters.RectangleFormat6(format), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, tuple.Item5);
+                return new Tuple<string, Point>(last.Invoke(layerAttr), this.Importer.NoPoint);
             }
         }
         [Serializable]
@@ -1216,11 +1216,11 @@ namespace EagleImport
             public override Tuple<string, Point> Invoke(XElement elem)
             {
                 string p2p_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
-                string arg_fth = this.MakeLayerAttr.Invoke(p2p_layer);
-                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.CircleCoordSequence(this.Importer, elem, null, 0, 0.0));
-                Tuple<double, double, double, double> tuple = new Tuple<double, double, double, double>(fSharpList[0], -fSharpList[1], fSharpList[2], this.Importer.AdjustLineWidth(fSharpList[3], p2p_layer));
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>, Unit, string, string, Tuple<double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><circle r=\"%.2f\" width=\"%.2f\"%s/>"));
-                return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<double, double, string, string>(new EagleConverters.CircleFormat5(clo), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, arg_fth), this.Importer.NoPoint);
+                string layerAttr = this.MakeLayerAttr.Invoke(p2p_layer);
+                FSharpList<double> coords = SeqModule.ToList<double>(new EagleConverters.CircleCoordSequence(this.Importer, elem, null, 0, 0.0));
+                Tuple<double, double, double, double> tuple = new Tuple<double, double, double, double>(coords[0], -coords[1], coords[2], this.Importer.AdjustLineWidth(coords[3], p2p_layer));
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> format = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>, Unit, string, string, Tuple<double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><circle r=\"%.2f\" width=\"%.2f\"%s/>"));
+                return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<double, double, string, string>(new EagleConverters.CircleFormat5(format), tuple.Item1, tuple.Item2, tuple.Item3, tuple.Item4, layerAttr), this.Importer.NoPoint);
             }
         }
         [Serializable]
@@ -1474,20 +1474,20 @@ namespace EagleImport
             {
                 string p2p_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                 string layerAttr = this.MakeLayerAttr.Invoke(p2p_layer);
-                FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireArcCoordSequence(this.Importer, elem, null, 0, 0.0));
+                FSharpList<double> coords = SeqModule.ToList<double>(new EagleConverters.WireArcCoordSequence(this.Importer, elem, null, 0, 0.0));
                 // WireArcCoordSequence yields x1, x2, y1, y2, so indices 0 and 1 are the X values and
                 // 2 and 3 are the Y values. The format below is fed startX, startY, endX, endY to
                 // put each pair back together.
-                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(fSharpList[4], p2p_layer));
+                Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(coords[0], coords[1], -coords[2], -coords[3], this.Importer.AdjustLineWidth(coords[4], p2p_layer));
                 double startX = tuple.Item1;
                 double endX = tuple.Item2;
                 double startY = tuple.Item3;
                 double endY = tuple.Item4;
                 double width = tuple.Item5;
                 double curve = this.Importer.GetAttrDouble("curve", elem);
-                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><arcto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\" curve=\"%.2f\"%s/>"));
-                FSharpFunc<double, FSharpFunc<string, string>> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<double, FSharpFunc<string, string>>>(new EagleConverters.WireArcFormat7(clo), startX, startY, endX, endY, width);
-                return new Tuple<string, Point>(FSharpFunc<double, string>.InvokeFast<string>(clo2, curve, layerAttr), this.Importer.NoPoint);
+                FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>> format = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><arcto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\" curve=\"%.2f\"%s/>"));
+                FSharpFunc<double, FSharpFunc<string, string>> last = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<double, FSharpFunc<string, string>>>(new EagleConverters.WireArcFormat7(format), startX, startY, endX, endY, width);
+                return new Tuple<string, Point>(FSharpFunc<double, string>.InvokeFast<string>(last, curve, layerAttr), this.Importer.NoPoint);
             }
         }
         [Serializable]
@@ -1725,35 +1725,35 @@ namespace EagleImport
             }
             public override Tuple<string, Point> Invoke(XElement elem)
             {
-                string text;
+                string curve;
                 try
                 {
                     // A missing curve attribute makes Attribute return null. The resulting
                     // NullReferenceException is caught and treated as empty, and a curve=""
                     // attribute is treated the same way.
-                    text = elem.Attribute(this.Importer.xns("curve")).Value.ToString();
+                    curve = elem.Attribute(this.Importer.xns("curve")).Value.ToString();
                 }
                 catch (Exception)
                 {
-                    text = "";
+                    curve = "";
                 }
-                if (string.Equals(text, ""))
+                if (string.Equals(curve, ""))
                 {
                     string p2p_layer = this.GetPad2PadLayer.Invoke(this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem));
                     string layerAttr = this.MakeLayerAttr.Invoke(p2p_layer);
-                    FSharpList<double> fSharpList = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence(this.Importer, elem, null, 0, 0.0));
+                    FSharpList<double> coords = SeqModule.ToList<double>(new EagleConverters.WireCoordSequence(this.Importer, elem, null, 0, 0.0));
                     // This uses the same x1, x2, y1, y2 order as the arc path. For example, x1=1,
                     // y1=2, x2=3, y2=4 gives moveto x="1.000" y="-2.000" and lineto x="3.000"
                     // y="-4.000".
-                    Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(fSharpList[0], fSharpList[1], -fSharpList[2], -fSharpList[3], this.Importer.AdjustLineWidth(fSharpList[4], p2p_layer));
+                    Tuple<double, double, double, double, double> tuple = new Tuple<double, double, double, double, double>(coords[0], coords[1], -coords[2], -coords[3], this.Importer.AdjustLineWidth(coords[4], p2p_layer));
                     double startX = tuple.Item1;
                     double endX = tuple.Item2;
                     double startY = tuple.Item3;
                     double endY = tuple.Item4;
                     double width = tuple.Item5;
-                    FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><lineto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
-                    FSharpFunc<string, string> clo2 = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(new EagleConverters.WireFormat6(clo), startX, startY, endX, endY, width);
-                    return new Tuple<string, Point>(clo2.Invoke(layerAttr), this.Importer.NoPoint);
+                    FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> format = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>>, Unit, string, string, Tuple<double, double, double, double, double, string>>("<moveto x=\"%.3f\" y=\"%.3f\"/><lineto x=\"%.3f\" y=\"%.3f\" width=\"%.2f\"%s/>"));
+                    FSharpFunc<string, string> last = FSharpFunc<double, double>.InvokeFast<double, double, double, FSharpFunc<string, string>>(new EagleConverters.WireFormat6(format), startX, startY, endX, endY, width);
+                    return new Tuple<string, Point>(last.Invoke(layerAttr), this.Importer.NoPoint);
                 }
                 return this.ConvertWireArc.Invoke(elem);
             }
@@ -1768,9 +1768,9 @@ namespace EagleImport
             {
                 this.Layer = Layer;
             }
-            public override bool Invoke(Tuple<int, string> l)
+            public override bool Invoke(Tuple<int, string> entry)
             {
-                return (l.Item1 == this.Layer);
+                return (entry.Item1 == this.Layer);
             }
         }
         /// <summary>
@@ -1805,11 +1805,11 @@ namespace EagleImport
             }
             public override Tuple<string, int, int, Point> Invoke(Tuple<string, int, int, Point> tupledArg, XElement elem)
             {
-                string text = tupledArg.Item1;
-                int num = tupledArg.Item2;
-                int num2 = tupledArg.Item3;
-                Point point = tupledArg.Item4;
-                Tuple<string, int, int, Point> result = new Tuple<string, int, int, Point>(text, num, num2, point);
+                string drawText = tupledArg.Item1;
+                int smdCount = tupledArg.Item2;
+                int padCount = tupledArg.Item3;
+                Point anchor = tupledArg.Item4;
+                Tuple<string, int, int, Point> result = new Tuple<string, int, int, Point>(drawText, smdCount, padCount, anchor);
                 string elemName = elem.Name.ToString();
                 // This repeats the exact call the rectangle, circle and wire converters make. A
                 // layer that passes the Exists check here is therefore always found by
@@ -1817,76 +1817,76 @@ namespace EagleImport
                 int eagle_layer = this.Importer.GetAttrInt("layer", this.SomeAllowedLayer, elem);
                 if (ListModule.Exists<Tuple<int, string>>(new EagleConverters.LayerNumberEquals(eagle_layer), this.NumberLayerMap))
                 {
-                    Tuple<Tuple<string, Point>, int, int> tupleFound;
+                    Tuple<Tuple<string, Point>, int, int> converted;
                     string key = elemName;
-                    // The switch is on the result of dr(key), not on the raw element name.
+                    // The switch is on the result of DrawCommand(key), not on the raw element name.
                     // Anything it does not list throws, and the message carries the raw element
                     // name from key.
-                    switch (this.Importer.dr(key))
+                    switch (this.Importer.DrawCommand(key))
                     {
                         case "SMD":
                             // Only SMD adds 1 to the second counter and only PAD adds 1 to the
                             // third; every other kind adds 0. PackageWriter compares these two
                             // counts to choose SMT or PTH.
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertSmd(elem), 1, 0);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertSmd(elem), 1, 0);
                             break;
                         case "WIRE":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertWire.Invoke(elem), 0, 0);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(this.ConvertWire.Invoke(elem), 0, 0);
                             break;
                         case "PAD":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertPad(elem), 0, 1);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertPad(elem), 0, 1);
                             break;
                         case "TEXT":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertText(elem), 0, 0);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertText(elem), 0, 0);
                             break;
                         case "CIRCLE":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertCircle.Invoke(elem), 0, 0);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(this.ConvertCircle.Invoke(elem), 0, 0);
                             break;
                         case "RECTANGLE":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.ConvertRectangle.Invoke(elem), 0, 0);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(this.ConvertRectangle.Invoke(elem), 0, 0);
                             break;
                         case "HOLE":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertHole(elem), 0, 0);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(this.Importer.ConvertHole(elem), 0, 0);
                             break;
                         // DESCRIPTION and POLYGON are accepted so they do not hit the
                         // unknown-command throw, but they contribute no text.
                         case "DESCRIPTION":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.Importer.NoPoint), 0, 0);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.Importer.NoPoint), 0, 0);
                             break;
                         case "POLYGON":
-                            tupleFound = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.Importer.NoPoint), 0, 0);
+                            converted = new Tuple<Tuple<string, Point>, int, int>(new Tuple<string, Point>("", this.Importer.NoPoint), 0, 0);
                             break;
                         default:
                             throw new Exception(ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("Unknown draw command %s")).Invoke(key));
                     }
-                    string item = tupleFound.Item1.Item1;
-                    int item2 = tupleFound.Item2;
-                    int item3 = tupleFound.Item3;
-                    Point item4 = tupleFound.Item1.Item2;
+                    string elemText = converted.Item1.Item1;
+                    int smdAdded = converted.Item2;
+                    int padAdded = converted.Item3;
+                    Point elemAnchor = converted.Item1.Item2;
                     string newText;
                     // Empty converter output appends nothing, not even the newline, so skipped
                     // kinds leave no blank lines inside draw.
-                    if (string.Equals(item, ""))
+                    if (string.Equals(elemText, ""))
                     {
-                        newText = text;
+                        newText = drawText;
                     }
                     else
                     {
-                        newText = text + item + "\n";
+                        newText = drawText + elemText + "\n";
                     }
-                    Point point2;
+                    Point newAnchor;
                     // The first element in document order that returns an initialized point fixes
                     // the anchor. Points from later elements are ignored even when they are
                     // initialized.
-                    if (point.InitializedFlag)
+                    if (anchor.InitializedFlag)
                     {
-                        point2 = point;
+                        newAnchor = anchor;
                     }
                     else
                     {
-                        point2 = item4;
+                        newAnchor = elemAnchor;
                     }
-                    return new Tuple<string, int, int, Point>(newText, num + item2, num2 + item3, point2);
+                    return new Tuple<string, int, int, Point>(newText, smdCount + smdAdded, padCount + padAdded, newAnchor);
                 }
                 // For an unmapped layer the state comes back unchanged, so the element leaves no
                 // trace in the text, the counts or the anchor.
@@ -1989,9 +1989,9 @@ namespace EagleImport
             {
                 this.FootprintName = FootprintName;
             }
-            public override bool Invoke(string p)
+            public override bool Invoke(string packageRef)
             {
-                return string.Equals(p, this.FootprintName);
+                return string.Equals(packageRef, this.FootprintName);
             }
         }
         [Serializable]
@@ -2088,33 +2088,33 @@ namespace EagleImport
                 Tuple<string, int, int, Point> converted = SeqModule.Fold<XElement, Tuple<string, int, int, Point>>(this.ConvertOneEagleItem, new Tuple<string, int, int, Point>("", 0, 0, this.Importer.NoPoint), elem.Elements());
                 int smdCount = converted.Item2;
                 int padCount = converted.Item3;
-                string text = converted.Item1;
-                Point item2 = converted.Item4;
+                string drawText = converted.Item1;
+                Point anchor = converted.Item4;
                 // The package name attribute is read only after the fold. A package without one
                 // still has its children converted before the NullReferenceException from .Value.
-                string text2 = elem.Attribute(this.Importer.xns("name")).Value.ToString();
-                string fp_id = this.Importer.MakeFootprintID(text2, this.files_count);
+                string name = elem.Attribute(this.Importer.xns("name")).Value.ToString();
+                string fp_id = this.Importer.MakeFootprintID(name, this.files_count);
                 string string_designator;
                 // A designator is written only when some child gave an initialized anchor. It sits
                 // half the text length right of the anchor and one shift below it. For example,
                 // anchor (1.00, 3.00) with DesignatorTextLen 2.0 and DesignatorVerticalShift 0.5
                 // gives x="2.00" y="2.50".
-                if (item2.InitializedFlag)
+                if (anchor.InitializedFlag)
                 {
-                    double designatorX = item2.CoordX + (this.Importer.DesignatorTextLen / 2.0);
-                    double designatorY = item2.CoordY - this.Importer.DesignatorVerticalShift;
-                    FSharpFunc<double, FSharpFunc<double, string>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, string>>, Unit, string, string, Tuple<double, double>>("<designator x=\"%.2f\" y=\"%.2f\" />\n"));
-                    string_designator = FSharpFunc<double, double>.InvokeFast<string>(new EagleConverters.DesignatorFormat2(clo), designatorX, designatorY);
+                    double designatorX = anchor.CoordX + (this.Importer.DesignatorTextLen / 2.0);
+                    double designatorY = anchor.CoordY - this.Importer.DesignatorVerticalShift;
+                    FSharpFunc<double, FSharpFunc<double, string>> designatorFormat = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, string>>, Unit, string, string, Tuple<double, double>>("<designator x=\"%.2f\" y=\"%.2f\" />\n"));
+                    string_designator = FSharpFunc<double, double>.InvokeFast<string>(new EagleConverters.DesignatorFormat2(designatorFormat), designatorX, designatorY);
                 }
                 else
                 {
                     string_designator = "";
                 }
                 CMWnd staticStatus = this.Importer.m_staticStatus;
-                FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> format1 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, footprint %d of %d"));
+                FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>> statusFormat = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, int, int>>("File: %s, footprint %d of %d"));
                 // num_footprints starts at 0, so the first package reports "footprint 0 of N",
                 // where N counts every child of packages.
-                staticStatus.MSetWindowText(FSharpFunc<string, int>.InvokeFast<int, string>(new EagleConverters.FootprintStatusFormat3(format1), this.InputFile, num_footprints, this.NumPackages));
+                staticStatus.MSetWindowText(FSharpFunc<string, int>.InvokeFast<int, string>(new EagleConverters.FootprintStatusFormat3(statusFormat), this.InputFile, num_footprints, this.NumPackages));
                 string string_smd_or_pth;
                 // Strictly more SMD than PAD elements gives SMT. A tie gives PTH, and that
                 // includes a package with neither. For example, 2 SMD and 2 PAD give PTH.
@@ -2136,7 +2136,7 @@ namespace EagleImport
                     string_smd_or_pth,
                     "\"",
                     ">\n<draw>\n",
-                    text,
+                    drawText,
                     "</draw>\n",
                     string_designator,
                     "</",
@@ -2146,11 +2146,11 @@ namespace EagleImport
                 // DeviceSequence kept, compared exactly and case-sensitively. The standalone line
                 // uses dname "U" and fp_id both as the tag and as the package. Its desc is the
                 // package name with underscores and spaces undoubled and then trimmed.
-                if (!ListModule.Exists<string>(new EagleConverters.FootprintNameMatcher(text2), this.PackageRefs))
+                if (!ListModule.Exists<string>(new EagleConverters.FootprintNameMatcher(name), this.PackageRefs))
                 {
-                    string package_name = this.Importer.TrimStr(this.Importer.UndoubleSpaces(this.Importer.UndoubleUnderscores(text2)));
-                    FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> clo4 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>, Unit, string, string, Tuple<string, string, string>>("<%s desc=\"%s\" dname=\"U\" package=\"%s\"/>\n"));
-                    this.file_devices.Write(FSharpFunc<string, string>.InvokeFast<string, string>(new EagleConverters.StringFormat3(clo4), fp_id, package_name, fp_id));
+                    string package_name = this.Importer.TrimStr(this.Importer.UndoubleSpaces(this.Importer.UndoubleUnderscores(name)));
+                    FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> lineFormat = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>>, Unit, string, string, Tuple<string, string, string>>("<%s desc=\"%s\" dname=\"U\" package=\"%s\"/>\n"));
+                    this.file_devices.Write(FSharpFunc<string, string>.InvokeFast<string, string>(new EagleConverters.StringFormat3(lineFormat), fp_id, package_name, fp_id));
                 }
                 return num_footprints + 1;
             }
@@ -2174,8 +2174,8 @@ namespace EagleImport
             public override Tuple<int, int, int> Invoke(Tuple<int, int, int> tupledArg, string eagle_library_filename)
             {
                 int filesCount = tupledArg.Item1;
-                int num = tupledArg.Item2;
-                int num2 = tupledArg.Item3;
+                int footprintsTotal = tupledArg.Item2;
+                int devicesTotal = tupledArg.Item3;
                 // With DtdProcessing.Ignore and no XmlResolver, a DOCTYPE is skipped and no
                 // external DTD or entity is fetched. IgnoreWhitespace drops whitespace-only text
                 // nodes while loading.
@@ -2194,21 +2194,21 @@ namespace EagleImport
                 }
                 // The file is expected to contain drawing, with layers and library below it, and
                 // packages and devicesets below library.
-                XElement chldNode = this.Importer.GetChldNode("drawing", xdocument.Root);
-                XElement chldNode2 = this.Importer.GetChldNode("layers", chldNode);
-                XElement chldNode3 = this.Importer.GetChldNode("library", chldNode);
-                XElement chldNode4 = this.Importer.GetChldNode("packages", chldNode3);
-                int num3 = SeqModule.Length<XElement>(chldNode4.Elements());
-                XElement chldNode5 = this.Importer.GetChldNode("devicesets", chldNode3);
-                int num4 = SeqModule.Length<XElement>(chldNode5.Elements());
+                XElement drawing = this.Importer.GetChldNode("drawing", xdocument.Root);
+                XElement layers = this.Importer.GetChldNode("layers", drawing);
+                XElement library = this.Importer.GetChldNode("library", drawing);
+                XElement packages = this.Importer.GetChldNode("packages", library);
+                int numPackages = SeqModule.Length<XElement>(packages.Elements());
+                XElement deviceSets = this.Importer.GetChldNode("devicesets", library);
+                int numDeviceSets = SeqModule.Length<XElement>(deviceSets.Elements());
                 Tuple<string, string> fileDirAndName = this.Importer.GetFileDirAndName(eagle_library_filename);
-                string item = fileDirAndName.Item2;
+                string fileName = fileDirAndName.Item2;
 
                 // The same file index reaches both DeviceSetFolder and PackageWriter. A device's
                 // package reference and the footprint element it names are therefore built by
                 // MakeFootprintID from the same (package name, file index) pair.
-                FSharpFunc<Tuple<int, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<int, int, FSharpList<string>>>> convertOneDeviceSet = new EagleConverters.DeviceSetFolder(this.Importer, this.file_devices, filesCount, chldNode4, num4, item);
-                FSharpFunc<string, Tuple<int, string>> map_layer = new EagleConverters.LayerMapParser(this.Importer, chldNode2);
+                FSharpFunc<Tuple<int, int, FSharpList<string>>, FSharpFunc<XElement, Tuple<int, int, FSharpList<string>>>> convertOneDeviceSet = new EagleConverters.DeviceSetFolder(this.Importer, this.file_devices, filesCount, packages, numDeviceSets, fileName);
+                FSharpFunc<string, Tuple<int, string>> map_layer = new EagleConverters.LayerMapParser(this.Importer, layers);
                 // Each LAYER_MAP entry is resolved against this file's own layers section, so the
                 // same map can give different layer numbers in different files. Map runs eagerly.
                 // Any entry whose Eagle layer name is missing from this file throws here, before
@@ -2218,32 +2218,32 @@ namespace EagleImport
                 // GetAttrInt("layer", ...) call made by the converters and the folder. An empty
                 // LAYER_MAP makes this index throw, and nothing has been written for this file at
                 // that point.
-                int param_1_item = numberLayerMap[0].Item1;
+                int someAllowedLayer = numberLayerMap[0].Item1;
                 FSharpFunc<int, string> getPad2PadLayer = new EagleConverters.LayerNameLookup(numberLayerMap);
-                FSharpFunc<string, string> MakeLayerAttr = new EagleConverters.P2PLayerAttr(this.Importer);
-                FSharpFunc<XElement, Tuple<string, Point>> convertRectangle = new EagleConverters.RectangleConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
-                FSharpFunc<XElement, Tuple<string, Point>> convertCircle = new EagleConverters.CircleConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
+                FSharpFunc<string, string> makeLayerAttr = new EagleConverters.P2PLayerAttr(this.Importer);
+                FSharpFunc<XElement, Tuple<string, Point>> convertRectangle = new EagleConverters.RectangleConverter(this.Importer, someAllowedLayer, getPad2PadLayer, makeLayerAttr);
+                FSharpFunc<XElement, Tuple<string, Point>> convertCircle = new EagleConverters.CircleConverter(this.Importer, someAllowedLayer, getPad2PadLayer, makeLayerAttr);
                 // convertWireArc holds the WireArcConverter, and convertWire holds the
                 // WireConverter that wraps it. Only convertWire is passed to DrawCommandFolder,
                 // where it is stored as ConvertWire. So every WIRE element first goes through the
                 // curve check, and only elements with a non-empty curve attribute reach the arc
                 // converter.
-                FSharpFunc<XElement, Tuple<string, Point>> convertWireArc = new EagleConverters.WireArcConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr);
-                FSharpFunc<XElement, Tuple<string, Point>> convertWire = new EagleConverters.WireConverter(this.Importer, param_1_item, getPad2PadLayer, MakeLayerAttr, convertWireArc);
-                FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> convertOneEagleItem = new EagleConverters.DrawCommandFolder(this.Importer, numberLayerMap, param_1_item, convertRectangle, convertCircle, convertWire);
+                FSharpFunc<XElement, Tuple<string, Point>> convertWireArc = new EagleConverters.WireArcConverter(this.Importer, someAllowedLayer, getPad2PadLayer, makeLayerAttr);
+                FSharpFunc<XElement, Tuple<string, Point>> convertWire = new EagleConverters.WireConverter(this.Importer, someAllowedLayer, getPad2PadLayer, makeLayerAttr, convertWireArc);
+                FSharpFunc<Tuple<string, int, int, Point>, FSharpFunc<XElement, Tuple<string, int, int, Point>>> convertOneEagleItem = new EagleConverters.DrawCommandFolder(this.Importer, numberLayerMap, someAllowedLayer, convertRectangle, convertCircle, convertWire);
                 // The device sets must be folded before any package is written. The package-name
-                // list this fold returns (item4) is what PackageWriter checks to decide whether a
+                // list this fold returns (packageRefs) is what PackageWriter checks to decide whether a
                 // package still needs a device line of its own. All device lines for this file
                 // therefore land in file_devices before the package-only lines.
-                Tuple<int, int, FSharpList<string>> tupledArg2 = SeqModule.Fold<XElement, Tuple<int, int, FSharpList<string>>>(convertOneDeviceSet, new Tuple<int, int, FSharpList<string>>(0, 0, FSharpList<string>.Empty), chldNode5.Elements());
-                FSharpList<string> item4 = tupledArg2.Item3;
-                int item5 = tupledArg2.Item1;
-                FSharpFunc<int, FSharpFunc<XElement, int>> packageWriter = new EagleConverters.PackageWriter(this.Importer, this.file_devices, this.file_packages, filesCount, num3, item, convertOneEagleItem, item4);
-                int footprintsCount = SeqModule.Fold<XElement, int>(packageWriter, 0, chldNode4.Elements());
+                Tuple<int, int, FSharpList<string>> deviceSetsFolded = SeqModule.Fold<XElement, Tuple<int, int, FSharpList<string>>>(convertOneDeviceSet, new Tuple<int, int, FSharpList<string>>(0, 0, FSharpList<string>.Empty), deviceSets.Elements());
+                FSharpList<string> packageRefs = deviceSetsFolded.Item3;
+                int devicesCount = deviceSetsFolded.Item1;
+                FSharpFunc<int, FSharpFunc<XElement, int>> packageWriter = new EagleConverters.PackageWriter(this.Importer, this.file_devices, this.file_packages, filesCount, numPackages, fileName, convertOneEagleItem, packageRefs);
+                int footprintsCount = SeqModule.Fold<XElement, int>(packageWriter, 0, packages.Elements());
                 // This returns (files processed, footprints so far, devices so far). The device
                 // count includes only devices that DeviceSequence kept, not the package-only lines
                 // PackageWriter adds.
-                return new Tuple<int, int, int>(filesCount + 1, num + footprintsCount, num2 + item5);
+                return new Tuple<int, int, int>(filesCount + 1, footprintsTotal + footprintsCount, devicesTotal + devicesCount);
             }
         }
         [Serializable]

@@ -100,16 +100,16 @@ namespace FSHARP
                 }
                 catch (Exception ex)
                 {
-                    FSharpFunc<string, FSharpFunc<string, string>> format = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>("File: %s, error: %s"));
-                    this.m_staticStatus.MSetWindowText(FSharpFunc<string, string>.InvokeFast<string>(new EagleConverters.StringFormat2(format), this.GetFileDirAndName(file).Item2, ex.Message));
+                    FSharpFunc<string, FSharpFunc<string, string>> errorFormat = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>("File: %s, error: %s"));
+                    this.m_staticStatus.MSetWindowText(FSharpFunc<string, string>.InvokeFast<string>(new EagleConverters.StringFormat2(errorFormat), this.GetFileDirAndName(file).Item2, ex.Message));
                 }
             }
             file_devices.Write("</devices>\n");
             file_packages.Write("</packages>\n");
             file_devices.Close();
             file_packages.Close();
-            FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>> format2 = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<int, int, int>>("Done: %d files, %d footprints, %d devices"));
-            this.m_staticStatus.MSetWindowText(FSharpFunc<int, int>.InvokeFast<int, string>(new EagleConverters.DoneStatusFormat3(format2), counts.Item1, counts.Item2, counts.Item3));
+            FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>> doneFormat = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<int, FSharpFunc<int, FSharpFunc<int, string>>>, Unit, string, string, Tuple<int, int, int>>("Done: %d files, %d footprints, %d devices"));
+            this.m_staticStatus.MSetWindowText(FSharpFunc<int, int>.InvokeFast<int, string>(new EagleConverters.DoneStatusFormat3(doneFormat), counts.Item1, counts.Item2, counts.Item3));
         }
 
         public XName xns(string name)
@@ -166,7 +166,7 @@ namespace FSHARP
         }
 
         /// <summary>The draw command of an element name: "smd" gives "SMD".</summary>
-        public string dr(string name)
+        public string DrawCommand(string name)
         {
             return name.ToUpperInvariant();
         }
@@ -278,8 +278,8 @@ namespace FSHARP
         public Tuple<string, Point> ConvertSmd(XElement elem)
         {
             FSharpList<double> c = SeqModule.ToList<double>(new EagleConverters.DesignatorCoordSequence(this, elem, null, 0, 0.0));
-            FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>, Unit, string, string, Tuple<string, double, double, int, double, double>>("<smd name=\"%s\" x=\"%.3f\" y=\"%.3f\" rot=\"%d\" dx=\"%.3f\" dy=\"%.3f\"/>"));
-            FSharpFunc<double, string> last = FSharpFunc<string, double>.InvokeFast<double, int, double, FSharpFunc<double, string>>(new EagleConverters.SmdFormat6(clo), this.GetAttr("name", elem), c[0], -c[1], this.GetRotation(elem), c[2]);
+            FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> format = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>, Unit, string, string, Tuple<string, double, double, int, double, double>>("<smd name=\"%s\" x=\"%.3f\" y=\"%.3f\" rot=\"%d\" dx=\"%.3f\" dy=\"%.3f\"/>"));
+            FSharpFunc<double, string> last = FSharpFunc<string, double>.InvokeFast<double, int, double, FSharpFunc<double, string>>(new EagleConverters.SmdFormat6(format), this.GetAttr("name", elem), c[0], -c[1], this.GetRotation(elem), c[2]);
             return new Tuple<string, Point>(last.Invoke(c[3]), this.NoPoint);
         }
 
@@ -289,8 +289,8 @@ namespace FSHARP
         {
             FSharpList<double> c = SeqModule.ToList<double>(new EagleConverters.PadDrillCoordSequence(this, elem, null, 0, 0.0));
             double diameter = string.Equals(this.GetAttr("diameter", elem), "") ? 0.0 : this.GetAttrDoubleNative("diameter", elem);
-            FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>, Unit, string, string, Tuple<string, double, double, int, double, double>>("<pad name=\"%s\" x=\"%.3f\" y=\"%.3f\" rot=\"%d\" diameter=\"%.3f\" drill=\"%.3f\"/>"));
-            FSharpFunc<double, string> last = FSharpFunc<string, double>.InvokeFast<double, int, double, FSharpFunc<double, string>>(new EagleConverters.PadFormat6(clo), this.GetAttr("name", elem), c[0], -c[1], this.GetRotation(elem), diameter);
+            FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>> format = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>>, Unit, string, string, Tuple<string, double, double, int, double, double>>("<pad name=\"%s\" x=\"%.3f\" y=\"%.3f\" rot=\"%d\" diameter=\"%.3f\" drill=\"%.3f\"/>"));
+            FSharpFunc<double, string> last = FSharpFunc<string, double>.InvokeFast<double, int, double, FSharpFunc<double, string>>(new EagleConverters.PadFormat6(format), this.GetAttr("name", elem), c[0], -c[1], this.GetRotation(elem), diameter);
             return new Tuple<string, Point>(last.Invoke(c[2]), this.NoPoint);
         }
 
@@ -298,8 +298,8 @@ namespace FSHARP
         public Tuple<string, Point> ConvertHole(XElement elem)
         {
             FSharpList<double> c = SeqModule.ToList<double>(new EagleConverters.HoleCoordSequence(this, elem, null, 0, 0.0));
-            FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> clo = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>, Unit, string, string, Tuple<double, double, int, double, double>>("<hole x=\"%.3f\" y=\"%.3f\" rot=\"%d\" diameter=\"%.3f\" drill=\"%.3f\"/>"));
-            return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<int, double, double, string>(new EagleConverters.HoleFormat5(clo), c[0], -c[1], this.GetRotation(elem), c[2], c[2]), this.NoPoint);
+            FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> format = ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>>, Unit, string, string, Tuple<double, double, int, double, double>>("<hole x=\"%.3f\" y=\"%.3f\" rot=\"%d\" diameter=\"%.3f\" drill=\"%.3f\"/>"));
+            return new Tuple<string, Point>(FSharpFunc<double, double>.InvokeFast<int, double, double, string>(new EagleConverters.HoleFormat5(format), c[0], -c[1], this.GetRotation(elem), c[2], c[2]), this.NoPoint);
         }
 
         /// <summary>
