@@ -197,9 +197,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(string arg40)
+            public override string Invoke(string value)
             {
-                return this.Inner.Invoke(arg40);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -213,9 +213,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, string> Invoke(string arg30)
+            public override FSharpFunc<string, string> Invoke(string value)
             {
-                return new EagleConverters.ForwardFunc1(this.Inner.Invoke(arg30));
+                return new EagleConverters.ForwardFunc1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -229,9 +229,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg20)
+            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string value)
             {
-                return new EagleConverters.ForwardFunc2(this.Inner.Invoke(arg20));
+                return new EagleConverters.ForwardFunc2(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -250,9 +250,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> Invoke(string arg10)
+            public override FSharpFunc<string, FSharpFunc<string, FSharpFunc<string, string>>> Invoke(string value)
             {
-                return new EagleConverters.ForwardFunc3(this.Inner.Invoke(arg10));
+                return new EagleConverters.ForwardFunc3(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -495,9 +495,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(int arg30)
+            public override string Invoke(int value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -511,9 +511,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, string> Invoke(int arg20)
+            public override FSharpFunc<int, string> Invoke(int value)
             {
-                return new EagleConverters.ForwardIntFunc1(this.Inner.Invoke(arg20));
+                return new EagleConverters.ForwardIntFunc1(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -530,9 +530,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string arg10)
+            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string value)
             {
-                return new EagleConverters.ForwardIntFunc2(this.Inner.Invoke(arg10));
+                return new EagleConverters.ForwardIntFunc2(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -869,9 +869,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(string arg60)
+            public override string Invoke(string value)
             {
-                return this.Inner.Invoke(arg60);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -885,9 +885,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, string> Invoke(double arg50)
+            public override FSharpFunc<string, string> Invoke(double value)
             {
-                return new EagleConverters.RectangleFormat1(this.Inner.Invoke(arg50));
+                return new EagleConverters.RectangleFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -901,9 +901,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg40)
+            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double value)
             {
-                return new EagleConverters.RectangleFormat2(this.Inner.Invoke(arg40));
+                return new EagleConverters.RectangleFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -917,9 +917,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg30)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double value)
             {
-                return new EagleConverters.RectangleFormat3(this.Inner.Invoke(arg30));
+                return new EagleConverters.RectangleFormat3(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -933,9 +933,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg20)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double value)
             {
-                return new EagleConverters.RectangleFormat4(this.Inner.Invoke(arg20));
+                return new EagleConverters.RectangleFormat4(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -953,9 +953,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg10)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double value)
             {
-                return new EagleConverters.RectangleFormat5(this.Inner.Invoke(arg10));
+                return new EagleConverters.RectangleFormat5(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -1116,9 +1116,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(string arg50)
+            public override string Invoke(string value)
             {
-                return this.Inner.Invoke(arg50);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -1132,9 +1132,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, string> Invoke(double arg40)
+            public override FSharpFunc<string, string> Invoke(double value)
             {
-                return new EagleConverters.CircleFormat1(this.Inner.Invoke(arg40));
+                return new EagleConverters.CircleFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1148,9 +1148,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg30)
+            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double value)
             {
-                return new EagleConverters.CircleFormat2(this.Inner.Invoke(arg30));
+                return new EagleConverters.CircleFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1164,9 +1164,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg20)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double value)
             {
-                return new EagleConverters.CircleFormat3(this.Inner.Invoke(arg20));
+                return new EagleConverters.CircleFormat3(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -1184,9 +1184,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg10)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double value)
             {
-                return new EagleConverters.CircleFormat4(this.Inner.Invoke(arg10));
+                return new EagleConverters.CircleFormat4(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -1342,9 +1342,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(string arg70)
+            public override string Invoke(string value)
             {
-                return this.Inner.Invoke(arg70);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -1358,9 +1358,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, string> Invoke(double arg60)
+            public override FSharpFunc<string, string> Invoke(double value)
             {
-                return new EagleConverters.WireArcFormat1(this.Inner.Invoke(arg60));
+                return new EagleConverters.WireArcFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1374,9 +1374,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg50)
+            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double value)
             {
-                return new EagleConverters.WireArcFormat2(this.Inner.Invoke(arg50));
+                return new EagleConverters.WireArcFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1390,9 +1390,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg40)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double value)
             {
-                return new EagleConverters.WireArcFormat3(this.Inner.Invoke(arg40));
+                return new EagleConverters.WireArcFormat3(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1406,9 +1406,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg30)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double value)
             {
-                return new EagleConverters.WireArcFormat4(this.Inner.Invoke(arg30));
+                return new EagleConverters.WireArcFormat4(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1422,9 +1422,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg20)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double value)
             {
-                return new EagleConverters.WireArcFormat5(this.Inner.Invoke(arg20));
+                return new EagleConverters.WireArcFormat5(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -1442,9 +1442,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Invoke(double arg10)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>>> Invoke(double value)
             {
-                return new EagleConverters.WireArcFormat6(this.Inner.Invoke(arg10));
+                return new EagleConverters.WireArcFormat6(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -1609,9 +1609,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(string arg60)
+            public override string Invoke(string value)
             {
-                return this.Inner.Invoke(arg60);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -1625,9 +1625,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, string> Invoke(double arg50)
+            public override FSharpFunc<string, string> Invoke(double value)
             {
-                return new EagleConverters.WireFormat1(this.Inner.Invoke(arg50));
+                return new EagleConverters.WireFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1641,9 +1641,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double arg40)
+            public override FSharpFunc<double, FSharpFunc<string, string>> Invoke(double value)
             {
-                return new EagleConverters.WireFormat2(this.Inner.Invoke(arg40));
+                return new EagleConverters.WireFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1657,9 +1657,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double arg30)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>> Invoke(double value)
             {
-                return new EagleConverters.WireFormat3(this.Inner.Invoke(arg30));
+                return new EagleConverters.WireFormat3(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1673,9 +1673,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double arg20)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>> Invoke(double value)
             {
-                return new EagleConverters.WireFormat4(this.Inner.Invoke(arg20));
+                return new EagleConverters.WireFormat4(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -1692,9 +1692,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double arg10)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, FSharpFunc<string, string>>>>> Invoke(double value)
             {
-                return new EagleConverters.WireFormat5(this.Inner.Invoke(arg10));
+                return new EagleConverters.WireFormat5(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -1904,9 +1904,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(double arg20)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(value);
             }
         }
         /// <summary>
@@ -1923,9 +1923,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, string> Invoke(double arg10)
+            public override FSharpFunc<double, string> Invoke(double value)
             {
-                return new EagleConverters.DesignatorFormat1(this.Inner.Invoke(arg10));
+                return new EagleConverters.DesignatorFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -1939,9 +1939,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(int arg30)
+            public override string Invoke(int value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -1955,9 +1955,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, string> Invoke(int arg20)
+            public override FSharpFunc<int, string> Invoke(int value)
             {
-                return new EagleConverters.FootprintStatusFormat1(this.Inner.Invoke(arg20));
+                return new EagleConverters.FootprintStatusFormat1(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -1974,9 +1974,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string arg10)
+            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(string value)
             {
-                return new EagleConverters.FootprintStatusFormat2(this.Inner.Invoke(arg10));
+                return new EagleConverters.FootprintStatusFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2005,9 +2005,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(string arg30)
+            public override string Invoke(string value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -2021,9 +2021,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, string> Invoke(string arg20)
+            public override FSharpFunc<string, string> Invoke(string value)
             {
-                return new EagleConverters.StringFormat1(this.Inner.Invoke(arg20));
+                return new EagleConverters.StringFormat1(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -2040,9 +2040,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg10)
+            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string value)
             {
-                return new EagleConverters.StringFormat2(this.Inner.Invoke(arg10));
+                return new EagleConverters.StringFormat2(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -2257,9 +2257,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(int arg30)
+            public override string Invoke(int value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -2273,9 +2273,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, string> Invoke(int arg20)
+            public override FSharpFunc<int, string> Invoke(int value)
             {
-                return new EagleConverters.DoneStatusFormat1(this.Inner.Invoke(arg20));
+                return new EagleConverters.DoneStatusFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2289,9 +2289,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(int arg10)
+            public override FSharpFunc<int, FSharpFunc<int, string>> Invoke(int value)
             {
-                return new EagleConverters.DoneStatusFormat2(this.Inner.Invoke(arg10));
+                return new EagleConverters.DoneStatusFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2305,9 +2305,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(string arg30)
+            public override string Invoke(string value)
             {
-                return this.Inner.Invoke(arg30);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -2321,9 +2321,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, string> Invoke(string arg20)
+            public override FSharpFunc<string, string> Invoke(string value)
             {
-                return new EagleConverters.CurriedStage36(this.Inner.Invoke(arg20));
+                return new EagleConverters.CurriedStage36(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2337,9 +2337,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string arg10)
+            public override FSharpFunc<string, FSharpFunc<string, string>> Invoke(string value)
             {
-                return new EagleConverters.CurriedStage37(this.Inner.Invoke(arg10));
+                return new EagleConverters.CurriedStage37(this.Inner.Invoke(value));
             }
         }
         /// <summary>
@@ -2416,9 +2416,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override Unit Invoke(string arg20)
+            public override Unit Invoke(string value)
             {
-                return this.Inner.Invoke(arg20);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -2432,9 +2432,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<string, Unit> Invoke(string arg10)
+            public override FSharpFunc<string, Unit> Invoke(string value)
             {
-                return new EagleConverters.CurriedStage39(this.Inner.Invoke(arg10));
+                return new EagleConverters.CurriedStage39(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2557,9 +2557,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(double arg60)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg60);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -2573,9 +2573,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, string> Invoke(double arg50)
+            public override FSharpFunc<double, string> Invoke(double value)
             {
-                return new EagleConverters.SmdFormat1(this.Inner.Invoke(arg50));
+                return new EagleConverters.SmdFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2589,9 +2589,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg40)
+            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int value)
             {
-                return new EagleConverters.SmdFormat2(this.Inner.Invoke(arg40));
+                return new EagleConverters.SmdFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2605,9 +2605,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg30)
+            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double value)
             {
-                return new EagleConverters.SmdFormat3(this.Inner.Invoke(arg30));
+                return new EagleConverters.SmdFormat3(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2621,9 +2621,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg20)
+            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double value)
             {
-                return new EagleConverters.SmdFormat4(this.Inner.Invoke(arg20));
+                return new EagleConverters.SmdFormat4(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2637,9 +2637,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string arg10)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string value)
             {
-                return new EagleConverters.SmdFormat5(this.Inner.Invoke(arg10));
+                return new EagleConverters.SmdFormat5(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2761,9 +2761,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(double arg60)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg60);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -2777,9 +2777,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, string> Invoke(double arg50)
+            public override FSharpFunc<double, string> Invoke(double value)
             {
-                return new EagleConverters.PadFormat1(this.Inner.Invoke(arg50));
+                return new EagleConverters.PadFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2793,9 +2793,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg40)
+            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int value)
             {
-                return new EagleConverters.PadFormat2(this.Inner.Invoke(arg40));
+                return new EagleConverters.PadFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2809,9 +2809,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg30)
+            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double value)
             {
-                return new EagleConverters.PadFormat3(this.Inner.Invoke(arg30));
+                return new EagleConverters.PadFormat3(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2825,9 +2825,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg20)
+            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double value)
             {
-                return new EagleConverters.PadFormat4(this.Inner.Invoke(arg20));
+                return new EagleConverters.PadFormat4(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2841,9 +2841,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string arg10)
+            public override FSharpFunc<double, FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>>> Invoke(string value)
             {
-                return new EagleConverters.PadFormat5(this.Inner.Invoke(arg10));
+                return new EagleConverters.PadFormat5(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2966,9 +2966,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override string Invoke(double arg50)
+            public override string Invoke(double value)
             {
-                return this.Inner.Invoke(arg50);
+                return this.Inner.Invoke(value);
             }
         }
         [Serializable]
@@ -2982,9 +2982,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, string> Invoke(double arg40)
+            public override FSharpFunc<double, string> Invoke(double value)
             {
-                return new EagleConverters.HoleFormat1(this.Inner.Invoke(arg40));
+                return new EagleConverters.HoleFormat1(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -2998,9 +2998,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int arg30)
+            public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(int value)
             {
-                return new EagleConverters.HoleFormat2(this.Inner.Invoke(arg30));
+                return new EagleConverters.HoleFormat2(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -3014,9 +3014,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double arg20)
+            public override FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>> Invoke(double value)
             {
-                return new EagleConverters.HoleFormat3(this.Inner.Invoke(arg20));
+                return new EagleConverters.HoleFormat3(this.Inner.Invoke(value));
             }
         }
         [Serializable]
@@ -3030,9 +3030,9 @@ namespace EagleImport
             {
                 this.Inner = inner;
             }
-            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double arg10)
+            public override FSharpFunc<double, FSharpFunc<int, FSharpFunc<double, FSharpFunc<double, string>>>> Invoke(double value)
             {
-                return new EagleConverters.HoleFormat4(this.Inner.Invoke(arg10));
+                return new EagleConverters.HoleFormat4(this.Inner.Invoke(value));
             }
         }
         [Serializable]
