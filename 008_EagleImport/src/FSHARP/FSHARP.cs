@@ -107,50 +107,50 @@ namespace FSHARP
             {
                 if (obj != null)
                 {
-                    int num;
+                    int leftOrder;
                     // Lexicographic order: left, then right, top, bottom, and the flag only when
                     // all four edges tie. For example, (0, 5, …) sorts after (0, 3, …) because
                     // right decides.
-                    num = LanguagePrimitives.GenericComparer.Compare(this.LeftEdge, obj.LeftEdge);
-                    if (num < 0)
+                    leftOrder = LanguagePrimitives.GenericComparer.Compare(this.LeftEdge, obj.LeftEdge);
+                    if (leftOrder < 0)
                     {
-                        return num;
+                        return leftOrder;
                     }
-                    if (num > 0)
+                    if (leftOrder > 0)
                     {
-                        return num;
-                    }
-
-                    int num2;
-                    num2 = LanguagePrimitives.GenericComparer.Compare(this.RightEdge, obj.RightEdge);
-                    if (num2 < 0)
-                    {
-                        return num2;
-                    }
-                    if (num2 > 0)
-                    {
-                        return num2;
-                    }
-                    int num3;
-                    num3 = LanguagePrimitives.GenericComparer.Compare(this.TopEdge, obj.TopEdge);
-                    if (num3 < 0)
-                    {
-                        return num3;
-                    }
-                    if (num3 > 0)
-                    {
-                        return num3;
+                        return leftOrder;
                     }
 
-                    int num4;
-                    num4 = LanguagePrimitives.GenericComparer.Compare(this.BottomEdge, obj.BottomEdge);
-                    if (num4 < 0)
+                    int rightOrder;
+                    rightOrder = LanguagePrimitives.GenericComparer.Compare(this.RightEdge, obj.RightEdge);
+                    if (rightOrder < 0)
                     {
-                        return num4;
+                        return rightOrder;
                     }
-                    if (num4 > 0)
+                    if (rightOrder > 0)
                     {
-                        return num4;
+                        return rightOrder;
+                    }
+                    int topOrder;
+                    topOrder = LanguagePrimitives.GenericComparer.Compare(this.TopEdge, obj.TopEdge);
+                    if (topOrder < 0)
+                    {
+                        return topOrder;
+                    }
+                    if (topOrder > 0)
+                    {
+                        return topOrder;
+                    }
+
+                    int bottomOrder;
+                    bottomOrder = LanguagePrimitives.GenericComparer.Compare(this.BottomEdge, obj.BottomEdge);
+                    if (bottomOrder < 0)
+                    {
+                        return bottomOrder;
+                    }
+                    if (bottomOrder > 0)
+                    {
+                        return bottomOrder;
                     }
 
                     // false sorts before true, so an uninitialized Rect orders ahead of an
@@ -183,47 +183,47 @@ namespace FSHARP
             {
                 if ((Rect)obj != null)
                 {
-                    int num;
-                    num = comp.Compare(this.LeftEdge, rect.LeftEdge);
-                    if (num < 0)
+                    int leftOrder;
+                    leftOrder = comp.Compare(this.LeftEdge, rect.LeftEdge);
+                    if (leftOrder < 0)
                     {
-                        return num;
+                        return leftOrder;
                     }
-                    if (num > 0)
+                    if (leftOrder > 0)
                     {
-                        return num;
-                    }
-
-                    int num2;
-                    num2 = comp.Compare(this.RightEdge, rect.RightEdge);
-                    if (num2 < 0)
-                    {
-                        return num2;
-                    }
-                    if (num2 > 0)
-                    {
-                        return num2;
-                    }
-                    int num3;
-                    num3 = comp.Compare(this.TopEdge, rect.TopEdge);
-                    if (num3 < 0)
-                    {
-                        return num3;
-                    }
-                    if (num3 > 0)
-                    {
-                        return num3;
+                        return leftOrder;
                     }
 
-                    int num4;
-                    num4 = comp.Compare(this.BottomEdge, rect.BottomEdge);
-                    if (num4 < 0)
+                    int rightOrder;
+                    rightOrder = comp.Compare(this.RightEdge, rect.RightEdge);
+                    if (rightOrder < 0)
                     {
-                        return num4;
+                        return rightOrder;
                     }
-                    if (num4 > 0)
+                    if (rightOrder > 0)
                     {
-                        return num4;
+                        return rightOrder;
+                    }
+                    int topOrder;
+                    topOrder = comp.Compare(this.TopEdge, rect.TopEdge);
+                    if (topOrder < 0)
+                    {
+                        return topOrder;
+                    }
+                    if (topOrder > 0)
+                    {
+                        return topOrder;
+                    }
+
+                    int bottomOrder;
+                    bottomOrder = comp.Compare(this.BottomEdge, rect.BottomEdge);
+                    if (bottomOrder < 0)
+                    {
+                        return bottomOrder;
+                    }
+                    if (bottomOrder > 0)
+                    {
+                        return bottomOrder;
                     }
 
                     return comp.Compare(this.InitializedFlag, rect.InitializedFlag);
@@ -245,21 +245,21 @@ namespace FSHARP
         {
             if (this != null)
             {
-                int num;
-                num = 0;
+                int hash;
+                hash = 0;
                 // Fields are folded in reverse declaration order, so LeftEdge is mixed in last.
-                // Each step adds the constant, the field hash and (num << 6) + (num >> 2); with
-                // num = 4 that tail is 256 + 1 = 257. Overflow wraps silently, and >> is an
-                // arithmetic shift, so a negative num stays negative.
-                num = (-1640531527 + comp.GetHashCode(this.InitializedFlag) + ((num << 6) + (num >> 2)));
+                // Each step adds the constant, the field hash and (hash << 6) + (hash >> 2); with
+                // hash = 4 that tail is 256 + 1 = 257. Overflow wraps silently, and >> is an
+                // arithmetic shift, so a negative hash stays negative.
+                hash = (-1640531527 + comp.GetHashCode(this.InitializedFlag) + ((hash << 6) + (hash >> 2)));
 
-                num = (-1640531527 + comp.GetHashCode(this.BottomEdge) + ((num << 6) + (num >> 2)));
+                hash = (-1640531527 + comp.GetHashCode(this.BottomEdge) + ((hash << 6) + (hash >> 2)));
 
-                num = (-1640531527 + comp.GetHashCode(this.TopEdge) + ((num << 6) + (num >> 2)));
+                hash = (-1640531527 + comp.GetHashCode(this.TopEdge) + ((hash << 6) + (hash >> 2)));
 
-                num = (-1640531527 + comp.GetHashCode(this.RightEdge) + ((num << 6) + (num >> 2)));
+                hash = (-1640531527 + comp.GetHashCode(this.RightEdge) + ((hash << 6) + (hash >> 2)));
 
-                return -1640531527 + comp.GetHashCode(this.LeftEdge) + ((num << 6) + (num >> 2));
+                return -1640531527 + comp.GetHashCode(this.LeftEdge) + ((hash << 6) + (hash >> 2));
             }
             return 0;
         }
@@ -419,28 +419,28 @@ namespace FSHARP
             {
                 if (obj != null)
                 {
-                    int num;
+                    int xOrder;
                     // Orders by x, then y, then the flag, where false comes before true. The first
                     // nonzero result is returned unchanged.
-                    num = LanguagePrimitives.GenericComparer.Compare(this.CoordX, obj.CoordX);
-                    if (num < 0)
+                    xOrder = LanguagePrimitives.GenericComparer.Compare(this.CoordX, obj.CoordX);
+                    if (xOrder < 0)
                     {
-                        return num;
+                        return xOrder;
                     }
-                    if (num > 0)
+                    if (xOrder > 0)
                     {
-                        return num;
+                        return xOrder;
                     }
 
-                    int num2;
-                    num2 = LanguagePrimitives.GenericComparer.Compare(this.CoordY, obj.CoordY);
-                    if (num2 < 0)
+                    int yOrder;
+                    yOrder = LanguagePrimitives.GenericComparer.Compare(this.CoordY, obj.CoordY);
+                    if (yOrder < 0)
                     {
-                        return num2;
+                        return yOrder;
                     }
-                    if (num2 > 0)
+                    if (yOrder > 0)
                     {
-                        return num2;
+                        return yOrder;
                     }
 
 
@@ -465,33 +465,33 @@ namespace FSHARP
         public int CompareTo(object obj, IComparer comp)
         {
             // Each field goes through the supplied comparer instead of the F# generic one.
-            Point rect = (Point)obj;
+            Point point = (Point)obj;
             if (this != null)
             {
                 if ((Point)obj != null)
                 {
-                    int num;
-                    num = comp.Compare(this.CoordX, rect.CoordX);
-                    if (num < 0)
+                    int xOrder;
+                    xOrder = comp.Compare(this.CoordX, point.CoordX);
+                    if (xOrder < 0)
                     {
-                        return num;
+                        return xOrder;
                     }
-                    if (num > 0)
+                    if (xOrder > 0)
                     {
-                        return num;
+                        return xOrder;
                     }
 
-                    int num2;
-                    num2 = comp.Compare(this.CoordY, rect.CoordY);
-                    if (num2 < 0)
+                    int yOrder;
+                    yOrder = comp.Compare(this.CoordY, point.CoordY);
+                    if (yOrder < 0)
                     {
-                        return num2;
+                        return yOrder;
                     }
-                    if (num2 > 0)
+                    if (yOrder > 0)
                     {
-                        return num2;
+                        return yOrder;
                     }
-                    return comp.Compare(this.InitializedFlag, rect.InitializedFlag);
+                    return comp.Compare(this.InitializedFlag, point.InitializedFlag);
                 }
                 return 1;
             }
@@ -508,14 +508,14 @@ namespace FSHARP
         {
             if (this != null)
             {
-                int num;
-                num = 0;
+                int hash;
+                hash = 0;
                 // Same fold as Rect: flag first, then y, then x, with wrapping int arithmetic.
-                num = (-1640531527 + comp.GetHashCode(this.InitializedFlag) + ((num << 6) + (num >> 2)));
+                hash = (-1640531527 + comp.GetHashCode(this.InitializedFlag) + ((hash << 6) + (hash >> 2)));
 
-                num = (-1640531527 + comp.GetHashCode(this.CoordY) + ((num << 6) + (num >> 2)));
+                hash = (-1640531527 + comp.GetHashCode(this.CoordY) + ((hash << 6) + (hash >> 2)));
 
-                return -1640531527 + comp.GetHashCode(this.CoordX) + ((num << 6) + (num >> 2));
+                return -1640531527 + comp.GetHashCode(this.CoordX) + ((hash << 6) + (hash >> 2));
             }
             return 0;
         }
@@ -529,17 +529,17 @@ namespace FSHARP
         {
             if (this != null)
             {
-                Point rect;
-                rect = (obj as Point);
-                if (rect != null)
+                Point point;
+                point = (obj as Point);
+                if (point != null)
                 {
-                    Point rect2;
-                    rect2 = rect;
-                    if (comp.Equals(this.CoordX, rect2.CoordX))
+                    Point point2;
+                    point2 = point;
+                    if (comp.Equals(this.CoordX, point2.CoordX))
                     {
-                        if (comp.Equals(this.CoordY, rect2.CoordY))
+                        if (comp.Equals(this.CoordY, point2.CoordY))
                         {
-                            return comp.Equals(this.InitializedFlag, rect2.InitializedFlag);
+                            return comp.Equals(this.InitializedFlag, point2.InitializedFlag);
                         }
                         return false;
                     }
@@ -575,13 +575,13 @@ namespace FSHARP
 
         public override bool Equals(object obj)
         {
-            Point rect;
+            Point point;
             // Returns false for null or any other type, then defers to the typed Equals.
-            rect = (obj as Point);
-            if (rect != null)
+            point = (obj as Point);
+            if (point != null)
             {
                 Point value;
-                value = rect;
+                value = point;
                 return this.Equals(value);
             }
             return false;
