@@ -181,7 +181,7 @@ namespace FSHARP
             Rect rect = (Rect)obj;
             if (this != null)
             {
-                if ((Rect)obj != null)
+                if (rect != null)
                 {
                     int leftOrder;
                     leftOrder = comp.Compare(this.LeftEdge, rect.LeftEdge);
@@ -230,7 +230,7 @@ namespace FSHARP
                 }
                 return 1;
             }
-            if ((Rect)obj != null)
+            if (rect != null)
             {
                 return -1;
             }
@@ -280,17 +280,15 @@ namespace FSHARP
                 rect = (obj as Rect);
                 if (rect != null)
                 {
-                    Rect rect2;
-                    rect2 = rect;
-                    if (comp.Equals(this.LeftEdge, rect2.LeftEdge))
+                    if (comp.Equals(this.LeftEdge, rect.LeftEdge))
                     {
-                        if (comp.Equals(this.RightEdge, rect2.RightEdge))
+                        if (comp.Equals(this.RightEdge, rect.RightEdge))
                         {
-                            if (comp.Equals(this.TopEdge, rect2.TopEdge))
+                            if (comp.Equals(this.TopEdge, rect.TopEdge))
                             {
-                                if (comp.Equals(this.BottomEdge, rect2.BottomEdge))
+                                if (comp.Equals(this.BottomEdge, rect.BottomEdge))
                                 {
-                                    return comp.Equals(this.InitializedFlag, rect2.InitializedFlag);
+                                    return comp.Equals(this.InitializedFlag, rect.InitializedFlag);
                                 }
                                 return false;
                             }
@@ -346,9 +344,7 @@ namespace FSHARP
             // == semantics.
             if (rect != null)
             {
-                Rect value;
-                value = rect;
-                return this.Equals(value);
+                return this.Equals(rect);
             }
             return false;
         }
@@ -468,7 +464,7 @@ namespace FSHARP
             Point point = (Point)obj;
             if (this != null)
             {
-                if ((Point)obj != null)
+                if (point != null)
                 {
                     int xOrder;
                     xOrder = comp.Compare(this.CoordX, point.CoordX);
@@ -495,7 +491,7 @@ namespace FSHARP
                 }
                 return 1;
             }
-            if ((Point)obj != null)
+            if (point != null)
             {
                 return -1;
             }
@@ -533,13 +529,11 @@ namespace FSHARP
                 point = (obj as Point);
                 if (point != null)
                 {
-                    Point point2;
-                    point2 = point;
-                    if (comp.Equals(this.CoordX, point2.CoordX))
+                    if (comp.Equals(this.CoordX, point.CoordX))
                     {
-                        if (comp.Equals(this.CoordY, point2.CoordY))
+                        if (comp.Equals(this.CoordY, point.CoordY))
                         {
-                            return comp.Equals(this.InitializedFlag, point2.InitializedFlag);
+                            return comp.Equals(this.InitializedFlag, point.InitializedFlag);
                         }
                         return false;
                     }
@@ -580,9 +574,7 @@ namespace FSHARP
             point = (obj as Point);
             if (point != null)
             {
-                Point value;
-                value = point;
-                return this.Equals(value);
+                return this.Equals(point);
             }
             return false;
         }
