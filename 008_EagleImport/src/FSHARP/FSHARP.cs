@@ -6,12 +6,6 @@ using Microsoft.FSharp.Core;
 
 namespace FSHARP
 {
-    using Microsoft.FSharp.Collections;
-    using Microsoft.FSharp.Core;
-    using System;
-    using System.Diagnostics;
-    using System.Diagnostics.CodeAnalysis;
-
     /// <summary>
     /// Immutable record of four edges plus a set/unset flag. The constructor stores values as
     /// given: nothing checks that left ≤ right or top ≤ bottom, or that the values are finite.
