@@ -120,34 +120,31 @@ namespace FENGINE
         {
             get
             {
-                CFEngineFootprintPCB cfEngineFootprintPCB = this;
                 EnsureInitialized();
-                bool isOnTop = cfEngineFootprintPCB.IsOnTop;
+                bool isOnTop = IsOnTop;
                 FSharpFunc<CFEngineObject[], double> fSharpFunc = FootprintHelpers.PadDistance.Instance;
                 FSharpFunc<CFEngineObject[], FootprintType> build_footprint_type = new FootprintHelpers.FootprintTypeResolver(this, isOnTop, fSharpFunc);
                 FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpFunc<int, Tuple<CFEngineObject, CFEngineObject, CFEngineObject, CFEngineObject>>> orientation_mapper = FootprintHelpers.CornerPadsFinder.Instance;
                 FSharpFunc<string, FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpOption<double>>> rc_with_orientation = new FootprintHelpers.FindRotationByName(isOnTop, orientation_mapper);
                 FSharpFunc<string, FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpOption<double>>> c_with_orientation = FootprintHelpers.RotationByEdge.Instance;
-                CFEngineObject[] pads = cfEngineFootprintPCB.GetPads;
-                Tuple<FSharpList<FSharpList<CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>> tuple = cfEngineFootprintPCB.BuildPadRowsAndCols(pads);
+                CFEngineObject[] pads = GetPads;
+                Tuple<FSharpList<FSharpList<CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>> tuple = BuildPadRowsAndCols(pads);
                 FSharpList<FSharpList<CFEngineObject>> item = tuple.Item1;
                 FSharpList<FSharpList<CFEngineObject>> item2 = tuple.Item2;
-                _ = ArrayModule.Length(pads);
                 int num = ListModule.Length(item);
                 int num2 = ListModule.Length(item2);
                 // Rows and columns are ordered so the first value is always the smaller count. For
                 // example, 2 rows and 8 columns gives (2, 8), and so does 8 rows and 2 columns.
                 Tuple<int, int> tuple2 = ((num <= num2) ? new Tuple<int, int>(num, num2) : new Tuple<int, int>(num2, num));
-                Tuple<int, int> tuple3 = tuple2;
-                int item3 = tuple3.Item1;
-                int item4 = tuple3.Item2;
+                int item3 = tuple2.Item1;
+                int item4 = tuple2.Item2;
                 // Type and orientation are guessed only when the rows and the columns are both
                 // symmetric. Any other footprint falls through to the empty result at the end.
                 bool flag = IsSimmetricRows.Invoke(item) && IsSimmetricCols.Invoke(item2);
                 FSharpTypeFunc thro = FootprintHelpers.EmptyFootprintTuple.Instance;
                 if (flag)
                 {
-                    bool isSMD = cfEngineFootprintPCB.IsSMD(pads);
+                    bool isSMD = IsSMD(pads);
                     // Two or more lines on the shorter side make it an IC or a DIP. The rotation
                     // is taken from where the pad named "1" sits in the rows.
                     if (item3 > 1)
@@ -173,21 +170,15 @@ namespace FENGINE
                         // The pad distance is cast to int, so the fraction is dropped. For
                         // example, 2.54 becomes 2.
                         int item7 = (int)fSharpFunc.Invoke(pads);
-                        FSharpOption<double> fSharpOption3 = fSharpOption;
-                        FSharpOption<double> fSharpOption4 = null;
-                        if (fSharpOption3 != fSharpOption4)
+                        if (fSharpOption != null)
                         {
                             return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewDIODE(item7, isOnTop, isSMD), fSharpOption);
                         }
-                        FSharpOption<double> fSharpOption5 = fSharpOption2;
-                        FSharpOption<double> fSharpOption6 = null;
-                        if (fSharpOption5 != fSharpOption6)
+                        if (fSharpOption2 != null)
                         {
                             return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewTRANSISTOR(item7, isOnTop, isSMD), fSharpOption2);
                         }
-                        FSharpOption<double> fSharpOption7 = item6;
-                        FSharpOption<double> fSharpOption8 = null;
-                        if (fSharpOption7 != fSharpOption8)
+                        if (item6 != null)
                         {
                             return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewECAP(item7, isOnTop, isSMD), item6);
                         }
@@ -223,16 +214,14 @@ namespace FENGINE
 
         internal Tuple<int, int> GetNumPads(CFEngineObject[] pads)
         {
-            CFEngineObject[] array = pads;
             // The pads are folded into a pair of counts that starts at (0, 0). With no pads the
             // result stays (0, 0).
-            return ArrayModule.Fold<CFEngineObject, Tuple<int, int>>(FootprintHelpers.PadCounterFactory.Instance, new Tuple<int, int>(0, 0), array);
+            return ArrayModule.Fold<CFEngineObject, Tuple<int, int>>(FootprintHelpers.PadCounterFactory.Instance, new Tuple<int, int>(0, 0), pads);
         }
 
         internal bool IsSMD(CFEngineObject[] pads)
         {
-            CFEngineFootprintPCB cfEngineFootprintPCB = this;
-            Tuple<int, int> numPads = cfEngineFootprintPCB.GetNumPads(pads);
+            Tuple<int, int> numPads = GetNumPads(pads);
             int item = numPads.Item1;
             int item2 = numPads.Item2;
             // The footprint counts as surface-mount only when the first count is strictly larger
@@ -272,16 +261,12 @@ namespace FENGINE
         internal bool IsSimmetric(bool is_cols, FSharpList<FSharpList<CFEngineObject>> rows)
         {
             FSharpFunc<CFEngineObject, Tuple<double, double>> get_center = new FootprintHelpers.XYSelector(is_cols);
-            FSharpList<FSharpList<CFEngineObject>> fSharpList = rows;
-            FSharpList<FSharpList<CFEngineObject>> x = FSharpList<FSharpList<CFEngineObject>>.Empty;
-            if (fSharpList.Equals(x, LanguagePrimitives.GenericEqualityComparer))
+            if (rows.Equals(FSharpList<FSharpList<CFEngineObject>>.Empty, LanguagePrimitives.GenericEqualityComparer))
             {
                 return false;
             }
             FSharpList<CFEngineObject> fSharpList2 = rows[0];
-            FSharpList<CFEngineObject> fSharpList3 = fSharpList2;
-            FSharpList<CFEngineObject> y = FSharpList<CFEngineObject>.Empty;
-            if (fSharpList3.Equals(y, LanguagePrimitives.GenericEqualityComparer))
+            if (fSharpList2.Equals(FSharpList<CFEngineObject>.Empty, LanguagePrimitives.GenericEqualityComparer))
             {
                 return false;
             }
@@ -289,12 +274,8 @@ namespace FENGINE
             // row, on the axis picked by is_cols. For example, pads at 0 and 10 give 5. Every row
             // is then checked against that midpoint.
             int num = ListModule.Length(fSharpList2) - 1;
-            Tuple<double, double> tuple = get_center.Invoke(fSharpList2[0]);
-            double item2 = tuple.Item2;
-            double item = tuple.Item1;
-            Tuple<double, double> tuple2 = get_center.Invoke(fSharpList2[num]);
-            double item3 = tuple2.Item2;
-            double item4 = tuple2.Item1;
+            double item = get_center.Invoke(fSharpList2[0]).Item1;
+            double item4 = get_center.Invoke(fSharpList2[num]).Item1;
             double avg = (item + item4) / 2.0;
             FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> check_symmetricity = new FootprintHelpers.RowsCenterSymmetry(get_center, avg);
             return check_symmetricity.Invoke(rows);

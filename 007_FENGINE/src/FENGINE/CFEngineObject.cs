@@ -155,8 +155,7 @@ namespace FENGINE
     /// </summary>
     public void CalcBoundRect()
     {
-      CFEngineObject co = this;
-      m_TempBoundRect = FSharpOption<FRECTD>.Some(co.GetBoundRect);
+      m_TempBoundRect = FSharpOption<FRECTD>.Some(GetBoundRect);
     }
 
     public string GetName
@@ -175,10 +174,9 @@ namespace FENGINE
     {
       get
       {
-        CFEngineObject o = this;
         // Upper-cases and trims the name so names that differ only in case or surrounding spaces
         // compare equal. Throws if the native name is null.
-        return o.GetName.ToUpper().Trim();
+        return GetName.ToUpper().Trim();
       }
     }
 
@@ -190,8 +188,7 @@ namespace FENGINE
         var res = m_TempBoundRect;
         if (res == null)
           throw new Exception("Temp bound rect was not assigned");
-        FRECTD r = res.Value;
-        return r;
+        return res.Value;
       }
     }
 
@@ -220,7 +217,7 @@ namespace FENGINE
         CFEngineNet net = del(pnthis,m_GetNetFunc);
         // A null net from native code becomes None, which FSharpOption represents as null.
         if (net == null)
-          return (FSharpOption <CFEngineNet>)null;
+          return null;
         return FSharpOption <CFEngineNet>.Some(net);
        }
     }
@@ -247,7 +244,7 @@ namespace FENGINE
         // A missing layer is returned as None rather than as a null Some.
         if (layer != null)
           return FSharpOption <CFEngineLayer>.Some(layer);
-        return (FSharpOption <CFEngineLayer>)null;
+        return null;
        }
     }
 
@@ -259,18 +256,17 @@ namespace FENGINE
     /// </summary>
     public bool IsSmallObjectFarOutOfBoard(IntPtr rectOutlinePtr)
     {
-      CFEngineObject em = this;
-      FRECTD bounding = em.GetBoundRect;
+      FRECTD bounding = GetBoundRect;
       FRECTD outline_bounding = new FRECTD(rectOutlinePtr);
-      double max_object_outline_size = (double)FGLOBAL.inch.to_native(0.1);
-      double max_object_outline_size_huge = (double)FGLOBAL.inch.to_native(0.5);
+      double max_object_outline_size = FGLOBAL.inch.to_native(0.1);
+      double max_object_outline_size_huge = FGLOBAL.inch.to_native(0.5);
       double space;
       // Objects under 0.1 inch get the larger of 10 inches or twice the outline's largest
       // dimension. For example, an 8 inch outline gives 16 inches and a 3 inch outline gives 10
       // inches.
       if (bounding.maxdim < max_object_outline_size)
       {
-        double min_space = (double)FGLOBAL.inch.to_native(10.0);
+        double min_space = FGLOBAL.inch.to_native(10.0);
         double otl_based_space = outline_bounding.maxdim * 2.0;
         // Picks the larger of the two values, so the 10 inch minimum always applies to tiny
         // objects.
@@ -278,16 +274,16 @@ namespace FENGINE
       }
       else if (bounding.maxdim < max_object_outline_size_huge)
       {
-        space = (double)FGLOBAL.inch.to_native(20.0);
+        space = FGLOBAL.inch.to_native(20.0);
       }
       else
       {
-        space = (double)FGLOBAL.inch.to_native(50.0);
+        space = FGLOBAL.inch.to_native(50.0);
       }
       FSharpList <Tuple <double,double>> points = outline_bounding.points;
       // The fold starts from true and passes every outline point through a filter built from this
       // object's bounds and the chosen space. The answer is whatever remains after the last point.
-      return ListModule.Fold<Tuple<double,double>, bool>((FSharpFunc<bool, FSharpFunc<Tuple<double,double>, bool>>) new Footprints.DistanceFilters.FarPointFilter(bounding, space), true, points);
+      return ListModule.Fold<Tuple<double,double>, bool>(new Footprints.DistanceFilters.FarPointFilter(bounding, space), true, points);
     }
 
 
@@ -430,7 +426,6 @@ namespace FENGINE
       {
         get
         {
-          CFDesignVerificator t = this;
           return kernelMeasurer;
         }
       }
@@ -497,20 +492,15 @@ namespace FENGINE
         // The end of co_trace that is not common_point is the one checked for a pad.
         CFConnectPoint coConnectPointOther = co_trace.line.GetOtherPoint(common_point);
         FGLOBAL.CFEngineObjectBase connected_pad = coConnectPointOther.GetConnectedPad();
-        object obj1 = connected_pad;
-        object cfEngineObjectBase = null;
         CFEnginePad cFEnginePad;
         FGLOBAL.CFEngineObjectBase hole;
-        object obj2;
-        if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<object>(obj1, cfEngineObjectBase))
+        if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<object>(connected_pad, null))
         {
           // The cast assumes any connected pad is a CFEnginePad; a different type throws
           // InvalidCastException here.
           cFEnginePad = (CFEnginePad)connected_pad;
           hole = cFEnginePad.GetMasterHole;
-          obj2 = hole;
-          object val1 = null;
-          if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<object>(obj2, val1))
+          if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<object>(hole, null))
           {
             double min_hole_diameter_half = cFEnginePad.GetDiameter / 2.0;
             // The limit is inclusive, so a trace exactly half the diameter long still gets the

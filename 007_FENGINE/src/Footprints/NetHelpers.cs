@@ -32,8 +32,7 @@ static class NetHelpers
                 FSharpOption<FENGINE.CFEngineNet> padNet = pad.GetNet;
                 if (padNet != null)
                 {
-                    FSharpOption<FENGINE.CFEngineNet> ln = padNet;
-                    FENGINE.CFEngineNet net = ln.Value;
+                    FENGINE.CFEngineNet net = padNet.Value;
                     net.Inc_usage_counter();
                     if (net.Get_usage_counter == 1)
                     {
@@ -103,8 +102,7 @@ static class NetHelpers
         {
             if (via.IsVia)
             {
-                FENGINE.CFEngineNet[] allNets = Nets;
-                FENGINE.CFEngineNet[] netArray = allNets;
+                FENGINE.CFEngineNet[] netArray = Nets;
                 if (netArray == null)
                 {
                     throw new System.ArgumentNullException("array");
@@ -123,9 +121,7 @@ static class NetHelpers
                                                             (this.AddNetsForObject_predicate,
                                                              FSharpList<FENGINE.CFEngineNet>.Empty,
                                                              via.GetIntersectingObjects);
-                FSharpList<FENGINE.CFEngineNet> decisiveNetsList = collectedNets;
-                FSharpList<FENGINE.CFEngineNet> emptyNets = FSharpList<FENGINE.CFEngineNet>.Empty;
-                if (!decisiveNetsList.Equals(emptyNets, LanguagePrimitives.GenericEqualityComparer))
+                if (!collectedNets.Equals(FSharpList<FENGINE.CFEngineNet>.Empty, LanguagePrimitives.GenericEqualityComparer))
                 {
                     Tuple<FENGINE.CFEngineNet, int> tupled;
                     // Seeded with count 0, so the first net always wins over the seed. For
@@ -135,7 +131,7 @@ static class NetHelpers
                                                                           Tuple<FENGINE.CFEngineNet,
                                                                           int>>(NetHelpers.MaxUsageNetFinder.Instance,
                                                                                 new Tuple<FENGINE.CFEngineNet, int>(collectedNets[0], 0),
-                                                                                decisiveNetsList);
+                                                                                collectedNets);
 
                     FENGINE.CFEngineNet mostUsedNet = tupled.Item1;
                     via.SetNet(mostUsedNet);
