@@ -122,75 +122,75 @@ namespace FENGINE
             {
                 EnsureInitialized();
                 bool isOnTop = IsOnTop;
-                FSharpFunc<CFEngineObject[], double> fSharpFunc = FootprintHelpers.PadDistance.Instance;
-                FSharpFunc<CFEngineObject[], FootprintType> build_footprint_type = new FootprintHelpers.FootprintTypeResolver(this, isOnTop, fSharpFunc);
+                FSharpFunc<CFEngineObject[], double> getPadDistance = FootprintHelpers.PadDistance.Instance;
+                FSharpFunc<CFEngineObject[], FootprintType> build_footprint_type = new FootprintHelpers.FootprintTypeResolver(this, isOnTop, getPadDistance);
                 FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpFunc<int, Tuple<CFEngineObject, CFEngineObject, CFEngineObject, CFEngineObject>>> orientation_mapper = FootprintHelpers.CornerPadsFinder.Instance;
                 FSharpFunc<string, FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpOption<double>>> rc_with_orientation = new FootprintHelpers.FindRotationByName(isOnTop, orientation_mapper);
                 FSharpFunc<string, FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, FSharpOption<double>>> c_with_orientation = FootprintHelpers.RotationByEdge.Instance;
                 CFEngineObject[] pads = GetPads;
-                Tuple<FSharpList<FSharpList<CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>> tuple = BuildPadRowsAndCols(pads);
-                FSharpList<FSharpList<CFEngineObject>> item = tuple.Item1;
-                FSharpList<FSharpList<CFEngineObject>> item2 = tuple.Item2;
-                int num = ListModule.Length(item);
-                int num2 = ListModule.Length(item2);
+                Tuple<FSharpList<FSharpList<CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>> rowsAndCols = BuildPadRowsAndCols(pads);
+                FSharpList<FSharpList<CFEngineObject>> rows = rowsAndCols.Item1;
+                FSharpList<FSharpList<CFEngineObject>> cols = rowsAndCols.Item2;
+                int rowCount = ListModule.Length(rows);
+                int colCount = ListModule.Length(cols);
                 // Rows and columns are ordered so the first value is always the smaller count. For
                 // example, 2 rows and 8 columns gives (2, 8), and so does 8 rows and 2 columns.
-                Tuple<int, int> tuple2 = ((num <= num2) ? new Tuple<int, int>(num, num2) : new Tuple<int, int>(num2, num));
-                int item3 = tuple2.Item1;
-                int item4 = tuple2.Item2;
+                Tuple<int, int> lineCounts = ((rowCount <= colCount) ? new Tuple<int, int>(rowCount, colCount) : new Tuple<int, int>(colCount, rowCount));
+                int minLines = lineCounts.Item1;
+                int maxLines = lineCounts.Item2;
                 // Type and orientation are guessed only when the rows and the columns are both
                 // symmetric. Any other footprint falls through to the empty result at the end.
-                bool flag = IsSimmetricRows.Invoke(item) && IsSimmetricCols.Invoke(item2);
-                FSharpTypeFunc thro = FootprintHelpers.EmptyFootprintTuple.Instance;
-                if (flag)
+                bool bothSymmetric = IsSimmetricRows.Invoke(rows) && IsSimmetricCols.Invoke(cols);
+                FSharpTypeFunc emptyResult = FootprintHelpers.EmptyFootprintTuple.Instance;
+                if (bothSymmetric)
                 {
                     bool isSMD = IsSMD(pads);
                     // Two or more lines on the shorter side make it an IC or a DIP. The rotation
                     // is taken from where the pad named "1" sits in the rows.
-                    if (item3 > 1)
+                    if (minLines > 1)
                     {
-                        FSharpOption<double> Item5 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(rc_with_orientation, "1", item);
+                        FSharpOption<double> rotation = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(rc_with_orientation, "1", rows);
                         // An equal number of rows and columns makes it an IC, otherwise it is a
                         // DIP. Both take the line count, so a 4 by 4 grid gives 4.
-                        if (item3 == item4)
+                        if (minLines == maxLines)
                         {
-                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewIC(item3, isOnTop, isSMD), Item5);
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewIC(minLines, isOnTop, isSMD), rotation);
                         }
-                        return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewDIP(item3, isOnTop, isSMD), Item5);
+                        return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewDIP(minLines, isOnTop, isSMD), rotation);
                     }
                     // A single line of pads is tested by pad name in a fixed order: "A" means a
                     // diode, "E" a transistor and "+" an electrolytic capacitor. The first name
                     // that gives a rotation wins, so a footprint with both "A" and "E" becomes a
                     // diode.
-                    if (item3 == 1)
+                    if (minLines == 1)
                     {
-                        FSharpOption<double> fSharpOption = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "A", item);
-                        FSharpOption<double> fSharpOption2 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "E", item);
-                        FSharpOption<double> item6 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "+", item);
+                        FSharpOption<double> diodeRotation = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "A", rows);
+                        FSharpOption<double> transistorRotation = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "E", rows);
+                        FSharpOption<double> ecapRotation = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "+", rows);
                         // The pad distance is cast to int, so the fraction is dropped. For
                         // example, 2.54 becomes 2.
-                        int item7 = (int)fSharpFunc.Invoke(pads);
-                        if (fSharpOption != null)
+                        int padDistance = (int)getPadDistance.Invoke(pads);
+                        if (diodeRotation != null)
                         {
-                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewDIODE(item7, isOnTop, isSMD), fSharpOption);
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewDIODE(padDistance, isOnTop, isSMD), diodeRotation);
                         }
-                        if (fSharpOption2 != null)
+                        if (transistorRotation != null)
                         {
-                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewTRANSISTOR(item7, isOnTop, isSMD), fSharpOption2);
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewTRANSISTOR(padDistance, isOnTop, isSMD), transistorRotation);
                         }
-                        if (item6 != null)
+                        if (ecapRotation != null)
                         {
-                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewECAP(item7, isOnTop, isSMD), item6);
+                            return new Tuple<FootprintType, FSharpOption<double>>(FootprintType.NewECAP(padDistance, isOnTop, isSMD), ecapRotation);
                         }
                         // If none of those names gives a rotation, the type comes from the pads
                         // themselves and the rotation from pad "1".
-                        FSharpOption<double> Item6 = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "1", item);
-                        return new Tuple<FootprintType, FSharpOption<double>>(build_footprint_type.Invoke(pads), Item6);
+                        FSharpOption<double> pin1Rotation = FSharpFunc<string, FSharpList<FSharpList<CFEngineObject>>>.InvokeFast<FSharpOption<double>>(c_with_orientation, "1", rows);
+                        return new Tuple<FootprintType, FSharpOption<double>>(build_footprint_type.Invoke(pads), pin1Rotation);
                     }
                     // A shorter side of zero, meaning no rows, gives the empty footprint tuple.
-                    return (Tuple<FootprintType, FSharpOption<double>>)thro.Specialize<double>();
+                    return (Tuple<FootprintType, FSharpOption<double>>)emptyResult.Specialize<double>();
                 }
-                return (Tuple<FootprintType, FSharpOption<double>>)thro.Specialize<double>();
+                return (Tuple<FootprintType, FSharpOption<double>>)emptyResult.Specialize<double>();
             }
         }
 
@@ -222,11 +222,11 @@ namespace FENGINE
         internal bool IsSMD(CFEngineObject[] pads)
         {
             Tuple<int, int> numPads = GetNumPads(pads);
-            int item = numPads.Item1;
-            int item2 = numPads.Item2;
+            int smtCount = numPads.Item1;
+            int pthCount = numPads.Item2;
             // The footprint counts as surface-mount only when the first count is strictly larger
             // than the second. A tie, including no pads at all, is treated as not surface-mount.
-            return item > item2;
+            return smtCount > pthCount;
         }
 
         internal Tuple<FSharpList<FSharpList<CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>> BuildPadRowsAndCols(CFEngineObject[] pads)
@@ -235,21 +235,21 @@ namespace FENGINE
             FSharpTypeFunc grouper = FootprintHelpers.PointRowFactory.Instance;
             // Each entry pairs the pad's x and y with the pad, so sorting and grouping work on
             // positions while the groups keep the pads.
-            FSharpList<Tuple<double, double, CFEngineObject>> p0 = ListModule.OfArray(ArrayModule.Map(FootprintHelpers.PadPositionSelector.Instance, pads));
+            FSharpList<Tuple<double, double, CFEngineObject>> padPoints = ListModule.OfArray(ArrayModule.Map(FootprintHelpers.PadPositionSelector.Instance, pads));
 
             var compare_rows = (FSharpFunc<Tuple<double, double, CFEngineObject>, FSharpFunc<Tuple<double, double, CFEngineObject>, int>>)
                 ((FSharpTypeFunc)comparer.Specialize<CFEngineObject>()).Specialize<CFEngineObject>();
-            var sorted_rows = ListModule.SortWith(compare_rows, p0);
+            var sorted_rows = ListModule.SortWith(compare_rows, padPoints);
             var group_rows = (FSharpFunc<FSharpList<Tuple<double, double, CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>>)
                 ((FSharpTypeFunc)grouper.Specialize<double>()).Specialize<CFEngineObject>();
             var rows = group_rows.Invoke(sorted_rows);
 
             // Columns reuse the same comparer and grouper as rows, with x and y swapped before
             // sorting.
-            var p1 = ListModule.Map(FootprintHelpers.SwapXYFunc.Instance, p0);
+            var swappedPoints = ListModule.Map(FootprintHelpers.SwapXYFunc.Instance, padPoints);
             var compare_cols = (FSharpFunc<Tuple<double, double, CFEngineObject>, FSharpFunc<Tuple<double, double, CFEngineObject>, int>>)
                 ((FSharpTypeFunc)comparer.Specialize<CFEngineObject>()).Specialize<CFEngineObject>();
-            var sorted_cols = ListModule.SortWith(compare_cols, p1);
+            var sorted_cols = ListModule.SortWith(compare_cols, swappedPoints);
             var group_cols = (FSharpFunc<FSharpList<Tuple<double, double, CFEngineObject>>, FSharpList<FSharpList<CFEngineObject>>>)
                 ((FSharpTypeFunc)grouper.Specialize<double>()).Specialize<CFEngineObject>();
             var cols = group_cols.Invoke(sorted_cols);
@@ -265,18 +265,18 @@ namespace FENGINE
             {
                 return false;
             }
-            FSharpList<CFEngineObject> fSharpList2 = rows[0];
-            if (fSharpList2.Equals(FSharpList<CFEngineObject>.Empty, LanguagePrimitives.GenericEqualityComparer))
+            FSharpList<CFEngineObject> firstRow = rows[0];
+            if (firstRow.Equals(FSharpList<CFEngineObject>.Empty, LanguagePrimitives.GenericEqualityComparer))
             {
                 return false;
             }
             // The reference center is the midpoint between the first and last pad of the first
             // row, on the axis picked by is_cols. For example, pads at 0 and 10 give 5. Every row
             // is then checked against that midpoint.
-            int num = ListModule.Length(fSharpList2) - 1;
-            double item = get_center.Invoke(fSharpList2[0]).Item1;
-            double item4 = get_center.Invoke(fSharpList2[num]).Item1;
-            double avg = (item + item4) / 2.0;
+            int last = ListModule.Length(firstRow) - 1;
+            double firstCoord = get_center.Invoke(firstRow[0]).Item1;
+            double lastCoord = get_center.Invoke(firstRow[last]).Item1;
+            double avg = (firstCoord + lastCoord) / 2.0;
             FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> check_symmetricity = new FootprintHelpers.RowsCenterSymmetry(get_center, avg);
             return check_symmetricity.Invoke(rows);
         }

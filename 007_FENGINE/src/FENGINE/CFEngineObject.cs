@@ -72,10 +72,10 @@ namespace FENGINE
         if (res != null)
         {
           IntPtr ptype = res.Value;
-          int[] res2 = new int[] { 0 };
+          int[] type = new int[] { 0 };
           // Copies a single int from the pointer given to SetType.
-          System.Runtime.InteropServices.Marshal.Copy(ptype, res2, 0, 1);
-          return res2[0];
+          System.Runtime.InteropServices.Marshal.Copy(ptype, type, 0, 1);
+          return type[0];
         }
         // Thrown whenever SetType has not been called before reading the type.
         throw new Exception("Object type pointer not set");
@@ -492,20 +492,20 @@ namespace FENGINE
         // The end of co_trace that is not common_point is the one checked for a pad.
         CFConnectPoint coConnectPointOther = co_trace.line.GetOtherPoint(common_point);
         FGLOBAL.CFEngineObjectBase connected_pad = coConnectPointOther.GetConnectedPad();
-        CFEnginePad cFEnginePad;
+        CFEnginePad pad;
         FGLOBAL.CFEngineObjectBase hole;
         if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<object>(connected_pad, null))
         {
           // The cast assumes any connected pad is a CFEnginePad; a different type throws
           // InvalidCastException here.
-          cFEnginePad = (CFEnginePad)connected_pad;
-          hole = cFEnginePad.GetMasterHole;
+          pad = (CFEnginePad)connected_pad;
+          hole = pad.GetMasterHole;
           if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<object>(hole, null))
           {
-            double min_hole_diameter_half = cFEnginePad.GetDiameter / 2.0;
+            double half_pad_diameter = pad.GetDiameter / 2.0;
             // The limit is inclusive, so a trace exactly half the diameter long still gets the
             // hole.
-            if (co_trace.line.length <= min_hole_diameter_half)
+            if (co_trace.line.length <= half_pad_diameter)
               return hole.nthis;
             return nullptr;
           }

@@ -61,9 +61,9 @@ internal sealed class CircleTraceCounter : OptimizedClosures.FSharpFunc<Tuple<in
     internal CircleTraceCounter() {
     }
 
-    public override Tuple<int, int> Invoke(Tuple<int, int> tupledArg, CFEngineObject obj) {
-        int circles = tupledArg.Item1;
-        int traces = tupledArg.Item2;
+    public override Tuple<int, int> Invoke(Tuple<int, int> counts, CFEngineObject obj) {
+        int circles = counts.Item1;
+        int traces = counts.Item2;
         if (obj.IsCircle) {
             return new Tuple<int, int>(circles + 1, traces);
         }
@@ -84,7 +84,7 @@ internal sealed partial class HasSilkPair : FSharpFunc<Unit, bool> {
         this.@this = @this;
     }
 
-    public override bool Invoke(Unit unitVar0) {
+    public override bool Invoke(Unit unit) {
         FSharpFunc<Tuple<int, int>, FSharpFunc<CFEngineObject, Tuple<int, int>>> counter = CircleTraceCounter.Instance;
         CFEngineObject[] silk = this.@this.GetSilkObjects;
         Tuple<int, int> counts = ArrayModule.Fold<CFEngineObject, Tuple<int, int>>(counter, new Tuple<int, int>(0, 0), silk);
@@ -174,9 +174,9 @@ internal sealed class PadNameMatcher : OptimizedClosures.FSharpFunc<FSharpOption
         this.pad_name = pad_name;
     }
 
-    public override FSharpOption<double> Invoke(FSharpOption<double> result, Tuple<string, double> tupledArg) {
-        string name = tupledArg.Item1;
-        double rotation = tupledArg.Item2;
+    public override FSharpOption<double> Invoke(FSharpOption<double> result, Tuple<string, double> candidate) {
+        string name = candidate.Item1;
+        double rotation = candidate.Item2;
         if (string.Equals(pad_name.ToUpper(), name.ToUpper())) {
             return FSharpOption<double>.Some(rotation);
         }
@@ -335,8 +335,8 @@ internal sealed class PadCounterFactory : FSharpFunc<Tuple<int, int>, FSharpFunc
     internal PadCounterFactory() {
     }
 
-    public override FSharpFunc<CFEngineObject, Tuple<int, int>> Invoke(Tuple<int, int> tupledArg) {
-        return new PadCounter(tupledArg.Item1, tupledArg.Item2);
+    public override FSharpFunc<CFEngineObject, Tuple<int, int>> Invoke(Tuple<int, int> counts) {
+        return new PadCounter(counts.Item1, counts.Item2);
     }
 
     internal static readonly PadCounterFactory Instance = new PadCounterFactory();
@@ -377,9 +377,9 @@ internal sealed class PointOrderComparer<T1, T2> : OptimizedClosures.FSharpFunc<
         Specializer = specializer;
     }
 
-    public override int Invoke(Tuple<double, double, T1> tupledArg, Tuple<double, double, T2> other) {
-        double x1 = tupledArg.Item1;
-        double y1 = tupledArg.Item2;
+    public override int Invoke(Tuple<double, double, T1> point, Tuple<double, double, T2> other) {
+        double x1 = point.Item1;
+        double y1 = point.Item2;
         double x2 = other.Item1;
         double y2 = other.Item2;
         // Orders points by y first, then x, each compared within coordinate tolerance; the third
@@ -436,12 +436,12 @@ internal sealed class RowGrouper<TItem, TKey> : FSharpFunc<Tuple<FSharpList<TIte
         Specializer = specializer;
     }
 
-    public override FSharpList<FSharpList<TItem>> Invoke(Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double> tupledArg) {
+    public override FSharpList<FSharpList<TItem>> Invoke(Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double> state) {
         while (true) {
-            FSharpList<TItem> row = tupledArg.Item1;
-            FSharpList<FSharpList<TItem>> rows = tupledArg.Item2;
-            FSharpList<Tuple<TKey, double, TItem>> rest = tupledArg.Item3;
-            double current = tupledArg.Item4;
+            FSharpList<TItem> row = state.Item1;
+            FSharpList<FSharpList<TItem>> rows = state.Item2;
+            FSharpList<Tuple<TKey, double, TItem>> rest = state.Item3;
+            double current = state.Item4;
             // The open row is always pushed at the end, so an empty input list gives one empty row
             // rather than no rows.
             if (rest.IsEmpty) {
@@ -456,7 +456,7 @@ internal sealed class RowGrouper<TItem, TKey> : FSharpFunc<Tuple<FSharpList<TIte
             if (FGLOBAL.NumUtils.IsCoorEqual(current, coor)) {
                 // Items are consed onto the front, so each finished row is reversed relative to
                 // the input order, and the rows come out reversed as well.
-                tupledArg = new Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>(FSharpList<TItem>.Cons(item, row), rows, ListModule.Tail<Tuple<TKey, double, TItem>>(rest), coor);
+                state = new Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>(FSharpList<TItem>.Cons(item, row), rows, ListModule.Tail<Tuple<TKey, double, TItem>>(rest), coor);
             } else {
                 FSharpList<FSharpList<TItem>> closedRows;
                 // An empty row only occurs when nothing has been collected yet, for example when
@@ -468,7 +468,7 @@ internal sealed class RowGrouper<TItem, TKey> : FSharpFunc<Tuple<FSharpList<TIte
                 }
                 // The item is not consumed here; the next pass sees it again with the new
                 // coordinate and starts a fresh row with it.
-                tupledArg = new Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>(FSharpList<TItem>.Empty, closedRows, rest, coor);
+                state = new Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>(FSharpList<TItem>.Empty, closedRows, rest, coor);
             }
         }
     }
@@ -541,8 +541,8 @@ internal sealed class SwapXYFunc : FSharpFunc<Tuple<double, double, CFEngineObje
     internal SwapXYFunc() {
     }
 
-    public override Tuple<double, double, CFEngineObject> Invoke(Tuple<double, double, CFEngineObject> tupledArg) {
-        return new Tuple<double, double, CFEngineObject>(tupledArg.Item2, tupledArg.Item1, tupledArg.Item3);
+    public override Tuple<double, double, CFEngineObject> Invoke(Tuple<double, double, CFEngineObject> point) {
+        return new Tuple<double, double, CFEngineObject>(point.Item2, point.Item1, point.Item3);
     }
 
     internal static readonly SwapXYFunc Instance = new SwapXYFunc();

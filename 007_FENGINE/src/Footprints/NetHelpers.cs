@@ -60,19 +60,19 @@ static class NetHelpers
         }
 
 
-        public override Tuple<FENGINE.CFEngineNet, int> Invoke(Tuple<FENGINE.CFEngineNet, int> tupledArg, FENGINE.CFEngineNet net)
+        public override Tuple<FENGINE.CFEngineNet, int> Invoke(Tuple<FENGINE.CFEngineNet, int> best, FENGINE.CFEngineNet net)
         {
-            FENGINE.CFEngineNet h = tupledArg.Item1;
-            int h2 = tupledArg.Item2;
+            FENGINE.CFEngineNet bestNet = best.Item1;
+            int bestCount = best.Item2;
             // Strict comparison, so on a tie the net earlier in the list, the most recently
             // first-seen one, is kept.
-            if (net.Get_usage_counter > h2)
+            if (net.Get_usage_counter > bestCount)
             {
                 return new Tuple<FENGINE.CFEngineNet, int>(net, net.Get_usage_counter);
             }
             else
             {
-                return new Tuple<FENGINE.CFEngineNet, int>(h, h2);
+                return new Tuple<FENGINE.CFEngineNet, int>(bestNet, bestCount);
             }
         }
 
@@ -123,17 +123,17 @@ static class NetHelpers
                                                              via.GetIntersectingObjects);
                 if (!collectedNets.Equals(FSharpList<FENGINE.CFEngineNet>.Empty, LanguagePrimitives.GenericEqualityComparer))
                 {
-                    Tuple<FENGINE.CFEngineNet, int> tupled;
+                    Tuple<FENGINE.CFEngineNet, int> mostUsed;
                     // Seeded with count 0, so the first net always wins over the seed. For
                     // example, pads on nets X, X, Y give the list [Y, X] with counts 1 and 2, and
                     // X is chosen.
-                    tupled = Microsoft.FSharp.Collections.ListModule.Fold<FENGINE.CFEngineNet,
+                    mostUsed = Microsoft.FSharp.Collections.ListModule.Fold<FENGINE.CFEngineNet,
                                                                           Tuple<FENGINE.CFEngineNet,
                                                                           int>>(NetHelpers.MaxUsageNetFinder.Instance,
                                                                                 new Tuple<FENGINE.CFEngineNet, int>(collectedNets[0], 0),
                                                                                 collectedNets);
 
-                    FENGINE.CFEngineNet mostUsedNet = tupled.Item1;
+                    FENGINE.CFEngineNet mostUsedNet = mostUsed.Item1;
                     via.SetNet(mostUsedNet);
                     return null;
                 }
