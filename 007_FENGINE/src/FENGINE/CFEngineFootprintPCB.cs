@@ -34,8 +34,8 @@ namespace FENGINE
 
         public CFEngineFootprintPCB(IntPtr nthis, IntPtr stub, FKERNEL.CFKernelObject kernel) : base(nthis, stub, kernel)
         {
-            IsSimmetricRows = new FootprintHelpers.SymmetryPredicate(this, false);
-            IsSimmetricCols = new FootprintHelpers.SymmetryPredicateCopy(this, true);
+            IsSimmetricRows = new FootprintHelpers.RowSymmetryPredicate(this, false);
+            IsSimmetricCols = new FootprintHelpers.ColumnSymmetryPredicate(this, true);
             InitState = 1;
         }
 

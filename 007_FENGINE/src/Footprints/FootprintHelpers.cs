@@ -9,11 +9,11 @@ namespace Footprints {
 static partial class FootprintHelpers {
 
 [Serializable]
-internal sealed class SymmetryPredicate : FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> {
+internal sealed class RowSymmetryPredicate : FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> {
     public CFEngineFootprintPCB Footprint;
     public bool is_cols;
 
-    internal SymmetryPredicate(CFEngineFootprintPCB footprint, bool is_cols) {
+    internal RowSymmetryPredicate(CFEngineFootprintPCB footprint, bool is_cols) {
         Footprint = footprint;
         this.is_cols = is_cols;
     }
@@ -24,11 +24,11 @@ internal sealed class SymmetryPredicate : FSharpFunc<FSharpList<FSharpList<CFEng
 }
 
 [Serializable]
-internal sealed class SymmetryPredicateCopy : FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> {
+internal sealed class ColumnSymmetryPredicate : FSharpFunc<FSharpList<FSharpList<CFEngineObject>>, bool> {
     public CFEngineFootprintPCB Footprint;
     public bool is_cols;
 
-    internal SymmetryPredicateCopy(CFEngineFootprintPCB footprint, bool is_cols) {
+    internal ColumnSymmetryPredicate(CFEngineFootprintPCB footprint, bool is_cols) {
         Footprint = footprint;
         this.is_cols = is_cols;
     }
@@ -78,15 +78,15 @@ internal sealed class CircleTraceCounter : OptimizedClosures.FSharpFunc<Tuple<in
 
 [Serializable]
 internal sealed partial class HasSilkPair : FSharpFunc<Unit, bool> {
-    public CFEngineFootprintPCB @this;
+    public CFEngineFootprintPCB Footprint;
 
-    internal HasSilkPair(CFEngineFootprintPCB @this) {
-        this.@this = @this;
+    internal HasSilkPair(CFEngineFootprintPCB footprint) {
+        this.Footprint = footprint;
     }
 
     public override bool Invoke(Unit unit) {
         FSharpFunc<Tuple<int, int>, FSharpFunc<CFEngineObject, Tuple<int, int>>> counter = CircleTraceCounter.Instance;
-        CFEngineObject[] silk = this.@this.GetSilkObjects;
+        CFEngineObject[] silk = this.Footprint.GetSilkObjects;
         Tuple<int, int> counts = ArrayModule.Fold<CFEngineObject, Tuple<int, int>>(counter, new Tuple<int, int>(0, 0), silk);
         int traces = counts.Item2;
         int circles = counts.Item1;
@@ -100,21 +100,21 @@ internal sealed partial class HasSilkPair : FSharpFunc<Unit, bool> {
 
 [Serializable]
 internal sealed class FootprintTypeResolver : FSharpFunc<CFEngineObject[], FootprintType> {
-    public CFEngineFootprintPCB @this;
+    public CFEngineFootprintPCB Footprint;
     public bool is_top;
     public FSharpFunc<CFEngineObject[], double> GetDistanceBetweenPads;
 
-    internal FootprintTypeResolver(CFEngineFootprintPCB @this, bool is_top, FSharpFunc<CFEngineObject[], double> GetDistanceBetweenPads) {
-        this.@this = @this;
+    internal FootprintTypeResolver(CFEngineFootprintPCB footprint, bool is_top, FSharpFunc<CFEngineObject[], double> GetDistanceBetweenPads) {
+        this.Footprint = footprint;
         this.is_top = is_top;
         this.GetDistanceBetweenPads = GetDistanceBetweenPads;
     }
 
     public override FootprintType Invoke(CFEngineObject[] pads) {
-        FSharpFunc<Unit, bool> hasSilkPair = new HasSilkPair(this.@this);
+        FSharpFunc<Unit, bool> hasSilkPair = new HasSilkPair(this.Footprint);
         // The non-digits before the first digit are the prefix: "D12" gives "D" and "LED1" gives
         // "LED".
-        Match match = Regex.Match(this.@this.GetName, "^(\\D+)\\d+");
+        Match match = Regex.Match(this.Footprint.GetName, "^(\\D+)\\d+");
         string prefix;
         if (match.Success) {
             prefix = match.Groups[1].ToString().ToUpper();
@@ -123,7 +123,7 @@ internal sealed class FootprintTypeResolver : FSharpFunc<CFEngineObject[], Footp
         }
         // The pad distance is truncated towards zero, so 2.54 becomes 2.
         int distance = (int)GetDistanceBetweenPads.Invoke(pads);
-        bool isSmd = this.@this.IsSMD(pads);
+        bool isSmd = this.Footprint.IsSMD(pads);
         string key = prefix.ToUpper();
         if (string.Equals(key, "D") || string.Equals(key, "LED")) {
             return FootprintType.NewDIODE(distance, is_top, isSmd);
@@ -402,22 +402,22 @@ internal sealed class PointOrderComparer<T1, T2> : OptimizedClosures.FSharpFunc<
 }
 
 [Serializable]
-internal sealed class SortFactory : FSharpTypeFunc {
-    internal SortFactory() {
+internal sealed class RowGrouperFactory : FSharpTypeFunc {
+    internal RowGrouperFactory() {
     }
 
     public override object Specialize<T>() {
-        return new SortFactorySpecializer<T>(this);
+        return new RowGrouperSpecializer<T>(this);
     }
 
-    internal static readonly SortFactory Instance = new SortFactory();
+    internal static readonly RowGrouperFactory Instance = new RowGrouperFactory();
 }
 
 [Serializable]
-internal sealed class SortFactorySpecializer<TItem> : FSharpTypeFunc {
-    public SortFactory Factory;
+internal sealed class RowGrouperSpecializer<TItem> : FSharpTypeFunc {
+    public RowGrouperFactory Factory;
 
-    internal SortFactorySpecializer(SortFactory factory) {
+    internal RowGrouperSpecializer(RowGrouperFactory factory) {
         Factory = factory;
     }
 
@@ -428,10 +428,10 @@ internal sealed class SortFactorySpecializer<TItem> : FSharpTypeFunc {
 
 [Serializable]
 internal sealed class RowGrouper<TItem, TKey> : FSharpFunc<Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>, FSharpList<FSharpList<TItem>>> {
-    public SortFactory Factory;
-    public SortFactorySpecializer<TItem> Specializer;
+    public RowGrouperFactory Factory;
+    public RowGrouperSpecializer<TItem> Specializer;
 
-    internal RowGrouper(SortFactory factory, SortFactorySpecializer<TItem> specializer) {
+    internal RowGrouper(RowGrouperFactory factory, RowGrouperSpecializer<TItem> specializer) {
         Factory = factory;
         Specializer = specializer;
     }
@@ -514,11 +514,11 @@ internal sealed class PointRowGrouper<TKey, TItem> : FSharpFunc<FSharpList<Tuple
     /// physical row into several.
     /// </summary>
     public override FSharpList<FSharpList<TItem>> Invoke(FSharpList<Tuple<TKey, double, TItem>> pad_coors) {
-        FSharpTypeFunc sortFactory = SortFactory.Instance;
+        FSharpTypeFunc rowGrouperFactory = RowGrouperFactory.Instance;
         // The running coordinate starts at 0, so pads lying on coordinate 0 fall into the first
         // row without a row break.
         Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double> start = new Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>(FSharpList<TItem>.Empty, FSharpList<FSharpList<TItem>>.Empty, pad_coors, 0d);
-        FSharpFunc<Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>, FSharpList<FSharpList<TItem>>> grouper = (FSharpFunc<Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>, FSharpList<FSharpList<TItem>>>)((FSharpTypeFunc)sortFactory.Specialize<TItem>()).Specialize<TKey>();
+        FSharpFunc<Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>, FSharpList<FSharpList<TItem>>> grouper = (FSharpFunc<Tuple<FSharpList<TItem>, FSharpList<FSharpList<TItem>>, FSharpList<Tuple<TKey, double, TItem>>, double>, FSharpList<FSharpList<TItem>>>)((FSharpTypeFunc)rowGrouperFactory.Specialize<TItem>()).Specialize<TKey>();
         return grouper.Invoke(start);
     }
 }

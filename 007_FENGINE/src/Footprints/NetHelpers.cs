@@ -86,13 +86,13 @@ static class NetHelpers
     {
         public FENGINE.CFEngineNet[] Nets = default;
 
-        public FSharpFunc<FSharpList<FENGINE.CFEngineNet>, FSharpFunc<FGLOBAL.CFEngineObjectBase, FSharpList<FENGINE.CFEngineNet>>> AddNetsForObject_predicate = default;
+        public FSharpFunc<FSharpList<FENGINE.CFEngineNet>, FSharpFunc<FGLOBAL.CFEngineObjectBase, FSharpList<FENGINE.CFEngineNet>>> CollectNets = default;
 
         [System.Diagnostics.DebuggerNonUserCode]
-        internal ViaNetAssigner(FENGINE.CFEngineNet[] Nets, FSharpFunc<FSharpList<FENGINE.CFEngineNet>, FSharpFunc<FGLOBAL.CFEngineObjectBase, FSharpList<FENGINE.CFEngineNet>>> AddNetsForObject_predicate)
+        internal ViaNetAssigner(FENGINE.CFEngineNet[] Nets, FSharpFunc<FSharpList<FENGINE.CFEngineNet>, FSharpFunc<FGLOBAL.CFEngineObjectBase, FSharpList<FENGINE.CFEngineNet>>> CollectNets)
         {
             this.Nets = Nets;
-            this.AddNetsForObject_predicate = AddNetsForObject_predicate;
+            this.CollectNets = CollectNets;
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ static class NetHelpers
                 }
 
                 FSharpList<FENGINE.CFEngineNet> collectedNets = Microsoft.FSharp.Collections.ArrayModule.Fold<FGLOBAL.CFEngineObjectBase, FSharpList<FENGINE.CFEngineNet>>
-                                                            (this.AddNetsForObject_predicate,
+                                                            (this.CollectNets,
                                                              FSharpList<FENGINE.CFEngineNet>.Empty,
                                                              via.GetIntersectingObjects);
                 if (!collectedNets.Equals(FSharpList<FENGINE.CFEngineNet>.Empty, LanguagePrimitives.GenericEqualityComparer))
