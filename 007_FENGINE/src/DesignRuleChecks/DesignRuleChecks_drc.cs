@@ -132,7 +132,7 @@ namespace DesignRuleChecks {
               exn = e is System.Runtime.CompilerServices.RuntimeWrappedException ? (Exception)((System.Runtime.CompilerServices.RuntimeWrappedException)e).WrappedException : e;
             } // catch end
           } // while end
-          if (((object)exn) != (null)) {
+          if (exn != null) {
             throw exn;
           } // if end
         }
@@ -464,7 +464,7 @@ namespace DesignRuleChecks {
             exn = e is System.Runtime.CompilerServices.RuntimeWrappedException ? (Exception)((System.Runtime.CompilerServices.RuntimeWrappedException)e).WrappedException : e;
           } // catch end
         } // while end
-        if (((object)exn) != (null)) {
+        if (exn != null) {
           throw exn;
         } // if end
       }
@@ -571,7 +571,7 @@ namespace DesignRuleChecks {
             exn = e is System.Runtime.CompilerServices.RuntimeWrappedException ? (Exception)((System.Runtime.CompilerServices.RuntimeWrappedException)e).WrappedException : e;
           } // catch end
         } // while end
-        if (((object)exn) != (null)) {
+        if (exn != null) {
           throw exn;
         } // if end
       }

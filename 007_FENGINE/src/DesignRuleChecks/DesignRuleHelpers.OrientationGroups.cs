@@ -327,8 +327,8 @@ namespace DesignRuleChecks
                     FootprintType headType = head.Item1;
                     // The walk starts with FootprintType.NONE, which accepts any head, so the
                     // first triple opens a run.
-                    bool sameType = headType.Equals((object)currentType, LanguagePrimitives.GenericEqualityComparer)
-                        || currentType.Equals((object)FootprintType.NONE, LanguagePrimitives.GenericEqualityComparer);
+                    bool sameType = headType.Equals(currentType, LanguagePrimitives.GenericEqualityComparer)
+                        || currentType.Equals(FootprintType.NONE, LanguagePrimitives.GenericEqualityComparer);
                     if (sameType)
                     {
                         tupledArg = new Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TKey>, TItem>>>(headType, result, FSharpList<Tuple<FSharpOption<TKey>, TItem>>.Cons(new Tuple<FSharpOption<TKey>, TItem>(head.Item2, head.Item3), pending));

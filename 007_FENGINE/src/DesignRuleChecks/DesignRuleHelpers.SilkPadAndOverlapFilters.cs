@@ -27,13 +27,13 @@ namespace DesignRuleChecks
       public override FSharpList<Tuple<CFEngineObject, CFEngineObject>> Invoke(CFEngineObject silk_obj)
       {
         IEnumerable<CFEngineObject> silk_copp_objs;
-        IEnumerable<CFEngineObject> source = (IEnumerable<CFEngineObject>) new DesignRuleHelpers.SilkPadCellSequence(this.RuleCheck, silk_obj, null, (IEnumerator<CFEngineObject>) null, 0, (CFEngineObject) null);
+        IEnumerable<CFEngineObject> source = new DesignRuleHelpers.SilkPadCellSequence(this.RuleCheck, silk_obj, null, null, 0, null);
         // Distinct relies on the equality of CFEngineObject. If two separate instances stand for
         // the same board item and are unequal, both remain.
         silk_copp_objs = SeqModule.Distinct<CFEngineObject>(source);
         // The pairs are forced into a list here, so the lazy sequences run right away rather than
         // each time the result is read.
-        return SeqModule.ToList<Tuple<CFEngineObject, CFEngineObject>>((IEnumerable<Tuple<CFEngineObject, CFEngineObject>>) new DesignRuleHelpers.SilkPadOverlapSequence(this.RuleCheck, silk_obj, silk_copp_objs, (IEnumerator<CFEngineObject>) null, 0, (Tuple<CFEngineObject, CFEngineObject>) null));
+        return SeqModule.ToList<Tuple<CFEngineObject, CFEngineObject>>(new DesignRuleHelpers.SilkPadOverlapSequence(this.RuleCheck, silk_obj, silk_copp_objs, null, 0, null));
       }
     }
 
@@ -80,7 +80,7 @@ namespace DesignRuleChecks
         // however often it is called.
         if (this.pc == 4)
         {
-          this.current = (Tuple<CFEngineObject, CFEngineObject>) null;
+          this.current = null;
           return 0;
         }
         if (this.pc != 1)
@@ -91,7 +91,7 @@ namespace DesignRuleChecks
           {
             this.pc = 1;
             LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<Tuple<CFEngineObject, CFEngineObject>>>(this.enum0);
-            this.enum0 = (IEnumerator<Tuple<CFEngineObject, CFEngineObject>>) null;
+            this.enum0 = null;
           }
           else if (this.pc != 3)
           {
@@ -125,21 +125,21 @@ namespace DesignRuleChecks
             // enumerator is ever open.
             this.pc = 1;
             LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<Tuple<CFEngineObject, CFEngineObject>>>(this.enum0);
-            this.enum0 = (IEnumerator<Tuple<CFEngineObject, CFEngineObject>>) null;
+            this.enum0 = null;
           }
         }
         // Reached when the outer enumerator runs out. Both enumerators are released and current is
         // cleared so LastGenerated reports null after the end.
         this.pc = 4;
         LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
-        this.@enum = (IEnumerator<CFEngineObject>) null;
-        this.current = (Tuple<CFEngineObject, CFEngineObject>) null;
+        this.@enum = null;
+        this.current = null;
         return 0;
       }
 
       public override void Close()
       {
-        Exception exception = (Exception) null;
+        Exception exception = null;
         // The loop runs until pc reaches 4. If a Dispose throws, the next pass sees pc already
         // moved on and does not dispose that enumerator again. Only the last exception caught is
         // rethrown, after cleanup is done.
@@ -160,7 +160,7 @@ namespace DesignRuleChecks
               LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
             }
             this.pc = 4;
-            this.current = (Tuple<CFEngineObject, CFEngineObject>) null;
+            this.current = null;
           }
           catch (Exception ex)
           {
@@ -204,7 +204,7 @@ namespace DesignRuleChecks
       {
         // Each new enumerator starts at state 0 with no open enumerators, so the same sequence can
         // be enumerated again and again independently.
-        return (IEnumerator<Tuple<CFEngineObject, CFEngineObject>>) new DesignRuleHelpers.ThickTraceOverlapSequence(this.silk_objects, this.IsThickTrace, this.GetOverlappedCopperPads, (IEnumerator<CFEngineObject>) null, (IEnumerator<Tuple<CFEngineObject, CFEngineObject>>) null, 0, (Tuple<CFEngineObject, CFEngineObject>) null);
+        return new DesignRuleHelpers.ThickTraceOverlapSequence(this.silk_objects, this.IsThickTrace, this.GetOverlappedCopperPads, null, null, 0, null);
       }
     }
 
@@ -237,7 +237,7 @@ namespace DesignRuleChecks
       {
         if (this.pc == 3)
         {
-          this.current = (CFEngineObject) null;
+          this.current = null;
           return 0;
         }
         if (this.pc != 1)
@@ -262,14 +262,14 @@ namespace DesignRuleChecks
         }
         this.pc = 3;
         LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
-        this.@enum = (IEnumerator<CFEngineObject>) null;
-        this.current = (CFEngineObject) null;
+        this.@enum = null;
+        this.current = null;
         return 0;
       }
 
       public override void Close()
       {
-        Exception exception = (Exception) null;
+        Exception exception = null;
         // Only the one array enumerator can be open, so cleanup is a single Dispose. Any exception
         // is rethrown once pc is 3.
         while (this.pc != 3)
@@ -282,7 +282,7 @@ namespace DesignRuleChecks
               LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
             }
             this.pc = 3;
-            this.current = (CFEngineObject) null;
+            this.current = null;
           }
           catch (Exception ex)
           {
@@ -320,7 +320,7 @@ namespace DesignRuleChecks
       [DebuggerNonUserCode]
       public override IEnumerator<CFEngineObject> GetFreshEnumerator()
       {
-        return (IEnumerator<CFEngineObject>) new DesignRuleHelpers.SilkObjectExistsSequence(this.silk_objects, (IEnumerator<CFEngineObject>) null, 0, (CFEngineObject) null);
+        return new DesignRuleHelpers.SilkObjectExistsSequence(this.silk_objects, null, 0, null);
       }
     }
 
@@ -353,7 +353,7 @@ namespace DesignRuleChecks
       {
         if (this.pc == 3)
         {
-          this.current = (CFEngineObject) null;
+          this.current = null;
           return 0;
         }
         if (this.pc != 1)
@@ -377,14 +377,14 @@ namespace DesignRuleChecks
         }
         this.pc = 3;
         LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
-        this.@enum = (IEnumerator<CFEngineObject>) null;
-        this.current = (CFEngineObject) null;
+        this.@enum = null;
+        this.current = null;
         return 0;
       }
 
       public override void Close()
       {
-        Exception exception = (Exception) null;
+        Exception exception = null;
         while (this.pc != 3)
         {
           try
@@ -395,7 +395,7 @@ namespace DesignRuleChecks
               LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
             }
             this.pc = 3;
-            this.current = (CFEngineObject) null;
+            this.current = null;
           }
           catch (Exception ex)
           {
@@ -433,7 +433,7 @@ namespace DesignRuleChecks
       [DebuggerNonUserCode]
       public override IEnumerator<CFEngineObject> GetFreshEnumerator()
       {
-        return (IEnumerator<CFEngineObject>) new DesignRuleHelpers.CopperPadNonViaSequence(this.copper_objects, (IEnumerator<CFEngineObject>) null, 0, (CFEngineObject) null);
+        return new DesignRuleHelpers.CopperPadNonViaSequence(this.copper_objects, null, 0, null);
       }
     }
 
@@ -466,7 +466,7 @@ namespace DesignRuleChecks
       {
         if (this.pc == 3)
         {
-          this.current = (CFEngineObject) null;
+          this.current = null;
           return 0;
         }
         if (this.pc != 1)
@@ -489,14 +489,14 @@ namespace DesignRuleChecks
         }
         this.pc = 3;
         LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
-        this.@enum = (IEnumerator<CFEngineObject>) null;
-        this.current = (CFEngineObject) null;
+        this.@enum = null;
+        this.current = null;
         return 0;
       }
 
       public override void Close()
       {
-        Exception exception = (Exception) null;
+        Exception exception = null;
         while (this.pc != 3)
         {
           try
@@ -507,7 +507,7 @@ namespace DesignRuleChecks
               LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
             }
             this.pc = 3;
-            this.current = (CFEngineObject) null;
+            this.current = null;
           }
           catch (Exception ex)
           {
@@ -545,7 +545,7 @@ namespace DesignRuleChecks
       [DebuggerNonUserCode]
       public override IEnumerator<CFEngineObject> GetFreshEnumerator()
       {
-        return (IEnumerator<CFEngineObject>) new DesignRuleHelpers.CopperTextExistsSequence(this.copper_objects, (IEnumerator<CFEngineObject>) null, 0, (CFEngineObject) null);
+        return new DesignRuleHelpers.CopperTextExistsSequence(this.copper_objects, null, 0, null);
       }
     }
 
@@ -578,7 +578,7 @@ namespace DesignRuleChecks
       {
         if (this.pc == 3)
         {
-          this.current = (CFEngineObject) null;
+          this.current = null;
           return 0;
         }
         if (this.pc != 1)
@@ -603,14 +603,14 @@ namespace DesignRuleChecks
         }
         this.pc = 3;
         LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
-        this.@enum = (IEnumerator<CFEngineObject>) null;
-        this.current = (CFEngineObject) null;
+        this.@enum = null;
+        this.current = null;
         return 0;
       }
 
       public override void Close()
       {
-        Exception exception = (Exception) null;
+        Exception exception = null;
         while (this.pc != 3)
         {
           try
@@ -621,7 +621,7 @@ namespace DesignRuleChecks
               LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
             }
             this.pc = 3;
-            this.current = (CFEngineObject) null;
+            this.current = null;
           }
           catch (Exception ex)
           {
@@ -659,7 +659,7 @@ namespace DesignRuleChecks
       [DebuggerNonUserCode]
       public override IEnumerator<CFEngineObject> GetFreshEnumerator()
       {
-        return (IEnumerator<CFEngineObject>) new DesignRuleHelpers.TextOrTraceExistsSequence(this.copper_objects, (IEnumerator<CFEngineObject>) null, 0, (CFEngineObject) null);
+        return new DesignRuleHelpers.TextOrTraceExistsSequence(this.copper_objects, null, 0, null);
       }
     }
 
@@ -676,7 +676,7 @@ namespace DesignRuleChecks
       public override Unit Invoke(CFEngineObject obj)
       {
         obj.CalcBoundRect();
-        return (Unit) null;
+        return null;
       }
 
       static BoundRectRecalc()
@@ -724,7 +724,7 @@ namespace DesignRuleChecks
       public override Unit Invoke(CFEngineObject obj)
       {
         obj.CalcBoundRect();
-        return (Unit) null;
+        return null;
       }
 
       static BoundRectRecalcCopy()
@@ -787,7 +787,7 @@ namespace DesignRuleChecks
       public override FSharpFunc<int, Unit> Invoke(int value)
       {
         FSharpFunc<int, Unit> inner = this.InnerAction.Invoke(value);
-        return (FSharpFunc<int, Unit>) new DesignRuleHelpers.IntActionWrapper(inner);
+        return new DesignRuleHelpers.IntActionWrapper(inner);
       }
     }
 

@@ -92,7 +92,7 @@ namespace DesignRuleChecks
             this.State = 1;
             break;
         }
-        while (((global::System.Collections.IEnumerator)this.@enum).MoveNext())
+        while (this.@enum.MoveNext())
         {
           global::FENGINE.CFEngineObject obj = this.@enum.Current;
           if (obj.IsTrace)
@@ -234,7 +234,7 @@ namespace DesignRuleChecks
         {
           if (this.State == 1)
           {
-            if (!((global::System.Collections.IEnumerator)this.@enum).MoveNext())
+            if (!this.@enum.MoveNext())
             {
               return this.Finish();
             }
@@ -245,7 +245,7 @@ namespace DesignRuleChecks
             this.enum0 = ((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)this.RuleCheck.m_BoardCells[cell]).GetEnumerator();
             this.State = 2;
           }
-          while (((global::System.Collections.IEnumerator)this.enum0).MoveNext())
+          while (this.enum0.MoveNext())
           {
             global::FENGINE.CFEngineObject candidate = this.enum0.Current;
             // Skips the line itself, so it is never reported as hidden under itself.
@@ -253,8 +253,8 @@ namespace DesignRuleChecks
             {
               // Both objects must be traces. Any other object in a cell makes the unboxing throw
               // InvalidCastException.
-              global::FENGINE.CFEngineTrace candidateTrace = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::FENGINE.CFEngineTrace>((object)candidate);
-              global::FENGINE.CFEngineTrace lineTrace = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::FENGINE.CFEngineTrace>((object)this.line);
+              global::FENGINE.CFEngineTrace candidateTrace = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::FENGINE.CFEngineTrace>(candidate);
+              global::FENGINE.CFEngineTrace lineTrace = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::FENGINE.CFEngineTrace>(this.line);
               // The candidate is passed first and the line second, so a candidate is returned when
               // it lies under line, not the other way round.
               if (this.RuleCheck.IsFirstLineFullyHiddenUnderSecond(candidateTrace, lineTrace))
@@ -369,7 +369,7 @@ namespace DesignRuleChecks
 
       public override global::Microsoft.FSharp.Collections.FSharpList<global::FENGINE.CFEngineObject> Invoke(global::FENGINE.CFEngineObject line)
       {
-        return global::Microsoft.FSharp.Collections.SeqModule.ToList<global::FENGINE.CFEngineObject>((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)new global::DesignRuleChecks.DesignRuleHelpers.HiddenCellLinesSequence(this.Checker, line, null, null, 0, null));
+        return global::Microsoft.FSharp.Collections.SeqModule.ToList<global::FENGINE.CFEngineObject>(new global::DesignRuleChecks.DesignRuleHelpers.HiddenCellLinesSequence(this.Checker, line, null, null, 0, null));
       }
     }
 
@@ -430,14 +430,14 @@ namespace DesignRuleChecks
           // returned before the next line is taken.
           if (this.State != 4)
           {
-            if (!((global::System.Collections.IEnumerator)this.@enum).MoveNext())
+            if (!this.@enum.MoveNext())
             {
               return this.Finish();
             }
             global::FENGINE.CFEngineObject lineObject = this.@enum.Current;
             // Every entry of lines must be a trace. Otherwise the unboxing throws
             // InvalidCastException.
-            global::FENGINE.CFEngineTrace trace = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::FENGINE.CFEngineTrace>((object)lineObject);
+            global::FENGINE.CFEngineTrace trace = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::FENGINE.CFEngineTrace>(lineObject);
             // A zero-length line is reported once and its hidden lines are never looked up. The
             // checker is not asked to compare against a line that has no extent.
             if (global::FGLOBAL.NumUtils.IsZero(trace.line.length))
@@ -452,7 +452,7 @@ namespace DesignRuleChecks
             this.enum0 = ((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)this.GetLinesHiddenUnder.Invoke(lineObject)).GetEnumerator();
             this.State = 3;
           }
-          if (((global::System.Collections.IEnumerator)this.enum0).MoveNext())
+          if (this.enum0.MoveNext())
           {
             this.State = 4;
             this.current = this.enum0.Current;
@@ -582,7 +582,7 @@ namespace DesignRuleChecks
             this.State = 1;
             break;
         }
-        if (((global::System.Collections.IEnumerator)this.@enum).MoveNext())
+        if (this.@enum.MoveNext())
         {
           this.State = 2;
           this.current = this.@enum.Current;
