@@ -26,18 +26,18 @@ namespace DesignRuleChecks {
         public FENGINE.CFEngineObject[] Texts;
         public FSharpFunc<FENGINE.CFEngineObject,FSharpList<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>> GetOverlappedTraces;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public IEnumerator<FENGINE.CFEngineObject> @enum;
+        public IEnumerator<FENGINE.CFEngineObject> textEnum;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>> enum0;
+        public IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>> pairEnum;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public int stateCode;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> current;
-        public OverlappedTraceSequence(FENGINE.CFEngineObject[] Texts, FSharpFunc<FENGINE.CFEngineObject,FSharpList<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>> GetOverlappedTraces, System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject> @enum, System.Collections.Generic.IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>> enum0, int stateCode, Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> current) {
+        public OverlappedTraceSequence(FENGINE.CFEngineObject[] Texts, FSharpFunc<FENGINE.CFEngineObject,FSharpList<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>> GetOverlappedTraces, System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject> textEnum, System.Collections.Generic.IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>> pairEnum, int stateCode, Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> current) {
           this.Texts = Texts;
           this.GetOverlappedTraces = GetOverlappedTraces;
-          this.@enum = @enum;
-          this.enum0 = enum0;
+          this.textEnum = textEnum;
+          this.pairEnum = pairEnum;
           this.stateCode = stateCode;
           this.current = current;
         }
@@ -56,8 +56,8 @@ namespace DesignRuleChecks {
             // text.
             case 2:
               this.stateCode = 1;
-              Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>>(this.enum0);
-              this.enum0 = null;
+              Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>>(this.pairEnum);
+              this.pairEnum = null;
               break;
             case 3:
               break;
@@ -67,7 +67,7 @@ namespace DesignRuleChecks {
             default:
               // State 0 starts the outer walk over Texts. A null Texts throws here on the first
               // step, not when the sequence is built.
-              this.@enum = ((System.Collections.Generic.IEnumerable<FENGINE.CFEngineObject>)this.Texts).GetEnumerator();
+              this.textEnum = ((System.Collections.Generic.IEnumerable<FENGINE.CFEngineObject>)this.Texts).GetEnumerator();
               this.stateCode = 1;
               break;
           }
@@ -75,23 +75,23 @@ namespace DesignRuleChecks {
             // States 2 and 3 drain the current text's pairs before the next text is taken. A text
             // with no overlaps gives an empty enumerator, which is disposed at once.
             if (this.stateCode == 2 || this.stateCode == 3) {
-              if (this.enum0.MoveNext()) {
-                Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> otext = this.enum0.Current;
+              if (this.pairEnum.MoveNext()) {
+                Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> pair = this.pairEnum.Current;
                 // State 3 makes the next call resume inside the same inner enumerator instead of
                 // advancing to the next text.
                 this.stateCode = 3;
-                this.current = otext;
+                this.current = pair;
                 return 1;
               }
               this.stateCode = 1;
-              Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>>(this.enum0);
-              this.enum0 = null;
+              Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>>(this.pairEnum);
+              this.pairEnum = null;
             }
-            if (this.@enum.MoveNext()) {
-              FENGINE.CFEngineObject text_obj = this.@enum.Current;
+            if (this.textEnum.MoveNext()) {
+              FENGINE.CFEngineObject text_obj = this.textEnum.Current;
               // Overlaps for one text are built only when that text is reached, so the finder runs
               // lazily, once per text for each enumeration.
-              this.enum0 = ((System.Collections.Generic.IEnumerable<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>)this.GetOverlappedTraces.Invoke(text_obj)).GetEnumerator();
+              this.pairEnum = ((System.Collections.Generic.IEnumerable<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>)this.GetOverlappedTraces.Invoke(text_obj)).GetEnumerator();
               this.stateCode = 2;
             } else {
               finished = true;
@@ -100,8 +100,8 @@ namespace DesignRuleChecks {
           // Both enumerators are released before 0 is returned, and state 4 makes any later call
           // return 0 without touching them.
           this.stateCode = 4;
-          Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.@enum);
-          this.@enum = null;
+          Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.textEnum);
+          this.textEnum = null;
           this.stateCode = 4;
           this.current = null;
           return 0;
@@ -118,10 +118,10 @@ namespace DesignRuleChecks {
               if (this.stateCode != 0) {
                 if (this.stateCode != 1) {
                   this.stateCode = 1;
-                  Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>>(this.enum0);
+                  Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>>>(this.pairEnum);
                 }
                 this.stateCode = 4;
-                Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.@enum);
+                Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.textEnum);
               }
               this.stateCode = 4;
               this.current = null;
@@ -180,9 +180,9 @@ namespace DesignRuleChecks {
         /// Takes its arguments untupled. The pair is reported in its stored order, so the first
         /// object of the pair goes to AddError first.
         /// </summary>
-        public override Unit Invoke(int drc_check_id, string message, Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> tupledArg) {
-          FENGINE.CFEngineObject obj1 = tupledArg.Item1;
-          FENGINE.CFEngineObject obj2 = tupledArg.Item2;
+        public override Unit Invoke(int drc_check_id, string message, Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> pair) {
+          FENGINE.CFEngineObject obj1 = pair.Item1;
+          FENGINE.CFEngineObject obj2 = pair.Item2;
           this.checker.AddError(drc_check_id, message, obj1, obj2);
           // Returning null is how a unit result is represented.
           return null;
@@ -200,9 +200,9 @@ namespace DesignRuleChecks {
         /// Widens a footprint pair to an object pair so the object-pair reporter can report
         /// footprint clashes too.
         /// </summary>
-        public override Unit Invoke(Tuple<FENGINE.CFEngineFootprintPCB,FENGINE.CFEngineFootprintPCB> tupledArg) {
-          FENGINE.CFEngineFootprintPCB footprint1 = tupledArg.Item1;
-          FENGINE.CFEngineFootprintPCB footprint2 = tupledArg.Item2;
+        public override Unit Invoke(Tuple<FENGINE.CFEngineFootprintPCB,FENGINE.CFEngineFootprintPCB> pair) {
+          FENGINE.CFEngineFootprintPCB footprint1 = pair.Item1;
+          FENGINE.CFEngineFootprintPCB footprint2 = pair.Item2;
           return this.nextStage.Invoke(new Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>(footprint1, footprint2));
         }
     }
@@ -214,8 +214,8 @@ namespace DesignRuleChecks {
         internal MessageAdapter(FSharpFunc<string,FSharpFunc<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>,Unit>> nextStage) {
           this.nextStage = nextStage;
         }
-        public override FSharpFunc<Tuple<FENGINE.CFEngineFootprintPCB,FENGINE.CFEngineFootprintPCB>,Unit> Invoke(string arg10) {
-          FSharpFunc<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>,Unit> stage = this.nextStage.Invoke(arg10);
+        public override FSharpFunc<Tuple<FENGINE.CFEngineFootprintPCB,FENGINE.CFEngineFootprintPCB>,Unit> Invoke(string message) {
+          FSharpFunc<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>,Unit> stage = this.nextStage.Invoke(message);
           return new DesignRuleHelpers.FootprintPairAdapter(stage);
         }
     }
@@ -231,8 +231,8 @@ namespace DesignRuleChecks {
         /// Keeps the curried order: check id, then message, then pair. Each stage wraps the next
         /// one, so only the pair type changes.
         /// </summary>
-        public override FSharpFunc<string,FSharpFunc<Tuple<FENGINE.CFEngineFootprintPCB,FENGINE.CFEngineFootprintPCB>,Unit>> Invoke(int arg00) {
-          FSharpFunc<string,FSharpFunc<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>,Unit>> stage = this.nextStage.Invoke(arg00);
+        public override FSharpFunc<string,FSharpFunc<Tuple<FENGINE.CFEngineFootprintPCB,FENGINE.CFEngineFootprintPCB>,Unit>> Invoke(int drc_check_id) {
+          FSharpFunc<string,FSharpFunc<Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject>,Unit>> stage = this.nextStage.Invoke(drc_check_id);
           return new DesignRuleHelpers.MessageAdapter(stage);
         }
     }
@@ -301,9 +301,9 @@ namespace DesignRuleChecks {
       /// Fold step over (silk, attribute) counts. For example, (2, 1) plus a silk box line on a
       /// silk layer gives (3, 1). Plus one on an attribute layer it gives (2, 2).
       /// </summary>
-      public override Tuple<int,int> Invoke(Tuple<int,int> tupledArg, FENGINE.CFEngineObject obj) {
-        int silk_count = tupledArg.Item1;
-        int attr_count = tupledArg.Item2;
+      public override Tuple<int,int> Invoke(Tuple<int,int> counts, FENGINE.CFEngineObject obj) {
+        int silk_count = counts.Item1;
+        int attr_count = counts.Item2;
         Tuple<int,int> skip = new Tuple<int,int>(silk_count, attr_count);
         FSharpFunc<FENGINE.CFEngineLayer,Tuple<int,int>> addLayer = new DesignRuleHelpers.LayerCounter(silk_count, attr_count, skip);
         if (this.IsSilkBoxLine.Invoke(obj)) {
@@ -337,9 +337,9 @@ namespace DesignRuleChecks {
       /// The check id and message are fixed when the reporter is built, so one instance reports
       /// every pair for a single rule.
       /// </summary>
-      public override Unit Invoke(Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> tupledArg) {
-        FENGINE.CFEngineObject obj1 = tupledArg.Item1;
-        FENGINE.CFEngineObject obj2 = tupledArg.Item2;
+      public override Unit Invoke(Tuple<FENGINE.CFEngineObject,FENGINE.CFEngineObject> pair) {
+        FENGINE.CFEngineObject obj1 = pair.Item1;
+        FENGINE.CFEngineObject obj2 = pair.Item2;
         this.checker.AddError(this.drc_check_id, this.message, obj1, obj2);
         return null;
       }
@@ -369,18 +369,18 @@ namespace DesignRuleChecks {
       public FENGINE.CFDesignRuleCheck checker;
       public FENGINE.CFEngineObject silk_obj;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-      public IEnumerator<int> @enum;
+      public IEnumerator<int> cellEnum;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-      public IEnumerator<FENGINE.CFEngineObject> enum0;
+      public IEnumerator<FENGINE.CFEngineObject> padEnum;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public int stateCode;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FENGINE.CFEngineObject current;
-      public SilkPadCellSequence(FENGINE.CFDesignRuleCheck checker, FENGINE.CFEngineObject silk_obj, System.Collections.Generic.IEnumerator<int> @enum, System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject> enum0, int stateCode, FENGINE.CFEngineObject current) {
+      public SilkPadCellSequence(FENGINE.CFDesignRuleCheck checker, FENGINE.CFEngineObject silk_obj, System.Collections.Generic.IEnumerator<int> cellEnum, System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject> padEnum, int stateCode, FENGINE.CFEngineObject current) {
         this.checker = checker;
         this.silk_obj = silk_obj;
-        this.@enum = @enum;
-        this.enum0 = enum0;
+        this.cellEnum = cellEnum;
+        this.padEnum = padEnum;
         this.stateCode = stateCode;
         this.current = current;
       }
@@ -397,8 +397,8 @@ namespace DesignRuleChecks {
             break;
           case 2:
             this.stateCode = 1;
-            Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.enum0);
-            this.enum0 = null;
+            Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.padEnum);
+            this.padEnum = null;
             break;
           case 3:
             break;
@@ -408,35 +408,35 @@ namespace DesignRuleChecks {
           default:
             // State 0 opens the silk object's cell list. States 2 and 3 then walk one cell's pads,
             // as the text sequence above does.
-            this.@enum = ((System.Collections.Generic.IEnumerable<int>)this.silk_obj.Cells).GetEnumerator();
+            this.cellEnum = ((System.Collections.Generic.IEnumerable<int>)this.silk_obj.Cells).GetEnumerator();
             this.stateCode = 1;
             break;
         }
         while (!finished) {
           if (this.stateCode == 2 || this.stateCode == 3) {
-            if (this.enum0.MoveNext()) {
-              FENGINE.CFEngineObject pad_obj = this.enum0.Current;
+            if (this.padEnum.MoveNext()) {
+              FENGINE.CFEngineObject pad_obj = this.padEnum.Current;
               this.stateCode = 3;
               this.current = pad_obj;
               return 1;
             }
             this.stateCode = 1;
-            Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.enum0);
-            this.enum0 = null;
+            Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.padEnum);
+            this.padEnum = null;
           }
-          if (this.@enum.MoveNext()) {
-            int icell = this.@enum.Current;
+          if (this.cellEnum.MoveNext()) {
+            int cell = this.cellEnum.Current;
             // Cell numbers index m_PadCells directly. A cell outside that range throws here,
             // during enumeration.
-            this.enum0 = ((System.Collections.Generic.IEnumerable<FENGINE.CFEngineObject>)this.checker.m_PadCells[icell]).GetEnumerator();
+            this.padEnum = ((System.Collections.Generic.IEnumerable<FENGINE.CFEngineObject>)this.checker.m_PadCells[cell]).GetEnumerator();
             this.stateCode = 2;
           } else {
             finished = true;
           }
         }
         this.stateCode = 4;
-        Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<int>>(this.@enum);
-        this.@enum = null;
+        Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<int>>(this.cellEnum);
+        this.cellEnum = null;
         this.stateCode = 4;
         this.current = null;
         return 0;
@@ -452,10 +452,10 @@ namespace DesignRuleChecks {
             if (this.stateCode != 0) {
               if (this.stateCode != 1) {
                 this.stateCode = 1;
-                Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.enum0);
+                Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<FENGINE.CFEngineObject>>(this.padEnum);
               }
               this.stateCode = 4;
-              Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<int>>(this.@enum);
+              Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<System.Collections.Generic.IEnumerator<int>>(this.cellEnum);
             }
             this.stateCode = 4;
             this.current = null;

@@ -57,10 +57,10 @@ namespace DesignRuleChecks {
             }
 
             public override Microsoft.FSharp.Core.Unit Invoke(
-                int drc_check_id, String message, Tuple<CFEngineObject, CFEngineObject> tupledArg
+                int drc_check_id, String message, Tuple<CFEngineObject, CFEngineObject> pair
             ) {
-                FENGINE.CFEngineObject first = tupledArg.Item1;
-                FENGINE.CFEngineObject second = tupledArg.Item2;
+                FENGINE.CFEngineObject first = pair.Item1;
+                FENGINE.CFEngineObject second = pair.Item2;
                 DrcChecker.AddError(drc_check_id, message, first, second);
                 // F# represents the unit value as null.
                 return null;
@@ -78,9 +78,9 @@ namespace DesignRuleChecks {
                 this.Inner = inner;
             }
 
-            public override Unit Invoke(Tuple<CFEngineFootprintPCB, CFEngineFootprintPCB> tupledArg) {
-                FENGINE.CFEngineFootprintPCB first = tupledArg.Item1;
-                FENGINE.CFEngineFootprintPCB second = tupledArg.Item2;
+            public override Unit Invoke(Tuple<CFEngineFootprintPCB, CFEngineFootprintPCB> pair) {
+                FENGINE.CFEngineFootprintPCB first = pair.Item1;
+                FENGINE.CFEngineFootprintPCB second = pair.Item2;
                 // Footprints are passed on as CFEngineObject so the general error sink can take
                 // them.
                 return Inner.Invoke(new Tuple<CFEngineObject, CFEngineObject>(first, second));
@@ -156,10 +156,10 @@ namespace DesignRuleChecks {
             }
 
             public override Tuple<FSharpList<CFEngineFootprintPCB>, FSharpList<CFEngineFootprintPCB>> Invoke(
-                Tuple<FSharpList<CFEngineFootprintPCB>, FSharpList<CFEngineFootprintPCB>> tupledArg, CFEngineFootprintPCB footprint
+                Tuple<FSharpList<CFEngineFootprintPCB>, FSharpList<CFEngineFootprintPCB>> state, CFEngineFootprintPCB footprint
             ) {
-                FSharpList<CFEngineFootprintPCB> same_name = tupledArg.Item1;
-                FSharpList<CFEngineFootprintPCB> others = tupledArg.Item2;
+                FSharpList<CFEngineFootprintPCB> same_name = state.Item1;
+                FSharpList<CFEngineFootprintPCB> others = state.Item2;
                 // The first footprint of a round becomes the seed and is kept out of others, so
                 // later rounds never compare it again.
                 if (same_name.Equals(FSharpList<CFEngineFootprintPCB>.Empty, LanguagePrimitives.GenericEqualityComparer)) {
@@ -407,10 +407,10 @@ namespace DesignRuleChecks {
             }
 
             public override Unit Invoke(
-                int drc_check_id, String message, Tuple<CFEngineObject, CFEngineObject> tupledArg
+                int drc_check_id, String message, Tuple<CFEngineObject, CFEngineObject> pair
             ) {
-                FENGINE.CFEngineObject first = tupledArg.Item1;
-                FENGINE.CFEngineObject second = tupledArg.Item2;
+                FENGINE.CFEngineObject first = pair.Item1;
+                FENGINE.CFEngineObject second = pair.Item2;
                 DrcChecker.AddError(drc_check_id, message, first, second);
                 return null;
             }
@@ -430,9 +430,9 @@ namespace DesignRuleChecks {
                 this.Inner = inner;
             }
 
-            public override Unit Invoke(Tuple<CFEngineFootprintPCB, CFEngineFootprintPCB> tupledArg) {
-                CFEngineFootprintPCB first = tupledArg.Item1;
-                CFEngineFootprintPCB second = tupledArg.Item2;
+            public override Unit Invoke(Tuple<CFEngineFootprintPCB, CFEngineFootprintPCB> pair) {
+                CFEngineFootprintPCB first = pair.Item1;
+                CFEngineFootprintPCB second = pair.Item2;
                 return Inner.Invoke(new Tuple<CFEngineObject, CFEngineObject>(first, second));
             }
         }

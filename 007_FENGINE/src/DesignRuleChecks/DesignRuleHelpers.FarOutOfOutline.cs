@@ -18,21 +18,21 @@ namespace DesignRuleChecks
         {
             override
             public Tuple<FSharpList<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>>, FSharpList<CFEngineObject>> Invoke(
-                    Tuple<FSharpList<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>>, FSharpList<CFEngineObject>> tupledArg,
+                    Tuple<FSharpList<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>>, FSharpList<CFEngineObject>> state,
                     CFEngineObject obj)
             {
                 // The accumulator is (outline segments, non-board objects). Each segment is (owner
                 // object, start, end). Cons prepends, so both lists come out in reverse fold
                 // order.
-                FSharpList<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>> segments = tupledArg.Item1;
-                FSharpList<CFEngineObject> objects = tupledArg.Item2;
+                FSharpList<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>> segments = state.Item1;
+                FSharpList<CFEngineObject> objects = state.Item2;
 
-                var res = new Tuple<FSharpList<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>>, FSharpList<CFEngineObject>>(segments, objects);
+                var unchanged = new Tuple<FSharpList<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>>, FSharpList<CFEngineObject>>(segments, objects);
 
                 FSharpOption<CFEngineLayer> layer_opt = obj.GetLayer;
                 // An F# None option is null at runtime, so an object with no layer is left out of
                 // both lists.
-                if (layer_opt == null) return res;
+                if (layer_opt == null) return unchanged;
 
                 var layer = layer_opt.Value;
 
@@ -58,15 +58,15 @@ namespace DesignRuleChecks
                         var pos_x = pos.Item1;
                         // For a circle at (10, 5) with R = 2, the corners are pt1 = (8, 3), pt2 =
                         // (8, 7), pt3 = (12, 3) and pt4 = (12, 7).
-                        var t = new Tuple<Tuple<double, double>, Tuple<double, double>, Tuple<double, double>, Tuple<double, double>>(
+                        var corners = new Tuple<Tuple<double, double>, Tuple<double, double>, Tuple<double, double>, Tuple<double, double>>(
                                     new Tuple<double, double>(pos_x - R, pos_y - R),
                                     new Tuple<double, double>(pos_x - R, pos_y + R),
                                     new Tuple<double, double>(pos_x + R, pos_y - R),
                                     new Tuple<double, double>(pos_x + R, pos_y + R));
-                        var pt3 = t.Item3;
-                        var pt4 = t.Item4;
-                        var pt1 = t.Item1;
-                        var pt2 = t.Item2;
+                        var pt3 = corners.Item3;
+                        var pt4 = corners.Item4;
+                        var pt1 = corners.Item1;
+                        var pt2 = corners.Item2;
 
                         // A circle bigger than the limit becomes the four edges of its bounding
                         // box: left pt1-pt2, top pt2-pt4, right pt3-pt4, bottom pt1-pt3. All four
@@ -95,7 +95,7 @@ namespace DesignRuleChecks
                     } else {
                         // A board object that is neither a trace nor a circle goes into neither
                         // list.
-                        return res;
+                        return unchanged;
                     }
                 } else {
                     // Only objects on a non-board layer are kept as plain objects.
@@ -220,8 +220,8 @@ namespace DesignRuleChecks
                 }
                 // The type function is specialised twice to get the curried pair-distance
                 // function. This is repeated on every call.
-                var min_dist = (FSharpFunc<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, FSharpFunc<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double>>)((FSharpTypeFunc)GetMinDist.Specialize<CFEngineObject>()).Specialize<CFEngineObject>();
-                return result + FSharpFunc<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>>.InvokeFast<double>(min_dist, segment, curr_segment);
+                var pair_distance = (FSharpFunc<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, FSharpFunc<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double>>)((FSharpTypeFunc)GetMinDist.Specialize<CFEngineObject>()).Specialize<CFEngineObject>();
+                return result + FSharpFunc<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>>.InvokeFast<double>(pair_distance, segment, curr_segment);
             }
         }
         [Serializable]
@@ -248,12 +248,12 @@ namespace DesignRuleChecks
             {
                 FSharpFunc<double, FSharpFunc<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double>> sum_distances =
                     new DesignRuleHelpers.SegmentDistanceSum(GetMinDist, segment);
-                double total_avg_dist = ListModule.Fold<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double>(sum_distances, 0.0, board_segments);
+                double total_dist = ListModule.Fold<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double>(sum_distances, 0.0, board_segments);
                 // The divisor leaves out the segment itself. With 3 segments at distances 2 and 4
                 // from this one, the result is 6 / 2 = 3. The division is done in double, so with
                 // a count of 1 the result is 0.0 / 0, which is NaN, not an exception. Skipped
                 // duplicates are not taken off the divisor.
-                double segment_avg_dist = total_avg_dist / (segments_count - 1);
+                double segment_avg_dist = total_dist / (segments_count - 1);
                 return FSharpList<Tuple<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double>>.Cons(new Tuple<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double>(segment, segment_avg_dist), result);
             }
         }
@@ -269,9 +269,9 @@ namespace DesignRuleChecks
             /// Negating the average lets an ascending ordering on this key put the largest average
             /// distance first.
             /// </summary>
-            public override double Invoke(Tuple<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double> tupledArg)
+            public override double Invoke(Tuple<Tuple<CFEngineObject, Tuple<double, double>, Tuple<double, double>>, double> segment_with_dist)
             {
-                double avg_dist = tupledArg.Item2;
+                double avg_dist = segment_with_dist.Item2;
                 return -avg_dist;
             }
 
@@ -367,10 +367,10 @@ namespace DesignRuleChecks
             /// is stored. A large circle can therefore land in a list up to four times, once per
             /// edge.
             /// </summary>
-            public override Tuple<FSharpList<TFirst>, FSharpList<TFirst>> Invoke(Tuple<FSharpList<TFirst>, FSharpList<TFirst>> tupledArg, Tuple<Tuple<TFirst, TSecond, TThird>, double> segment_with_dist)
+            public override Tuple<FSharpList<TFirst>, FSharpList<TFirst>> Invoke(Tuple<FSharpList<TFirst>, FSharpList<TFirst>> state, Tuple<Tuple<TFirst, TSecond, TThird>, double> segment_with_dist)
             {
-                var filtered_segments = tupledArg.Item1;
-                var remote_segments = tupledArg.Item2;
+                var filtered_segments = state.Item1;
+                var remote_segments = state.Item2;
                 var segment_avg_dist = segment_with_dist.Item2;
                 var segment_object = segment_with_dist.Item1.Item1;
                 var filtered_remote_segments = new Tuple<FSharpList<TFirst>, FSharpList<TFirst>>(
@@ -467,17 +467,17 @@ namespace DesignRuleChecks
             override
             public double Invoke(double curr_min_dist, Tuple<double, double> curr_point)
             {
-                double dist_f = obj.GetTempBoundRect.GetDistanceToPoint(curr_point);
+                double dist = obj.GetTempBoundRect.GetDistanceToPoint(curr_point);
                 // null_min_dist is the seed that marks "no distance yet", so the first point's
                 // distance always replaces it. A real running minimum that exactly equals this
                 // value is also treated as unset and replaced by the next point's distance.
                 if (curr_min_dist == this.null_min_dist)
                 {
-                    return dist_f;
+                    return dist;
                 }
-                if (dist_f < curr_min_dist)
+                if (dist < curr_min_dist)
                 {
-                    return dist_f;
+                    return dist;
                 }
                 return curr_min_dist;
             }

@@ -16,13 +16,13 @@ namespace DesignRuleChecks
             /// first, and the items in each group are in reverse input order. Equal keys must be
             /// adjacent, or one key yields several groups.
             /// </summary>
-            public override FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>> Invoke(Tuple<FSharpOption<TKey>, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>>, FSharpList<TItem>> tupledArg, FSharpList<Tuple<FSharpOption<TKey>, TItem>> footprint_orients)
+            public override FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>> Invoke(Tuple<FSharpOption<TKey>, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>>, FSharpList<TItem>> state, FSharpList<Tuple<FSharpOption<TKey>, TItem>> footprint_orients)
             {
                 while (true)
                 {
-                    FSharpOption<TKey> currentKey = tupledArg.Item1;
-                    FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>> groups = tupledArg.Item2;
-                    FSharpList<TItem> currentItems = tupledArg.Item3;
+                    FSharpOption<TKey> currentKey = state.Item1;
+                    FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>> groups = state.Item2;
+                    FSharpList<TItem> currentItems = state.Item3;
                     // Built before the empty check so the final run is closed the same way as on a
                     // key change.
                     FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>> closedGroups = FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>>.Cons(new Tuple<FSharpOption<TKey>, FSharpList<TItem>>(currentKey, currentItems), groups);
@@ -45,14 +45,14 @@ namespace DesignRuleChecks
                         || currentItems.IsEmpty;
                     if (sameGroup)
                     {
-                        tupledArg = new Tuple<FSharpOption<TKey>, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>>, FSharpList<TItem>>(headKey, groups, FSharpList<TItem>.Cons(head.Item2, currentItems));
+                        state = new Tuple<FSharpOption<TKey>, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>>, FSharpList<TItem>>(headKey, groups, FSharpList<TItem>.Cons(head.Item2, currentItems));
                         footprint_orients = footprint_orients.Tail;
                     }
                     else
                     {
                         // The head is not consumed here; the next pass adds it to the fresh run
                         // under its own key. Example: keys A,A,B give [(B,[b]); (A,[a2;a1])].
-                        tupledArg = new Tuple<FSharpOption<TKey>, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>>, FSharpList<TItem>>(headKey, closedGroups, FSharpList<TItem>.Empty);
+                        state = new Tuple<FSharpOption<TKey>, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>>, FSharpList<TItem>>(headKey, closedGroups, FSharpList<TItem>.Empty);
                     }
                 }
             }
@@ -112,12 +112,12 @@ namespace DesignRuleChecks
                 GroupFunc = groupFunc;
                 Specializer = specializer;
             }
-            public override FSharpList<TItem> Invoke(Tuple<FSharpOption<TKey>, FSharpList<TItem>> tupledArg, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>> footprint_orients)
+            public override FSharpList<TItem> Invoke(Tuple<FSharpOption<TKey>, FSharpList<TItem>> state, FSharpList<Tuple<FSharpOption<TKey>, FSharpList<TItem>>> footprint_orients)
             {
                 while (true)
                 {
-                    FSharpOption<TKey> currentKey = tupledArg.Item1;
-                    FSharpList<TItem> collected = tupledArg.Item2;
+                    FSharpOption<TKey> currentKey = state.Item1;
+                    FSharpList<TItem> collected = state.Item2;
                     if (footprint_orients.IsEmpty)
                     {
                         return collected;
@@ -130,13 +130,13 @@ namespace DesignRuleChecks
                         || currentKey == null;
                     if (sameKey)
                     {
-                        tupledArg = new Tuple<FSharpOption<TKey>, FSharpList<TItem>>(groupKey, collected);
+                        state = new Tuple<FSharpOption<TKey>, FSharpList<TItem>>(groupKey, collected);
                     }
                     else
                     {
                         // Each later group is prepended, so the collected items end up in reverse
                         // group order.
-                        tupledArg = new Tuple<FSharpOption<TKey>, FSharpList<TItem>>(currentKey, ListModule.Append(group.Item2, collected));
+                        state = new Tuple<FSharpOption<TKey>, FSharpList<TItem>>(currentKey, ListModule.Append(group.Item2, collected));
                     }
                     footprint_orients = footprint_orients.Tail;
                 }
@@ -149,9 +149,9 @@ namespace DesignRuleChecks
             internal OptionKeySelector()
             {
             }
-            public override FSharpOption<TKey> Invoke(Tuple<FSharpOption<TKey>, TItem> tupledArg)
+            public override FSharpOption<TKey> Invoke(Tuple<FSharpOption<TKey>, TItem> keyAndItem)
             {
-                return tupledArg.Item1;
+                return keyAndItem.Item1;
             }
             internal static readonly OptionKeySelector<TKey, TItem> Instance = new OptionKeySelector<TKey, TItem>();
         }
@@ -163,11 +163,11 @@ namespace DesignRuleChecks
             internal NegatedLengthKey()
             {
             }
-            public override int Invoke(Tuple<FSharpOption<TKey>, FSharpList<TItem>> tupledArg)
+            public override int Invoke(Tuple<FSharpOption<TKey>, FSharpList<TItem>> group)
             {
                 // Negated so the ascending sort puts the largest group first. A list length is
                 // never int.MinValue, so the negation cannot overflow.
-                return -ListModule.Length(tupledArg.Item2);
+                return -ListModule.Length(group.Item2);
             }
             internal static readonly NegatedLengthKey<TKey, TItem> Instance = new NegatedLengthKey<TKey, TItem>();
         }
@@ -302,14 +302,14 @@ namespace DesignRuleChecks
                 Strategies = strategies;
                 Specializer = specializer;
             }
-            public override FSharpList<TItem> Invoke(Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TKey>, TItem>>> tupledArg, FSharpList<Tuple<FootprintType, FSharpOption<TKey>, TItem>> orients)
+            public override FSharpList<TItem> Invoke(Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TKey>, TItem>>> state, FSharpList<Tuple<FootprintType, FSharpOption<TKey>, TItem>> orients)
             {
                 OrientFoldPair strategies = Specializer.Strategies;
                 while (true)
                 {
-                    FootprintType currentType = tupledArg.Item1;
-                    FSharpList<TItem> result = tupledArg.Item2;
-                    FSharpList<Tuple<FSharpOption<TKey>, TItem>> pending = tupledArg.Item3;
+                    FootprintType currentType = state.Item1;
+                    FSharpList<TItem> result = state.Item2;
+                    FSharpList<Tuple<FSharpOption<TKey>, TItem>> pending = state.Item3;
                     // Rebuilt on every pass because the resolver captures the current result, and
                     // each resolved run replaces that result.
                     FSharpTypeFunc resolver = new OrientResolver<TItem>(strategies.FoldOrients, strategies.LeaveNotUniformlyOriented, result);
@@ -331,7 +331,7 @@ namespace DesignRuleChecks
                         || currentType.Equals(FootprintType.NONE, LanguagePrimitives.GenericEqualityComparer);
                     if (sameType)
                     {
-                        tupledArg = new Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TKey>, TItem>>>(headType, result, FSharpList<Tuple<FSharpOption<TKey>, TItem>>.Cons(new Tuple<FSharpOption<TKey>, TItem>(head.Item2, head.Item3), pending));
+                        state = new Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TKey>, TItem>>>(headType, result, FSharpList<Tuple<FSharpOption<TKey>, TItem>>.Cons(new Tuple<FSharpOption<TKey>, TItem>(head.Item2, head.Item3), pending));
                         orients = orients.Tail;
                     }
                     else
@@ -340,7 +340,7 @@ namespace DesignRuleChecks
                         // findings carry forward. The head is read again on the next pass under
                         // the new type.
                         FSharpList<TItem> resolved = ((FSharpFunc<FSharpList<Tuple<FSharpOption<TKey>, TItem>>, FSharpList<TItem>>)resolver.Specialize<TKey>()).Invoke(pending);
-                        tupledArg = new Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TKey>, TItem>>>(headType, resolved, FSharpList<Tuple<FSharpOption<TKey>, TItem>>.Empty);
+                        state = new Tuple<FootprintType, FSharpList<TItem>, FSharpList<Tuple<FSharpOption<TKey>, TItem>>>(headType, resolved, FSharpList<Tuple<FSharpOption<TKey>, TItem>>.Empty);
                     }
                 }
             }

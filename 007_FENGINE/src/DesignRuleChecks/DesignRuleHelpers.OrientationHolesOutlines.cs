@@ -106,9 +106,9 @@ namespace DesignRuleChecks
 					while (this.@enum.MoveNext())
 					{
 						CFEngineFootprintPCB footprint = (CFEngineFootprintPCB)this.@enum.Current;
-						Tuple<FootprintType, FSharpOption<double>> tupledArg = footprint.GuessPolarFootprintTypeAndOrientation;
-						FootprintType footprintType = tupledArg.Item1;
-						FSharpOption<double> orientation = tupledArg.Item2;
+						Tuple<FootprintType, FSharpOption<double>> typeAndOrientation = footprint.GuessPolarFootprintTypeAndOrientation;
+						FootprintType footprintType = typeAndOrientation.Item1;
+						FSharpOption<double> orientation = typeAndOrientation.Item2;
 						if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpOption<double>>(orientation, null) &&
 							!footprintType.Equals(FootprintType.NONE, LanguagePrimitives.GenericEqualityComparer))
 						{
@@ -213,9 +213,9 @@ namespace DesignRuleChecks
 			/// <summary>
 			/// Gives the footprint type as the key, so results can be grouped or sorted by type.
 			/// </summary>
-			public override FootprintType Invoke(Tuple<FootprintType, FSharpOption<double>, CFEngineFootprintPCB> tupledArg)
+			public override FootprintType Invoke(Tuple<FootprintType, FSharpOption<double>, CFEngineFootprintPCB> entry)
 			{
-				return tupledArg.Item1;
+				return entry.Item1;
 			}
 
 			internal static readonly DesignRuleHelpers.FootprintTypeSelector Instance = new DesignRuleHelpers.FootprintTypeSelector();
@@ -246,9 +246,9 @@ namespace DesignRuleChecks
 		internal sealed class CircleHoleClassifier : OptimizedClosures.FSharpFunc<Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>, CFEngineCircle, Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>>
 		{
 			[DebuggerNonUserCode]
-			internal CircleHoleClassifier(CFDesignRuleCheck x, double MinHoleImpossibleLT, double MinHoleForFreeGT)
+			internal CircleHoleClassifier(CFDesignRuleCheck ruleCheck, double MinHoleImpossibleLT, double MinHoleForFreeGT)
 			{
-				this.x = x;
+				this.RuleCheck = ruleCheck;
 				this.MinHoleImpossibleLT = MinHoleImpossibleLT;
 				this.MinHoleForFreeGT = MinHoleForFreeGT;
 			}
@@ -257,19 +257,19 @@ namespace DesignRuleChecks
 			/// Folds one circle into the (first, second) list pair. Each hit is prepended, so the
 			/// lists come out in reverse input order.
 			/// </summary>
-			public override Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>> Invoke(Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>> tupledArg, CFEngineCircle hole)
+			public override Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>> Invoke(Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>> state, CFEngineCircle hole)
 			{
-				FSharpList<CFEngineObject> annulars = tupledArg.Item1;
-				FSharpList<CFEngineObject> noAnnulars = tupledArg.Item2;
+				FSharpList<CFEngineObject> annulars = state.Item1;
+				FSharpList<CFEngineObject> noAnnulars = state.Item2;
 				// Order matters: the impossible limit is tested first, so a hole under both limits
 				// lands only in the first list. Radii are compared with half of each diameter
 				// limit. With limits 0.3 and 0.5 and DELTA 0.01, a radius below 0.145 goes to the
 				// first list and a radius below 0.255 goes to the second.
-				if (hole.circle.Radius < (MinHoleImpossibleLT - x.DELTA)/2)
+				if (hole.circle.Radius < (MinHoleImpossibleLT - RuleCheck.DELTA)/2)
 				{
 					return new Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>(FSharpList<CFEngineObject>.Cons(hole, annulars), noAnnulars);
 				}
-				if (hole.circle.Radius < (MinHoleForFreeGT + x.DELTA)/2)
+				if (hole.circle.Radius < (MinHoleForFreeGT + RuleCheck.DELTA)/2)
 				{
 					return new Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>(annulars, FSharpList<CFEngineObject>.Cons(hole, noAnnulars));
 				}
@@ -277,7 +277,7 @@ namespace DesignRuleChecks
 				return new Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>(annulars, noAnnulars);
 			}
 
-			public CFDesignRuleCheck x;
+			public CFDesignRuleCheck RuleCheck;
 
 			public double MinHoleImpossibleLT;
 
@@ -288,35 +288,35 @@ namespace DesignRuleChecks
 		internal sealed class HoleDiameterClassifier : OptimizedClosures.FSharpFunc<Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>, CFEngineHole, Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>>
 		{
 			[DebuggerNonUserCode]
-			internal HoleDiameterClassifier(CFDesignRuleCheck x, double MinHoleImpossibleLT, double MinHoleForFreeGT)
+			internal HoleDiameterClassifier(CFDesignRuleCheck ruleCheck, double MinHoleImpossibleLT, double MinHoleForFreeGT)
 			{
-				this.x = x;
+				this.RuleCheck = ruleCheck;
 				this.MinHoleImpossibleLT = MinHoleImpossibleLT;
 				this.MinHoleForFreeGT = MinHoleForFreeGT;
 			}
 
-			public override Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>> Invoke(Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>> tupledArg, CFEngineHole hole)
+			public override Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>> Invoke(Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>> state, CFEngineHole hole)
 			{
-				FSharpList<CFEngineObject> annulars = tupledArg.Item1;
-				FSharpList<CFEngineObject> noAnnulars = tupledArg.Item2;
+				FSharpList<CFEngineObject> annulars = state.Item1;
+				FSharpList<CFEngineObject> noAnnulars = state.Item2;
 				double holeDiameter = hole.GetHoleDiam;
 				// Compares the diameter itself, unlike the circle classifier, which halves the
 				// limits for a radius. With limits 0.3 and 0.5 and DELTA 0.01, a diameter below
 				// 0.29 goes to the first list and a diameter below 0.51 goes to the second.
-				if (holeDiameter < MinHoleImpossibleLT - x.DELTA)
+				if (holeDiameter < MinHoleImpossibleLT - RuleCheck.DELTA)
 				{
 					return new Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>(FSharpList<CFEngineObject>.Cons(hole, annulars), noAnnulars);
 				}
 				// Only reached when the first test failed, so this band is [MinHoleImpossibleLT -
 				// DELTA, MinHoleForFreeGT + DELTA).
-				if (holeDiameter < MinHoleForFreeGT + x.DELTA)
+				if (holeDiameter < MinHoleForFreeGT + RuleCheck.DELTA)
 				{
 					return new Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>(annulars, FSharpList<CFEngineObject>.Cons(hole, noAnnulars));
 				}
 				return new Tuple<FSharpList<CFEngineObject>, FSharpList<CFEngineObject>>(annulars, noAnnulars);
 			}
 
-			public CFDesignRuleCheck x;
+			public CFDesignRuleCheck RuleCheck;
 
 			public double MinHoleImpossibleLT;
 
@@ -338,10 +338,10 @@ namespace DesignRuleChecks
 			/// Records one error for the object pair, using this check's id and message. The null
 			/// returned is F#'s unit value.
 			/// </summary>
-			public override Unit Invoke(Tuple<CFEngineObject, CFEngineObject> tupledArg)
+			public override Unit Invoke(Tuple<CFEngineObject, CFEngineObject> pair)
 			{
-				CFEngineObject src1 = tupledArg.Item1;
-				CFEngineObject src2 = tupledArg.Item2;
+				CFEngineObject src1 = pair.Item1;
+				CFEngineObject src2 = pair.Item2;
 				this.RuleCheck.AddError(this.drc_check_id, this.message, src1, src2);
 				return null;
 			}
@@ -373,10 +373,10 @@ namespace DesignRuleChecks
 			/// <summary>
 			/// Matches the stored pair in either order, so (A, B) and (B, A) both return true.
 			/// </summary>
-			public override bool Invoke(Tuple<T, T> tupledArg)
+			public override bool Invoke(Tuple<T, T> pair)
 			{
-				T first = tupledArg.Item1;
-				T second = tupledArg.Item2;
+				T first = pair.Item1;
+				T second = pair.Item2;
 				if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<T>(first, this.footprintA) &&
 					LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<T>(second, this.footprintB))
 				{
@@ -425,18 +425,18 @@ namespace DesignRuleChecks
 			/// the whole list, so building n pairs costs O(n²) comparisons. New pairs are
 			/// prepended.
 			/// </summary>
-			public override FSharpList<Tuple<T, T>> Invoke(FSharpList<Tuple<T, T>> result, Tuple<T, T> tupledArg)
+			public override FSharpList<Tuple<T, T>> Invoke(FSharpList<Tuple<T, T>> result, Tuple<T, T> pair)
 			{
-				T item = tupledArg.Item1;
-				T item2 = tupledArg.Item2;
+				T first = pair.Item1;
+				T second = pair.Item2;
 				// Arguments are passed as (second, first) to fit the constructor's (footprintB,
 				// footprintA) order.
-				DesignRuleHelpers.SymmetricPairMatcher<T> matcher = new DesignRuleHelpers.SymmetricPairMatcher<T>(item2, item);
+				DesignRuleHelpers.SymmetricPairMatcher<T> matcher = new DesignRuleHelpers.SymmetricPairMatcher<T>(second, first);
 				if (ListModule.Exists<Tuple<T, T>>(matcher, result))
 				{
 					return result;
 				}
-				return FSharpList<Tuple<T, T>>.Cons(new Tuple<T, T>(item, item2), result);
+				return FSharpList<Tuple<T, T>>.Cons(new Tuple<T, T>(first, second), result);
 			}
 
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -446,13 +446,13 @@ namespace DesignRuleChecks
 		[Serializable]
 		internal sealed class SilkOverlapSequence : GeneratedSequenceBase<Tuple<CFEngineObject, CFEngineObject>>
 		{
-			public SilkOverlapSequence(CFDesignRuleCheck x, CFEngineObject silk_obj, CFEngineObject Footprint, IEnumerator<int> @enum, IEnumerator<CFEngineObject> enum0, int pc, Tuple<CFEngineObject, CFEngineObject> current)
+			public SilkOverlapSequence(CFDesignRuleCheck ruleCheck, CFEngineObject silk_obj, CFEngineObject Footprint, IEnumerator<int> cellEnum, IEnumerator<CFEngineObject> objectEnum, int pc, Tuple<CFEngineObject, CFEngineObject> current)
 			{
-				this.x = x;
+				this.RuleCheck = ruleCheck;
 				this.silk_obj = silk_obj;
 				this.Footprint = Footprint;
-				this.@enum = @enum;
-				this.enum0 = enum0;
+				this.cellEnum = cellEnum;
+				this.objectEnum = objectEnum;
 				this.pc = pc;
 				this.current = current;
 			}
@@ -478,25 +478,25 @@ namespace DesignRuleChecks
 					bool cellDone = state == 2;
 					if (!resumeCell)
 					{
-						this.@enum = ((IEnumerable<int>)this.silk_obj.Cells).GetEnumerator();
+						this.cellEnum = ((IEnumerable<int>)this.silk_obj.Cells).GetEnumerator();
 						this.pc = 1;
 					}
-					while (resumeCell || this.@enum.MoveNext())
+					while (resumeCell || this.cellEnum.MoveNext())
 					{
 						if (!resumeCell)
 						{
-							int cell = this.@enum.Current;
+							int cell = this.cellEnum.Current;
 							// The cell index comes from silk_obj.Cells and is used directly as an
 							// index into m_SilkCells.
-							this.enum0 = ((IEnumerable<CFEngineObject>)this.x.m_SilkCells[cell]).GetEnumerator();
+							this.objectEnum = ((IEnumerable<CFEngineObject>)this.RuleCheck.m_SilkCells[cell]).GetEnumerator();
 							this.pc = 2;
 						}
 						resumeCell = false;
 						if (!cellDone)
 						{
-							while (this.enum0.MoveNext())
+							while (this.objectEnum.MoveNext())
 							{
-								CFEngineObject ring = this.enum0.Current;
+								CFEngineObject ring = this.objectEnum.Current;
 								// Only objects whose master is a footprint count. Rings of this
 								// same footprint are skipped, so a footprint never overlaps
 								// itself.
@@ -504,7 +504,7 @@ namespace DesignRuleChecks
 								{
 									CFEngineObject FootReference = ring.master;
 									if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<CFEngineObject>(FootReference, this.Footprint) &&
-										this.x.IsOverlapped(this.silk_obj, ring))
+										this.RuleCheck.IsOverlapped(this.silk_obj, ring))
 									{
 										this.pc = 3;
 										// The pair is always (this footprint, other footprint). If
@@ -521,13 +521,13 @@ namespace DesignRuleChecks
 						this.pc = 1;
 						// Each cell's enumerator is disposed before the next cell is read, so at
 						// most one inner enumerator is open at a time.
-						LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.enum0);
-						this.enum0 = null;
+						LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.objectEnum);
+						this.objectEnum = null;
 					}
 				}
 				this.pc = 4;
-				LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<int>>(this.@enum);
-				this.@enum = null;
+				LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<int>>(this.cellEnum);
+				this.cellEnum = null;
 				this.pc = 4;
 				this.current = null;
 				return 0;
@@ -550,10 +550,10 @@ namespace DesignRuleChecks
 							if (this.pc != 1)
 							{
 								this.pc = 1;
-								LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.enum0);
+								LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.objectEnum);
 							}
 							this.pc = 4;
-							LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<int>>(this.@enum);
+							LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<int>>(this.cellEnum);
 						}
 						this.pc = 4;
 						this.current = null;
@@ -604,20 +604,20 @@ namespace DesignRuleChecks
 			[DebuggerNonUserCode]
 			public override IEnumerator<Tuple<CFEngineObject, CFEngineObject>> GetFreshEnumerator()
 			{
-				return new DesignRuleHelpers.SilkOverlapSequence(this.x, this.silk_obj, this.Footprint, null, null, 0, null);
+				return new DesignRuleHelpers.SilkOverlapSequence(this.RuleCheck, this.silk_obj, this.Footprint, null, null, 0, null);
 			}
 
-			public CFDesignRuleCheck x;
+			public CFDesignRuleCheck RuleCheck;
 
 			public CFEngineObject silk_obj;
 
 			public CFEngineObject Footprint;
 
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-			public IEnumerator<int> @enum;
+			public IEnumerator<int> cellEnum;
 
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-			public IEnumerator<CFEngineObject> enum0;
+			public IEnumerator<CFEngineObject> objectEnum;
 
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 			public int pc;

@@ -129,7 +129,7 @@ namespace DesignRuleChecks
             /// </summary>
             public override void Close()
             {
-                Exception innnerMostException = null;
+                Exception error = null;
                 while (this.ProgramCounter != 3)
                 {
                     try
@@ -144,17 +144,17 @@ namespace DesignRuleChecks
                         this.ProgramCounter = 3;
                         this.current = null;
                     }
-                    catch (global::System.Exception exception2)
+                    catch (global::System.Exception ex)
                     {
                         // Exceptions that do not derive from System.Exception arrive wrapped. They
                         // are unwrapped so that the caller sees the underlying object.
-                        global::System.Exception exception = (exception2 is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)exception2).WrappedException) : exception2;
-                        innnerMostException = exception;
+                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
+                        error = exception;
                     }
                 }
-                if (innnerMostException != null)
+                if (error != null)
                 {
-                    throw innnerMostException;
+                    throw error;
                 }
             }
 
@@ -215,10 +215,10 @@ namespace DesignRuleChecks
             public FSharpList<CFEngineObject> FootprintSilkLines;
 
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public IEnumerator<CFEngineObject> @enum;
+            public IEnumerator<CFEngineObject> silkLineEnum;
 
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>> enum0;
+            public IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>> pairEnum;
 
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public int ProgramCounter;
@@ -226,12 +226,12 @@ namespace DesignRuleChecks
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public System.Tuple<CFEngineObject, CFEngineObject> current;
 
-            public OverlappedFootprintPairs(FSharpFunc<CFEngineObject, FSharpList<System.Tuple<CFEngineObject, CFEngineObject>>> GetOverlappedFootprints, FSharpList<CFEngineObject> FootprintSilkLines, IEnumerator<CFEngineObject> @enum, IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>> enum0, int programCounter, System.Tuple<CFEngineObject, CFEngineObject> current)
+            public OverlappedFootprintPairs(FSharpFunc<CFEngineObject, FSharpList<System.Tuple<CFEngineObject, CFEngineObject>>> GetOverlappedFootprints, FSharpList<CFEngineObject> FootprintSilkLines, IEnumerator<CFEngineObject> silkLineEnum, IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>> pairEnum, int programCounter, System.Tuple<CFEngineObject, CFEngineObject> current)
             {
                 this.GetOverlappedFootprints = GetOverlappedFootprints;
                 this.FootprintSilkLines = FootprintSilkLines;
-                this.@enum = @enum;
-                this.enum0 = enum0;
+                this.silkLineEnum = silkLineEnum;
+                this.pairEnum = pairEnum;
                 this.ProgramCounter = programCounter;
                 this.current = current;
             }
@@ -253,31 +253,31 @@ namespace DesignRuleChecks
                     if (this.ProgramCounter == 2)
                     {
                         this.ProgramCounter = 1;
-                        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>>>(this.enum0);
-                        this.enum0 = null;
+                        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>>>(this.pairEnum);
+                        this.pairEnum = null;
                     }
                     else if (!innerOpen)
                     {
-                        this.@enum = ((IEnumerable<CFEngineObject>)this.FootprintSilkLines).GetEnumerator();
+                        this.silkLineEnum = ((IEnumerable<CFEngineObject>)this.FootprintSilkLines).GetEnumerator();
                         this.ProgramCounter = 1;
                     }
-                    while (innerOpen || this.@enum.MoveNext())
+                    while (innerOpen || this.silkLineEnum.MoveNext())
                     {
                         if (!innerOpen)
                         {
-                            CFEngineObject silkLine = this.@enum.Current;
+                            CFEngineObject silkLine = this.silkLineEnum.Current;
                             // GetOverlappedFootprints runs once per silk line, lazily, as the
                             // outer enumerator advances. Its list is complete before the first
                             // pair from it is yielded.
-                            this.enum0 = ((IEnumerable<System.Tuple<CFEngineObject, CFEngineObject>>)this.GetOverlappedFootprints.Invoke(silkLine)).GetEnumerator();
+                            this.pairEnum = ((IEnumerable<System.Tuple<CFEngineObject, CFEngineObject>>)this.GetOverlappedFootprints.Invoke(silkLine)).GetEnumerator();
                             this.ProgramCounter = 2;
                         }
                         // Resuming only needs to skip the outer MoveNext once. After that the flag
                         // is cleared, so each later pass takes the next silk line.
                         innerOpen = false;
-                        if (this.enum0.MoveNext())
+                        if (this.pairEnum.MoveNext())
                         {
-                            System.Tuple<CFEngineObject, CFEngineObject> pair = this.enum0.Current;
+                            System.Tuple<CFEngineObject, CFEngineObject> pair = this.pairEnum.Current;
                             this.ProgramCounter = 3;
                             this.current = pair;
                             return 1;
@@ -285,15 +285,15 @@ namespace DesignRuleChecks
                         // An exhausted inner list is disposed before the next silk line is read.
                         // At most one inner enumerator is ever open at a time.
                         this.ProgramCounter = 1;
-                        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>>>(this.enum0);
-                        this.enum0 = null;
+                        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>>>(this.pairEnum);
+                        this.pairEnum = null;
                     }
                 }
                 // State 4 is set before the outer Dispose, so a throwing Dispose cannot cause a
                 // repeat disposal.
                 this.ProgramCounter = 4;
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
-                this.@enum = null;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.silkLineEnum);
+                this.silkLineEnum = null;
                 this.ProgramCounter = 4;
                 this.current = null;
                 return 0;
@@ -306,7 +306,7 @@ namespace DesignRuleChecks
             /// </summary>
             public override void Close()
             {
-                Exception innnerMostException = null;
+                Exception error = null;
                 while (this.ProgramCounter != 4)
                 {
                     try
@@ -316,25 +316,25 @@ namespace DesignRuleChecks
                         if (this.ProgramCounter != 0 && this.ProgramCounter != 1)
                         {
                             this.ProgramCounter = 1;
-                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>>>(this.enum0);
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<System.Tuple<CFEngineObject, CFEngineObject>>>(this.pairEnum);
                         }
                         if (this.ProgramCounter == 1)
                         {
                             this.ProgramCounter = 4;
-                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.silkLineEnum);
                         }
                         this.ProgramCounter = 4;
                         this.current = null;
                     }
-                    catch (global::System.Exception exception2)
+                    catch (global::System.Exception ex)
                     {
-                        global::System.Exception exception = (exception2 is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)exception2).WrappedException) : exception2;
-                        innnerMostException = exception;
+                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
+                        error = exception;
                     }
                 }
-                if (innnerMostException != null)
+                if (error != null)
                 {
-                    throw innnerMostException;
+                    throw error;
                 }
             }
 
@@ -400,11 +400,11 @@ namespace DesignRuleChecks
                 this.message = message;
             }
 
-            public override Unit Invoke(System.Tuple<CFEngineObject, CFEngineObject> tupledArg)
+            public override Unit Invoke(System.Tuple<CFEngineObject, CFEngineObject> pair)
             {
-                CFEngineObject item = tupledArg.Item1;
-                CFEngineObject kernelObject2 = tupledArg.Item2;
-                this.RuleChecker.AddError(drc_check_id, message, item, kernelObject2);
+                CFEngineObject first = pair.Item1;
+                CFEngineObject second = pair.Item2;
+                this.RuleChecker.AddError(drc_check_id, message, first, second);
                 // Unit is represented by null here. Callers use this function only for its side
                 // effect.
                 return null;
@@ -425,10 +425,10 @@ namespace DesignRuleChecks
             public CFEngineObject text_obj;
 
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public IEnumerator<int> @enum;
+            public IEnumerator<int> cellEnum;
 
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-            public IEnumerator<CFEngineObject> enum0;
+            public IEnumerator<CFEngineObject> objectEnum;
 
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public int ProgramCounter;
@@ -436,12 +436,12 @@ namespace DesignRuleChecks
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public CFEngineObject current;
 
-            public TextCopperObjects(CFDesignRuleCheck ruleChecker, CFEngineObject text_obj, IEnumerator<int> @enum, IEnumerator<CFEngineObject> enum0, int programCounter, CFEngineObject current)
+            public TextCopperObjects(CFDesignRuleCheck ruleChecker, CFEngineObject text_obj, IEnumerator<int> cellEnum, IEnumerator<CFEngineObject> objectEnum, int programCounter, CFEngineObject current)
             {
                 this.RuleChecker = ruleChecker;
                 this.text_obj = text_obj;
-                this.@enum = @enum;
-                this.enum0 = enum0;
+                this.cellEnum = cellEnum;
+                this.objectEnum = objectEnum;
                 this.ProgramCounter = programCounter;
                 this.current = current;
             }
@@ -459,47 +459,47 @@ namespace DesignRuleChecks
                     if (this.ProgramCounter == 2)
                     {
                         this.ProgramCounter = 1;
-                        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.enum0);
-                        this.enum0 = null;
+                        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.objectEnum);
+                        this.objectEnum = null;
                     }
                     else if (!innerOpen)
                     {
                         // Cells is read on the first call only. Changes to the text object's cells
                         // after that are not seen by this enumeration.
-                        this.@enum = ((IEnumerable<int>)this.text_obj.Cells).GetEnumerator();
+                        this.cellEnum = ((IEnumerable<int>)this.text_obj.Cells).GetEnumerator();
                         this.ProgramCounter = 1;
                     }
-                    while (innerOpen || this.@enum.MoveNext())
+                    while (innerOpen || this.cellEnum.MoveNext())
                     {
                         if (!innerOpen)
                         {
-                            int cell_id = this.@enum.Current;
+                            int cell_id = this.cellEnum.Current;
                             // Every cell id of the text must be a valid index into m_CopperCells,
                             // and the entry must be non-null. The enumerator is taken on the
                             // entry, so an empty cell yields nothing.
-                            this.enum0 = ((IEnumerable<CFEngineObject>)this.RuleChecker.m_CopperCells[cell_id]).GetEnumerator();
+                            this.objectEnum = ((IEnumerable<CFEngineObject>)this.RuleChecker.m_CopperCells[cell_id]).GetEnumerator();
                             this.ProgramCounter = 2;
                         }
                         innerOpen = false;
-                        if (this.enum0.MoveNext())
+                        if (this.objectEnum.MoveNext())
                         {
                             // This value is a copper object taken from the cell, not a silk
                             // object.
-                            CFEngineObject silk_obj = this.enum0.Current;
+                            CFEngineObject copper_obj = this.objectEnum.Current;
                             this.ProgramCounter = 3;
-                            this.current = silk_obj;
+                            this.current = copper_obj;
                             return 1;
                         }
                         // The exhausted cell enumerator is closed before moving to the next cell
                         // id.
                         this.ProgramCounter = 1;
-                        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.enum0);
-                        this.enum0 = null;
+                        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.objectEnum);
+                        this.objectEnum = null;
                     }
                 }
                 this.ProgramCounter = 4;
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<int>>(this.@enum);
-                this.@enum = null;
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<int>>(this.cellEnum);
+                this.cellEnum = null;
                 this.ProgramCounter = 4;
                 this.current = null;
                 return 0;
@@ -511,7 +511,7 @@ namespace DesignRuleChecks
             /// </summary>
             public override void Close()
             {
-                Exception innnerMostException = null;
+                Exception error = null;
                 while (this.ProgramCounter != 4)
                 {
                     try
@@ -519,25 +519,25 @@ namespace DesignRuleChecks
                         if (this.ProgramCounter != 0 && this.ProgramCounter != 1)
                         {
                             this.ProgramCounter = 1;
-                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.enum0);
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.objectEnum);
                         }
                         if (this.ProgramCounter == 1)
                         {
                             this.ProgramCounter = 4;
-                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<int>>(this.@enum);
+                            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<int>>(this.cellEnum);
                         }
                         this.ProgramCounter = 4;
                         this.current = null;
                     }
-                    catch (global::System.Exception exception2)
+                    catch (global::System.Exception ex)
                     {
-                        global::System.Exception exception = (exception2 is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)exception2).WrappedException) : exception2;
-                        innnerMostException = exception;
+                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
+                        error = exception;
                     }
                 }
-                if (innnerMostException != null)
+                if (error != null)
                 {
-                    throw innnerMostException;
+                    throw error;
                 }
             }
 
@@ -627,12 +627,12 @@ namespace DesignRuleChecks
                     }
                     while (this.@enum.MoveNext())
                     {
-                        CFEngineObject silk_obj = this.@enum.Current;
+                        CFEngineObject obj = this.@enum.Current;
                         // Non-trace objects are skipped without a yield.
-                        if (silk_obj.IsTrace)
+                        if (obj.IsTrace)
                         {
                             this.ProgramCounter = 2;
-                            this.current = silk_obj;
+                            this.current = obj;
                             return 1;
                         }
                     }
@@ -647,7 +647,7 @@ namespace DesignRuleChecks
 
             public override void Close()
             {
-                Exception innnerMostException = null;
+                Exception error = null;
                 while (this.ProgramCounter != 3)
                 {
                     try
@@ -660,15 +660,15 @@ namespace DesignRuleChecks
                         this.ProgramCounter = 3;
                         this.current = null;
                     }
-                    catch (global::System.Exception exception2)
+                    catch (global::System.Exception ex)
                     {
-                        global::System.Exception exception = (exception2 is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)exception2).WrappedException) : exception2;
-                        innnerMostException = exception;
+                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
+                        error = exception;
                     }
                 }
-                if (innnerMostException != null)
+                if (error != null)
                 {
-                    throw innnerMostException;
+                    throw error;
                 }
             }
 
@@ -779,7 +779,7 @@ namespace DesignRuleChecks
 
             public override void Close()
             {
-                Exception innnerMostException = null;
+                Exception error = null;
                 while (this.ProgramCounter != 3)
                 {
                     try
@@ -792,15 +792,15 @@ namespace DesignRuleChecks
                         this.ProgramCounter = 3;
                         this.current = null;
                     }
-                    catch (global::System.Exception exception2)
+                    catch (global::System.Exception ex)
                     {
-                        global::System.Exception exception = (exception2 is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)exception2).WrappedException) : exception2;
-                        innnerMostException = exception;
+                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
+                        error = exception;
                     }
                 }
-                if (innnerMostException != null)
+                if (error != null)
                 {
-                    throw innnerMostException;
+                    throw error;
                 }
             }
 

@@ -61,16 +61,16 @@ namespace DesignRuleChecks
             }
 
             // Methods
-            public override int Invoke(Tuple<double, double> tupledArg)
+            public override int Invoke(Tuple<double, double> point)
             {
                 // Shifts the point so the board's left/top corner is at 0,0. With y measured from
                 // top, rows count downward.
-                var tuple = new Tuple<double, double>(tupledArg.Item1 - all_bound_rect.left,
-                                                      tupledArg.Item2 - all_bound_rect.top);
+                var offset = new Tuple<double, double>(point.Item1 - all_bound_rect.left,
+                                                      point.Item2 - all_bound_rect.top);
                 // Floor, not truncation, so a point left of or above the board gives a negative
                 // index and hits the error below instead of landing in cell 0.
-                int x = (int)Math.Floor(tuple.Item1 / CellSizeX);
-                int y = (int)Math.Floor(tuple.Item2 / CellSizeY);
+                int x = (int)Math.Floor(offset.Item1 / CellSizeX);
+                int y = (int)Math.Floor(offset.Item2 / CellSizeY);
                 int index_x;
                 // A point exactly on the right edge divides to num_x. It is clamped into the last
                 // column, so the board's own bounds still map to a cell.
@@ -124,10 +124,10 @@ namespace DesignRuleChecks
             }
 
             // Methods
-            public override FSharpList<int> Invoke(Tuple<int, int> tupledArg)
+            public override FSharpList<int> Invoke(Tuple<int, int> row)
             {
-                int index_left = tupledArg.Item1;
-                int index_right = tupledArg.Item2;
+                int index_left = row.Item1;
+                int index_right = row.Item2;
                 // Lists one row's cells, then recurses one row down by adding num_x to both ends,
                 // stopping once the row's first cell passes right_bottom. With num_x = 4, left 5,
                 // right 6 and right_bottom 10, the result is [5; 6; 9; 10]. The recursion goes one
@@ -166,8 +166,8 @@ namespace DesignRuleChecks
                 int v_lefttop = GetCellIndex.Invoke(new Tuple<double, double>(rect.left, rect.top));
                 int v_righttop = GetCellIndex.Invoke(new Tuple<double, double>(rect.right, rect.top));
                 int v_rightbottom = GetCellIndex.Invoke(new Tuple<double, double>(rect.right, rect.bottom));
-                FSharpFunc<Tuple<int, int>, FSharpList<int>> f = new RowRangeLister(num_x, v_rightbottom);
-                return f.Invoke(new Tuple<int, int>(v_lefttop, v_righttop));
+                FSharpFunc<Tuple<int, int>, FSharpList<int>> listRows = new RowRangeLister(num_x, v_rightbottom);
+                return listRows.Invoke(new Tuple<int, int>(v_lefttop, v_righttop));
             }
         }
 
@@ -264,10 +264,10 @@ namespace DesignRuleChecks
                     {
                         // Non-Exception throws arrive wrapped and are unwrapped. The exception is
                         // kept and rethrown only after the state is final.
-                        object objectValue = exception is RuntimeWrappedException
+                        object thrown = exception is RuntimeWrappedException
                                                  ? ((RuntimeWrappedException)exception).WrappedException
                                                  : exception;
-                        var exception2 = (Exception)objectValue;
+                        var exception2 = (Exception)thrown;
                         ex = exception2;
                     }
                 }

@@ -46,9 +46,9 @@ namespace DesignRuleChecks
       public FSharpFunc<CFEngineObject, bool> IsThickTrace;
       public FSharpFunc<CFEngineObject, FSharpList<Tuple<CFEngineObject, CFEngineObject>>> GetOverlappedCopperPads;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-      public IEnumerator<CFEngineObject> @enum;
+      public IEnumerator<CFEngineObject> silkEnum;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-      public IEnumerator<Tuple<CFEngineObject, CFEngineObject>> enum0;
+      public IEnumerator<Tuple<CFEngineObject, CFEngineObject>> pairEnum;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public int pc;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -58,16 +58,16 @@ namespace DesignRuleChecks
         CFEngineObject[] silk_objects,
         FSharpFunc<CFEngineObject, bool> IsThickTrace,
         FSharpFunc<CFEngineObject, FSharpList<Tuple<CFEngineObject, CFEngineObject>>> GetOverlappedCopperPads,
-        IEnumerator<CFEngineObject> @enum,
-        IEnumerator<Tuple<CFEngineObject, CFEngineObject>> enum0,
+        IEnumerator<CFEngineObject> silkEnum,
+        IEnumerator<Tuple<CFEngineObject, CFEngineObject>> pairEnum,
         int pc,
         Tuple<CFEngineObject, CFEngineObject> current)
       {
         this.silk_objects = silk_objects;
         this.IsThickTrace = IsThickTrace;
         this.GetOverlappedCopperPads = GetOverlappedCopperPads;
-        this.@enum = @enum;
-        this.enum0 = enum0;
+        this.silkEnum = silkEnum;
+        this.pairEnum = pairEnum;
         this.pc = pc;
         this.current = current;
       }
@@ -90,21 +90,21 @@ namespace DesignRuleChecks
           if (this.pc == 2)
           {
             this.pc = 1;
-            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<Tuple<CFEngineObject, CFEngineObject>>>(this.enum0);
-            this.enum0 = null;
+            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<Tuple<CFEngineObject, CFEngineObject>>>(this.pairEnum);
+            this.pairEnum = null;
           }
           else if (this.pc != 3)
           {
-            this.@enum = ((IEnumerable<CFEngineObject>) this.silk_objects).GetEnumerator();
+            this.silkEnum = ((IEnumerable<CFEngineObject>) this.silk_objects).GetEnumerator();
             this.pc = 1;
           }
           // pc 3 means the inner enumerator has already yielded, so the loop skips the outer
           // MoveNext and resumes the current silk object's pad list instead of advancing past it.
-          while (this.pc == 3 || this.@enum.MoveNext())
+          while (this.pc == 3 || this.silkEnum.MoveNext())
           {
             if (this.pc != 3)
             {
-              CFEngineObject silkObj = this.@enum.Current;
+              CFEngineObject silkObj = this.silkEnum.Current;
               // Non-thick silk objects are skipped without calling GetOverlappedCopperPads, so
               // that callback only ever sees thick traces.
               if (!this.IsThickTrace.Invoke(silkObj))
@@ -112,27 +112,27 @@ namespace DesignRuleChecks
               // The pairs come from the callback's list for one silk object at a time, flattened
               // in silk_objects order. An empty list yields nothing and falls through to dispose
               // it.
-              this.enum0 = ((IEnumerable<Tuple<CFEngineObject, CFEngineObject>>) this.GetOverlappedCopperPads.Invoke(silkObj)).GetEnumerator();
+              this.pairEnum = ((IEnumerable<Tuple<CFEngineObject, CFEngineObject>>) this.GetOverlappedCopperPads.Invoke(silkObj)).GetEnumerator();
               this.pc = 2;
             }
-            if (this.enum0.MoveNext())
+            if (this.pairEnum.MoveNext())
             {
               this.pc = 3;
-              this.current = this.enum0.Current;
+              this.current = this.pairEnum.Current;
               return 1;
             }
             // Inner list exhausted. Dispose it before the next outer MoveNext so at most one inner
             // enumerator is ever open.
             this.pc = 1;
-            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<Tuple<CFEngineObject, CFEngineObject>>>(this.enum0);
-            this.enum0 = null;
+            LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<Tuple<CFEngineObject, CFEngineObject>>>(this.pairEnum);
+            this.pairEnum = null;
           }
         }
         // Reached when the outer enumerator runs out. Both enumerators are released and current is
         // cleared so LastGenerated reports null after the end.
         this.pc = 4;
-        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
-        this.@enum = null;
+        LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.silkEnum);
+        this.silkEnum = null;
         this.current = null;
         return 0;
       }
@@ -154,10 +154,10 @@ namespace DesignRuleChecks
               if (this.pc != 1)
               {
                 this.pc = 1;
-                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<Tuple<CFEngineObject, CFEngineObject>>>(this.enum0);
+                LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<Tuple<CFEngineObject, CFEngineObject>>>(this.pairEnum);
               }
               this.pc = 4;
-              LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.@enum);
+              LanguagePrimitives.IntrinsicFunctions.Dispose<IEnumerator<CFEngineObject>>(this.silkEnum);
             }
             this.pc = 4;
             this.current = null;

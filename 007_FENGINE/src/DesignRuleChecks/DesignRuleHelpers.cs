@@ -34,10 +34,10 @@ namespace DesignRuleChecks
       public global::FENGINE.CFDesignRuleCheck RuleCheck;
 
       [global::System.Diagnostics.DebuggerNonUserCode()]
-      internal UnionRectsFunc(global::FENGINE.CFDesignRuleCheck a)
+      internal UnionRectsFunc(global::FENGINE.CFDesignRuleCheck ruleCheck)
       {
         // Kept so that every Invoke merges through the same design rule check.
-        this.RuleCheck = a;
+        this.RuleCheck = ruleCheck;
       }
 
       public override global::FGLOBAL.FRECTD Invoke(global::FGLOBAL.FRECTD rect, global::FENGINE.CFEngineObject obj)
@@ -190,20 +190,20 @@ namespace DesignRuleChecks
       public global::FENGINE.CFDesignRuleCheck RuleCheck;
       public global::FENGINE.CFEngineObject line;
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::System.Collections.Generic.IEnumerator<int> @enum;
+      public global::System.Collections.Generic.IEnumerator<int> cellEnum;
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> enum0;
+      public global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> objectEnum;
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public int State;
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::FENGINE.CFEngineObject current;
 
-      public HiddenCellLinesSequence(global::FENGINE.CFDesignRuleCheck x, global::FENGINE.CFEngineObject line, global::System.Collections.Generic.IEnumerator<int> @enum, global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> enum0, int pc, global::FENGINE.CFEngineObject current)
+      public HiddenCellLinesSequence(global::FENGINE.CFDesignRuleCheck ruleCheck, global::FENGINE.CFEngineObject line, global::System.Collections.Generic.IEnumerator<int> cellEnum, global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> objectEnum, int pc, global::FENGINE.CFEngineObject current)
       {
-        this.RuleCheck = x;
+        this.RuleCheck = ruleCheck;
         this.line = line;
-        this.@enum = @enum;
-        this.enum0 = enum0;
+        this.cellEnum = cellEnum;
+        this.objectEnum = objectEnum;
         this.State = pc;
         this.current = current;
       }
@@ -226,7 +226,7 @@ namespace DesignRuleChecks
           default:
             // line.Cells gives the cell numbers the line touches. Each number is used as an index
             // into m_BoardCells below.
-            this.@enum = ((global::System.Collections.Generic.IEnumerable<int>)this.line.Cells).GetEnumerator();
+            this.cellEnum = ((global::System.Collections.Generic.IEnumerable<int>)this.line.Cells).GetEnumerator();
             this.State = 1;
             break;
         }
@@ -234,20 +234,20 @@ namespace DesignRuleChecks
         {
           if (this.State == 1)
           {
-            if (!this.@enum.MoveNext())
+            if (!this.cellEnum.MoveNext())
             {
               return this.Finish();
             }
-            int cell = this.@enum.Current;
+            int cell = this.cellEnum.Current;
             // An object listed in several of the line's cells is visited once per cell. So the
             // same candidate can be returned more than once, and callers that need each object
             // once must remove duplicates.
-            this.enum0 = ((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)this.RuleCheck.m_BoardCells[cell]).GetEnumerator();
+            this.objectEnum = ((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)this.RuleCheck.m_BoardCells[cell]).GetEnumerator();
             this.State = 2;
           }
-          while (this.enum0.MoveNext())
+          while (this.objectEnum.MoveNext())
           {
-            global::FENGINE.CFEngineObject candidate = this.enum0.Current;
+            global::FENGINE.CFEngineObject candidate = this.objectEnum.Current;
             // Skips the line itself, so it is never reported as hidden under itself.
             if (!global::Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<global::FENGINE.CFEngineObject>(candidate, this.line))
             {
@@ -275,15 +275,15 @@ namespace DesignRuleChecks
       private void ReleaseCellObjects()
       {
         this.State = 1;
-        global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.enum0);
-        this.enum0 = null;
+        global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.objectEnum);
+        this.objectEnum = null;
       }
 
       private int Finish()
       {
         this.State = 4;
-        global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<int>>(this.@enum);
-        this.@enum = null;
+        global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<int>>(this.cellEnum);
+        this.cellEnum = null;
         this.current = null;
         return 0;
       }
@@ -303,12 +303,12 @@ namespace DesignRuleChecks
             if (this.State == 2 || this.State == 3)
             {
               this.State = 1;
-              global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.enum0);
+              global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.objectEnum);
             }
             if (this.State == 1)
             {
               this.State = 4;
-              global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<int>>(this.@enum);
+              global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<int>>(this.cellEnum);
             }
             this.State = 4;
             this.current = null;
@@ -362,9 +362,9 @@ namespace DesignRuleChecks
       public global::FENGINE.CFDesignRuleCheck Checker;
 
       [global::System.Diagnostics.DebuggerNonUserCode()]
-      internal CollectHiddenLinesFunc(global::FENGINE.CFDesignRuleCheck x)
+      internal CollectHiddenLinesFunc(global::FENGINE.CFDesignRuleCheck ruleCheck)
       {
-        this.Checker = x;
+        this.Checker = ruleCheck;
       }
 
       public override global::Microsoft.FSharp.Collections.FSharpList<global::FENGINE.CFEngineObject> Invoke(global::FENGINE.CFEngineObject line)
@@ -385,20 +385,20 @@ namespace DesignRuleChecks
       public global::FENGINE.CFEngineObject[] lines;
       public global::Microsoft.FSharp.Core.FSharpFunc<global::FENGINE.CFEngineObject, global::Microsoft.FSharp.Collections.FSharpList<global::FENGINE.CFEngineObject>> GetLinesHiddenUnder;
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> @enum;
+      public global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> lineEnum;
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> enum0;
+      public global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> hiddenEnum;
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public int State;
       [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::FENGINE.CFEngineObject current;
 
-      public ZeroLengthAndHiddenSequence(global::FENGINE.CFEngineObject[] lines, global::Microsoft.FSharp.Core.FSharpFunc<global::FENGINE.CFEngineObject, global::Microsoft.FSharp.Collections.FSharpList<global::FENGINE.CFEngineObject>> GetLinesHiddenUnder, global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> @enum, global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> enum0, int pc, global::FENGINE.CFEngineObject current)
+      public ZeroLengthAndHiddenSequence(global::FENGINE.CFEngineObject[] lines, global::Microsoft.FSharp.Core.FSharpFunc<global::FENGINE.CFEngineObject, global::Microsoft.FSharp.Collections.FSharpList<global::FENGINE.CFEngineObject>> GetLinesHiddenUnder, global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> lineEnum, global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject> hiddenEnum, int pc, global::FENGINE.CFEngineObject current)
       {
         this.lines = lines;
         this.GetLinesHiddenUnder = GetLinesHiddenUnder;
-        this.@enum = @enum;
-        this.enum0 = enum0;
+        this.lineEnum = lineEnum;
+        this.hiddenEnum = hiddenEnum;
         this.State = pc;
         this.current = current;
       }
@@ -420,7 +420,7 @@ namespace DesignRuleChecks
             this.current = null;
             return 0;
           default:
-            this.@enum = ((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)this.lines).GetEnumerator();
+            this.lineEnum = ((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)this.lines).GetEnumerator();
             this.State = 1;
             break;
         }
@@ -430,11 +430,11 @@ namespace DesignRuleChecks
           // returned before the next line is taken.
           if (this.State != 4)
           {
-            if (!this.@enum.MoveNext())
+            if (!this.lineEnum.MoveNext())
             {
               return this.Finish();
             }
-            global::FENGINE.CFEngineObject lineObject = this.@enum.Current;
+            global::FENGINE.CFEngineObject lineObject = this.lineEnum.Current;
             // Every entry of lines must be a trace. Otherwise the unboxing throws
             // InvalidCastException.
             global::FENGINE.CFEngineTrace trace = global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<global::FENGINE.CFEngineTrace>(lineObject);
@@ -449,13 +449,13 @@ namespace DesignRuleChecks
             }
             // The whole hidden list for this line is computed here, before its first item is
             // returned.
-            this.enum0 = ((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)this.GetLinesHiddenUnder.Invoke(lineObject)).GetEnumerator();
+            this.hiddenEnum = ((global::System.Collections.Generic.IEnumerable<global::FENGINE.CFEngineObject>)this.GetLinesHiddenUnder.Invoke(lineObject)).GetEnumerator();
             this.State = 3;
           }
-          if (this.enum0.MoveNext())
+          if (this.hiddenEnum.MoveNext())
           {
             this.State = 4;
-            this.current = this.enum0.Current;
+            this.current = this.hiddenEnum.Current;
             return 1;
           }
           // The hidden list is used up. Drop its enumerator and return to state 1 for the next
@@ -467,15 +467,15 @@ namespace DesignRuleChecks
       private void ReleaseHiddenLines()
       {
         this.State = 1;
-        global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.enum0);
-        this.enum0 = null;
+        global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.hiddenEnum);
+        this.hiddenEnum = null;
       }
 
       private int Finish()
       {
         this.State = 5;
-        global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.@enum);
-        this.@enum = null;
+        global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.lineEnum);
+        this.lineEnum = null;
         this.current = null;
         return 0;
       }
@@ -494,12 +494,12 @@ namespace DesignRuleChecks
             if (this.State == 3 || this.State == 4)
             {
               this.State = 1;
-              global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.enum0);
+              global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.hiddenEnum);
             }
             if (this.State == 1 || this.State == 2)
             {
               this.State = 5;
-              global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.@enum);
+              global::Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.Dispose<global::System.Collections.Generic.IEnumerator<global::FENGINE.CFEngineObject>>(this.lineEnum);
             }
             this.State = 5;
             this.current = null;
@@ -661,9 +661,9 @@ namespace DesignRuleChecks
       public global::FENGINE.CFDesignRuleCheck RuleCheck;
 
       [global::System.Diagnostics.DebuggerNonUserCode()]
-      internal DeleteObjectFunc(global::FENGINE.CFDesignRuleCheck x)
+      internal DeleteObjectFunc(global::FENGINE.CFDesignRuleCheck ruleCheck)
       {
-        this.RuleCheck = x;
+        this.RuleCheck = ruleCheck;
       }
 
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::FENGINE.CFEngineObject obj)

@@ -106,9 +106,9 @@ namespace FENGINE
                 return FSharpList<CFEngineObject>.Empty;
 
             // Measure every segment against the others
-            FSharpTypeFunc identity = DesignRuleHelpers.NestedSpecializer.Instance;
+            FSharpTypeFunc segmentDistance = DesignRuleHelpers.NestedSpecializer.Instance;
             FSharpFunc<FSharpList<SegmentDistance>, FSharpFunc<Segment, FSharpList<SegmentDistance>>> measureSegment =
-                new DesignRuleHelpers.AverageSegmentDistance(coordinatesList, count, identity);
+                new DesignRuleHelpers.AverageSegmentDistance(coordinatesList, count, segmentDistance);
             var distancesUnsorted = ListModule.Fold(measureSegment, FSharpList<SegmentDistance>.Empty, coordinatesList);
 
             FSharpFunc<SegmentDistance, double> sortKey = DesignRuleHelpers.NegateDistance.Instance;
