@@ -15,35 +15,35 @@ namespace DesignRuleChecks
         {
             public CFLayoutImprover Improver;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal LineRemovalFilter(CFLayoutImprover x)
+            internal LineRemovalFilter(CFLayoutImprover improver)
             {
-                this.Improver = x;
+                this.Improver = improver;
             }
             /// <summary>
             /// A line may be deleted only if it is not illegal to simplify, not close to the board
             /// contour, and not added by the router. Any one of these makes it false.
             /// </summary>
-            public override bool Invoke(CFKernel1DLine ln)
+            public override bool Invoke(CFKernel1DLine line)
             {
-                bool a;
-                if (this.Improver.IsIllegalToSimplify(ln))
+                bool illegalOrNearContour;
+                if (this.Improver.IsIllegalToSimplify(line))
                 {
-                    a = true;
+                    illegalOrNearContour = true;
                 }
                 else
                 {
-                    a = this.Improver.IsLineCloseToBoardContour(ln);
+                    illegalOrNearContour = this.Improver.IsLineCloseToBoardContour(line);
                 }
-                bool b;
-                if (a)
+                bool mustKeep;
+                if (illegalOrNearContour)
                 {
-                    b = true;
+                    mustKeep = true;
                 }
                 else
                 {
-                    b = this.Improver.IsAddedByRouter(ln);
+                    mustKeep = this.Improver.IsAddedByRouter(line);
                 }
-                if (b)
+                if (mustKeep)
                 {
                     return false;
                 }
@@ -91,9 +91,9 @@ namespace DesignRuleChecks
                     }
                     if (this.@enum.MoveNext())
                     {
-                        CFKernelObjectBase cFKernelObjectBase = this.@enum.Current;
+                        CFKernelObjectBase lineObject = this.@enum.Current;
                         this.Position = 2;
-                        this.current = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<CFKernel1DLine>(cFKernelObjectBase);
+                        this.current = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<CFKernel1DLine>(lineObject);
                         return 1;
                     }
                 }
@@ -123,10 +123,10 @@ namespace DesignRuleChecks
                         this.Position = 3;
                         this.current = null;
                     }
-                    catch (Exception arg)
+                    catch (Exception caught)
                     {
-                        object obj = (arg is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)arg).WrappedException : arg;
-                        Exception ex2 = (Exception)obj;
+                        object thrown = (caught is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)caught).WrappedException : caught;
+                        Exception ex2 = (Exception)thrown;
                         ex = ex2;
                     }
                 }
@@ -142,8 +142,8 @@ namespace DesignRuleChecks
             {
                 get
                 {
-                    int num = this.Position;
-                    if (num == 0 || num == 3)
+                    int state = this.Position;
+                    if (state == 0 || state == 3)
                     {
                         return false;
                     }
@@ -172,25 +172,25 @@ namespace DesignRuleChecks
             public CFLayoutImprover Improver;
             public FSharpFunc<CFKernel1DLine, bool> CanDelete;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal DeadEndLineFinder(CFLayoutImprover x, FSharpFunc<CFKernel1DLine, bool> CanDelete)
+            internal DeadEndLineFinder(CFLayoutImprover improver, FSharpFunc<CFKernel1DLine, bool> CanDelete)
             {
-                this.Improver = x;
+                this.Improver = improver;
                 this.CanDelete = CanDelete;
             }
-            public override FSharpOption<CFKernel1DLine> Invoke(Tuple<CFConnectPoint, CFKernel1DLine> tupledArg)
+            public override FSharpOption<CFKernel1DLine> Invoke(Tuple<CFConnectPoint, CFKernel1DLine> pointAndLine)
             {
                 // Walks along a chain from a start point through the given line, one segment per
                 // pass, and returns the dead-end line at the far tip or None. A chain that closes
                 // back on itself with every point holding two lines never reaches these exits.
                 while (true)
                 {
-                    CFConnectPoint item = tupledArg.Item1;
-                    CFKernel1DLine item2 = tupledArg.Item2;
-                    CFConnectPoint otherPoint = item2.GetOtherPoint(item);
+                    CFConnectPoint point = pointAndLine.Item1;
+                    CFKernel1DLine line = pointAndLine.Item2;
+                    CFConnectPoint otherPoint = line.GetOtherPoint(point);
                     // The far point's lines are fully materialised so they can be counted and
                     // indexed.
-                    FSharpList<CFKernel1DLine> other_end_point = SeqModule.ToList<CFKernel1DLine>(new LayoutHelpers.ConnectedLinesSequence(otherPoint, null, 0, null));
-                    int length = ListModule.Length<CFKernel1DLine>(other_end_point);
+                    FSharpList<CFKernel1DLine> other_end_lines = SeqModule.ToList<CFKernel1DLine>(new LayoutHelpers.ConnectedLinesSequence(otherPoint, null, 0, null));
+                    int length = ListModule.Length<CFKernel1DLine>(other_end_lines);
                     // A key point or pad connection stops the walk with nothing to delete, checked
                     // before the line count so a pad at a chain end is never treated as dangling.
                     if (this.Improver.IsKeyPointOrPadConnected(otherPoint, false))
@@ -202,9 +202,9 @@ namespace DesignRuleChecks
                     // it.
                     if (length == 1)
                     {
-                        if (this.CanDelete.Invoke(item2))
+                        if (this.CanDelete.Invoke(line))
                         {
-                            return FSharpOption<CFKernel1DLine>.Some(item2);
+                            return FSharpOption<CFKernel1DLine>.Some(line);
                         }
                         return null;
                     }
@@ -216,8 +216,8 @@ namespace DesignRuleChecks
                     }
                     // At a point with exactly two lines the chain continues straight through, so
                     // the walk moves on to whichever of the two is not the line it arrived on.
-                    CFKernel1DLine item3 = (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<CFKernel1DLine>(item2, other_end_point[0])) ? other_end_point[1] : other_end_point[0];
-                    tupledArg = new Tuple<CFConnectPoint, CFKernel1DLine>(otherPoint, item3);
+                    CFKernel1DLine nextLine = (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<CFKernel1DLine>(line, other_end_lines[0])) ? other_end_lines[1] : other_end_lines[0];
+                    pointAndLine = new Tuple<CFConnectPoint, CFKernel1DLine>(otherPoint, nextLine);
                 }
             }
         }
@@ -226,9 +226,9 @@ namespace DesignRuleChecks
         {
             public CFLayoutImprover Improver;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal HangLineRemover(CFLayoutImprover x)
+            internal HangLineRemover(CFLayoutImprover improver)
             {
-                this.Improver = x;
+                this.Improver = improver;
             }
             /// <summary>
             /// The trace is recorded as involved before it is deleted, so it is still whole when it
@@ -237,9 +237,9 @@ namespace DesignRuleChecks
             public override Unit Invoke(CFKernel1DLine hang_line)
             {
                 // The line's engine object must be a CFEngineTrace, or the unboxing fails.
-                CFEngineTrace cFEngineTrace = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<CFEngineTrace>(hang_line.GetEngineObject());
-                this.Improver.AddToInvolvedTraces(cFEngineTrace);
-                this.Improver.DeleteTrace(cFEngineTrace);
+                CFEngineTrace trace = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<CFEngineTrace>(hang_line.GetEngineObject());
+                this.Improver.AddToInvolvedTraces(trace);
+                this.Improver.DeleteTrace(trace);
                 return null;
             }
         }
@@ -248,9 +248,9 @@ namespace DesignRuleChecks
         {
             public CFLayoutImprover Improver;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal TryRemoveChain(CFLayoutImprover x)
+            internal TryRemoveChain(CFLayoutImprover improver)
             {
-                this.Improver = x;
+                this.Improver = improver;
             }
             /// <summary>
             /// Deletes a dangling chain one line at a time from the tip inward. Each pass searches
@@ -258,33 +258,33 @@ namespace DesignRuleChecks
             /// becomes the new tip. It returns true once the starting line itself is deleted, and
             /// false if the walk stops before that.
             /// </summary>
-            public override bool Invoke(Tuple<CFConnectPoint, CFKernel1DLine> tupledArg)
+            public override bool Invoke(Tuple<CFConnectPoint, CFKernel1DLine> pointAndLine)
             {
                 while (true)
                 {
-                    CFConnectPoint item = tupledArg.Item1;
-                    CFKernel1DLine item2 = tupledArg.Item2;
+                    CFConnectPoint point = pointAndLine.Item1;
+                    CFKernel1DLine line = pointAndLine.Item2;
                     // The filter, finder and remover are built again on every pass but hold only
                     // the improver, so each pass behaves the same.
-                    FSharpFunc<CFKernel1DLine, bool> fSharpFunc = new LayoutHelpers.LineRemovalFilter(this.Improver);
-                    FSharpFunc<Tuple<CFConnectPoint, CFKernel1DLine>, FSharpOption<CFKernel1DLine>> fSharpFunc2 = new LayoutHelpers.DeadEndLineFinder(this.Improver, fSharpFunc);
-                    FSharpFunc<CFKernel1DLine, Unit> fSharpFunc3 = new LayoutHelpers.HangLineRemover(this.Improver);
-                    FSharpOption<CFKernel1DLine> fSharpOption = fSharpFunc2.Invoke(new Tuple<CFConnectPoint, CFKernel1DLine>(item, item2));
-                    if (fSharpOption == null)
+                    FSharpFunc<CFKernel1DLine, bool> canDelete = new LayoutHelpers.LineRemovalFilter(this.Improver);
+                    FSharpFunc<Tuple<CFConnectPoint, CFKernel1DLine>, FSharpOption<CFKernel1DLine>> findDeadEnd = new LayoutHelpers.DeadEndLineFinder(this.Improver, canDelete);
+                    FSharpFunc<CFKernel1DLine, Unit> removeLine = new LayoutHelpers.HangLineRemover(this.Improver);
+                    FSharpOption<CFKernel1DLine> deadEnd = findDeadEnd.Invoke(new Tuple<CFConnectPoint, CFKernel1DLine>(point, line));
+                    if (deadEnd == null)
                     {
                         break;
                     }
-                    CFKernel1DLine value = fSharpOption.Value;
+                    CFKernel1DLine deadEndLine = deadEnd.Value;
                     // This comparison runs before the remover is invoked, so whether the deleted
                     // line is the starting line is known before the line is removed.
-                    bool flag = LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<CFKernel1DLine>(value, item2);
-                    fSharpFunc3.Invoke(value);
-                    if (flag)
+                    bool isStartLine = LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<CFKernel1DLine>(deadEndLine, line);
+                    removeLine.Invoke(deadEndLine);
+                    if (isStartLine)
                     {
                         return true;
                     }
                     // The same start point and line are used again, since only the tip changed.
-                    tupledArg = new Tuple<CFConnectPoint, CFKernel1DLine>(item, item2);
+                    pointAndLine = new Tuple<CFConnectPoint, CFKernel1DLine>(point, line);
                 }
                 return false;
             }
@@ -325,9 +325,9 @@ namespace DesignRuleChecks
                     }
                     if (this.@enum.MoveNext())
                     {
-                        CFKernelObjectBase cFKernelObjectBase = this.@enum.Current;
+                        CFKernelObjectBase lineObject = this.@enum.Current;
                         this.Position = 2;
-                        this.current = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<CFKernel1DLine>(cFKernelObjectBase);
+                        this.current = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<CFKernel1DLine>(lineObject);
                         return 1;
                     }
                 }
@@ -352,10 +352,10 @@ namespace DesignRuleChecks
                         this.Position = 3;
                         this.current = null;
                     }
-                    catch (Exception arg)
+                    catch (Exception caught)
                     {
-                        object obj = (arg is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)arg).WrappedException : arg;
-                        Exception ex2 = (Exception)obj;
+                        object thrown = (caught is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)caught).WrappedException : caught;
+                        Exception ex2 = (Exception)thrown;
                         ex = ex2;
                     }
                 }
@@ -368,8 +368,8 @@ namespace DesignRuleChecks
             {
                 get
                 {
-                    int num = this.Position;
-                    if (num == 0 || num == 3)
+                    int state = this.Position;
+                    if (state == 0 || state == 3)
                     {
                         return false;
                     }
@@ -397,9 +397,9 @@ namespace DesignRuleChecks
             public CFConnectPoint conn_point;
             public FSharpList<CFKernel1DLine> lines;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal AngleComboChecker(CFLayoutImprover x, CFConnectPoint conn_point, FSharpList<CFKernel1DLine> lines)
+            internal AngleComboChecker(CFLayoutImprover improver, CFConnectPoint conn_point, FSharpList<CFKernel1DLine> lines)
             {
-                this.Improver = x;
+                this.Improver = improver;
                 this.conn_point = conn_point;
                 this.lines = lines;
             }
@@ -407,17 +407,17 @@ namespace DesignRuleChecks
             /// Fold step over index triples into lines. Once a triple has matched, the flag stays
             /// true and that triple is carried through, so the first match wins.
             /// </summary>
-            public override Tuple<Tuple<int, int, int>, bool> Invoke(Tuple<Tuple<int, int, int>, bool> tupledArg, Tuple<int, int, int> combo)
+            public override Tuple<Tuple<int, int, int>, bool> Invoke(Tuple<Tuple<int, int, int>, bool> state, Tuple<int, int, int> combo)
             {
-                Tuple<int, int, int> item = tupledArg.Item1;
-                bool item2 = tupledArg.Item2;
+                Tuple<int, int, int> matchedCombo = state.Item1;
+                bool matched = state.Item2;
                 // Tolerance in degrees. The first two lines count as collinear when their angle is
                 // within 0.5 of 180, so 179.6 passes and 179.4 does not.
                 double tol_degree = 0.5;
                 Tuple<Tuple<int, int, int>, bool> result = new Tuple<Tuple<int, int, int>, bool>(combo, false);
-                if (item2)
+                if (matched)
                 {
-                    return new Tuple<Tuple<int, int, int>, bool>(item, true);
+                    return new Tuple<Tuple<int, int, int>, bool>(matchedCombo, true);
                 }
                 CFKernel1DLine first = this.lines[combo.Item1];
                 CFKernel1DLine second = this.lines[combo.Item2];
@@ -461,25 +461,25 @@ namespace DesignRuleChecks
             /// accumulated value otherwise. Seeded with true, it reports whether every line is
             /// non-zero.
             /// </summary>
-            public override bool Invoke(bool iszero, CFKernel1DLine line)
+            public override bool Invoke(bool allNonZero, CFKernel1DLine line)
             {
                 if (NumUtils.IsZero(line.length))
                 {
                     return false;
                 }
-                return iszero;
+                return allNonZero;
             }
         }
         [Serializable]
         internal sealed class EndpointSelector : FSharpFunc<CFKernel1DLine, Tuple<double, double>>
         {
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-            public CFLayoutImprover @this;
+            public CFLayoutImprover Improver;
             public Tuple<double, double> point_b;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal EndpointSelector(CFLayoutImprover @this, Tuple<double, double> point_b)
+            internal EndpointSelector(CFLayoutImprover improver, Tuple<double, double> point_b)
             {
-                this.@this = @this;
+                this.Improver = improver;
                 this.point_b = point_b;
             }
             /// <summary>
@@ -489,7 +489,7 @@ namespace DesignRuleChecks
             public override Tuple<double, double> Invoke(CFKernel1DLine line)
             {
                 double distanceBetweenPoints = GEOMCALC.GetDistanceBetweenPoints(line.position, this.point_b);
-                if (distanceBetweenPoints < this.@this.EPSILON_DIST)
+                if (distanceBetweenPoints < this.Improver.EPSILON_DIST)
                 {
                     return line.endd;
                 }
@@ -501,9 +501,9 @@ namespace DesignRuleChecks
         {
             public Tuple<double, double> TargetPoint;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal TargetPointSelector(Tuple<double, double> B)
+            internal TargetPointSelector(Tuple<double, double> targetPoint)
             {
-                this.TargetPoint = B;
+                this.TargetPoint = targetPoint;
             }
             /// <summary>
             /// Like EndpointSelector but with an exact coordinate match, so a start point that is
@@ -512,8 +512,8 @@ namespace DesignRuleChecks
             public override Tuple<double, double> Invoke(CFKernel1DLine line)
             {
                 Tuple<double, double> position = line.position;
-                Tuple<double, double> b = this.TargetPoint;
-                if (position.Item1 == b.Item1 && position.Item2 == b.Item2)
+                Tuple<double, double> target = this.TargetPoint;
+                if (position.Item1 == target.Item1 && position.Item2 == target.Item2)
                 {
                     return line.endd;
                 }
@@ -558,9 +558,9 @@ namespace DesignRuleChecks
                     }
                     if (this.@enum.MoveNext())
                     {
-                        CFKernel1DLine cFKernel1DLine = this.@enum.Current;
+                        CFKernel1DLine line = this.@enum.Current;
                         this.Position = 2;
-                        this.current = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<CFEngineTrace>(cFKernel1DLine.GetEngineObject());
+                        this.current = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<CFEngineTrace>(line.GetEngineObject());
                         return 1;
                     }
                 }
@@ -585,10 +585,10 @@ namespace DesignRuleChecks
                         this.Position = 3;
                         this.current = null;
                     }
-                    catch (Exception arg)
+                    catch (Exception caught)
                     {
-                        object obj = (arg is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)arg).WrappedException : arg;
-                        Exception ex2 = (Exception)obj;
+                        object thrown = (caught is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)caught).WrappedException : caught;
+                        Exception ex2 = (Exception)thrown;
                         ex = ex2;
                     }
                 }
@@ -601,8 +601,8 @@ namespace DesignRuleChecks
             {
                 get
                 {
-                    int num = this.Position;
-                    if (num == 0 || num == 3)
+                    int state = this.Position;
+                    if (state == 0 || state == 3)
                     {
                         return false;
                     }
@@ -659,11 +659,11 @@ namespace DesignRuleChecks
                     }
                     if (this.@enum.MoveNext())
                     {
-                        CFEngineTrace cFEngineTrace = this.@enum.Current;
+                        CFEngineTrace trace = this.@enum.Current;
                         this.Position = 2;
                         // One intersection group pointer per trace, in trace order. Some may equal
                         // the improver's nullptr.
-                        this.current = cFEngineTrace.GetIntersectionGroupPtr();
+                        this.current = trace.GetIntersectionGroupPtr();
                         return 1;
                     }
                 }
@@ -688,10 +688,10 @@ namespace DesignRuleChecks
                         this.Position = 3;
                         this.current = default(IntPtr);
                     }
-                    catch (Exception arg)
+                    catch (Exception caught)
                     {
-                        object obj = (arg is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)arg).WrappedException : arg;
-                        Exception ex2 = (Exception)obj;
+                        object thrown = (caught is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)caught).WrappedException : caught;
+                        Exception ex2 = (Exception)thrown;
                         ex = ex2;
                     }
                 }
@@ -704,8 +704,8 @@ namespace DesignRuleChecks
             {
                 get
                 {
-                    int num = this.Position;
-                    if (num == 0 || num == 3)
+                    int state = this.Position;
+                    if (state == 0 || state == 3)
                     {
                         return false;
                     }
@@ -730,11 +730,11 @@ namespace DesignRuleChecks
         internal sealed class NonNullPicker : OptimizedClosures.FSharpFunc<IntPtr, IntPtr, IntPtr>
         {
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-            public CFLayoutImprover @this;
+            public CFLayoutImprover Improver;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal NonNullPicker(CFLayoutImprover @this)
+            internal NonNullPicker(CFLayoutImprover improver)
             {
-                this.@this = @this;
+                this.Improver = improver;
             }
             /// <summary>
             /// Fold step that keeps the last pointer that is not nullptr. If every pointer is
@@ -742,7 +742,7 @@ namespace DesignRuleChecks
             /// </summary>
             public override IntPtr Invoke(IntPtr result, IntPtr curr)
             {
-                if (curr != this.@this.nullptr)
+                if (curr != this.Improver.nullptr)
                 {
                     return curr;
                 }
@@ -753,34 +753,34 @@ namespace DesignRuleChecks
         internal sealed class ConnectorTraceUpdater : FSharpFunc<int, Unit>
         {
             [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-            public CFLayoutImprover @this;
+            public CFLayoutImprover Improver;
             public CFConnectPoint conn_point;
             public FSharpList<CFKernel1DLine> lines;
             public FSharpList<CFEngineTrace> traces;
             public Tuple<double, double> NewPosition;
             [System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal ConnectorTraceUpdater(CFLayoutImprover @this, CFConnectPoint conn_point, FSharpList<CFKernel1DLine> lines, FSharpList<CFEngineTrace> traces, Tuple<double, double> NewPosition)
+            internal ConnectorTraceUpdater(CFLayoutImprover improver, CFConnectPoint conn_point, FSharpList<CFKernel1DLine> lines, FSharpList<CFEngineTrace> traces, Tuple<double, double> NewPosition)
             {
-                this.@this = @this;
+                this.Improver = improver;
                 this.conn_point = conn_point;
                 this.lines = lines;
                 this.traces = traces;
                 this.NewPosition = NewPosition;
             }
             /// <summary>
-            /// x indexes lines and traces together, so both lists must line up. When the line's
+            /// index selects from lines and traces together, so both lists must line up. When the line's
             /// connected point is conn_point, the A end moves to NewPosition. Otherwise the B end
             /// moves. The other end gets NullPoint, and the flags mark which end is connected and
             /// that the trace is virtual.
             /// </summary>
-            public override Unit Invoke(int x)
+            public override Unit Invoke(int index)
             {
-                if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<CFConnectPoint>(this.lines[x].GetConnectedPoint(), this.conn_point))
+                if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<CFConnectPoint>(this.lines[index].GetConnectedPoint(), this.conn_point))
                 {
-                    this.traces[x].SetParam(this.NewPosition, this.@this.NullPoint, FSharpList<SetParamFlagEnumB>.Cons(SetParamFlagEnumB.conn_A_1d, FSharpList<SetParamFlagEnumB>.Cons(SetParamFlagEnumB.state_virtual, FSharpList<SetParamFlagEnumB>.Empty)));
+                    this.traces[index].SetParam(this.NewPosition, this.Improver.NullPoint, FSharpList<SetParamFlagEnumB>.Cons(SetParamFlagEnumB.conn_A_1d, FSharpList<SetParamFlagEnumB>.Cons(SetParamFlagEnumB.state_virtual, FSharpList<SetParamFlagEnumB>.Empty)));
                     return null;
                 }
-                this.traces[x].SetParam(this.@this.NullPoint, this.NewPosition, FSharpList<SetParamFlagEnumB>.Cons(SetParamFlagEnumB.conn_B_1d, FSharpList<SetParamFlagEnumB>.Cons(SetParamFlagEnumB.state_virtual, FSharpList<SetParamFlagEnumB>.Empty)));
+                this.traces[index].SetParam(this.Improver.NullPoint, this.NewPosition, FSharpList<SetParamFlagEnumB>.Cons(SetParamFlagEnumB.conn_B_1d, FSharpList<SetParamFlagEnumB>.Cons(SetParamFlagEnumB.state_virtual, FSharpList<SetParamFlagEnumB>.Empty)));
                 return null;
             }
         }

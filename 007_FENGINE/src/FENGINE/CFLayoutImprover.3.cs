@@ -144,36 +144,36 @@ namespace FENGINE
         {
             Tuple<double, double> conn_point_position = conn_point.position;
             Func<CFKernel1DLine, Tuple<double, double>> get_position = (line) => line.GetPointNotEqual(conn_point_position);
-            Tuple<Tuple<double, double>, Tuple<double, double>, Tuple<double, double>> cortage = new Tuple<Tuple<double, double>, Tuple<double, double>, Tuple<double, double>>(get_position(line_a), get_position(line_b), get_position(line_c));
+            Tuple<Tuple<double, double>, Tuple<double, double>, Tuple<double, double>> farPoints = new Tuple<Tuple<double, double>, Tuple<double, double>, Tuple<double, double>>(get_position(line_a), get_position(line_b), get_position(line_c));
             // The far points come in reverse order: line_c gives pointA and line_a gives pointC.
-            Tuple<double, double> pointA = cortage.Item3, pointB = cortage.Item2, pointC = cortage.Item1;
-            Tuple<int, int, int> cortege = new Tuple<int, int, int>(0, 1, 2);
-            int number_2 = cortege.Item3, number_1 = cortege.Item2, number_0 = cortege.Item1;
+            Tuple<double, double> pointA = farPoints.Item3, pointB = farPoints.Item2, pointC = farPoints.Item1;
+            Tuple<int, int, int> lineIndices = new Tuple<int, int, int>(0, 1, 2);
+            int index_c = lineIndices.Item3, index_b = lineIndices.Item2, index_a = lineIndices.Item1;
             FSharpList<CFKernel1DLine> lines = FSharpList<CFKernel1DLine>.Cons(line_a, FSharpList<CFKernel1DLine>.Cons(line_b, FSharpList<CFKernel1DLine>.Cons(line_c, FSharpList<CFKernel1DLine>.Empty)));
-            FSharpList<CFEngineTrace> traces_to_delete = SeqModule.ToList(from tr in lines where tr.net_line != null && tr.net_line is CFEngineTrace select (CFEngineTrace)(tr.net_line));
+            FSharpList<CFEngineTrace> line_traces = SeqModule.ToList(from tr in lines where tr.net_line != null && tr.net_line is CFEngineTrace select (CFEngineTrace)(tr.net_line));
             // The new junction is the point nearest to pointA (the far end of line_c) on the
             // straight through pointB and pointC, the run of line_b and line_a.
-            Tuple<double, double> bisectors_point = GEOMCALC.GetPointOnStraightNearestToPoint(pointA, pointB, pointC);
-            FSharpList<nint> undo_pointers = SeqModule.ToList<nint>(new LayoutHelpers.IntersectionGroupSequence(traces_to_delete, null, 0, default(nint)));
-            // Keeps one non-null undo pointer from the intersection groups, or nullptr when none
+            Tuple<double, double> new_junction = GEOMCALC.GetPointOnStraightNearestToPoint(pointA, pointB, pointC);
+            FSharpList<nint> intersection_groups = SeqModule.ToList<nint>(new LayoutHelpers.IntersectionGroupSequence(line_traces, null, 0, default(nint)));
+            // Keeps one non-null pointer from the intersection groups, or nullptr when none
             // is found.
-            nint undo_pointer = ListModule.Fold<nint, nint>(new LayoutHelpers.NonNullPicker(this), nullptr, undo_pointers);
+            nint intersection_group = ListModule.Fold<nint, nint>(new LayoutHelpers.NonNullPicker(this), nullptr, intersection_groups);
             // The undo position is taken before any change so that the rollback restores the whole
             // fix.
             nint undo_position = GetUndoPos();
-            FSharpFunc<int, Unit> do_when_ok_and_delete = new LayoutHelpers.ConnectorTraceUpdater(this, conn_point, lines, traces_to_delete, bisectors_point);
+            FSharpFunc<int, Unit> move_line_end = new LayoutHelpers.ConnectorTraceUpdater(this, conn_point, lines, line_traces, new_junction);
             // Only line_c is updated first; its check decides whether the other two lines change
             // at all.
-            do_when_ok_and_delete.Invoke(number_2);
-            if (IsGapOrIntersectViolation(line_c, undo_pointer))
+            move_line_end.Invoke(index_c);
+            if (IsGapOrIntersectViolation(line_c, intersection_group))
             {
                 // Rolls back to the saved position and leaves lines a and b untouched.
                 UndoChanges(undo_position);
                 return;
             }
 
-            do_when_ok_and_delete.Invoke(number_0);
-            do_when_ok_and_delete.Invoke(number_1);
+            move_line_end.Invoke(index_a);
+            move_line_end.Invoke(index_b);
         }
     }
 }
