@@ -16,9 +16,8 @@ namespace DesignRuleChecks {
                 Microsoft.FSharp.Collections.FSharpList<FENGINE.CFEngineObject> unchanged = far_away_segments;
                 double start_distance = -1d;
                 Boolean already_listed;
-                Microsoft.FSharp.Collections.FSharpList<FENGINE.CFEngineObject> listed = far_away_segments;
                 already_listed = Microsoft.FSharp.Collections.ListModule.Fold<CFEngineObject, Boolean>(
-                    new DesignRuleHelpers.ContainsObject(obj), false, listed
+                    new DesignRuleHelpers.ContainsObject(obj), false, far_away_segments
                 );
                 // An object already listed returns the list as it is, without computing any
                 // distance.
@@ -223,14 +222,13 @@ namespace DesignRuleChecks {
                         return dupes;
                     }
                     Tuple<Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB>, Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB>> split;
-                    Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB> footprints = curr_footprints;
                     split = Microsoft.FSharp.Collections.ListModule.Fold<CFEngineFootprintPCB, Tuple<Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB>, Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB>>>(
                         grouper,
                         new Tuple<Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB>, Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB>>(
                             Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB>.Empty,
                             Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB>.Empty
                         ),
-                        footprints
+                        curr_footprints
                     );
                     Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB> others = split.Item2;
                     Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB> same_name = split.Item1;
@@ -238,7 +236,6 @@ namespace DesignRuleChecks {
                     // never lets it grow past two. Either way the seed is absent from others, so
                     // each round shortens the list by one and the loop always ends.
                     if (Microsoft.FSharp.Collections.ListModule.Length<CFEngineFootprintPCB>(same_name) == 2) {
-                        Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB> remaining = others;
                         // The pair is (partner, seed). The partner also stays in others, so a
                         // later round tries it again as a seed. Example: [A1, A2, B1, A3] gives
                         // (A2, A1). Round two over [A3, B1, A2] gives (A2, A3). Round three over
@@ -247,10 +244,9 @@ namespace DesignRuleChecks {
                         dupes = FSharpList<Tuple<CFEngineFootprintPCB, CFEngineFootprintPCB>>
                             .Cons(new Tuple<CFEngineFootprintPCB,
                                 CFEngineFootprintPCB>(same_name[0], same_name[1]), dupes);
-                        curr_footprints = remaining;
+                        curr_footprints = others;
                     } else {
-                        Microsoft.FSharp.Collections.FSharpList<CFEngineFootprintPCB> rest = others;
-                        curr_footprints = rest;
+                        curr_footprints = others;
                     }
                 }
             }

@@ -389,10 +389,9 @@ namespace DesignRuleChecks
                 // fails the test and goes to the second list.
                 if (segment_avg_dist / this.min_avg_dist > this.AVG_DISTANCE_OF_REMOTE_SEGMENTS_FACTOR)
                 {
-                    var filtered_remote_segments_2 = new Tuple<FSharpList<TFirst>, FSharpList<TFirst>>(
+                    return new Tuple<FSharpList<TFirst>, FSharpList<TFirst>>(
                         FSharpList<TFirst>.Cons(segment_object, filtered_segments),
                         remote_segments);
-                    return filtered_remote_segments_2;
                 }
                 else
                 {

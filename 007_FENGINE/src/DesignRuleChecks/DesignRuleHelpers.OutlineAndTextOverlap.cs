@@ -148,8 +148,7 @@ namespace DesignRuleChecks
                     {
                         // Exceptions that do not derive from System.Exception arrive wrapped. They
                         // are unwrapped so that the caller sees the underlying object.
-                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
-                        error = exception;
+                        error = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
                     }
                 }
                 if (error != null)
@@ -328,8 +327,7 @@ namespace DesignRuleChecks
                     }
                     catch (global::System.Exception ex)
                     {
-                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
-                        error = exception;
+                        error = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
                     }
                 }
                 if (error != null)
@@ -531,8 +529,7 @@ namespace DesignRuleChecks
                     }
                     catch (global::System.Exception ex)
                     {
-                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
-                        error = exception;
+                        error = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
                     }
                 }
                 if (error != null)
@@ -662,8 +659,7 @@ namespace DesignRuleChecks
                     }
                     catch (global::System.Exception ex)
                     {
-                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
-                        error = exception;
+                        error = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
                     }
                 }
                 if (error != null)
@@ -794,8 +790,7 @@ namespace DesignRuleChecks
                     }
                     catch (global::System.Exception ex)
                     {
-                        global::System.Exception exception = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
-                        error = exception;
+                        error = (ex is global::System.Runtime.CompilerServices.RuntimeWrappedException) ? ((global::System.Exception)((global::System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException) : ex;
                     }
                 }
                 if (error != null)

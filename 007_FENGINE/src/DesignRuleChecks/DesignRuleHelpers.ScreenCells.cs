@@ -267,8 +267,7 @@ namespace DesignRuleChecks
                         object thrown = exception is RuntimeWrappedException
                                                  ? ((RuntimeWrappedException)exception).WrappedException
                                                  : exception;
-                        var exception2 = (Exception)thrown;
-                        ex = exception2;
+                        ex = (Exception)thrown;
                     }
                 }
 

@@ -126,8 +126,7 @@ namespace DesignRuleChecks
                     catch (Exception caught)
                     {
                         object thrown = (caught is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)caught).WrappedException : caught;
-                        Exception ex2 = (Exception)thrown;
-                        ex = ex2;
+                        ex = (Exception)thrown;
                     }
                 }
                 if (ex != null)
@@ -355,8 +354,7 @@ namespace DesignRuleChecks
                     catch (Exception caught)
                     {
                         object thrown = (caught is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)caught).WrappedException : caught;
-                        Exception ex2 = (Exception)thrown;
-                        ex = ex2;
+                        ex = (Exception)thrown;
                     }
                 }
                 if (ex != null)
@@ -588,8 +586,7 @@ namespace DesignRuleChecks
                     catch (Exception caught)
                     {
                         object thrown = (caught is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)caught).WrappedException : caught;
-                        Exception ex2 = (Exception)thrown;
-                        ex = ex2;
+                        ex = (Exception)thrown;
                     }
                 }
                 if (ex != null)
@@ -691,8 +688,7 @@ namespace DesignRuleChecks
                     catch (Exception caught)
                     {
                         object thrown = (caught is System.Runtime.CompilerServices.RuntimeWrappedException) ? ((System.Runtime.CompilerServices.RuntimeWrappedException)caught).WrappedException : caught;
-                        Exception ex2 = (Exception)thrown;
-                        ex = ex2;
+                        ex = (Exception)thrown;
                     }
                 }
                 if (ex != null)

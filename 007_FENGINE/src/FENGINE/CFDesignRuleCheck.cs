@@ -74,8 +74,7 @@ namespace FENGINE
 
         public bool AreThereBoardLayerObjectsFarOutOfOutline()
         {
-            var objectsFarOut = GetObjectFarOutOfOutline();
-            return !objectsFarOut.IsEmpty;
+            return !GetObjectFarOutOfOutline().IsEmpty;
         }
 
         public FSharpList<CFEngineObject> GetObjectFarOutOfOutline()
@@ -117,8 +116,7 @@ namespace FENGINE
             // SortBy runs on the negated distance, so the list is in descending order and its last
             // element holds the smallest distance; the count check above guarantees it is not
             // empty.
-            var thresholdData = sortedDistances[lastIndex];
-            double thresholdDistance = thresholdData.Item2;
+            double thresholdDistance = sortedDistances[lastIndex].Item2;
 
             // Split the segments by their distance
             FSharpTypeFunc splitByDistance = new DesignRuleHelpers.RemoteFilterFactory(coefficient, thresholdDistance);
@@ -146,9 +144,7 @@ namespace FENGINE
                 new DesignRuleHelpers.FarSegmentFilter(insideRect, zoomRange);
             // Only outside objects beyond the zoom range measured from the inside rectangle end up
             // in the result.
-            var resultFinal = ListModule.Fold(selectFarObjects, FSharpList<CFEngineObject>.Empty, outsideObjects);
-
-            return resultFinal;
+            return ListModule.Fold(selectFarObjects, FSharpList<CFEngineObject>.Empty, outsideObjects);
         }
 
         public Tuple<CFEngineObject[], CFEngineObject[]> CheckNPTHHoleDiameters_DRC(CFEngineCircle[] holes, double min_hole_impossible_lt, double min_hole_for_free_gt)
@@ -189,9 +185,7 @@ namespace FENGINE
         {
             var objectsFarOut = GetObjectFarOutOfOutline();
 
-            var errorList = objectsFarOut;
-
-            foreach (var obj in errorList)
+            foreach (var obj in objectsFarOut)
             {
                 string message = "It seems the object is far far out of the board outline. This may result in viewing problems like empty workspace, the zoom commands working incorrectly, etc.";
                 AddError(nDRCCheckID, message, obj, obj);
@@ -393,11 +387,9 @@ namespace FENGINE
 
         internal void AddError(int drc_check_id, string message, CFEngineObject objects_pair_0, CFEngineObject objects_pair_1)
         {
-            var pair = Tuple.Create(objects_pair_0, objects_pair_1);
-
             // The native pointers of the pair are passed to the error callback, together with this
             // check's own handle.
-            add_error(nthis, add_error_funcptr, message, drc_check_id, pair.Item1.nthis, pair.Item2.nthis);
+            add_error(nthis, add_error_funcptr, message, drc_check_id, objects_pair_0.nthis, objects_pair_1.nthis);
         }
 
         internal bool IsOverlapped(CFEngineObject objA, CFEngineObject objB)
