@@ -27,7 +27,7 @@ namespace RALTEVIO
 
 			public bool isFlex()
 			{
-				return ((int)Board["material"]) == 8;
+				return ((int)Board["material"]) == MATERIAL_TYPE_FLEX_idnum;
 			}
 
 
@@ -85,8 +85,8 @@ namespace RALTEVIO
 				int i = (int)Board["routing"];
 				// Routing codes 1 and 4 both mean V-scores, 2 and 5 both mean tabs; any other code
 				// is sent as individual boards.
-				if ((i == 1) || (i == 4)) return "Panelized with V-Scores";
-				else if ((i == 2) || (i == 5)) return "Panelized with Tabs";
+				if ((i == TYPE_OF_ROUTING_V_SCORING_idnum) || (i == TYPE_OF_ROUTING_CUST_V_SCORING_idnum)) return "Panelized with V-Scores";
+				else if ((i == TYPE_OF_ROUTING_TAB_ROUTING_idnum) || (i == TYPE_OF_ROUTING_CUST_TAB_ROUTING_idnum)) return "Panelized with Tabs";
 				else return "Individual Boards";
 			}
 
@@ -95,7 +95,7 @@ namespace RALTEVIO
 				int i = (int)Board["routing"];
 				// Only codes 1 and 2 carry their own panel counts; otherwise the panel size is
 				// reported as 1 by 1.
-				return (i == 1) || (i == 2);
+				return (i == TYPE_OF_ROUTING_V_SCORING_idnum) || (i == TYPE_OF_ROUTING_TAB_ROUTING_idnum);
 			}
 
 			public string getPanelSizeX()

@@ -27,7 +27,7 @@ namespace RALTEVIO
             /// Returns a parameter that tells whether the board should be manufactured with flex.
             /// </summary>
             /// <returns>True if the user selected flex, false - otherwise.</returns>
-            public bool isFlex() { return (int)Board["material"] == 8; }
+            public bool isFlex() { return (int)Board["material"] == MATERIAL_TYPE_FLEX_idnum; }
 
             /// <summary>
             /// Returns the board material in the format understandable for the factory spreadsheet.
@@ -94,8 +94,8 @@ namespace RALTEVIO
                 int routing = (int)Board["routing"];
                 // Routing 1 and 4 both map to V-scores and 2 and 5 to tabs; every other value,
                 // including unknown ones, means individual boards.
-                if (routing == 1 || routing == 4) return "Panelized with V-Scores";
-                else if (routing == 2 || routing == 5) return "Panelized with Tabs";
+                if (routing == TYPE_OF_ROUTING_V_SCORING_idnum || routing == TYPE_OF_ROUTING_CUST_V_SCORING_idnum) return "Panelized with V-Scores";
+                else if (routing == TYPE_OF_ROUTING_TAB_ROUTING_idnum || routing == TYPE_OF_ROUTING_CUST_TAB_ROUTING_idnum) return "Panelized with Tabs";
                 else return "Individual Boards";
             }
 
@@ -104,7 +104,7 @@ namespace RALTEVIO
                 int routing = (int)Board["routing"];
                 // Only routing 1 and 2 count here, so panels of kind 4 and 5 are described as
                 // panelized but get a 1 x 1 panel size.
-                if (routing == 1 || routing == 2) 
+                if (routing == TYPE_OF_ROUTING_V_SCORING_idnum || routing == TYPE_OF_ROUTING_TAB_ROUTING_idnum) 
                     return true;
                 else
                     return false;

@@ -172,7 +172,7 @@ namespace RALTEVIO
                     bool GoodBuildTime = DecodeLeadTimeInDays(buildTime, DormeNexInputData.DecreaseLeadTime_days, out LeadTimeDays, out int LeadTimeFormat);
                     // Build times that decode with format 1 produce no entries at all. Undecodable
                     // build times are still listed, but marked invalid.
-                    if (GoodBuildTime && LeadTimeFormat == 1)
+                    if (GoodBuildTime && LeadTimeFormat == optionExtraUrgent)
                         continue;
                     var AllShipOptions = deserializedServerResponse["stdout"]["shipoptions"];
                     foreach (var oneShipOption in AllShipOptions)
@@ -233,7 +233,7 @@ namespace RALTEVIO
                         // entries, a positive ExpeditedOption and a ship option marked fastest.
                         // For example, a lead time of 5 with ExpeditedOption 2 gives 3, priced at
                         // the raw cost plus ExtraPaymentForExpeditedShipping.
-                        if (LeadTimeFormat == 2 && oneResult.IsValid && ExpeditedOption > 0 && oneShipOption["fastest"] > 0)
+                        if (LeadTimeFormat == option24Hours && oneResult.IsValid && ExpeditedOption > 0 && oneShipOption["fastest"] > 0)
                         {
                             var PairCombo = new PriceTimeCombo();
                             PairCombo.FabLeadTime = oneResult.FabLeadTime - ExpeditedOption;

@@ -177,12 +177,12 @@ namespace RALTEVIO
 			{
 				switch (P2PMaterial)
 				{
-					case 0: return "0";
-					case 16: return "Aluminum — 1.0W/(m*k)";
-					case 22: return "Aluminum — 1.0W/(m*k)";
-					case 10: return "RO4003";
-					case 9: return "RO4350";
-					case 8: return "18";
+					case MATERIAL_TYPE_FR4: return "0";
+					case MATERIAL_TYPE_ALUMINUM_idnum: return "Aluminum — 1.0W/(m*k)";
+					case MATERIAL_TYPE_ALUMINUM_2W_idnum: return "Aluminum — 1.0W/(m*k)";
+					case MATERIAL_TYPE_RO4003_idnum: return "RO4003";
+					case MATERIAL_TYPE_RO4350_idnum: return "RO4350";
+					case MATERIAL_TYPE_FLEX_idnum: return "18";
 					default: throw new DormeNexIncompatException("@foruser: Instant quotation is not available for the material selected.");
 				}
 			}
@@ -192,35 +192,35 @@ namespace RALTEVIO
 				char[] SplitChars={',',';'};
 				// Keys are the tool's colour indexes and values are the maker's codes; the order
 				// differs, so 3 maps to "1" and 1 to "2".
-				SolderMaskColorMap.Add(0, "0");
-				SolderMaskColorMap.Add(3, "1");
-				SolderMaskColorMap.Add(1, "2");
-				SolderMaskColorMap.Add(2, "3");
-				SolderMaskColorMap.Add(6, "4");
-				SolderMaskColorMap.Add(5, "5");
-				SolderMaskColorMap.Add(4, "6");
+				SolderMaskColorMap.Add(SOLDER_MASK_COLOR_GREEN_idnum, DORMENEX_SOLDER_MASK_COLOR_GREEN);
+				SolderMaskColorMap.Add(SOLDER_MASK_COLOR_BLACK_idnum, "1");
+				SolderMaskColorMap.Add(SOLDER_MASK_COLOR_BLUE_idnum, "2");
+				SolderMaskColorMap.Add(SOLDER_MASK_COLOR_RED_idnum, "3");
+				SolderMaskColorMap.Add(SOLDER_MASK_COLOR_PURPLE_idnum, "4");
+				SolderMaskColorMap.Add(SOLDER_MASK_COLOR_WHITE_idnum, "5");
+				SolderMaskColorMap.Add(SOLDER_MASK_COLOR_YELLOW_idnum, "6");
 				#region SilkColors//silk screen color
-				SilkColorMap.Add(0, "0");
-				SilkColorMap.Add(2, "2");
+				SilkColorMap.Add(SILK_SCREEN_COLOR_WHITE_idnum, "0");
+				SilkColorMap.Add(SILK_SCREEN_COLOR_BLACK_idnum, "2");
 				#endregion
-				FinishMap.Add(0, "Tin-Lead HASL");
-				FinishMap.Add(1, "ROHS HASL");
-				FinishMap.Add(2, "ENIG");
-				FinishMap.Add(6, "ENIG");
-				FinishMap.Add(7, "ENIG");
-				FinishMap.Add(5, "OSP");
-				FinishMap.Add(4, "Immersion");
+				FinishMap.Add(FINISH_HASL, "Tin-Lead HASL");
+				FinishMap.Add(FINISH_HASL_ROHS, "ROHS HASL");
+				FinishMap.Add(FINISH_ENIG_1, "ENIG");
+				FinishMap.Add(FINISH_ENIG_2, "ENIG");
+				FinishMap.Add(FINISH_ENIG_3, "ENIG");
+				FinishMap.Add(FINISH_OSP, "OSP");
+				FinishMap.Add(FINISH_IMMERSION_SILVER, "Immersion");
 				FinishMap.Add(FINISH_NONE, "None");
 				// Only the three ENIG variants carry a thickness code, matching FinishMap entries
 				// 2, 6 and 7.
-				FinishThickMap.Add(2, "1");
-				FinishThickMap.Add(6, "2");
-				FinishThickMap.Add(7, "3");
-				FingersMap.Add(0, "None");
-				FingersMap.Add(1, "Flat");
-				FingersMap.Add(2, "Bevel30");							
-				FingersMap.Add(3, "Bevel20");							
-				FingersMap.Add(4, "Bevel45");							
+				FinishThickMap.Add(FINISH_ENIG_1, "1");
+				FinishThickMap.Add(FINISH_ENIG_2, "2");
+				FinishThickMap.Add(FINISH_ENIG_3, "3");
+				FingersMap.Add(FINGERS_NONE, "None");
+				FingersMap.Add(FINGERS_GOLD, "Flat");
+				FingersMap.Add(FINGER_GOLD_BEVEL_30, "Bevel30");							
+				FingersMap.Add(FINGER_GOLD_BEVEL_20, "Bevel20");							
+				FingersMap.Add(FINGER_GOLD_BEVEL_45, "Bevel45");							
 				string S;
 				S=(string)Params["PossibleMinTraceGap"];
 				// Trace and gap values are parsed as integers, so a decimal entry here throws

@@ -263,8 +263,8 @@ namespace RALTEVIO
                     // Bounds are the largest single-precision magnitude, so closest == FLOAT_MIN
                     // acts as the "nothing found yet" marker; a list entry equal to that value
                     // would be indistinguishable from it.
-                    double FLOAT_MIN = -3.4028234663852886E+38;
-                    double FLOAT_MAX = 3.4028234663852886E+38;
+                    double FLOAT_MIN = float.MinValue;
+                    double FLOAT_MAX = float.MaxValue;
 
                     if (Values.Count == 0) return FLOAT_MIN;
 

@@ -228,7 +228,7 @@ namespace RALTEVIO
                     DecodeLeadTimeInDays(dayInt,BOARD.DecreaseLeadTime_days,out fabLeadTimeDays,out baseTime);
                     
                     // Lead times whose decoded base time is 1 produce no options.
-                    if(baseTime==1)continue;
+                    if(baseTime==optionExtraUrgent)continue;
                     
                     //decode shipping options
                     foreach (var shipoptions in stdoutObj["shipoptions"])
