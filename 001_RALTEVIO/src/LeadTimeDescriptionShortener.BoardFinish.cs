@@ -71,7 +71,7 @@ namespace RALTEVIO
             public string getCopperWeight(double Value)
             {
                 double fract = Value - Math.Floor(Value);
-                string comma = "0";
+                string format = "0";
                 if (fract > 0.2) //ALLOW INCH 1/2 oz
                 {
                     if (isFlex()) {
@@ -80,7 +80,7 @@ namespace RALTEVIO
                             Value = Math.Floor(Value) + 0.5;
                             // One decimal is needed so that the half ounce is not rounded away by
                             // the "0" format.
-                            comma = "0.0";
+                            format = "0.0";
                         }
                         else
                             Value = Math.Ceiling(Value);
@@ -90,7 +90,7 @@ namespace RALTEVIO
                         Value = Math.Ceiling(Value);
                     }
                 }
-                var sOz = string.Format(CultureInfo.InvariantCulture, "{0:" + comma + "}", Value);
+                var sOz = string.Format(CultureInfo.InvariantCulture, "{0:" + format + "}", Value);
                 return sOz;
             }
 

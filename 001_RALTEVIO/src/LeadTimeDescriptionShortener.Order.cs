@@ -24,11 +24,11 @@ namespace RALTEVIO
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             Request = "";
             DormeNexOrderResult Result = new DormeNexOrderResult();
-            CYREDEX.WaitWindow st = new CYREDEX.WaitWindow();
-            st.SetText("Uploading order data to DormeNex start...");
-            st.SetText("Uploading order data to DormeNex start...");
-            st.SetTitle("");
-            st.Show();
+            CYREDEX.WaitWindow waitWindow = new CYREDEX.WaitWindow();
+            waitWindow.SetText("Uploading order data to DormeNex start...");
+            waitWindow.SetText("Uploading order data to DormeNex start...");
+            waitWindow.SetTitle("");
+            waitWindow.Show();
             try
             {
                 dynamic input;
@@ -84,7 +84,7 @@ namespace RALTEVIO
                 }
 
                 string Outp = "";
-                st.Add("Script URL: " + input["params"]["apiURLOrder"]);
+                waitWindow.Add("Script URL: " + input["params"]["apiURLOrder"]);
                 try
                 {
                     // Blocks on the task; the failure arrives wrapped, so the inner exception
@@ -127,8 +127,8 @@ namespace RALTEVIO
                 // right away.
                 if (status == "running")  //async mode (thru separate HTTP request/response)
                 {
-                    st.Add("Passed data to the script. Polling for the order data to get uploaded on jlcpcb.com");
-                    st.Add(Outp);
+                    waitWindow.Add("Passed data to the script. Polling for the order data to get uploaded on jlcpcb.com");
+                    waitWindow.Add(Outp);
                     jobid = (string)output["jobid"];
 
                     NameValueCollection reqvalues = new NameValueCollection();
@@ -139,10 +139,10 @@ namespace RALTEVIO
                     {
                         // A fresh content object is built on every pass, since one multipart body
                         // is not sent twice here.
-                        var requestContent1 = new MultipartFormDataContent();
+                        var pollContent = new MultipartFormDataContent();
                         foreach (string k in reqvalues)
                         {
-                            requestContent1.Add(new StringContent(reqvalues[k]), k);
+                            pollContent.Add(new StringContent(reqvalues[k]), k);
                         }
                         Thread.Sleep(1000); //don't poll too often
                         // Keeps the progress window repainting while this thread sleeps and waits
@@ -150,7 +150,7 @@ namespace RALTEVIO
                         Application.DoEvents();
                         try
                         {
-                            Outp = GoHTTP(input["params"]["apiURLOrder"], requestContent1).Result;
+                            Outp = GoHTTP(input["params"]["apiURLOrder"], pollContent).Result;
                         }
                         catch (Exception e)
                         {
@@ -172,7 +172,7 @@ namespace RALTEVIO
                         {             // case { info: {messages},..debug text}
                             inf = Outp.Substring(0, tag);             // extract info ..up to END_OF_INFO_TAG
                             dbg = Outp.Substring(tag + END_OF_INFO_TAG.Length);      // extract debug..
-                            st.SetText(dbg);    // show debug info in window (notice replacing exising text)
+                            waitWindow.SetText(dbg);    // show debug info in window (notice replacing exising text)
                         }
                         else    // no debug, just info
                             inf = Outp;
@@ -204,12 +204,12 @@ namespace RALTEVIO
                             int elapsed = (int)output["time_seconds"];
                             if(elapsed>180)
                                 throw new Exception("Timeout 180 secs reached waiting for placing an order at JLCPCB.COM.");
-                            st.SetTitle("Uploading in progress - " + elapsed.ToString() + " seconds");
+                            waitWindow.SetTitle("Uploading in progress - " + elapsed.ToString() + " seconds");
                         }
                     }
                 }
 
-                st.Add("Uploading finished.");
+                waitWindow.Add("Uploading finished.");
 
                 if (status == "success")
                 {
@@ -262,7 +262,7 @@ namespace RALTEVIO
             // Convert result obj to JSON
             jsonResult = serializer.Serialize(Result);
             // Runs on every path because all exceptions are caught above.
-            st.Hide();
+            waitWindow.Hide();
         }
     }
 }

@@ -34,11 +34,11 @@ namespace RALTEVIO
                 }
                 var InputParams = deserializedInput["params"];
                 PricingInput pricingInput = new PricingInput { InputParams = InputParams };
-                var DormeNexInputData = new DormeNexBoardData(deserializedInput["board"], InputParams);
+                var DormeNexBoard = new DormeNexBoardData(deserializedInput["board"], InputParams);
                 ReadParams(InputParams);
 
                 NameValueCollection PostArguments = new NameValueCollection();
-                SetBoardParamsToRequest(DormeNexInputData, PostArguments);
+                SetBoardParamsToRequest(DormeNexBoard, PostArguments);
                 if (CoorVersion && !ForceUseCache)
                     PostArguments.Add("cache_days", "1");
                 // The consolidation factor is sent with one decimal, e.g. 2 becomes "2.0", so
@@ -82,7 +82,7 @@ namespace RALTEVIO
                 if (!PrimaryServerIsOK && !SecondaryServerIsOK)
                     throw new Exception("The pricing server is undergoing maintenance.");
                 ServersChecked = true;
-                if (DormeNexInputData.isFlex())
+                if (DormeNexBoard.isFlex())
                     serverUrl += "?flex";
                 Attempt = 1;
                 // At most two attempts. Attempt ends at 1 after a first-try success, 2 after a
@@ -169,10 +169,10 @@ namespace RALTEVIO
                 {
                     string buildTime = (string)Data["buildTime"];
                     double LeadTimeDays;
-                    bool GoodBuildTime = DecodeLeadTimeInDays(buildTime, DormeNexInputData.DecreaseLeadTime_days, out LeadTimeDays, out int LeadTimeFormat);
-                    // Build times that decode with format 1 produce no entries at all. Undecodable
-                    // build times are still listed, but marked invalid.
-                    if (GoodBuildTime && LeadTimeFormat == optionExtraUrgent)
+                    bool GoodBuildTime = DecodeLeadTimeInDays(buildTime, DormeNexBoard.DecreaseLeadTime_days, out LeadTimeDays, out int PriceOptionType);
+                    // Build times that decode to the extra-urgent option produce no entries at all.
+                    // Undecodable build times are still listed, but marked invalid.
+                    if (GoodBuildTime && PriceOptionType == optionExtraUrgent)
                         continue;
                     var AllShipOptions = deserializedServerResponse["stdout"]["shipoptions"];
                     foreach (var oneShipOption in AllShipOptions)
@@ -229,11 +229,11 @@ namespace RALTEVIO
                             oneResult.QuantitySingleAdjusted = 0;
                         }
                         PCBResult.Combos.Add(oneResult);
-                        // An express variant is added only for format-2 build times, valid
+                        // An express variant is added only for 24-hour build times, valid
                         // entries, a positive ExpeditedOption and a ship option marked fastest.
                         // For example, a lead time of 5 with ExpeditedOption 2 gives 3, priced at
                         // the raw cost plus ExtraPaymentForExpeditedShipping.
-                        if (LeadTimeFormat == option24Hours && oneResult.IsValid && ExpeditedOption > 0 && oneShipOption["fastest"] > 0)
+                        if (PriceOptionType == option24Hours && oneResult.IsValid && ExpeditedOption > 0 && oneShipOption["fastest"] > 0)
                         {
                             var PairCombo = new PriceTimeCombo();
                             PairCombo.FabLeadTime = oneResult.FabLeadTime - ExpeditedOption;

@@ -223,12 +223,12 @@ namespace RALTEVIO
                 foreach (var priceTime in pcbPriceTable)
                 {
                     //decode lead time
-                    string dayInt = priceTime["buildTime"];
-                    double fabLeadTimeDays;int baseTime; 
-                    DecodeLeadTimeInDays(dayInt,BOARD.DecreaseLeadTime_days,out fabLeadTimeDays,out baseTime);
+                    string buildTime = priceTime["buildTime"];
+                    double fabLeadTimeDays;int priceOptionType; 
+                    DecodeLeadTimeInDays(buildTime,BOARD.DecreaseLeadTime_days,out fabLeadTimeDays,out priceOptionType);
                     
-                    // Lead times whose decoded base time is 1 produce no options.
-                    if(baseTime==optionExtraUrgent)continue;
+                    // Lead times that decode to the extra-urgent option produce no options.
+                    if(priceOptionType==optionExtraUrgent)continue;
                     
                     //decode shipping options
                     foreach (var shipoptions in stdoutObj["shipoptions"])
@@ -238,7 +238,7 @@ namespace RALTEVIO
                         p.ShipTotalNonConsolidated = (double)shipoptions["shipTotal"];
                         p.ShipConsolidation = (double)shipoptions["consolodation"];
                         p.ShipDays = (double)shipoptions["shipDays"]["use"];
-                        p.Desc = ShortenLeadTimeDesc(dayInt + " " + shipoptions["shipper"]);
+                        p.Desc = ShortenLeadTimeDesc(buildTime + " " + shipoptions["shipper"]);
                         p.apifailure = (bool)Rparse["apierror"];
 
                         // Extra days from the request are added to the decoded fabrication lead

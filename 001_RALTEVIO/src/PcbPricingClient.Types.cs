@@ -224,7 +224,7 @@ namespace RALTEVIO
             public JLCPCBBoardData(object DrasaVoBoardData, object Params)
             {
                 // List values in Params may be separated by commas or semicolons.
-                char[] MyChar = { ',', ';' };
+                char[] SplitChars = { ',', ';' };
                 this.Board = DrasaVoBoardData;
                 SolderMaskColorMap.Add(SOLDER_MASK_COLOR_GREEN_idnum, JLCPCB_SOLDER_MASK_COLOR_GREEN);
                 SolderMaskColorMap.Add(SOLDER_MASK_COLOR_BLACK_idnum, "1");
@@ -257,11 +257,11 @@ namespace RALTEVIO
                 // parsed as doubles. Any entry that is empty or malformed, including one left by a
                 // trailing separator, throws a FormatException. Decimals are read with a point, whatever the machine's
                 // culture.
-                foreach (String ms in s.Split(MyChar)) PossibleMinTraceGap.Add(Int32.Parse(ms));
+                foreach (String ms in s.Split(SplitChars)) PossibleMinTraceGap.Add(Int32.Parse(ms));
                 s = (string)((dynamic)Params)["PossibleMinHole"];
-                foreach (String ms in s.Split(MyChar)) PossibleMinHole.Add(double.Parse(ms, CultureInfo.InvariantCulture));
+                foreach (String ms in s.Split(SplitChars)) PossibleMinHole.Add(double.Parse(ms, CultureInfo.InvariantCulture));
                 s = (string)((dynamic)Params)["PossibleThicknesses"];
-                foreach (String ms in s.Split(MyChar)) PossibleThicknesses.Add(double.Parse(ms, CultureInfo.InvariantCulture));
+                foreach (String ms in s.Split(SplitChars)) PossibleThicknesses.Add(double.Parse(ms, CultureInfo.InvariantCulture));
                 s = "";
                 // DecreaseLeadTime is optional. If it is missing or cannot be read, it becomes 0
                 // days instead of failing the constructor.

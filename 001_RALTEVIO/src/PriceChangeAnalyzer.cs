@@ -78,13 +78,13 @@ namespace RALTEVIO
         }
         public string indent(int Val)
         {
-            string tmp = "";
+            string spaces = "";
             while (Val > 0)
             {
-                tmp += " ";
+                spaces += " ";
                 Val--;
             }
-            return tmp;
+            return spaces;
         }
 
         // --------------------------------------------
@@ -169,13 +169,13 @@ namespace RALTEVIO
 
         public string NewLines(int Count = 1)
         {
-            string tmp = "";
+            string newLines = "";
             while (Count > 0)
             {
-                tmp += Environment.NewLine;
+                newLines += Environment.NewLine;
                 Count--;
             }
-            return tmp;
+            return newLines;
         }
         public void Go() { BuildReport(); }
         public void BuildReport()
@@ -193,7 +193,7 @@ namespace RALTEVIO
                 foreach (PricingSet Set in OtherPrices) Results.Add(CompareBasePriceWith(Set));
 
                 // Report generated for each price
-                foreach (string tmp in Results) Report += tmp + SEPARATOR;
+                foreach (string comparison in Results) Report += comparison + SEPARATOR;
             }
         }
         /// <summary>
