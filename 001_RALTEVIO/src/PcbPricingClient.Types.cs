@@ -279,7 +279,7 @@ namespace RALTEVIO
 
             public string getWidth_inch()
             {
-                double w = FGLOBAL.native.to_inch((double)((dynamic)Board)["width"]);
+                double w = FGLOBAL.native.to_inch((double)Board["width"]);
                 // Formatted to three decimals, for example 2.5 becomes "2.500". The decimal
                 // separator is always a point.
                 string s = String.Format(CultureInfo.InvariantCulture, "{0:0.000}", w);
@@ -287,14 +287,14 @@ namespace RALTEVIO
             }
             public string getLength_inch()
             {
-                double l = FGLOBAL.native.to_inch((double)((dynamic)Board)["length"]);
+                double l = FGLOBAL.native.to_inch((double)Board["length"]);
                 string s = String.Format(CultureInfo.InvariantCulture, "{0:0.000}", l);
                 return s;
             }
             public string getLayers()
             {
                 // The board's layer count is sent as a plain integer string, for example "4".
-                string s = ((int)((dynamic)Board)["layers"]).ToString();
+                string s = ((int)Board["layers"]).ToString();
                 return s;
             }
         }
