@@ -418,13 +418,11 @@ namespace RALTEVIO
                 Scopes = new[] { SheetsService.Scope.SpreadsheetsReadonly }
             }.FromPrivateKey(AccessOptions.service_account_key));
 
-            var Service = new SheetsService(new BaseClientService.Initializer()
+            return new SheetsService(new BaseClientService.Initializer()
             {
                 HttpClientInitializer = cred,
                 ApplicationName = "DrasaVo CAD",
             });
-
-            return Service;
 
         }
     }

@@ -120,9 +120,7 @@ namespace RALTEVIO
 				double d = (double)Board["min_hole"];
 				double d2 = native.to_mm(d);
 				double d3 = PossibleMinHole.GetLE(d2);
-				string str = string.Format(CultureInfo.InvariantCulture, "{0:0.0#}", d3);
-
-				return str;
+				return string.Format(CultureInfo.InvariantCulture, "{0:0.0#}", d3);
 			}
 		}
     }

@@ -149,8 +149,7 @@ namespace RALTEVIO
                 double tdMill = Math.Round(native.to_mil(td));
                 double closest = PossibleMinTraceGap.GetLE(tdMill);
                 // Whole mils only; any fractional part of the chosen option is rounded away.
-                string msz = string.Format(CultureInfo.InvariantCulture, "{0:0}", closest);
-                return msz;
+                return string.Format(CultureInfo.InvariantCulture, "{0:0}", closest);
             }
 
             /// <summary>
@@ -167,8 +166,7 @@ namespace RALTEVIO
                 double closest = PossibleMinHole.GetLE(mmHole);
                 // Prints at least one and at most two decimals, e.g. 0.3 as "0.3" and 0.25 as
                 // "0.25".
-                string msz = string.Format(CultureInfo.InvariantCulture, "{0:0.0#}", closest);
-                return msz;
+                return string.Format(CultureInfo.InvariantCulture, "{0:0.0#}", closest);
             }
 
         }

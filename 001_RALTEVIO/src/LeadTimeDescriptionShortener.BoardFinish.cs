@@ -90,8 +90,7 @@ namespace RALTEVIO
                         Value = Math.Ceiling(Value);
                     }
                 }
-                var sOz = string.Format(CultureInfo.InvariantCulture, "{0:" + format + "}", Value);
-                return sOz;
+                return string.Format(CultureInfo.InvariantCulture, "{0:" + format + "}", Value);
             }
 
             public string getCopperWeight_OZ() {

@@ -86,9 +86,7 @@ namespace RALTEVIO
                 }
 
                 // At this point value should be rounded.
-                string copperWeight = String.Format(CultureInfo.InvariantCulture, "{0:" + format + "}", Value);
-
-                return copperWeight;
+                return String.Format(CultureInfo.InvariantCulture, "{0:" + format + "}", Value);
             }
 
             /// <summary>
@@ -128,9 +126,7 @@ namespace RALTEVIO
 
                 // Unmapped finishes fall back to "1" rather than failing; getFinish is the one
                 // that rejects them.
-                string fthick = FinishThickMap.Get(finish, "1");
-
-                return fthick;
+                return FinishThickMap.Get(finish, "1");
             }
 
             /// <summary>

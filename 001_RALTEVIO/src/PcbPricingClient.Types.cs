@@ -282,20 +282,17 @@ namespace RALTEVIO
                 double w = FGLOBAL.native.to_inch((double)Board["width"]);
                 // Formatted to three decimals, for example 2.5 becomes "2.500". The decimal
                 // separator is always a point.
-                string s = String.Format(CultureInfo.InvariantCulture, "{0:0.000}", w);
-                return s;
+                return String.Format(CultureInfo.InvariantCulture, "{0:0.000}", w);
             }
             public string getLength_inch()
             {
                 double l = FGLOBAL.native.to_inch((double)Board["length"]);
-                string s = String.Format(CultureInfo.InvariantCulture, "{0:0.000}", l);
-                return s;
+                return String.Format(CultureInfo.InvariantCulture, "{0:0.000}", l);
             }
             public string getLayers()
             {
                 // The board's layer count is sent as a plain integer string, for example "4".
-                string s = ((int)Board["layers"]).ToString();
-                return s;
+                return ((int)Board["layers"]).ToString();
             }
         }
 
