@@ -13,9 +13,9 @@ namespace RALTEVIO
 		/// <summary>
 		/// These reads throw if the key is missing or the stored value is not of the cast type.
 		/// </summary>
-		private static double ReadConsolidation(ref PricingInput O)=>( (double)O.InputParams ["consolidation"] );
-		private static string ReadJobId(ref PricingInput O)=>( (string)O.InputParams ["jobid"] );
-		private static double ReadExtraDays(ref PricingInput O)=>( (double)O.InputParams ["ExtraDays"] );
+		private static double ReadConsolidation(ref PricingInput pricingInput)=>( (double)pricingInput.InputParams ["consolidation"] );
+		private static string ReadJobId(ref PricingInput pricingInput)=>( (string)pricingInput.InputParams ["jobid"] );
+		private static double ReadExtraDays(ref PricingInput pricingInput)=>( (double)pricingInput.InputParams ["ExtraDays"] );
 		public class DormeNexIncompatException:System.Exception
 		{
 			public DormeNexIncompatException(string Reason) : base(Reason){}
@@ -106,25 +106,25 @@ namespace RALTEVIO
 			/// </summary>
 			private DateTime FigureOutTTL(CacheItem item)
 			{
-				DateTime T=DateTime.Now.AddHours(24);
+				DateTime ttl=DateTime.Now.AddHours(24);
 				if (item.Result.Error.Trim()!="")
 				{
 					ErrorsCount++;
-					if (ErrorsCount<4) T=DateTime.Now.AddMinutes(1);
+					if (ErrorsCount<4) ttl=DateTime.Now.AddMinutes(1);
 				}
 				else
 				{
 					ErrorsCount=0;
 				}
-			    return T;
+			    return ttl;
 			}
 			public void DeleteOldItems() 
 			{
-			    var D=DateTime.Now;
+			    var now=DateTime.Now;
 				// Walks backwards so RemoveAt does not shift items that have not been checked yet.
 				for (int i=Cache.Count-1;i>=0;i--)
 				{
-					if (Cache[i].TTL<D) Cache.RemoveAt(i);
+					if (Cache[i].TTL<now) Cache.RemoveAt(i);
 				}
 			}
 			public DormeNexResult Retrieve(string InputData)
