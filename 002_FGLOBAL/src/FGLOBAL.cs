@@ -93,11 +93,9 @@ namespace FGLOBAL
 		})]
 		public static double Distance(double x1, double y1, double x2, double y2)
 		{
-			var tuple = new Tuple<double, double>(x1 - x2, y1 - y2);
-			var dy = tuple.Item2;
-			var dx = tuple.Item1;
-			double deno = dx * dx + dy * dy;
-			return Math.Sqrt(deno);
+			var dy = y1 - y2;
+			var dx = x1 - x2;
+			return Math.Sqrt(dx * dx + dy * dy);
 		}
 
 		public Tuple<double, double> value
@@ -186,9 +184,8 @@ namespace FGLOBAL
 		{
 			double y;
 			double x;
-			var tupledArg = point;
-			y = tupledArg.Item2;
-			x = tupledArg.Item1;
+			y = point.Item2;
+			x = point.Item1;
 			bool condition_primary;
 			// A point on an edge counts as inside and gives 0.
 			if (x >= left)
@@ -239,10 +236,8 @@ namespace FGLOBAL
 		{
 			get
 			{
-				double dist;
 				// Abs keeps the size positive even if left and right are swapped.
-				dist = right - left;
-				return Math.Abs(dist);
+				return Math.Abs(right - left);
 			}
 		}
 
@@ -250,9 +245,7 @@ namespace FGLOBAL
 		{
 			get
 			{
-				double dist;
-				dist = bottom - top;
-				return Math.Abs(dist);
+				return Math.Abs(bottom - top);
 			}
 		}
 
@@ -397,12 +390,12 @@ namespace FGLOBAL
 
 		public virtual int GetHashCode(IEqualityComparer comp)
 		{
-			if ((object)this != null)
+			if (this != null)
 			{
 				int result = 0;
 				// Because result starts at 0, the shift terms add nothing and the hash depends
 				// only on Data0.
-				result = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, ((SolveError)this).Data0) + ((result << 6) + (result >> 2));
+				result = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, Data0) + ((result << 6) + (result >> 2));
 				return result;
 			}
 
@@ -425,14 +418,13 @@ namespace FGLOBAL
 
 		public bool Equals(Exception obj)
 		{
-			if ((object)this != null)
+			if (this != null)
 			{
-				if ((object)obj != null)
+				if (obj != null)
 				{
-					object tupledArg;
-					if (((tupledArg = obj as SolveError) != null))
+					if (obj is SolveError)
 					{
-						return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(((SolveError)this).Data0, ((SolveError)obj).Data0);
+						return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(Data0, ((SolveError)obj).Data0);
 					}
 					else
 					{
@@ -445,21 +437,19 @@ namespace FGLOBAL
 				}
 			}
 
-			return (object)obj == null;
+			return obj == null;
 		}
 
 		public virtual bool Equals(object obj, IEqualityComparer comp)
 		{
-			if ((object)this != null)
+			if (this != null)
 			{
 				Exception tupledArg;
 				if ((tupledArg = obj as Exception) != null)
 				{
-					Exception tupledArg_1 = tupledArg;
-					object tupledArg_2;
-					if (((tupledArg_2 = tupledArg as SolveError) != null))
+					if (tupledArg is SolveError)
 					{
-						return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, ((SolveError)this).Data0, ((SolveError)tupledArg_1).Data0);
+						return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, Data0, ((SolveError)tupledArg).Data0);
 					}
 					else
 					{
@@ -473,7 +463,7 @@ namespace FGLOBAL
 			}
 			else
 			{
-				return (object)obj == null;
+				return obj == null;
 			}
 		}
 	}

@@ -17,9 +17,7 @@ namespace FGLOBAL
 			Func<double, double, int, double> a1 = (section, rise, internal_layer) =>
 				Math.Pow(section, 0.725) * (internal_layer == 0 ? 0.048 : 0.024) * Math.Pow(rise, 0.44);
 
-			var amp1 = a1(area, delta_t, is_internal);
-
-			return amp1 * 0.96;
+			return a1(area, delta_t, is_internal) * 0.96;
 		}
 	}
 }
