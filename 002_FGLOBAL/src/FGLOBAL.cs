@@ -186,38 +186,38 @@ namespace FGLOBAL
 			double x;
 			y = point.Item2;
 			x = point.Item1;
-			bool condition_primary;
+			bool withinWidth;
 			// A point on an edge counts as inside and gives 0.
 			if (x >= left)
 			{
-				condition_primary = x <= right;
+				withinWidth = x <= right;
 			}
 			else
 			{
-				condition_primary = false;
+				withinWidth = false;
 			}
 
-			bool condition_primary_1;
-			if (condition_primary)
+			bool withinWidthBelowTop;
+			if (withinWidth)
 			{
-				condition_primary_1 = y >= top;
+				withinWidthBelowTop = y >= top;
 			}
 			else
 			{
-				condition_primary_1 = false;
+				withinWidthBelowTop = false;
 			}
 
-			bool condition_primary_2;
-			if (condition_primary_1)
+			bool inside;
+			if (withinWidthBelowTop)
 			{
-				condition_primary_2 = y <= bottom;
+				inside = y <= bottom;
 			}
 			else
 			{
-				condition_primary_2 = false;
+				inside = false;
 			}
 
-			if (condition_primary_2)
+			if (inside)
 			{
 				return 0;
 			}
@@ -404,11 +404,11 @@ namespace FGLOBAL
 
 		public override bool Equals(object obj)
 		{
-			Exception tupledArg;
-			if ((tupledArg = obj as Exception) != null)
+			Exception exception;
+			if ((exception = obj as Exception) != null)
 			{
 				// Only exceptions can compare equal, and of those only a SolveError, by its Data0.
-				return this.Equals(tupledArg);
+				return this.Equals(exception);
 			}
 			else
 			{
@@ -444,12 +444,12 @@ namespace FGLOBAL
 		{
 			if (this != null)
 			{
-				Exception tupledArg;
-				if ((tupledArg = obj as Exception) != null)
+				Exception exception;
+				if ((exception = obj as Exception) != null)
 				{
-					if (tupledArg is SolveError)
+					if (exception is SolveError)
 					{
-						return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, Data0, ((SolveError)tupledArg).Data0);
+						return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, Data0, ((SolveError)exception).Data0);
 					}
 					else
 					{

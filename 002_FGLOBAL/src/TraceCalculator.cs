@@ -14,10 +14,10 @@ namespace FGLOBAL
 			var delta_t = 10;
 			var thickness = thickness_oz * 0.0035;
 			var area = (thickness * width_native / 1000) / (2.54 * 2.54 / 1000000);
-			Func<double, double, int, double> a1 = (section, rise, internal_layer) =>
+			Func<double, double, int, double> currentFor = (section, rise, internal_layer) =>
 				Math.Pow(section, 0.725) * (internal_layer == 0 ? 0.048 : 0.024) * Math.Pow(rise, 0.44);
 
-			return a1(area, delta_t, is_internal) * 0.96;
+			return currentFor(area, delta_t, is_internal) * 0.96;
 		}
 	}
 }
