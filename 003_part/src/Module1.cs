@@ -77,8 +77,7 @@ internal class Module1
    internal unsafe static void ConvertEagle(CNETEagleConverter* i, sbyte* pszInputDir, sbyte* pszOutDir, sbyte* pszBranch, void* pwnd)
    {
       // The raw native window pointer is wrapped so the importer can use it as its parent window.
-      IntPtr intPtr = new IntPtr(pwnd);
-      CMWnd wnd = new CMWnd(intPtr);
+      CMWnd wnd = new CMWnd(new IntPtr(pwnd));
       new FSHARP.CEagleImporter(new string(pszInputDir), new string(pszOutDir), new string(pszBranch), wnd).Go();
    }
 
@@ -218,8 +217,7 @@ internal class Module1
 
    internal unsafe static void MOpenLink(sbyte* szLink)
    {
-      string sLink = new string(szLink);
-      CYREDEX.WebUtils.gotoURL(sLink, false);
+      CYREDEX.WebUtils.gotoURL(new string(szLink), false);
    }
 
    /// <summary>
@@ -230,8 +228,7 @@ internal class Module1
    {
       string text = "";
       *bSuccess = RALTEVIO.GoogleSheet.GetSSOptionsFileContent(new string(szSettingsFile), ref text);
-      IntPtr intPtr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(text);
-      return unchecked((sbyte*)intPtr.ToPointer());
+      return unchecked((sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(text).ToPointer());
    }
 
    /// <summary>

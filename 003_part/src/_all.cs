@@ -118,9 +118,7 @@ internal class MJLCPCB
         // Starts empty so that if the quote call leaves the ref untouched, native code still
         // receives a valid empty string.
         result = "";
-        String inputJson;
-        inputJson = new String(szInputJson);
-        jlcpcb.QueryAndGetPricing(inputJson, ref result);
+        jlcpcb.QueryAndGetPricing(new String(szInputJson), ref result);
         // The returned buffer comes from the process heap via StringToHGlobalAnsi and is never
         // freed here; the native caller owns it and must release it with the matching HGlobal
         // free. An empty result still yields a one-byte buffer holding only the terminator.
@@ -132,9 +130,7 @@ internal class MJLCPCB
         String result;
         Init();
         result = "";
-        String inputJson;
-        inputJson = new String(szInputJson);
-        jlcpcb.PlaceOrder(inputJson, ref result);
+        jlcpcb.PlaceOrder(new String(szInputJson), ref result);
         return (SByte*)(void*)Marshal.StringToHGlobalAnsi(result);
     }
 }
@@ -155,9 +151,7 @@ internal class MPCBWay
         String result;
         Init();
         result = "";
-        String inputJson;
-        inputJson = new String(szInputJson);
-        dormenex.QueryAndGetPricing(inputJson, ref result);
+        dormenex.QueryAndGetPricing(new String(szInputJson), ref result);
         return (SByte*)(void*)Marshal.StringToHGlobalAnsi(result);
     }
 
@@ -166,9 +160,7 @@ internal class MPCBWay
         String result;
         Init();
         result = "";
-        String inputJson;
-        inputJson = new String(szInputJson);
-        dormenex.PlaceOrder(inputJson, ref result);
+        dormenex.PlaceOrder(new String(szInputJson), ref result);
         return (SByte*)(void*)Marshal.StringToHGlobalAnsi(result);
     }
 }
