@@ -60,7 +60,7 @@ internal class Module1
    {
       if (Pointer != null)
       {
-         System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)Pointer);
+         Marshal.FreeHGlobal((IntPtr)Pointer);
       }
    }
 
@@ -145,7 +145,7 @@ internal class Module1
       // The report is copied into unmanaged ANSI memory that the caller owns. The caller must
       // release it with MFreeMem or FreeWrapperString, both of which use FreeHGlobal. Characters
       // outside the system code page are lost in the conversion.
-      return unchecked((sbyte*)((IntPtr)Marshal.StringToHGlobalAnsi(priceChangeAnalyzer.getReport())).ToPointer());
+      return (sbyte*)Marshal.StringToHGlobalAnsi(priceChangeAnalyzer.getReport()).ToPointer();
    }
 
    internal unsafe static sbyte* MQueryJLCPCBForPrice(sbyte* szInputJson)
@@ -228,7 +228,7 @@ internal class Module1
    {
       string text = "";
       *bSuccess = RALTEVIO.GoogleSheet.GetSSOptionsFileContent(new string(szSettingsFile), ref text);
-      return unchecked((sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(text).ToPointer());
+      return (sbyte*)Marshal.StringToHGlobalAnsi(text).ToPointer();
    }
 
    /// <summary>
@@ -239,7 +239,7 @@ internal class Module1
    {
       string errorMessage = "";
       RALTEVIO.GoogleSheet.UpdateSSOptionsFile(new string(szSettingsFile), new string(szGoogleSSAccessOptions), ref errorMessage);
-      return unchecked((sbyte*)((IntPtr)Marshal.StringToHGlobalAnsi(errorMessage)).ToPointer());
+      return (sbyte*)Marshal.StringToHGlobalAnsi(errorMessage).ToPointer();
    }
 
    internal unsafe static void MCleanDirectory(sbyte* szDir)
@@ -254,27 +254,27 @@ internal class Module1
 
    internal unsafe static sbyte* MGetUserInfoFromIP()
    {
-      return unchecked((sbyte*)((IntPtr)Marshal.StringToHGlobalAnsi(CYREDEX.WebUtils.GetUserInfoFromIP())).ToPointer());
+      return (sbyte*)Marshal.StringToHGlobalAnsi(CYREDEX.WebUtils.GetUserInfoFromIP()).ToPointer();
    }
 
    internal unsafe static sbyte* MhttpRequest(sbyte* szURL, sbyte* PostData, sbyte* jsonParams)
    {
-      return unchecked((sbyte*)((IntPtr)Marshal.StringToHGlobalAnsi(CYREDEX.WebUtils.httpRequest(new string(szURL), new string(PostData), new string(jsonParams)))).ToPointer());
+      return (sbyte*)Marshal.StringToHGlobalAnsi(CYREDEX.WebUtils.httpRequest(new string(szURL), new string(PostData), new string(jsonParams))).ToPointer();
    }
 
    internal unsafe static sbyte* MRTF2Text(sbyte* szRTF)
    {
-      return unchecked((sbyte*)((IntPtr)Marshal.StringToHGlobalAnsi(FGLOBAL.MiscUtils.RTF2Text(new string(szRTF)))).ToPointer());
+      return (sbyte*)Marshal.StringToHGlobalAnsi(FGLOBAL.MiscUtils.RTF2Text(new string(szRTF))).ToPointer();
    }
 
    internal unsafe static sbyte* MEscapeForJson(sbyte* szText)
    {
-      return unchecked((sbyte*)((IntPtr)Marshal.StringToHGlobalAnsi(FGLOBAL.MiscUtils.EscapeForJson(new string(szText)))).ToPointer());
+      return (sbyte*)Marshal.StringToHGlobalAnsi(FGLOBAL.MiscUtils.EscapeForJson(new string(szText))).ToPointer();
    }
 
    internal unsafe static sbyte* MReadFile(sbyte* szFile)
    {
-      return unchecked((sbyte*)((IntPtr)Marshal.StringToHGlobalAnsi(FGLOBAL.MiscUtils.LoadAllText(new string(szFile)))).ToPointer());
+      return (sbyte*)Marshal.StringToHGlobalAnsi(FGLOBAL.MiscUtils.LoadAllText(new string(szFile))).ToPointer();
    }
 
    /// <summary>
@@ -283,6 +283,6 @@ internal class Module1
    /// </summary>
    internal unsafe static void FreeWrapperString(CMWrapper* i, sbyte* str)
    {
-      Marshal.FreeHGlobal((IntPtr)(void*)str);
+      Marshal.FreeHGlobal((IntPtr)str);
    }
 }

@@ -122,7 +122,7 @@ internal class MJLCPCB
         // The returned buffer comes from the process heap via StringToHGlobalAnsi and is never
         // freed here; the native caller owns it and must release it with the matching HGlobal
         // free. An empty result still yields a one-byte buffer holding only the terminator.
-        return (SByte*)(void*)Marshal.StringToHGlobalAnsi(result);
+        return (SByte*)Marshal.StringToHGlobalAnsi(result);
     }
 
     public static unsafe SByte* PlaceJLCPCBOrder(SByte* szInputJson)
@@ -131,7 +131,7 @@ internal class MJLCPCB
         Init();
         result = "";
         jlcpcb.PlaceOrder(new String(szInputJson), ref result);
-        return (SByte*)(void*)Marshal.StringToHGlobalAnsi(result);
+        return (SByte*)Marshal.StringToHGlobalAnsi(result);
     }
 }
 internal class MPCBWay
@@ -152,7 +152,7 @@ internal class MPCBWay
         Init();
         result = "";
         dormenex.QueryAndGetPricing(new String(szInputJson), ref result);
-        return (SByte*)(void*)Marshal.StringToHGlobalAnsi(result);
+        return (SByte*)Marshal.StringToHGlobalAnsi(result);
     }
 
     public static unsafe SByte* PlaceDormeNexOrder(SByte* szInputJson)
@@ -161,6 +161,6 @@ internal class MPCBWay
         Init();
         result = "";
         dormenex.PlaceOrder(new String(szInputJson), ref result);
-        return (SByte*)(void*)Marshal.StringToHGlobalAnsi(result);
+        return (SByte*)Marshal.StringToHGlobalAnsi(result);
     }
 }
