@@ -1,6 +1,6 @@
 // Stand-in for the native CAD program's engine: an in-memory board read from a small JSON file. It
 // creates the engine objects (FENGINE) and kernel objects (FKERNEL) through their constructors and
-// Bind* methods and answers every callback they make (Delegates.cs, FKERNEL file1.cs) from the board.
+// Bind* methods and answers every callback they make (Delegates.cs, FKERNEL KernelObjectsAndConnectPoints.cs) from the board.
 //
 // Board file (JSON). All lengths and coordinates are in mm (converted with mm.to_native; y grows
 // downward). Keys not needed may be left out.
