@@ -20,7 +20,7 @@ namespace FKERNEL
             {
                 double[] kt = new double[1] { 0 };
                 System.Runtime.InteropServices.Marshal.Copy(m_radius, kt, 0, 1);
-                return kt[0] * 1;
+                return kt[0];
             }
         }
     }

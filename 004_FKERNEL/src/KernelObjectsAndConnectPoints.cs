@@ -49,7 +49,7 @@ namespace FKERNEL
                 // each tuple is a snapshot of the current native values. m_position must stay
                 // valid while this object is used.
                 System.Runtime.InteropServices.Marshal.Copy(m_position, kt, 0, 2);
-                return new Tuple<double, double>(kt[0] * 1, kt[1] * 1);
+                return new Tuple<double, double>(kt[0], kt[1]);
             }
         }
     }
@@ -94,7 +94,7 @@ namespace FKERNEL
             {
                 double[] kt = new double[2] { 0, 0 };
                 System.Runtime.InteropServices.Marshal.Copy(m_position, kt, 0, 2);
-                return new Tuple<double, double>(kt[0] * 1, kt[1] * 1);
+                return new Tuple<double, double>(kt[0], kt[1]);
             }
         }
         public Tuple<double, double> endd
@@ -103,7 +103,7 @@ namespace FKERNEL
             {
                 double[] kt = new double[2] { 0, 0 };
                 System.Runtime.InteropServices.Marshal.Copy(m_endd, kt, 0, 2);
-                return new Tuple<double, double>(kt[0] * 1, kt[1] * 1);
+                return new Tuple<double, double>(kt[0], kt[1]);
             }
         }
         internal IntPtr nstub;
@@ -125,7 +125,7 @@ namespace FKERNEL
                 double[] kt = new double[1] { 0 };
                 // Unlike the positions, the width is a single double.
                 System.Runtime.InteropServices.Marshal.Copy(m_width, kt, 0, 1);
-                return kt[0] * 1;
+                return kt[0];
             }
         }
         internal IntPtr m_width;
