@@ -18,9 +18,9 @@ namespace FKERNEL
         {
             get
             {
-                double[] kt = new double[1] { 0 };
-                System.Runtime.InteropServices.Marshal.Copy(m_radius, kt, 0, 1);
-                return kt[0];
+                double[] buffer = new double[1] { 0 };
+                System.Runtime.InteropServices.Marshal.Copy(m_radius, buffer, 0, 1);
+                return buffer[0];
             }
         }
     }

@@ -44,12 +44,12 @@ namespace FKERNEL
         {
             get
             {
-                double[] kt = new double[2] { 0, 0 };
+                double[] xy = new double[2] { 0, 0 };
                 // Reads two consecutive doubles (16 bytes) from native memory on every access, so
                 // each tuple is a snapshot of the current native values. m_position must stay
                 // valid while this object is used.
-                System.Runtime.InteropServices.Marshal.Copy(m_position, kt, 0, 2);
-                return new Tuple<double, double>(kt[0], kt[1]);
+                System.Runtime.InteropServices.Marshal.Copy(m_position, xy, 0, 2);
+                return new Tuple<double, double>(xy[0], xy[1]);
             }
         }
     }
@@ -73,37 +73,37 @@ namespace FKERNEL
         }
         public FGLOBAL.CFEngineObjectBase GetEngineObject()
         {
-            var res = m_GetEngineObject;
-            if (res == null)
+            var callback = m_GetEngineObject;
+            if (callback == null)
                 throw new Exception("m_GetEngineObject not assigned");
-            return res.Value(nstub);
+            return callback.Value(nstub);
         }
         /// <summary>
         /// The connect point at position (for a line, its A end).
         /// </summary>
         public CFConnectPoint GetConnectedPoint()
         {
-            var res = m_GetConnectedPoint;
-            if (res == null)
+            var callback = m_GetConnectedPoint;
+            if (callback == null)
                 throw new Exception("m_GetConnectedPoint not assigned");
-            return res.Value(nstub);
+            return callback.Value(nstub);
         }
         public Tuple<double, double> position
         {
             get
             {
-                double[] kt = new double[2] { 0, 0 };
-                System.Runtime.InteropServices.Marshal.Copy(m_position, kt, 0, 2);
-                return new Tuple<double, double>(kt[0], kt[1]);
+                double[] xy = new double[2] { 0, 0 };
+                System.Runtime.InteropServices.Marshal.Copy(m_position, xy, 0, 2);
+                return new Tuple<double, double>(xy[0], xy[1]);
             }
         }
         public Tuple<double, double> endd
         {
             get
             {
-                double[] kt = new double[2] { 0, 0 };
-                System.Runtime.InteropServices.Marshal.Copy(m_endd, kt, 0, 2);
-                return new Tuple<double, double>(kt[0], kt[1]);
+                double[] xy = new double[2] { 0, 0 };
+                System.Runtime.InteropServices.Marshal.Copy(m_endd, xy, 0, 2);
+                return new Tuple<double, double>(xy[0], xy[1]);
             }
         }
         internal IntPtr nstub;
@@ -122,10 +122,10 @@ namespace FKERNEL
         {
             get
             {
-                double[] kt = new double[1] { 0 };
+                double[] buffer = new double[1] { 0 };
                 // Unlike the positions, the width is a single double.
-                System.Runtime.InteropServices.Marshal.Copy(m_width, kt, 0, 1);
-                return kt[0];
+                System.Runtime.InteropServices.Marshal.Copy(m_width, buffer, 0, 1);
+                return buffer[0];
             }
         }
         internal IntPtr m_width;
