@@ -80,7 +80,7 @@ namespace CYREDEX
             DefaultInnerLayerClearance = (double)Data["DefaultInnerLayerClearance"];
             FlexSolderMaskColors = Data["FlexSolderMaskColors"];
             FourLayerNote.Text = Data["FOUR_LAYER_BOARD_NOTE"];
-            MaterialThciknessNA = (double)Data["MaterialThicknessNA"];
+            MaterialThicknessNA = (double)Data["MaterialThicknessNA"];
             SolderMaskYellow = (uint)Data["SolderMaskYellow"];
             SolderMaskGreen = (uint)Data["SolderMaskGreen"];
             SolderMaskColorNone = (uint)Data["SolderMaskColorNone"];

@@ -88,7 +88,7 @@ namespace CYREDEX
             // One-shot, two-second timer created stopped. System.Timers.Timer raises Elapsed on a
             // thread-pool thread, not the UI thread.
             timerResetCombos = new System.Timers.Timer(2 * 1000);
-            timerResetCombos.Elapsed += OnTimerReestCombos;
+            timerResetCombos.Elapsed += OnTimerResetCombos;
             timerResetCombos.AutoReset = false;
             timerResetCombos.Enabled = false;
         }

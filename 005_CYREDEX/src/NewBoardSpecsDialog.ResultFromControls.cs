@@ -48,7 +48,7 @@ namespace CYREDEX
             return IsSelectedMaterialHasTag("#fr4");
         }
 
-        bool IsFlexMaterilSelected()
+        bool IsFlexMaterialSelected()
         {
             return IsSelectedMaterialHasTag("#flex");
         }
@@ -133,7 +133,7 @@ namespace CYREDEX
             // selection.
             if (MaterialThickness.Enabled == false)
             {
-                Result.MaterialThickness = MaterialThciknessNA;
+                Result.MaterialThickness = MaterialThicknessNA;
             }
             else
             {

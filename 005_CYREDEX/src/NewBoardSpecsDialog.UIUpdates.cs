@@ -204,7 +204,7 @@ namespace CYREDEX
 
         private uint GetDefaultSolderMaskColorForMaterial()
         {
-            if (IsFlexMaterilSelected())
+            if (IsFlexMaterialSelected())
                 return SolderMaskYellow;
             else
                 return SolderMaskGreen;
@@ -372,7 +372,7 @@ namespace CYREDEX
 
             CombosChanged.Clear();
         }
-        private void OnTimerReestCombos(Object source, System.Timers.ElapsedEventArgs e)
+        private void OnTimerResetCombos(Object source, System.Timers.ElapsedEventArgs e)
         {
             // Disabling first makes the reset fire once per batch of highlights.
             timerResetCombos.Enabled = false;

@@ -21,7 +21,7 @@ namespace CYREDEX
         /// <summary>
         /// Stays 0 unless set elsewhere.
         /// </summary>
-        double MaterialThciknessNA = 0;
+        double MaterialThicknessNA = 0;
         const string SPECIFY_IN_NOTES = "specifyinnotes";
 
         public NewBoardSpecsDialog()
@@ -93,7 +93,7 @@ namespace CYREDEX
             // Sets the message title shared by the following ErrorOut calls, so it must come
             // before any error.
             DlgUtils.MsgTitle = Title;
-            int MaxBoardersInPanel = Data["MaxPanelDim"];
+            int MaxBoardsInPanel = Data["MaxPanelDim"];
 
             Count = 0;
 
@@ -108,9 +108,9 @@ namespace CYREDEX
             }
 
             // Both ends are inclusive; with a MaxPanelDim of 10, counts 1 through 10 are accepted.
-            if (Count < 1 || Count > MaxBoardersInPanel)
+            if (Count < 1 || Count > MaxBoardsInPanel)
             {
-                DlgUtils.ErrorOut(string.Format("Number of boards must be between 1 and {0}", MaxBoardersInPanel), CountTextBox);
+                DlgUtils.ErrorOut(string.Format("Number of boards must be between 1 and {0}", MaxBoardsInPanel), CountTextBox);
                 return false;
             }
 
