@@ -350,7 +350,7 @@ namespace CYREDEX
 				this.StartButton.TabIndex = 27;
 				this.StartButton.Text = "Start";
 				this.StartButton.UseVisualStyleBackColor = false;
-				this.StartButton.Click += new System.EventHandler(this.button1_Click);
+				this.StartButton.Click += new System.EventHandler(this.StartButton_Click);
 				// 
 				// label14
 				// 

@@ -72,10 +72,10 @@ namespace CYREDEX
             // instead.
             if (panelX > 0) PanelHorizontally.Text = panelX.ToString();
             if (panelY > 0) PanelVertically.Text = panelY.ToString();
-            int DifferentDesign = (int)Data["DifferentDesign"];
+            int differentDesigns = (int)Data["DifferentDesign"];
             // Zero or negative design counts become 1; for example 0 is shown as "1".
-            if (!(DifferentDesign > 0)) DifferentDesign = 1;
-            textboxDifferentDesigns.Text = DifferentDesign.ToString();
+            if (!(differentDesigns > 0)) differentDesigns = 1;
+            textboxDifferentDesigns.Text = differentDesigns.ToString();
             FourLayerClearance.Text = Data["InnerLayerClearance"];
             DefaultInnerLayerClearance = (double)Data["DefaultInnerLayerClearance"];
             FlexSolderMaskColors = Data["FlexSolderMaskColors"];

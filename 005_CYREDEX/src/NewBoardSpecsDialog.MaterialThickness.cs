@@ -7,13 +7,13 @@ namespace CYREDEX {
     {
         public string GetMaterialThicknessSetName(DlgUtils.ComboBoxItem<uint> MatType)
         {
-          System.Text.RegularExpressions.Regex funciones =
+          System.Text.RegularExpressions.Regex thicksetTag =
             new System.Text.RegularExpressions.Regex(@"#thickset\((.+?)\)");
-          System.Text.RegularExpressions.MatchCollection wlBlocks = 
-            funciones.Matches(MatType.Flags);
+          System.Text.RegularExpressions.MatchCollection thicksetMatches = 
+            thicksetTag.Matches(MatType.Flags);
           // Only the first #thickset(...) tag in Flags is used; no tag yields an empty name.
-          if (wlBlocks.Count > 0)
-            return wlBlocks[0].Groups[1].Value.Trim();
+          if (thicksetMatches.Count > 0)
+            return thicksetMatches[0].Groups[1].Value.Trim();
           else
             return "";
         }

@@ -112,16 +112,16 @@ namespace CYREDEX
                 // The native callback converts the value from the current units, and its
                 // "Value_native" entry is stored. Width and height below go through the same
                 // conversion.
-                dynamic imperialString = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", clearance));
-                Result.InnerLayerClearance = (double)imperialString["Value_native"];
+                dynamic nativeClearance = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", clearance));
+                Result.InnerLayerClearance = (double)nativeClearance["Value_native"];
             }
             else 
                 Result.InnerLayerClearance = DefaultInnerLayerClearance;
 
-            dynamic imperialStringWidth = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", width));
-            Result.BoardWidth = (double)imperialStringWidth["Value_native"];
-            dynamic imperialStringHeight = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", height));
-            Result.BoardHeight = (double)imperialStringHeight["Value_native"];
+            dynamic nativeWidth = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", width));
+            Result.BoardWidth = (double)nativeWidth["Value_native"];
+            dynamic nativeHeight = CallBackToNativeCode(new CallBackParams("", CurrentUnits, "", height));
+            Result.BoardHeight = (double)nativeHeight["Value_native"];
 
             DlgUtils.ComboBoxItem<int> layers = (DlgUtils.ComboBoxItem<int>)NumberOfLayers.SelectedItem;
             Result.NumberOfLayers = layers.Value;
@@ -181,7 +181,7 @@ namespace CYREDEX
             return true;
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void StartButton_Click(object sender, EventArgs e)
         {
             if (SetDataFromControlsToResult()) Close();
         }

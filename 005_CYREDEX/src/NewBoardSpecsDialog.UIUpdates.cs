@@ -55,8 +55,8 @@ namespace CYREDEX
 
             // A default silk colour is picked only when the combo is enabled and empty, so an
             // existing user choice is kept.
-            object item1 = SilkScreenColor.SelectedItem;
-            if (item1 == null && SilkScreenColor.Enabled)
+            object silk_selected_item = SilkScreenColor.SelectedItem;
+            if (silk_selected_item == null && SilkScreenColor.Enabled)
                 DlgUtils.SelectItemByData(SilkScreenColor, GetDefaultSilkColorForMaterial());
         }
         /// <summary>

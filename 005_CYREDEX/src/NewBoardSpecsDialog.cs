@@ -217,10 +217,10 @@ namespace CYREDEX
 
             string NewUnits = Sender.Text;
 
-            double ww = -1, hh = -1, cc = -1;
+            double width = -1, height = -1, clearance = -1;
             // Range checks are skipped here because limits depend on units; a value valid in the
             // new units may look out of range in the old ones.
-            if (!GetWidthAndHeightWithValidate(out ww, out hh, false))
+            if (!GetWidthAndHeightWithValidate(out width, out height, false))
             {
                 SelectUnits();
                 return;
@@ -230,22 +230,22 @@ namespace CYREDEX
             // width and height.
             if (panelFourLayer.Visible)
             {
-                if (!GetInnerLayerClearanceWithValidate(out cc, false))
+                if (!GetInnerLayerClearanceWithValidate(out clearance, false))
                 {
                     SelectUnits();
                     return;
                 }
 
-                dynamic Result = CallBackToNativeCode(new CallBackParams("convert", CurrentUnits, NewUnits, cc));
+                dynamic Result = CallBackToNativeCode(new CallBackParams("convert", CurrentUnits, NewUnits, clearance));
                 FourLayerClearance.Text = Result["Value"];
             }
             else
             {
                 // When the clearance panel is hidden, a bad or empty clearance is not an error; it
                 // is replaced with DefaultInnerLayerClearance, sent with empty source units.
-                if (GetInnerLayerClearance(out cc))
+                if (GetInnerLayerClearance(out clearance))
                 {
-                    dynamic Result = CallBackToNativeCode(new CallBackParams("convert", CurrentUnits, NewUnits, cc));
+                    dynamic Result = CallBackToNativeCode(new CallBackParams("convert", CurrentUnits, NewUnits, clearance));
                     FourLayerClearance.Text = Result["Value"];
                 }
                 else
@@ -256,12 +256,12 @@ namespace CYREDEX
             }
 
             {
-                dynamic Result = CallBackToNativeCode(new CallBackParams("convert", CurrentUnits, NewUnits, ww));
+                dynamic Result = CallBackToNativeCode(new CallBackParams("convert", CurrentUnits, NewUnits, width));
                 BoardWidth.Text = Result["Value"];
             }
 
             {
-                dynamic Result = CallBackToNativeCode(new CallBackParams("convert", CurrentUnits, NewUnits, hh));
+                dynamic Result = CallBackToNativeCode(new CallBackParams("convert", CurrentUnits, NewUnits, height));
                 BoardHeight.Text = Result["Value"];
             }
 

@@ -114,7 +114,7 @@ namespace CYREDEX
                 DialogResult = DialogResult.OK;
         }
 
-        private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void labelContactUs_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             WebUtils.gotoURL(ContactUs);
         }

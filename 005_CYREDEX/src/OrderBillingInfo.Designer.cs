@@ -174,7 +174,7 @@ namespace CYREDEX
             this.labelContactUs.TabIndex = 29;
             this.labelContactUs.TabStop = true;
             this.labelContactUs.Text = "Contact us for help";
-            this.labelContactUs.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.labelContactUs.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.labelContactUs_LinkClicked);
             // 
             // tabctrlPaymentMethod
             // 
