@@ -18,12 +18,12 @@ namespace CYREDEX
             SetDataFromControls();
             string address = Data["Address"];
             string city = Data["City"];
-            string state = Data[StatePlaceholder];
+            string state = Data["State"];
             string zip = Data["Zip"];
-            string country = Data[CountryPlaceholder];
+            string country = Data["Country"];
             // AddressChanged is true if any one of the five address fields differs under
             // IsEqualAddrItem.
-            Output.AddressChanged = !IsEqualAddrItem(Data[CountryPlaceholder], Output.Country) || !IsEqualAddrItem(Data["Address"], Output.Address) || !IsEqualAddrItem(Data["City"], Output.City) || !IsEqualAddrItem(Data[StatePlaceholder], Output.State) || !IsEqualAddrItem(Data["Zip"], Output.Zip);
+            Output.AddressChanged = !IsEqualAddrItem(Data["Country"], Output.Country) || !IsEqualAddrItem(Data["Address"], Output.Address) || !IsEqualAddrItem(Data["City"], Output.City) || !IsEqualAddrItem(Data["State"], Output.State) || !IsEqualAddrItem(Data["Zip"], Output.Zip);
             jsonResult = serializer.Serialize(Output);
             return 0;
         }

@@ -50,9 +50,9 @@ namespace CYREDEX
             CVV.Text = Data["CVV"];
             Address.Text = Data["Address"];
             City.Text = Data["City"];
-            State.Text = Data[StatePlaceholder];
+            State.Text = Data["State"];
             Zip.Text = Data["Zip"];
-            Country.Text = Data[CountryPlaceholder];
+            Country.Text = Data["Country"];
             Company.Text = Data["Company"];
             Phone.Text = Data["Phone"];
             Email.Text = Data["Email"];
