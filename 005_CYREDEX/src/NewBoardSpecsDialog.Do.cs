@@ -92,7 +92,7 @@ namespace CYREDEX
 
             pDocument = (uint)Data["Document"];
 
-            var e = ShowDialog();
+            ShowDialog();
 
             // Runs after the dialog closes, whichever button closed it, so Result holds the width
             // and height before it is serialized.

@@ -145,9 +145,7 @@ namespace CYREDEX
         {
             // A hidden horizontal-panel control shrinks the flow by its own height, e.g.
             // PanelFlowNormalHeight 200 and Height 30 give 170.
-            int panelFlowHeightChange = PanelHorizontally.Visible ? 0 : PanelHorizontally.Height;
-
-            return panelFlowHeightChange;
+            return PanelHorizontally.Visible ? 0 : PanelHorizontally.Height;
         }
 
         private int FigureOutPanelFlowHeight()

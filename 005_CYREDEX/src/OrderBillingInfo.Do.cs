@@ -16,11 +16,6 @@ namespace CYREDEX
             // Output must be filled before the comparison, since AddressChanged compares the
             // original Data values against Output.
             SetDataFromControls();
-            string address = Data["Address"];
-            string city = Data["City"];
-            string state = Data["State"];
-            string zip = Data["Zip"];
-            string country = Data["Country"];
             // AddressChanged is true if any one of the five address fields differs under
             // IsEqualAddrItem.
             Output.AddressChanged = !IsEqualAddrItem(Data["Country"], Output.Country) || !IsEqualAddrItem(Data["Address"], Output.Address) || !IsEqualAddrItem(Data["City"], Output.City) || !IsEqualAddrItem(Data["State"], Output.State) || !IsEqualAddrItem(Data["Zip"], Output.Zip);

@@ -70,8 +70,7 @@ namespace CYREDEX
             try
             {
                 // Blocks the calling thread until the request ends or the 5-second timeout passes.
-                var response = client.GetStringAsync(System.Configuration.ConfigurationManager.AppSettings["IpInfoUrl"] ?? "http://ip-api.com/json/").GetAwaiter().GetResult();
-                return response;
+                return client.GetStringAsync(System.Configuration.ConfigurationManager.AppSettings["IpInfoUrl"] ?? "http://ip-api.com/json/").GetAwaiter().GetResult();
             }
             catch (WebException ex)
             {
